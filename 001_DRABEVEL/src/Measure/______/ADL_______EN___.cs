@@ -1,0 +1,106 @@
+using System;
+using System.Windows.Media.Media3D;
+using System.Windows;
+using System.ComponentModel;
+using Microsoft.Kinect;
+
+namespace DRABEVEL.Measure.運動機能計測
+{
+    /// <summary>
+    /// ADL運動機能計測_EN_立位姿勢.xaml の相互作用ロジック
+    /// </summary>
+    internal class ADL運動機能計測_立位 : DRABEVEL.Measure.立位姿勢,MeasureControlExtend
+    {
+        public double AbsMaxFrontAngle { get; private set; } = 0;
+        public double AbsMaxSagittalAngle { get; private set; } = 0;
+
+        public bool IsBodyTracked { get; private set; } = false;
+
+        /// <summary>
+        /// The window title is set to 立位. The live view gets the reduced toolbar, and playback runs
+        /// the analysis straight away.
+        /// </summary>
+        public ADL運動機能計測_立位(byte typeScreen) : base(typeScreen)
+        {
+            this.Title = "立位";
+            if (typeScreen == 0)
+            {
+                MeasureHelper.Change_ToolBarSetting(
+                    false,//bool segment1_onoff,
+                    true,//bool crop_onoff,
+                    false,//bool ゴーグル_onoff,
+                    false,//bool speed_onoff,
+                    true,//bool go_frame_onoff,
+                    true,//bool align_onoff,
+                    false,//bool zoom_onoff,
+                    false,//bool ズーム回転_onoff,
+                    false,//bool shaseki_onoff,
+                    false,//bool rec_onoff,
+                    true,//bool asi_terasu_onoff,
+                    false,//bool mode2D_onoff,
+                    false,//bool mokuteki_onoff,
+                    false,//bool stick_onoff,
+                    false,//bool select_angle_line_onoff,
+                    1,//int left //ツールバー位置
+                    2,//int top //ツールバー位置
+                    true//bool setting_hight_onoff
+                );
+                WorkSpace.NotShow_ToolPanel = true;
+
+            }
+
+            if (typeScreen != 0)
+                Analyze();
+
+        }
+
+        protected override void Window_Closing(object sender, CancelEventArgs e)
+        {
+            if (typeScreen == 0)
+            {
+                MeasureHelper.Restore_ToolBarSetting();
+                WorkSpace.NotShow_ToolPanel = false;
+            }
+            base.Window_Closing(sender, e);
+        }
+
+        #region 解析
+
+        /// <summary>
+        /// This finds the frame with the largest absolute trunk tilt in the frontal plane. It also
+        /// records the largest absolute sagittal tilt, but that does not move the selected frame.
+        /// </summary>
+        void Analyze()
+        {
+            MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) =>
+            {
+                this.IsBodyTracked = true;
+                bool front = true;
+                bool side= false;
+                bool rotation = false;
+                double[] reachAngle = sphereList.GetEulerAngle3(
+               0, (int)SpheresList.Sphere.SphereName.ChestUpper, 0, 0, 0, 0, true, true, true, front, side, rotation,false, rotation,null,null,null,false,false,false);
+
+                // 立位時の正面の角度と側面の角度を算出
+                if (Math.Abs(AbsMaxFrontAngle) < Math.Abs(reachAngle[0]))
+                {
+                    AbsMaxFrontAngle = reachAngle[0];
+                    SelectedFrame = numFrame;
+                }
+
+                if (Math.Abs(AbsMaxSagittalAngle) < Math.Abs(reachAngle[1]))
+                    AbsMaxSagittalAngle = reachAngle[1];
+            }, out long startFrame, out _, out TimeSpan _, out TimeSpan _);
+
+
+            // If the callback never ran, the first frame is shown.
+            if (!IsBodyTracked)
+            {
+                SelectedFrame = startFrame;
+            }
+
+            IsAnalized = true;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace CSharp_Theora
+{
+    public unsafe partial class TheoraHeader
+    {
+
+
+
+
+    }
+}
