@@ -144,6 +144,7 @@ namespace DRABEVEL
         #region "Var to record the file"
         //Record
         static long record_num_frame = 0;
+        static long record_num_frame_withBody = 0;
         static long record_num_frame_marker = 0;
         static long record_num_frame_markerRodEndPoint = 0;
         static long record_num_frame_depthTables = 0;
@@ -237,7 +238,91 @@ namespace DRABEVEL
 
         public static bool Create_RecordFile(string folder = null)
         {
-            return false;
+            if (string.IsNullOrEmpty(folder) || fs_record != null || closing_RecordFile)
+            {
+                return false;
+            }
+            try
+            {
+                // One folder a take, named by its start time (21 characters, read back by the players).
+                string name = DateTime.Now.ToString("yyyyMMdd-HH-mm-ss-fff", System.Globalization.CultureInfo.InvariantCulture);
+                record_pathFolder = Path.Combine(folder, name);
+                Directory.CreateDirectory(record_pathFolder);
+
+                BinaryFormatter bFormatter = new BinaryFormatter();
+                // Each stream starts with the version and the position of its frame list (written on close).
+                Func<string, FileStream> create = (path) =>
+                {
+                    FileStream fs = new FileStream(path, FileMode.Create);
+                    bFormatter.Serialize(fs, version);
+                    bFormatter.Serialize(fs, (long)0);
+                    return fs;
+                };
+
+                fs_record = create(Path.Combine(record_pathFolder, "Kinect-Body-" + name + ".kb"));
+                fs_record_Body2D = create(Path.Combine(record_pathFolder, "Kinect-Body2D-" + name + ".kb"));
+                fs_record_BodyDepth = create(Path.Combine(record_pathFolder, "Kinect-BodyDepth-" + name + ".kb"));
+                record_pathDepth = Path.Combine(record_pathFolder, "Kinect-Depth-" + name + ".kd");
+                if (MainWindow.DepthRecord_modo || MainWindow.ForceRecordDepthInfo)
+                {
+                    fs_record_depth = create(record_pathDepth);
+                }
+                if (MainWindow.IrRecord_modo)
+                {
+                    fs_record_ir = create(Path.Combine(record_pathFolder, "Kinect-Ir-" + name + ".ki"));
+                }
+                record_pathColor = Path.Combine(record_pathFolder, "Kinect-Color-" + name + ".kc");
+                record_pathVideo = Path.Combine(record_pathFolder, "Kinect-Color-" + name + ".kv");
+                if (MainWindow.ColorRecord_modo)
+                {
+                    fs_record_color = create(MainWindow.VideoEncoding ? record_pathVideo : record_pathColor);
+                    converterBufferRecording = new videoTheoraFrame[64];
+                    numBufferFramesRecord = 0;
+                    converterBlock = 0;
+                    converterCurrentBlock = 1;
+                    converterCurrentBlockWrite = 1;
+                }
+                fs_record_marker = create(Path.Combine(record_pathFolder, "Kinect-Marker-" + name + ".km"));
+                fs_record_marker_rodEndPoint = new FileStream(Path.Combine(record_pathFolder, "Kinect-MarkerRodEndPoint-" + name + ".km"), FileMode.Create);
+                bFormatter.Serialize(fs_record_marker_rodEndPoint, _markerRodEndPoint_version);
+                bFormatter.Serialize(fs_record_marker_rodEndPoint, (long)0);
+
+                csvFileWriter = new CsvFileWriter(Path.Combine(record_pathFolder, "Kinect-Csv-" + name + ".csv"));
+                csvFileWriter_BodyID = new CsvFileWriter(Path.Combine(record_pathFolder, "Kinect-CsvBodyID-" + name + ".csv"));
+
+                File_Mapping.Create_DepthToSpaceTable(Path.Combine(record_pathFolder, "Kinect-DepthToSpaceTables-" + name + ".mapping"), version);
+                File_Mapping.Create_ColorToDepthTable(Path.Combine(record_pathFolder, "Kinect-ColorToDepthTables-" + name + ".mapping"), (byte)MainWindow.Number_depthTables_per_second);
+
+                listFilePosition_Rec.Clear();
+                listFilePosition_Rec_color.Clear();
+                listFilePosition_Rec_Depth.Clear();
+                listFilePosition_Rec_Ir.Clear();
+                listFilePosition_Rec_Marker.Clear();
+                listFilePosition_Rec_MarkerRodEndPoint.Clear();
+                listFilePosition_Rec_Body2D.Clear();
+                listFilePosition_Rec_BodyDepth.Clear();
+                record_num_frame = 0;
+                record_num_frame_withBody = 0;
+                record_num_frame_marker = 0;
+                record_num_frame_markerRodEndPoint = 0;
+                record_num_frame_depthTables = 0;
+                recordColorToDepthArray = null;
+                recordInitTime = DateTime.Now.TimeOfDay;
+                recordTime = new TimeSpan(0);
+                Gwatch.Restart();
+
+                // Closing the file gives these back (Close_RecordFile).
+                WorkSpace_Header.myWorkSpace_Header.BlockExit(true);
+                WorkSpace.workSpace_View_Menu1.Dispatcher.Invoke(() => { WorkSpace.workSpace_View_Menu1.menuFile.IsEnabled = false; });
+                WorkSpace.workSpace_View_Menu2.Dispatcher.Invoke(() => { WorkSpace.workSpace_View_Menu2.menuFile.IsEnabled = false; });
+                QR_Reader_Helper.IsEnable = false;
+                return true;
+            }
+            catch (Exception e)
+            {
+                LogOut.WriteLine(e.Message + Environment.NewLine + e.StackTrace, LogOut.LogLevel.Debug);
+                return false;
+            }
         }
 
         public static bool Closing_RecordFile => closing_RecordFile;
@@ -252,7 +337,8 @@ namespace DRABEVEL
         {
             DOUBLE_CLOSE,
             ERROR,
-            OK
+            OK,
+            NO_BODY
         }
 
 
@@ -772,6 +858,10 @@ namespace DRABEVEL
                 {
                     return Close_RecordFile_Result.ERROR;
                 }
+                else if (record_num_frame_withBody == 0)
+                {
+                    return Close_RecordFile_Result.NO_BODY;
+                }
                 else
                 {
                     return Close_RecordFile_Result.OK;
@@ -1127,6 +1217,10 @@ namespace DRABEVEL
             Gwatch.Restart();
 
             record_num_frame++;
+            if (numBody > 0)
+            {
+                record_num_frame_withBody++;
+            }
             if (numBody == 0 && BodyFile.SendNoBodyDetected != null)
             {
                 try
