@@ -26,6 +26,10 @@ namespace CSharp_Theora
                 _CppDestructor();
             }
         }
+        ~Decoder()
+        {
+            Dispose(false);
+        }
         public void Dispose()
         {
             Dispose(true);

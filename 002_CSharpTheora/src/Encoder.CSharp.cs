@@ -32,6 +32,10 @@ namespace CSharp_Theora
                 _CppDestructor();
             }
         }
+        ~Encoder()
+        {
+            Dispose(false);
+        }
         public void Dispose()
         {
             Dispose(true);

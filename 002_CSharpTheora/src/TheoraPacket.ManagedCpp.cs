@@ -5,6 +5,38 @@ namespace CSharp_Theora
 
         ogg_packet* packet;
 
+        /// <summary>A data packet holding its own native copy of data.</summary>
+        public TheoraPacket(byte[] data)
+        {
+            ogg_packet op = default(ogg_packet);
+            op.bytes = data.Length;
+            op.granulepos = -1;
+            fixed (byte* p = data)
+            {
+                op.packet = p;
+                Init(&op);
+            }
+        }
+
+        /// <summary>A copy of a packet that libtheora owns (its data is valid only until its next call).</summary>
+        internal TheoraPacket(ogg_packet* source)
+        {
+            Init(source);
+        }
+
+        private void Init(ogg_packet* source)
+        {
+            packet = Module1.New<ogg_packet>();
+            *packet = *source;
+            packet->packet = Module1.Copy(source->packet, source->bytes);
+        }
+
+        public byte[] ToArray()
+        {
+            byte[] data = new byte[(int)packet->bytes];
+            System.Runtime.InteropServices.Marshal.Copy((System.IntPtr)packet->packet, data, 0, data.Length);
+            return data;
+        }
        
         private  void _CppDestructor()
         {

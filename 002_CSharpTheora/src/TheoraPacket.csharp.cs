@@ -33,6 +33,10 @@ namespace CSharp_Theora
                 _CppDestructor();
             }
         }
+        ~TheoraPacket()
+        {
+            Dispose(false);
+        }
         public void Dispose()
         {
             Dispose(true);

@@ -25,6 +25,10 @@ namespace CSharp_Theora
                 _CppDestructor();
             }
         }
+        ~YCbCrImage()
+        {
+            Dispose(false);
+        }
         public void Dispose()
         {
             Dispose(true);
