@@ -1,5 +1,3 @@
-using Accord.Statistics;
-using DRABEVEL.Traking_joints;
 using Microsoft.Kinect;
 using System;
 using System.Collections.Generic;

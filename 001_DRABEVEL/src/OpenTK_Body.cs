@@ -632,9 +632,7 @@ namespace DRABEVEL
         public bool CameraUpDown { get { return cameraUpDown; } set { cameraUpDown = value; } }
         public bool UniversalCamera { get { return universalCamera; } set { universalCamera = value; } }
 
-        public delegate void ChangeAngleValues();
         public event ChangeAngleValues sendChangeAngleValues;
-        public delegate void Update_GLControl();
         public event Update_GLControl sendUpdate_GLControl;
 
         public static void AssingMeasure_Live(string measureItemName, string specialName = "", bool IsAutoStop = true, bool isSpecialAutoStart = false)

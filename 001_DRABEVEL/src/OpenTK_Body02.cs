@@ -10,8 +10,6 @@ using System.Net.Sockets;
 using System.Drawing;
 using System.Drawing.Imaging;
 using ZXing.Common;
-using Accord.Statistics.Analysis;
-using DRABEVEL.Utilities;
 using OpenCvSharp;
 using System.Diagnostics;
 using System.Reactive;

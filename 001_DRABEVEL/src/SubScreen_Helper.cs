@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Windows.Media;
 using OpenTK;
-using DRABEVEL.FileManager;
 using System.Windows.Threading;
 
 namespace DRABEVEL

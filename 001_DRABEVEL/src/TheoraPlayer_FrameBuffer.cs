@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Media;
-using LogOut = SfLogger.LogOut;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;

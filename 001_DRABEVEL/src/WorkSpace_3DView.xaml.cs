@@ -12,7 +12,6 @@ using System.Windows.Interop;
 using Microsoft.Kinect;
 using OpenTK;
 using System.Windows.Threading;
-using DALROREX.Classes.KinectBodies;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Measure;
 using Jalralor.Bravaza;

@@ -1,4 +1,3 @@
-using DRABEVEL.DataBinding;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -5,20 +5,16 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using DRABEVEL.CourseData;
 using DRABEVEL.CourseResult;
 using System.Windows.Interop;
-using DRABEVEL.RestAPI;
 using System.Windows.Media.Imaging;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using System.Media;
 using System.Windows.Media.Effects;
 using DRABEVEL.Measure;
 using DRABEVEL.Properties;
-using DRABEVEL.TrainingMode;
 
 
 namespace DRABEVEL

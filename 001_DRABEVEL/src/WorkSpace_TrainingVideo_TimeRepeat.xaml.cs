@@ -1,5 +1,4 @@
 using DRABEVEL.CourseResult;
-using DRABEVEL.CourseState;
 using System;
 using System.Collections.Generic;
 using System.IO;

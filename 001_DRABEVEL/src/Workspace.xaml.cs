@@ -10,16 +10,11 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Lib;
-using DRABEVEL.Lib.QR_Control_Lib;
 using DRABEVEL.Menu;
 using DRABEVEL.Measure;
 using DRABEVEL.Properties;
-using LogOutLib;
 using Microsoft.Kinect;
 using ShosabiApiLibrary;
-using zkCommonWithCSharp;
-using zkHelperWithCSharp;
-using zkHelperWithShosabi;
 
 namespace DRABEVEL
 {
