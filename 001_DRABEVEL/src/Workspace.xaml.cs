@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Lib;
-using DRABEVEL.Menu;
 using DRABEVEL.Measure;
 using DRABEVEL.Properties;
 using Microsoft.Kinect;
