@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Navigation;
+using Microsoft.Kinect;
 
 namespace DRABEVEL
 {
@@ -13,6 +14,11 @@ namespace DRABEVEL
     public partial class MainWindow : NavigationWindow
     {
         public static MainWindow myMainWindows;
+
+        /// <summary>
+        /// The depth camera, made with the window; the Login page opens it.
+        /// </summary>
+        public static KinectDrive MyKinectDrive;
 
         #region - Types -
         /// <summary>
@@ -72,6 +78,11 @@ namespace DRABEVEL
 
         public static bool CameraAngle_Correct = false;
         public static bool Special_CameraAngle_Correct = false;
+        /// <summary>
+        /// The floor plane used by the special camera-angle correction; (0, 1, 0, 0) is a level
+        /// floor through the camera origin, which leaves points unchanged.
+        /// </summary>
+        public static Vector4 Special_FloorPlane = new Vector4 { X = 0, Y = 1, Z = 0, W = 0 };
         public static bool body_autoCentering = true;
         public static bool PaintTumb_Flag = false;
         #endregion
@@ -168,6 +179,13 @@ namespace DRABEVEL
         public static TypeOf_Color_3DDepth typeOf3DColor_Play2_Video;
         public static TypeOf_Color_3DDepth typeOf3DColor_Play1_Photo;
         public static TypeOf_Color_3DDepth typeOf3DColor_Play2_Photo;
+
+        // The point cloud keeps hue and saturation of the chosen colour and sets the value by depth.
+        public static HSVColor hsvColor_3DDepth_Live { get { return new HSVColor(Color_3DDepth_Live); } }
+        public static HSVColor hsvColor_3DDepth_Play1_Video { get { return new HSVColor(Color_3DDepth_Play1_Video); } }
+        public static HSVColor hsvColor_3DDepth_Play2_Video { get { return new HSVColor(Color_3DDepth_Play2_Video); } }
+        public static HSVColor hsvColor_3DDepth_Play1_Photo { get { return new HSVColor(Color_3DDepth_Play1_Photo); } }
+        public static HSVColor hsvColor_3DDepth_Play2_Photo { get { return new HSVColor(Color_3DDepth_Play2_Photo); } }
         #endregion
 
         #region - Recording -
@@ -537,7 +555,66 @@ namespace DRABEVEL
             InitializeComponent();
             myMainWindows = this;
 
+            // Stored settings: the data folder, the display and recording values (these replace the
+            // defaults above), then the colour scheme, which keeps the defaults when no file exists.
+            HpgSettings.LoadDocFolder();
+            HpgSettings.LoadSetting();
+            if (HpgColorSetting.LoadSetting()) ApplyColorSetting(HpgColorSetting.akiraColorSetting);
+            ChargeLanguage(language);
+
+            MyKinectDrive = new KinectDrive();
+
             NavigationService.Navigate(new Login());
+        }
+
+        /// <summary>
+        /// Loads the dictionary of the stored language (a two-letter name such as "ja"); with none
+        /// stored, the dictionary of the current culture.
+        /// </summary>
+        static void ChargeLanguage(string twoLetterName)
+        {
+            switch (twoLetterName)
+            {
+                case "ja": App.LanguageJapanese(); break;
+                case "en": App.LanguageEnglish(); break;
+                case "es": App.LanguageSpanish(); break;
+                case "de": App.LanguageGerman(); break;
+                case "zh": App.LanguageChinese(); break;
+                default: App.LanguageCharger(); break;
+            }
+        }
+
+        /// <summary>
+        /// Applies a stored colour scheme; an entry that is missing or not a colour keeps its current
+        /// value.
+        /// </summary>
+        static void ApplyColorSetting(HpgColorSetting.AkiraColorSetting c)
+        {
+            Action<string, Action<string>> apply = (hex, set) =>
+            {
+                try { if (!string.IsNullOrEmpty(hex)) set(hex); }
+                catch (Exception ex) { LogOut.WriteLine(ex.Message, LogOut.LogLevel.Debug); }
+            };
+            apply(c.MainBackground, v => MainBackground_HEX = v);
+            apply(c.PatientHeadTitle, v => PatientHeadTitle_HEX = v);
+            apply(c.PatientTitleText, v => PatientTitleText_HEX = v);
+            apply(c.PatientBotton, v => PatientBotton_HEX = v);
+            apply(c.PatientButtonText, v => PatientButtonText_HEX = v);
+            apply(c.DefaultColorText, v => DefaultColorText_HEX = v);
+            apply(c.DefaultWriteSpace, v => DefaultWriteSpace_HEX = v);
+            apply(c.DefaultBlueText, v => DefaultBlueText_HEX = v);
+            apply(c.DefaultDataGridColor, v => DefaultDataGridColor_HEX = v);
+            apply(c.AlternativeDataGridColor, v => AlternativeDataGridColor_HEX = v);
+            apply(c.SelectedRowDataGridColor, v => SelectedRowDataGridColor_HEX = v);
+            apply(c.SubAlternativeCourseDataGridColor, v => SubAlternativeCourseDataGridColor_HEX = v);
+            apply(c.ExerciseNotDone, v => ExerciseNotDone_HEX = v);
+            apply(c.ControlBottonColor, v => ControlBottonColor_HEX = v);
+            apply(c.WorkSpace_MainBackColor, v => WorkSpace_MainBackColor_HEX = v);
+            apply(c.WorkSpace_FileTitleBackColor, v => WorkSpace_FileTitleBackColor_HEX = v);
+            apply(c.Guide_Background, v => Guide_Background_HEX = v);
+            apply(c.Header_Background, v => Header_Background_HEX = v);
+            apply(c.SliderBar, v => SliderBar_HEX = v);
+            apply(c.SliderBar_Border, v => SliderBar_Border_HEX = v);
         }
 
         /// <summary>
@@ -554,8 +631,20 @@ namespace DRABEVEL
             Focus();
         }
 
+        /// <summary>
+        /// Closing the window ends the program: the settings are stored and the camera released.
+        /// </summary>
         private void NavigationWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            try
+            {
+                HpgSettings.SaveSetting();
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
+            MyKinectDrive?.Close();
         }
     }
 }
