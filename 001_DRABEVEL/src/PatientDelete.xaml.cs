@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Navigation;
 using System.Windows.Threading;
-using DRABEVEL.Skeltonmotion;
 using DRABEVEL;
 using Microsoft.Win32;
 using MathNet.Numerics.Statistics;

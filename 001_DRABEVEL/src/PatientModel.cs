@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using LogOut = SfLogger.LogOut;
 
 namespace DRABEVEL
 {
