@@ -123,7 +123,7 @@ namespace DRABEVEL.Measure
             if (!AutoStop && typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.StateWindow2.GammenDisp && isAutoStop)
             {
                 //体幹の傾きが45度以上あれば終了
-                if(side == Side.right)
+                if(side == Side.Right)
                 {
                     // The angle is measured with the drawing flag off, so this call only returns
                     // the trunk tilt for the auto-stop check. Joints 12/13 are used for the right
@@ -161,7 +161,7 @@ namespace DRABEVEL.Measure
 
         public void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
         {
-            if(side == Side.right)
+            if(side == Side.Right)
             {
                 sphereList.DrawCompareBonesOnPlane(2, -1, -1, 12, 13, angleX, angleY, 1280, 720, kagami, false, true, SpheresList.TypeOfAngleDivision._180, false, false);
                 sphereList.DrawCompareBonesOnPlane(3, -1, -2, 12, 13, angleX, angleY, 1280, 720, kagami, false, true, SpheresList.TypeOfAngleDivision._180, false, false);
@@ -176,7 +176,7 @@ namespace DRABEVEL.Measure
             Vector3 head = sphereList.GetPositionSphere((int)JointType.SpineBase);//腰のスフィア
             head.Y = sphereList.GetPositionSphere((int)JointType.Head).Y;//腰のスフィアの高さを頭に合わせる
             Vector3 pilgrim = sphereList.GetPositionSphere((int)JointType.SpineBase);//足元のスフィア
-            pilgrim.Y = side == Side.right ? sphereList.GetPositionSphere((int)JointType.FootRight).Y : sphereList.GetPositionSphere((int)JointType.FootLeft).Y;//足元のスフィアの高さを変える
+            pilgrim.Y = side == Side.Right ? sphereList.GetPositionSphere((int)JointType.FootRight).Y : sphereList.GetPositionSphere((int)JointType.FootLeft).Y;//足元のスフィアの高さを変える
 
             _3D_geometric.Line(System.Drawing.Color.Orange, head.X, head.Y, head.Z, pilgrim.X, pilgrim.Y, pilgrim.Z, 255, 10);
 
@@ -262,7 +262,7 @@ namespace DRABEVEL.Measure
                 float pointX = kagami ? (float)_2DPointsInfo[(int)JointType.SpineBase].X - cropwidth : 1500f - ((float)_2DPointsInfo[(int)JointType.SpineBase].X - cropwidth);
                 // The line starts 20 px above the head and ends at the stance foot.
                 float head = (float)_2DPointsInfo[(int)JointType.Head].Y - 20;
-                float pilgrim = side == Side.right ? (float)_2DPointsInfo[(int)JointType.FootRight].Y : (float)_2DPointsInfo[(int)JointType.FootLeft].Y;
+                float pilgrim = side == Side.Right ? (float)_2DPointsInfo[(int)JointType.FootRight].Y : (float)_2DPointsInfo[(int)JointType.FootLeft].Y;
 
                 System.Windows.Media.Pen pen1 = new System.Windows.Media.Pen(System.Windows.Media.Brushes.Yellow, 5);
                 pen1.DashStyle = DashStyles.Dash;
