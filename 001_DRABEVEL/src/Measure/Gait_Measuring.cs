@@ -45,7 +45,7 @@ namespace DRABEVEL.Measure
         internal Byte typeScreen;
 
         private bool AutoStop = false;
-        internal DRABEVEL.Measure._3D_Steps stepsHelper = new _3D_Steps();
+        internal _3D_Steps stepsHelper = new _3D_Steps();
 
         private bool isAutoStop = true;
         private byte autoStopVersion = 1;
@@ -2610,7 +2610,7 @@ namespace DRABEVEL.Measure
         /// 前か後ろかでかえす
         /// numFrameが0の場合、取得失敗
         /// </summary>
-        public DRABEVEL.Measure._3D_Steps.Step Get_2mStep_Frame()
+        public _3D_Steps.Step Get_2mStep_Frame()
         {
             try
             {

@@ -1,9 +1,6 @@
 using DRABEVEL.Component;
 using MathNet.Spatial.Euclidean;
-using MathNet.Spatial.MyFunction.OpenTK_Math;
-using MathNet.Spatial.MyFunction.WPFandWinForms;
 using Microsoft.Kinect;
-using OpenTK_Program.OpenTK_view;
 using System;
 using System.Collections.Generic;
 using System.Reactive.Linq;
@@ -14,10 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using WPFandOpenTK_Library.MyFunction;
-using WPFandOpenTK_Library.MyUserControl;
-using static DRABEVEL.MeasureHelper;
-using static MathNet.Spatial.MyFunction.OpenTK_Math.OpenTKMathExtention;
 
 namespace DRABEVEL.Measure
 {

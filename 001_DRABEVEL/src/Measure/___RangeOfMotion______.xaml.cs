@@ -14,11 +14,6 @@ using Microsoft.Kinect;
 using MathNet.Numerics;
 using MathNet.Numerics.LinearAlgebra;
 using CSharp_Theora;
-using DRABEVEL.Core;
-using DRABEVEL.Drawing;
-using DRABEVEL.FilesystemAccess;
-using DRABEVEL.Kinect;
-using OpenCvSharp;
 
 namespace DRABEVEL.Measure
 {

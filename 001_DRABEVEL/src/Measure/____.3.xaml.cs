@@ -7,10 +7,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
-using DRABEVEL.HumanFlow;
 using Microsoft.Kinect;
 using MathNet.Numerics.Statistics;
-using OpenCvSharp;
 using OpenTK;
 
 namespace DRABEVEL.Measure

@@ -1,5 +1,3 @@
-using DRABEVEL.Base;
-using DRABEVEL.MainWindows;
 using System;
 using System.Collections.Generic;
 using Color = System.Drawing.Color;
@@ -10,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using _3D = DRABEVEL._3DGLControl;
 using Forms = System.Windows.Forms;
 using OpenTK;
 using System.Windows.Threading;

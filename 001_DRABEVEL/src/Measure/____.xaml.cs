@@ -12,8 +12,6 @@ using System.Windows.Threading;
 using System.Windows.Media.Effects;
 using System.Windows.Controls.Primitives;
 
-using KinectWPFOpenGLTest;
-using OpenCvSharp;
 using OpenTK.Graphics.OpenGL;
 
 using System.Windows.Media.Animation;

@@ -9,14 +9,11 @@ using System.Windows.Threading;
 using DRABEVEL.CourseResult;
 using System.Windows.Shapes;
 using Microsoft.Kinect;
-using zandivers;
 using System.Drawing.Imaging;
-using DRABEVEL.ProgressBar;
 using System.IO;
 using System.Windows.Documents;
 using DRABEVEL.Component;
 using System.Windows.Markup;
-using DRABEVEL.Score;
 using Microsoft.Win32;
 
 namespace DRABEVEL.Measure

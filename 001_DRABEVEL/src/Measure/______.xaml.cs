@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 
-using DRABEVEL.Option;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Component;
 
@@ -15,7 +14,6 @@ using OpenTK.Graphics.OpenGL;
 using System.Collections.Generic;
 using OpenTK;
 using System.Threading;
-using DRABEVEL.KinectSkeleton;
 using static DRABEVEL.OpenTK_Body;
 using Microsoft.Kinect;
 

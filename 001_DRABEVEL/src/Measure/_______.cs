@@ -1,7 +1,4 @@
-using DRABEVEL.Measure.EachMotion;
-using DRABEVEL.Measure.General;
-using DRABEVEL.Measure.GIR;
-using OKAO;
+using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;

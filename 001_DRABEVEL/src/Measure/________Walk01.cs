@@ -1,7 +1,3 @@
-using DRABEVEL.Measure.EachMotion;
-using DRABEVEL.Measure.General;
-using DRABEVEL.Measure.GIR;
-using OKAO;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
@@ -15,7 +11,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using static DRABEVEL.Measure.GIR.Potential.QualitativeJudgment;
 using Vector3 = OpenTK.Vector3;
 
 namespace DRABEVEL.Measure

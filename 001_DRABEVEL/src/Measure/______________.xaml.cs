@@ -12,7 +12,6 @@ using DRABEVEL.Lib;
 using System.Threading;
 using System.Windows.Interop;
 using System.ComponentModel;
-using DRABEVEL.DataAnalysis;
 using DRABEVEL.CourseResult;
 
 namespace DRABEVEL.Measure

@@ -20,7 +20,7 @@ using DRABEVEL.CourseResult;
 
 namespace DRABEVEL.Measure.IRSS
 {
-    public partial class 足首グルグル : Window, DRABEVEL.MeasureControl
+    public partial class 足首グルグル : Window, MeasureControl
     {
         public enum TypeExercise
         {

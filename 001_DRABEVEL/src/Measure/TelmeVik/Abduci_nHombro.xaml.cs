@@ -1,5 +1,4 @@
 using DRABEVEL.CourseResult;
-using DRABEVEL.FileConvert;
 using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
@@ -8,7 +7,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Threading;
-using System.Wracon.Hpg;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Lib;
-using DRABEVEL.Math_Class;
 using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Lib;
-using DRABEVEL.Math_Class;
 using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;

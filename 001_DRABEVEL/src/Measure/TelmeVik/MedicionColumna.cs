@@ -8,12 +8,7 @@ using System.Windows.Controls;
 using System.IO;
 using System.Windows;
 using System.Windows.Media.Media3D;
-using DRABEVEL.Vector;
 using System.Linq;
-using Accord.Statistics;
-using static Dalnetra.CommonText;
-using static DRABEVEL.Class1;
-using DRABEVEL.MovementAnalysis.Sprint;
 
 namespace DRABEVEL.Measure.TelmeVik
 {

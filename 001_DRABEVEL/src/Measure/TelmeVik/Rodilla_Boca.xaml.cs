@@ -1,6 +1,4 @@
-using DRABEVEL.LANGUAGE;
 using Microsoft.Kinect;
-using ShosabiApi;
 using System;
 using System.Collections.Generic;
 using System.CodeDom.Compiler;
@@ -15,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using static DRABEVEL.GConst;
 using static DRABEVEL.KinectDrive;
 using static DRABEVEL.SpheresList;
 using static DRABEVEL.SpheresList.Sphere;

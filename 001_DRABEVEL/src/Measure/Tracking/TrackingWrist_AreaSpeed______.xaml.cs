@@ -13,7 +13,6 @@ using System.Security.Cryptography.X509Certificates;
 using DRABEVEL.Measure;
 using MathNet.Numerics.LinearAlgebra.Double;
 using System.Windows.Threading;
-using sfc_file;
 
 namespace DRABEVEL.Measure.Tracking
 {

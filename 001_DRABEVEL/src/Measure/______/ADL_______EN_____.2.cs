@@ -2,7 +2,6 @@ using System.Windows.Media.Media3D;
 using Microsoft.Kinect;
 using System.Windows;
 using System.ComponentModel;
-using DRABEVEL.Device;
 
 namespace DRABEVEL.Measure.運動機能計測
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.ComponentModel;
 using DRABEVEL.Measure;
 using Microsoft.Kinect;
-using DRABEVEL.Device;
 
 namespace DRABEVEL.Measure.運動機能計測
 {

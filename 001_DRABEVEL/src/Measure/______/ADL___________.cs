@@ -2,9 +2,7 @@ using System.Windows.Media.Media3D;
 using Microsoft.Kinect;
 using System.Windows;
 using System.ComponentModel;
-using BEZIER;
 
-using _3D_Steps;
 using DRABEVEL.Measure;
 
 namespace DRABEVEL.Measure.運動機能計測

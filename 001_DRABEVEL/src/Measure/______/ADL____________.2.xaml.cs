@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using KinectDataServer;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
@@ -16,14 +15,9 @@ using System.Collections.Concurrent;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using MathNet.Numerics.LinearAlgebra;
-using OpenCvSharp;
 
-using OpenCvSharp.Extensions;
 using System.Reactive.Joins;
-using Accord.Statistics.Analysis;
-using System_Extend.Collections;
 using System.Windows.Media.Media3D;
-using System_Extend;
 
 namespace DRABEVEL.Measure.運動機能計測
 {

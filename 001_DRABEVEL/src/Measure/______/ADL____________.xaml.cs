@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using KinectDataServer;
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.OpenGL;
@@ -17,11 +16,8 @@ using System.Collections.Concurrent;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using MathNet.Numerics.LinearAlgebra;
-using OpenCvSharp;
 
-using OpenCvSharp.Extensions;
 using System.Reactive.Joins;
-using Accord.Statistics.Analysis;
 
 namespace DRABEVEL.Measure.運動機能計測
 {

@@ -13,7 +13,6 @@ using System.Windows.Media.Animation;
 using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
-using OpenCvSharp;
 using System.Windows.Documents;
 using System.Windows.Shapes;
 using System.Windows.Threading;
