@@ -7,14 +7,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
-using WorkSpace = DRABEVEL.Measure.WorkSpace;
 using DRABEVEL.CourseResult;
 using static OpenCvSharp.FileStorage;
 using DRABEVEL.CourseResult.ADL運動機能計測;
 using DRABEVEL.Measure.運動機能計測;
 using OpenCvSharp;
-using WorkSapace_PlayerControl = DRABEVEL.Measure.WorkSapace_PlayerControl;
-using static CSharp_Theora.VideoDispPlayerControl;
 
 namespace DRABEVEL.CourseResult
 {

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using ZXing;
-using DRABEVEL.Base;
 
 namespace DRABEVEL.CourseResult
 {

@@ -5,17 +5,10 @@ using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DRABEVEL.Const;
 using DRABEVEL.Measure;
-using DRABEVEL.Misc;
-using DRABEVEL.WindowUtilities;
 using OpenTK.Graphics.ES10;
-using DRABEVEL.ControlPlay;
-using DRABEVEL.KeyTajikara;
-using DRABEVEL.Measure.自己歩行スコア;
 using MathNet.Numerics;
 using DRABEVEL.Measure.運動機能計測;
-using DRABEVEL.UserFiles.Collect;
 using Application = System.Windows.Forms.Application;
 using Color = System.Drawing.Color;
 

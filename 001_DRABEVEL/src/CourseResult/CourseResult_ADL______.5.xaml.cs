@@ -1,4 +1,3 @@
-using DRABEVEL.Base;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -6,14 +6,11 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media;
-using DRABEVEL.GUI;
 using System.Windows.Forms.DataVisualization.Charting;
 using MathNet.Numerics;
 using System.Threading;
-using DRABEVEL.GUI.WorkSpace;
 using DRABEVEL.Measure;
 using DRABEVEL.Measure.運動機能計測;
-using DRABEVEL.Measure.運動機能計測.ADL運動機能計測_歩行計測関係;
 
 namespace DRABEVEL.CourseResult
 {

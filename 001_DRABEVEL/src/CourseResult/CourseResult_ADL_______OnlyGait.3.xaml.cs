@@ -1,10 +1,8 @@
 using DRABEVEL.Measure;
 using DRABEVEL.Measure.運動機能計測;
-using OpenCvSharp.CPlusPlus;
 using System;
 using System.Collections;
 using System.Windows.Media;
-using DRABEVEL.Book;
 using System.IO;
 
 namespace DRABEVEL.CourseResult

@@ -9,7 +9,6 @@ using DRABEVEL.Measure.運動機能計測;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms.DataVisualization.Charting;
-using DRABEVEL.Log;
 using System.Drawing;
 using DRABEVEL.Measure;
 

@@ -5,15 +5,7 @@ using System.Reactive.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using DRABEVEL.Class;
-using DRABEVEL.Code;
-using DRABEVEL.Code.Alerts;
-using DRABEVEL.CourseUC.Cycling;
-using DRABEVEL.CourseUC.Fencing;
-using DRABEVEL.UC;
-using static DRABEVEL.Code.CQuestionnaireList;
 using System.Windows.Threading;
-using DRABEVEL.MagicSandbox;
 
 #endregion
 

@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using ControlMenu_Sample;
 
 namespace DRABEVEL.CourseResult
 {

@@ -3,13 +3,10 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using DRABEVEL.HandLang;
-using DRABEVEL.Controls;
 using OpenTK.Audio.OpenAL;
 using System.Drawing.Imaging;
 using MathNet.Numerics.Statistics;
 using System.Windows.Forms.DataVisualization.Charting;
-using DRABEVEL.csFunction.Forecast_Ictus;
 
 namespace DRABEVEL.CourseResult
 {

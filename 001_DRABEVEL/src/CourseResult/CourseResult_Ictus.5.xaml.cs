@@ -19,7 +19,6 @@ using System.Runtime.CompilerServices;
 using System.Xml.Serialization;
 using System.IO;
 using System.IO.Ports;
-using DRABEVEL.Hill;
 using Microsoft.Win32;
 using System.Drawing;
 using System.Drawing.Imaging;

@@ -9,7 +9,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using DRABEVEL.Measure;
-using DRABEVEL.Measure.立ち座り;
 using DRABEVEL.Measure.運動機能計測;
 using System.Windows.Forms.DataVisualization.Charting;
 using static DRABEVEL.CourseResult.ADL運動機能計測.Common;

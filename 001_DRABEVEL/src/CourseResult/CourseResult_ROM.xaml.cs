@@ -1,22 +1,13 @@
-using AKIRA.Gesture;
-using DRABEVEL.AppCommon;
 using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using DRABEVEL.InfoConsts;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using DRABEVEL.KnnTensor;
-using KnnTensor;
-using AKIRA.Application;
 using System.Windows.Forms.DataVisualization.Charting;
-using DRABEVEL.GazouKaiseki_Uchiwake;
-using AKIRA.CommLib;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using OpenTK.Graphics;
 using DRABEVEL.CourseResult;
 

@@ -9,8 +9,6 @@ using System.IO.Ports;
 using System.Management;
 using System.Drawing;
 using OpenCvSharp;
-using Accord.Statistics;
-using _3rd = DRABEVEL._3rd_Party_Classes;
 using Win = System.Windows;
 using W32 = System.Windows.Controls;
 using NAudio.Wave;
@@ -22,7 +20,6 @@ using Forms = System.Windows.Forms;
 using System.Diagnostics.Eventing.Reader;
 using System.Resources;
 using System.Printing;
-using Accord;
 
 namespace DRABEVEL.CourseResult
 {

@@ -12,7 +12,6 @@ using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
 using System.Windows.Threading;
 using DRABEVEL.Lib;
-using DRABEVEL.SubScreen.FugMeyer;
 using Microsoft.Kinect;
 using Point = System.Drawing.Point;
 

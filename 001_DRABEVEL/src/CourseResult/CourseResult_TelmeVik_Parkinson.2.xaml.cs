@@ -1,7 +1,5 @@
-using DRABEVEL.ImageFileFormat;
 using Size = System.Drawing.Size;
 using MathNet.Numerics.LinearAlgebra.Double;
-using OpenCvSharp.CPlusPlus;
 using System;
 using System.Drawing;
 using System.IO;
@@ -10,8 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using static AKIRA.CommonTools;
-using static DRABEVEL.Variables;
 using Application = System.Windows.Application;
 
 namespace DRABEVEL.CourseResult

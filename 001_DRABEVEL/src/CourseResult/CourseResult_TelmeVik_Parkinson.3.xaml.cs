@@ -1,7 +1,5 @@
 using DRABEVEL.Measure;
-using DRABEVEL.Measure.CourseResult;
 using DRABEVEL.Measure.TelmeVik;
-using Jalralor.Graph;
 using System;
 using System.Threading;
 using System.IO;
@@ -9,10 +7,7 @@ using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Forms;
 using System.Windows.Threading;
-using INPUT_CONTROLS;
-using DRABEVEL.HighChart.WPF;
 using System.Windows.Controls;
-using DRABEVEL.Batch;
 
 namespace DRABEVEL.CourseResult
 {

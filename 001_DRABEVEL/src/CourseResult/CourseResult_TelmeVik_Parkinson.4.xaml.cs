@@ -1,12 +1,9 @@
-using DRABEVEL.CourseResult.Common;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using NAudio.Wave;
 using System.Windows.Threading;
-using DRABEVEL.CourseResult.Exercise;
 using System.Windows.Media;
-using DRABEVEL.CourseResult.Exercise.Normal;
 using System.Windows.Media.Effects;
 using System.Xml.Serialization;
 using System.Windows.Forms.DataVisualization.Charting;

@@ -1,6 +1,3 @@
-using DRABEVEL.Cs;
-using DRABEVEL.REHAGO;
-using DRABEVEL.UI;
 using System;
 using System.IO;
 using System.Linq;

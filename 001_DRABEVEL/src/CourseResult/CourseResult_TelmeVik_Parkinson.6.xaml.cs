@@ -1,8 +1,6 @@
 using DRABEVEL;
 using DRABEVEL.Measure;
-using DRABEVEL.Measure.CognitionMotorTest_TelmeVik;
 using DRABEVEL.Measure.TelmeVik;
-using DRABEVEL.Measure.Synchronous;
 using Microsoft.Kinect;
 using OpenTK.Graphics.OpenGL;
 using System;

@@ -1,11 +1,7 @@
-using DRABEVEL.Constants;
-using DRABEVEL.Course;
-using DRABEVEL.Database;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using DRABEVEL.Course.TelmeVik;
 
 namespace DRABEVEL.CourseResult
 {

@@ -7,11 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Threading;
 using DRABEVEL.Lib;
-using DRABEVEL.Object;
-using Db = DRABEVEL.Lib.DatabaseManager;
-using DRABEVEL.View.SubScreen;
-using DRABEVEL.Sound;
-using MsgSkeletonReaded = DRABEVEL.NetworkLibrary.Skeletons.Message.ViveNullSkeleton;			//Cuando se recibe un skeleton por red
 
 namespace DRABEVEL.CourseResult
 {

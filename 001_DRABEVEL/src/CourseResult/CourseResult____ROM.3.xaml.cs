@@ -1,6 +1,3 @@
-using DRABEVEL.Serialkect2;
-using DRABEVEL.TimeControlling;
-using DRABEVEL.VideoRecording;
 using Microsoft.Kinect;
 using System;
 using System.IO;

@@ -23,7 +23,6 @@ using OpenTK.Graphics.OpenGL;
 using System.Reactive.Linq;
 using NAudio.Wave;
 using OpenCvSharp;
-using OpenCvSharp.CPlusPlus;
 using OpenTK;
 using System.Windows.Interop;
 

@@ -1,6 +1,5 @@
 using DRABEVEL.Lib;
 using DRABEVEL.Measure;
-using DRABEVEL.Measure.姿勢計測Basicコース.スクワット;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

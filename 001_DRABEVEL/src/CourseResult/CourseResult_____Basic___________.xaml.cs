@@ -1,5 +1,4 @@
 using DRABEVEL;
-using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL.Lib;
 using DRABEVEL.Measure;
 using Microsoft.Win32;

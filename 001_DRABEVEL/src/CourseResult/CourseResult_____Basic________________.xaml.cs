@@ -24,7 +24,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Security.Cryptography;
 using DRABEVEL.Measure;
-using WindowsFormsApplication1;
 using Color = System.Drawing.Color;
 
 namespace DRABEVEL.CourseResult

@@ -11,12 +11,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Drawing.Text;
-using static DRABEVEL.CaptureManager;
 using System.Printing;
 using System.Drawing.Printing;
 using System.Threading;
-using DRABEVEL.Properties;
-using static DRABEVEL.ExamineColorManager;
 
 namespace DRABEVEL.CourseResult
 {

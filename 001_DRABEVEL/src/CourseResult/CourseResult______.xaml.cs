@@ -16,14 +16,10 @@ using Microsoft.Kinect;
 using System.Linq;
 using System.Xml.Linq;
 using System.Diagnostics;
-using DRABEVEL.Data_Stream;
 using DRABEVEL.Measure.IRSS;
 using DRABEVEL.Measure;
-using DRABEVEL.Player;
 using OpenTK;
-using YOYO;
 using DRABEVEL.Lib;
-using DRABEVEL.Widgets;
 
 namespace DRABEVEL.CourseResult
 {

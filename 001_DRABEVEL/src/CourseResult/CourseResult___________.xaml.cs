@@ -11,8 +11,6 @@ using ShosabiApiLibrary;
 using DRABEVEL.CourseResult.歩行計測総合PAGES;
 using System.IO.Compression;
 using System.Windows.Input;
-using TheoraPlay;
-using DRABEVEL.CSRD_Output;
 using DRABEVEL.ComparativeReport;
 
 namespace DRABEVEL.CourseResult

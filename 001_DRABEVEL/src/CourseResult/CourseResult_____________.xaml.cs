@@ -6,7 +6,6 @@ using System.Windows.Media.Imaging;
 using System.IO;
 using System.Windows.Media;
 using Microsoft.Kinect;
-using CoordinateSpacePlot;
 using System.Linq;
 using System.Drawing.Imaging;
 using System.Xml.Serialization;

@@ -1,9 +1,7 @@
 using DRABEVEL.ComparativeReport;
-using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL.CourseResult.歩行計測総合PAGES;
 using DRABEVEL.Lib;
 using DRABEVEL.Measure;
-using DRABEVEL.Measure.Parameter;
 using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting;
@@ -17,7 +15,6 @@ using System.Windows.Shapes;
 using System.IO;
 using Path = System.IO.Path;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using System.Printing;
 
 namespace DRABEVEL.CourseResult
@@ -25,7 +22,7 @@ namespace DRABEVEL.CourseResult
     /// <summary>
     /// CourseResult_歩行計測コース_総合_連続.xaml の相互作用ロジック
     /// </summary>
-    public partial class CourseResult_歩行計測コース_総合_連続 : CourseResultHelper.CourseResult_Base
+    public partial class CourseResult_歩行計測コース_総合_連続 : CourseResult_Base
     {
         #region コンストラクタ・デストラクタを含めてメモリ解放系
         public CourseResult_歩行計測コース_総合_連続(string folderCoursePath, byte version = 1 /*0:V2021, 1:V2019以前*/) : base(folderCoursePath, version)

@@ -1,8 +1,3 @@
-using DRABEVEL.BodyTrackingData;
-using DRABEVEL.MeasureControl.Eval;
-using DRABEVEL.PopUP4_CourseResult;
-using DRABEVEL.ConvertHelper;
-using Shosabi.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Drawing;
-using User_Control_CS_Library;
 using Color = System.Drawing.Color;
 using Image = System.Drawing.Image;
 

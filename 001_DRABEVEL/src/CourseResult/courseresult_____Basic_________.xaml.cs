@@ -22,7 +22,6 @@ using System.Reactive.Linq;
 using MathNet.Numerics.LinearAlgebra;
 using ShosabiApiLibrary;
 using DRABEVEL.Lib;
-using DRABEVEL.Control;
 using System.Windows.Media.Media3D;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

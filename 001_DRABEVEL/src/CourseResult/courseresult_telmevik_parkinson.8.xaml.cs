@@ -15,13 +15,10 @@ using System.Runtime.Serialization.Json;
 using Newtonsoft.Json;
 
 
-using KinectDetection;
-using Sfls.IO;
 
 using Newtonsoft.Json.Converters;
 using OpenCvSharp;
 
-using Sfls.IO;
 using System.Windows.Forms.DataVisualization;
 using System.Windows.Forms.DataVisualization.Charting;
 
