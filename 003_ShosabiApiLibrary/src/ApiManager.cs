@@ -389,11 +389,11 @@ namespace ShosabiApiLibrary
                     //トークンの期限切れ。リフレッシュトークン経由での認証
                     GetAccessToken(true);
 
-                    // The retry is always built as a GET to the same URL, and it carries the
+                    // The retry is built with the same method (GET, or POST with no body) to the same URL, and it carries the
                     // Authorization header with the token that GetAccessToken(true) just stored.
                     // The recursive call leaves doRefreshTokenProc false, so there is at most one
                     // refresh per request, and a second 403 is rethrown.
-                    HttpWebRequest reRequest = CreateGetRequest(request.RequestUri.OriginalString);
+                    HttpWebRequest reRequest = request.Method == "POST" ? CreatePostRequest(request.RequestUri.OriginalString) : CreateGetRequest(request.RequestUri.OriginalString);
                     reRequest.Headers.Add("Authorization", "Bearer " + AccessToken);
 
 
