@@ -1588,6 +1588,10 @@ namespace DRABEVEL {
       }
     }
 
+    public void ToolPanel_BoneSelect(bool isSelected) {
+      ToolPanel_BoneSelect((byte)(isSelected ? 1 : 0));
+    }
+
     public void ToolPanel_BoneSelect(byte isSelected) {
       if (toolPanel == null)
         return;

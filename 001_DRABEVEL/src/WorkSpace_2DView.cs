@@ -1,0 +1,422 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using Microsoft.Kinect;
+using OpenTK;
+
+namespace DRABEVEL
+{
+    /// <summary>
+    /// What the colour view and the depth view share: the camera image of the live sensor or of
+    /// a played take, with the skeletons, markers and guide lines drawn over it, a title line
+    /// (file name, comment, body ID) and the per-source switches of the tool panel (live,
+    /// player 1, player 2). The 3D-only members of WorkSpace_View do nothing here.
+    /// </summary>
+    public abstract class WorkSpace_2DView : Page, WorkSpace_View
+    {
+        public delegate void UpdateCommentFile(string newComment, string fileName);
+        public event UpdateCommentFile sendUpdateCommentFile;
+
+        protected readonly byte screen_number;
+        protected int num_player = 0;      // 0 live, 1 player 1, 2 player 2
+        private readonly bool depthView;
+
+        protected readonly Image image = new Image { Stretch = Stretch.Uniform };
+        protected readonly Image overlay = new Image { Stretch = Stretch.Uniform };
+        private readonly Grid imageZone = new Grid { Background = Brushes.Black };
+        private readonly TextBlock txtFileName = new TextBlock { FontSize = 20 };
+        private readonly TextBlock txtComment = new TextBlock { FontSize = 16, TextTrimming = TextTrimming.CharacterEllipsis };
+        private readonly TextBlock txtBodyID = new TextBlock { FontSize = 20, Margin = new Thickness(8, 0, 8, 0) };
+        private readonly Button btEdit = new Button { Content = "✎", Visibility = Visibility.Collapsed };
+        private readonly Button btMic = new Button { Content = "♪", Visibility = Visibility.Collapsed };
+        private readonly Button btClose = new Button { Content = "✕" };
+        private readonly StackPanel toolPanel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Bottom };
+        private readonly ToggleButton tbBone = new ToggleButton { Content = "Bone" };
+        private readonly ToggleButton tbKagami = new ToggleButton { Content = "Mirror" };
+        private readonly ToggleButton tbGuide = new ToggleButton { Content = "Guide" };
+        private readonly ToggleButton tbMarker = new ToggleButton { Content = "Marker" };
+        private readonly ToggleButton tbProtractor = new ToggleButton { Content = "Protractor" };
+        private PaintBody paintBody = null;
+        private Protractor protractor = null;
+
+        public string FileName { get; private set; } = "LIVE";
+        public string FileComment { get; private set; } = "";
+
+        // Switches per source: [0] live, [1] player 1, [2] player 2, with the values kept by ToolPanel_KeepValues.
+        protected readonly bool[] bone = { true, true, true };
+        protected readonly bool[] kagami = { true, true, true };
+        protected readonly bool[] guideLine = { false, false, false };
+        protected readonly bool[] marker = { false, false, false };
+        protected readonly bool[] protractorOn = { false, false, false };
+        private bool[] kept = null;
+
+        protected WorkSpace_2DView(byte screen_number, bool depthView)
+        {
+            this.screen_number = screen_number;
+            this.depthView = depthView;
+            for (int i = 0; i < 3; i++)
+            {
+                kagami[i] = MainWindow.MirrorModoOnOff;
+            }
+
+            DockPanel title = new DockPanel();
+            foreach (Button button in new[] { btClose, btMic, btEdit })
+            {
+                DockPanel.SetDock(button, Dock.Right);
+                title.Children.Add(button);
+            }
+            DockPanel.SetDock(txtBodyID, Dock.Right);
+            title.Children.Add(txtBodyID);
+            title.Children.Add(txtFileName);
+            foreach (ToggleButton toggle in new[] { tbBone, tbKagami, tbGuide, tbMarker, tbProtractor })
+            {
+                toolPanel.Children.Add(toggle);
+            }
+            imageZone.Children.Add(image);
+            imageZone.Children.Add(overlay);
+            imageZone.Children.Add(toolPanel);
+            DockPanel root = new DockPanel();
+            DockPanel.SetDock(title, Dock.Top);
+            DockPanel.SetDock(txtComment, Dock.Top);
+            root.Children.Add(title);
+            root.Children.Add(txtComment);
+            root.Children.Add(imageZone);
+            Content = root;
+
+            tbBone.Click += (s, e) => bone[num_player] = tbBone.IsChecked == true;
+            tbKagami.Click += (s, e) => { kagami[num_player] = tbKagami.IsChecked == true; ApplyKagami(); };
+            tbGuide.Click += (s, e) => guideLine[num_player] = tbGuide.IsChecked == true;
+            tbMarker.Click += (s, e) => marker[num_player] = tbMarker.IsChecked == true;
+            tbProtractor.Click += (s, e) => ToolPanel_ProtractorSelect(tbProtractor.IsChecked == true);
+            btEdit.Click += BtEdit_Click;
+            btClose.Click += (s, e) => CloseFile();
+            RefreshToolPanel();
+        }
+
+        #region "WorkSpace_View: source, title, screen"
+        public int Get_NumPlayer() { return num_player; }
+
+        public void Change_NumPlayer(int new_num_player)
+        {
+            num_player = Math.Max(0, Math.Min(2, new_num_player));
+            Dispatcher.Invoke(() =>
+            {
+                btEdit.Visibility = num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
+                btClose.Visibility = num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
+                RefreshToolPanel();
+                ApplyKagami();
+            });
+        }
+
+        public void Change_FileName(string newName)
+        {
+            FileName = newName;
+            Dispatcher.Invoke(() => txtFileName.Text = newName);
+        }
+
+        public void Change_FileComment(string newName)
+        {
+            FileComment = newName;
+            Dispatcher.Invoke(() => txtComment.Text = newName);
+        }
+
+        public void Change_MicPlayIsVisible(bool isVisible)
+        {
+            Dispatcher.Invoke(() => btMic.Visibility = isVisible ? Visibility.Visible : Visibility.Collapsed);
+        }
+
+        public void Change_ActiveBodyID(short numActiveBody, ushort maxNumBody, BodyIDSelect_ContextMenu.SelectType selectedType)
+        {
+            Dispatcher.Invoke(() =>
+            {
+                txtBodyID.Text = maxNumBody == 0 ? "" : "ID " + (numActiveBody + 1).ToString();
+                if (numActiveBody >= 0 && numActiveBody < PaintBody.BodyColors.Count)
+                {
+                    txtBodyID.Foreground = new SolidColorBrush(PaintBody.BodyColors[numActiveBody]);
+                }
+            });
+        }
+
+        public void ClearScreen()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                image.Source = null;
+                overlay.Source = null;
+            });
+        }
+
+        public void ButtonClose_Enable(bool isEnable)
+        {
+            Dispatcher.Invoke(() => btClose.IsEnabled = isEnable);
+        }
+
+        public void ModoTraining(bool activate)
+        {
+            Dispatcher.Invoke(() =>
+            {
+                btClose.Visibility = activate || num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
+                btEdit.Visibility = activate || num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
+            });
+        }
+
+        public double GetTopOfImageZone()
+        {
+            return Dispatcher.Invoke(() => imageZone.TranslatePoint(new Point(0, 0), this).Y);
+        }
+
+        private void BtEdit_Click(object sender, RoutedEventArgs e)
+        {
+            Comment commentWindow = new Comment(FileComment, null, false);
+            commentWindow.Owner = MainWindow.myMainWindows;
+            commentWindow.ShowDialog();
+            string path = System.IO.Path.Combine(num_player == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2, "Comment.txt");
+            if (System.IO.File.Exists(path))
+            {
+                Change_FileComment(System.IO.File.ReadAllText(path));
+                sendUpdateCommentFile?.Invoke(FileComment, FileName);
+            }
+        }
+
+        /// <summary>The close button ends the take of this screen (as the player's exit).</summary>
+        private void CloseFile()
+        {
+            WorkSapace_PlayerControl player = num_player == 1 ? WorkSpace.workSpace_playerControl1 : WorkSpace.workSpace_playerControl2;
+            player?.StopPlayExit();
+        }
+        #endregion
+
+        #region "Painting"
+        /// <summary>The image of this view out of a frame (the colour or the depth image).</summary>
+        protected abstract ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg);
+
+        /// <summary>Where a camera point falls on the image.</summary>
+        protected abstract Point MapPoint(CoordinateMapper coordinateMapper, CameraSpacePoint position);
+
+        public virtual void Paint(CoordinateMapper coordinateMapper, ushort numBody, FrameEdges clippedEdge,
+                                  ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg,
+                                  Microsoft.Kinect.Vector4 floorClipPlane, List<IReadOnlyDictionary<JointType, Joint>> listOfjoints,
+                                  Vector2[,] covarianceMatrix, List<HandState> listHandLeftState,
+                                  List<HandState> listHandRightState, List<IReadOnlyDictionary<JointType, JointOrientation>> listJointOrientations,
+                                  HpgHough myMarker = null, KinectDrive.FrameDepth myFrameDepth = default, _2D_CoordinatePoints _2D_Points = null)
+        {
+            ImageSource source = SelectImage(colorCameraImg, DepthImg, IrImg);
+            if (source == null)
+            {
+                return;
+            }
+            int width = (int)source.Width, height = (int)source.Height;
+            int player = num_player;
+
+            DrawingVisual visual = new DrawingVisual();
+            using (DrawingContext dc = visual.RenderOpen())
+            {
+                dc.DrawRectangle(Brushes.Transparent, null, new Rect(0, 0, width, height));
+                if (paintBody == null)
+                {
+                    paintBody = new PaintBody(width, height, false, depthView);
+                }
+                if (bone[player] && listOfjoints != null && coordinateMapper != null)
+                {
+                    short active = KinectDrive.CalculateBodyID(player, listOfjoints);
+                    for (int i = 0; i < listOfjoints.Count && i < numBody; i++)
+                    {
+                        Dictionary<JointType, Point> jointPoints = new Dictionary<JointType, Point>();
+                        foreach (KeyValuePair<JointType, Joint> joint in listOfjoints[i])
+                        {
+                            CameraSpacePoint position = joint.Value.Position;
+                            if (position.Z < 0)
+                            {
+                                position.Z = 0.1f;
+                            }
+                            jointPoints[joint.Key] = MapPoint(coordinateMapper, position);
+                        }
+                        paintBody.DrawBody(listOfjoints[i], jointPoints, dc, paintBody.bodyColors[i % paintBody.bodyColors.Count]);
+                        if (i == active && listHandLeftState != null && listHandRightState != null && i < listHandLeftState.Count && i < listHandRightState.Count)
+                        {
+                            paintBody.DrawHand(listHandLeftState[i], jointPoints[JointType.HandLeft], dc);
+                            paintBody.DrawHand(listHandRightState[i], jointPoints[JointType.HandRight], dc);
+                        }
+                    }
+                    if (player == 0)
+                    {
+                        paintBody.DrawClippedEdges(clippedEdge, dc, width, height);
+                    }
+                }
+                if (marker[player] && myMarker != null && !depthView)
+                {
+                    myMarker.DrawHough(dc, 0, width, false, false);
+                }
+                if (guideLine[player])
+                {
+                    paintBody.DrawGuideLine(width, height, MainWindow.color_line, MainWindow.num_guide_lines, (int)MainWindow.width_guide_lines, MainWindow.alpha_guide_lines, dc);
+                }
+            }
+            RenderTargetBitmap bodies = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
+            bodies.Render(visual);
+            bodies.Freeze();
+
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                image.Source = source;
+                overlay.Source = bodies;
+                OnPainted(source);
+            }));
+        }
+
+        /// <summary>Called on the UI thread after a frame is shown.</summary>
+        protected virtual void OnPainted(ImageSource shown) { }
+
+        private void ApplyKagami()
+        {
+            ScaleTransform mirror = new ScaleTransform(kagami[num_player] ? -1 : 1, 1);
+            imageZone.RenderTransformOrigin = new Point(0.5, 0.5);
+            image.RenderTransform = mirror;
+            overlay.RenderTransform = mirror;
+            image.RenderTransformOrigin = new Point(0.5, 0.5);
+            overlay.RenderTransformOrigin = new Point(0.5, 0.5);
+        }
+        #endregion
+
+        #region "Tool panel"
+        public bool Marker_live => marker[0];
+        public bool Marker_play1 => marker[1];
+        public bool Marker_play2 => marker[2];
+        public bool Bone_live => bone[0];
+        public bool Bone_play1 => bone[1];
+        public bool Bone_play2 => bone[2];
+        public bool GuideLine_live { get { return guideLine[0]; } set { guideLine[0] = value; } }
+        public bool GuideLine_play1 => guideLine[1];
+        public bool GuideLine_play2 => guideLine[2];
+        public bool Kagami_live { get { return kagami[0]; } set { kagami[0] = value; } }
+        public bool Kagami_play1 => kagami[1];
+        public bool Kagami_play2 => kagami[2];
+        public bool Protractor_live => protractorOn[0];
+        public bool Protractor_play1 => protractorOn[1];
+        public bool Protractor_play2 => protractorOn[2];
+        public byte Depth3D_Live => 0;
+        public byte Depth3D_Play1 => 0;
+        public byte Depth3D_Play2 => 0;
+        public bool IsToolPanelActive => toolPanel.Visibility == Visibility.Visible;
+        public bool ToolPanelExist => true;
+
+        /// <summary>The switches of a source from the saved tool-bar state (or the defaults).</summary>
+        public virtual void Reset_ToolPanel(int numPlayerVar, ToolBarStateXml tool_bar_stateXml = null)
+        {
+            int i = Math.Max(0, Math.Min(2, numPlayerVar));
+            if (tool_bar_stateXml == null)
+            {
+                bone[i] = true;
+                kagami[i] = MainWindow.MirrorModoOnOff;
+                guideLine[i] = false;
+                marker[i] = false;
+                protractorOn[i] = false;
+            }
+            else if (depthView)
+            {
+                bone[i] = tool_bar_stateXml.Depth_Bone;
+                kagami[i] = tool_bar_stateXml.Depth_Kagami;
+                guideLine[i] = tool_bar_stateXml.Depth_Guide_line;
+                marker[i] = tool_bar_stateXml.Depth_Marker;
+                protractorOn[i] = tool_bar_stateXml.Depth_Protractor;
+            }
+            else
+            {
+                bone[i] = tool_bar_stateXml.Color_Bone;
+                kagami[i] = tool_bar_stateXml.Color_Kagami;
+                guideLine[i] = tool_bar_stateXml.Color_Guide_line;
+                marker[i] = tool_bar_stateXml.Color_Marker;
+                protractorOn[i] = tool_bar_stateXml.Color_Protractor;
+            }
+            Dispatcher.Invoke(() => { RefreshToolPanel(); ApplyKagami(); });
+        }
+
+        private void RefreshToolPanel()
+        {
+            tbBone.IsChecked = bone[num_player];
+            tbKagami.IsChecked = kagami[num_player];
+            tbGuide.IsChecked = guideLine[num_player];
+            tbMarker.IsChecked = marker[num_player];
+            tbProtractor.IsChecked = protractorOn[num_player];
+        }
+
+        private void SetSwitch(bool[] values, bool value)
+        {
+            values[num_player] = value;
+            Dispatcher.Invoke(() => { RefreshToolPanel(); ApplyKagami(); });
+        }
+
+        public void ToolPanel_Hide() { Dispatcher.Invoke(() => toolPanel.Visibility = Visibility.Hidden); }
+        public void ToolPanel_Show() { Dispatcher.Invoke(() => toolPanel.Visibility = Visibility.Visible); }
+
+        /// <summary>Keeps the switches of the current source (a measure or course changes them for a while).</summary>
+        public void ToolPanel_KeepValues()
+        {
+            int i = num_player;
+            kept = new[] { bone[i], kagami[i], guideLine[i], marker[i], protractorOn[i] };
+        }
+
+        public void ToolPanel_RestoreValues()
+        {
+            if (kept == null)
+            {
+                return;
+            }
+            int i = num_player;
+            bone[i] = kept[0];
+            kagami[i] = kept[1];
+            guideLine[i] = kept[2];
+            marker[i] = kept[3];
+            protractorOn[i] = kept[4];
+            kept = null;
+            Dispatcher.Invoke(() => { RefreshToolPanel(); ApplyKagami(); });
+        }
+
+        public void ToolPanel_BoneSelect(bool isSelected) { SetSwitch(bone, isSelected); }
+        public void ToolPanel_BoneSelect(byte isSelected) { SetSwitch(bone, isSelected != 0); }
+        public void ToolPanel_KagamiSelect(bool isSelected) { SetSwitch(kagami, isSelected); }
+        public void ToolPanel_GuideLineSelect(bool isSelected) { SetSwitch(guideLine, isSelected); }
+        public void ToolPanel_MarkerSelect(bool isSelected) { SetSwitch(marker, isSelected); }
+
+        /// <summary>The protractor window over the main window, while switched on.</summary>
+        public void ToolPanel_ProtractorSelect(bool isSelected)
+        {
+            protractorOn[num_player] = isSelected;
+            Dispatcher.Invoke(() =>
+            {
+                if (isSelected && protractor == null)
+                {
+                    protractor = new Protractor(MainWindow.myMainWindows);
+                    protractor.Closed += (s, e) => { protractor = null; protractorOn[num_player] = false; RefreshToolPanel(); };
+                    protractor.Show();
+                }
+                else if (!isSelected && protractor != null)
+                {
+                    protractor.Close();
+                }
+                RefreshToolPanel();
+            });
+        }
+        #endregion
+
+        #region "3D-only members of WorkSpace_View (no 3D scene here)"
+        public void ToolPanel_FusionSelect(bool isSelected) { }
+        public void ToolPanel_depth3DSelect(byte value) { }
+        public ushort[] GetAnglesValues() { return new ushort[] { 0, 0 }; }
+        public void Change3DPointView(HudDirectionControl.Camera camera) { }
+        public void Change3DZoomIn(int times = 1) { }
+        public void Change3DZoomOut(int times = 1) { }
+        public void Move3DScene(WorkSpace_3DView.Direction direction, int times = 1) { }
+        public void Set_FusionPoint(JointType joint) { }
+        public void AddTraking(string joint) { }
+        public void AddMarkerTraking(int index) { }
+        public void TrakingDesactivate(string joint) { }
+        public void TrakingSpeedTraking_Change(string joint, bool state) { }
+        public void TrakingAreaTraking_Change(string joint, bool state) { }
+        #endregion
+    }
+}
