@@ -42,6 +42,12 @@ namespace DRABEVEL
             row.LineText = builder.ToString();
             WriteLine(row.LineText);
         }
+
+        /// <summary>WriteRow for rows whose fields hold line breaks (they are quoted).</summary>
+        public void WriteRow_MultiLinesSupport(CsvRow row)
+        {
+            WriteRow(row);
+        }
     }
 
     /// <summary>Reads CsvRows written by CsvFileWriter (quoted fields may hold commas, quotes and line breaks).</summary>
@@ -119,6 +125,12 @@ namespace DRABEVEL
             }
             row.Add(field.ToString());
             return true;
+        }
+
+        /// <summary>ReadRow for files whose quoted fields hold line breaks.</summary>
+        public bool ReadRow2(CsvRow row)
+        {
+            return ReadRow(row);
         }
     }
 }

@@ -161,7 +161,7 @@ namespace DRABEVEL
             GL.Disable(EnableCap.DepthTest);
             GL.Disable(EnableCap.Lighting);
             GL.Enable(EnableCap.Blend);
-            GL.BlendFunc(BlendingFactor.SrcAlpha, BlendingFactor.OneMinusSrcAlpha);
+            GL.BlendFunc(BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
 
             if (guideLines && numLines > 0)
             {

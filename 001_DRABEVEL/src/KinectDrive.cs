@@ -342,7 +342,7 @@ namespace DRABEVEL
                 // The colour-to-depth table goes with every Number_depthTables_per_second-th frame,
                 // unless it is worked out from the depth file after the recording (BodyFile.Close_RecordFile).
                 if ((!MainWindow.colorToDepth_AfterRecording || Snapshoot_MultiPhoto)
-                    && BodyFile.Record_num_frame % Math.Max(1, MainWindow.Number_depthTables_per_second) == 0)
+                    && BodyFile.Record_num_frame % Math.Max(1, (int)MainWindow.Number_depthTables_per_second) == 0)
                 {
                     File_Mapping.Add_ColorToDepthTable(depthPointArray);
                 }

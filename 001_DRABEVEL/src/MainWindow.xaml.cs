@@ -67,9 +67,9 @@ namespace DRABEVEL
         public static short ActiveBody1 = 0;
         public static short ActiveBody2 = 0;
         public static short ActiveBodyLive = 0;
-        public static int maxNumBody1 = 0;
-        public static int maxNumBody2 = 0;
-        public static int maxNumBodyLive = 0;
+        public static ushort maxNumBody1 = 0;
+        public static ushort maxNumBody2 = 0;
+        public static ushort maxNumBodyLive = 0;
 
         public static int Bone_Widht = 800;
         public static bool Bone_Widht_Widht_Active = false;

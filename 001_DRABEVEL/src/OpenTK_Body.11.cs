@@ -29,15 +29,15 @@ namespace DRABEVEL
                     Vector3 v1 = universal_positionSelectSphere1;
                     Vector3 v2 = universal_positionSelectSphere2;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
-                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
+                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, 0.15f,
+                        10, 255);
 
                     // The cylinder radius of 0.05 is thinner than the sphere radius of 0.15, so
                     // the connecting bar stays inside the end spheres' outline.
                     _3D_geometric.Cylinder(Color.Red, v1.X, v1.Y, v1.Z, v2.X, v2.Y, v2.Z,
-                        radius: 0.05, slices: 10, Alpha: 255);
+                        0.05, 10, 255);
                 }
 
                 // A single-point selection reuses the first sphere position of the pair selection.
@@ -45,8 +45,8 @@ namespace DRABEVEL
                 {
                     Vector3 v1 = universal_positionSelectSphere1;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
                 }
 
             }
@@ -60,13 +60,13 @@ namespace DRABEVEL
                     Vector3 v1 = positionAngleSphere1;
                     Vector3 v2 = positionAngleSphere2;
 
-                    _3D_geometric.Sphere(Color.DarkKhaki, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
-                    _3D_geometric.Sphere(Color.DarkKhaki, v2.X, v2.Y, v2.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.DarkKhaki, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
+                    _3D_geometric.Sphere(Color.DarkKhaki, v2.X, v2.Y, v2.Z, 0.15f,
+                        10, 255);
 
                     _3D_geometric.Cylinder(Color.Chocolate, v1.X, v1.Y, v1.Z, v2.X, v2.Y, v2.Z,
-                        radius: 0.05, slices: 10, Alpha: 255);
+                        0.05, 10, 255);
                 }
 
                 if (flagSelectCompare == true)
@@ -74,21 +74,21 @@ namespace DRABEVEL
                     Vector3 v1 = positionSelectSphere1;
                     Vector3 v2 = positionSelectSphere2;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
-                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
+                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, 0.15f,
+                        10, 255);
 
                     _3D_geometric.Cylinder(Color.Red, v1.X, v1.Y, v1.Z, v2.X, v2.Y, v2.Z,
-                        radius: 0.05, slices: 10, Alpha: 255);
+                        0.05, 10, 255);
                 }
 
                 if (flagSelectComparePoint == true)
                 {
                     Vector3 v1 = positionSelectSphere1;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
                 }
             }
 
@@ -101,14 +101,14 @@ namespace DRABEVEL
 
                 // Entries in list_CompareBoneInfo are drawn whichever camera mode is active,
                 // unlike the flag-guarded selections above.
-                _3D_geometric.Sphere(Color.Red, info_tmp.PositionSelectSphere1.X, info_tmp.PositionSelectSphere1.Y, info_tmp.PositionSelectSphere1.Z, radius: 0.15f,
-                Circle_Subdivisions: 10, Alpha: 255);
-                _3D_geometric.Sphere(Color.Red, info_tmp.PositionSelectSphere2.X, info_tmp.PositionSelectSphere2.Y, info_tmp.PositionSelectSphere2.Z, radius: 0.15f,
-                    Circle_Subdivisions: 10, Alpha: 255);
+                _3D_geometric.Sphere(Color.Red, info_tmp.PositionSelectSphere1.X, info_tmp.PositionSelectSphere1.Y, info_tmp.PositionSelectSphere1.Z, 0.15f,
+                10, 255);
+                _3D_geometric.Sphere(Color.Red, info_tmp.PositionSelectSphere2.X, info_tmp.PositionSelectSphere2.Y, info_tmp.PositionSelectSphere2.Z, 0.15f,
+                    10, 255);
 
                 _3D_geometric.Cylinder(Color.Red, info_tmp.PositionSelectSphere1.X, info_tmp.PositionSelectSphere1.Y, info_tmp.PositionSelectSphere1.Z,
                     info_tmp.PositionSelectSphere2.X, info_tmp.PositionSelectSphere2.Y, info_tmp.PositionSelectSphere2.Z,
-                    radius: 0.05, slices: 10, Alpha: 255);
+                    0.05, 10, 255);
             }
         }
 
@@ -127,21 +127,21 @@ namespace DRABEVEL
                     Vector3 v1 = universal_positionSelectSphere1_marker;
                     Vector3 v2 = universal_positionSelectSphere2_marker;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
-                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
+                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, 0.15f,
+                        10, 255);
 
                     _3D_geometric.Cylinder(Color.Red, v1.X, v1.Y, v1.Z, v2.X, v2.Y, v2.Z,
-                        radius: 0.05, slices: 10, Alpha: 255);
+                        0.05, 10, 255);
                 }
 
                 if (universal_flagSelectComparePoint_marker == true)
                 {
                     Vector3 v1 = universal_positionSelectSphere1_marker;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
                 }
             }
             // 個人用カメラ
@@ -152,21 +152,21 @@ namespace DRABEVEL
                     Vector3 v1 = positionSelectSphere1_marker;
                     Vector3 v2 = positionSelectSphere2_marker;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
-                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
+                    _3D_geometric.Sphere(Color.Red, v2.X, v2.Y, v2.Z, 0.15f,
+                        10, 255);
 
                     _3D_geometric.Cylinder(Color.Red, v1.X, v1.Y, v1.Z, v2.X, v2.Y, v2.Z,
-                        radius: 0.05, slices: 10, Alpha: 255);
+                        0.05, 10, 255);
                 }
 
                 if (flagSelectComparePoint_marker == true)
                 {
                     Vector3 v1 = positionSelectSphere1_marker;
 
-                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, radius: 0.15f,
-                        Circle_Subdivisions: 10, Alpha: 255);
+                    _3D_geometric.Sphere(Color.Red, v1.X, v1.Y, v1.Z, 0.15f,
+                        10, 255);
                 }
             }
         }

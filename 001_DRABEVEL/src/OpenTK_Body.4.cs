@@ -1146,7 +1146,7 @@ namespace DRABEVEL
                                             index++;
                                         }
 
-                                        if (this.MarkerDraw_IsEnable) marker_sphereList.DrawIndexPosition(angleX, angleY, kagami, resolution_w, resolution_h);
+                                        if (MarkerDraw_IsEnable) marker_sphereList.DrawIndexPosition(angleX, angleY, kagami, resolution_w, resolution_h);
                                     }
 
                                 }
@@ -2115,7 +2115,7 @@ namespace DRABEVEL
                                         index++;
                                     }
 
-                                    if (this.MarkerDraw_IsEnable) marker_sphereList.DrawIndexPosition(angleX, angleY, kagami, resolution_w, resolution_h);
+                                    if (MarkerDraw_IsEnable) marker_sphereList.DrawIndexPosition(angleX, angleY, kagami, resolution_w, resolution_h);
                                 }
 
                                 GL.LineWidth(1.0f);

@@ -15,6 +15,7 @@ using System.Diagnostics;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Numerics;
+using Vector3 = OpenTK.Vector3;
 
 namespace DRABEVEL
 {

@@ -70,6 +70,42 @@ namespace DRABEVEL
 
         public _2DTextDisplay_ClipBoardManage textDisplay_ClipBoardManage = null;
 
+        /// <summary>The body plane of DrawCompareBonesOnPlane (1 frontal XY, 2 sagittal YZ, 3 horizontal XZ).</summary>
+        public enum Plane
+        {
+            Frontal = 1,
+            Sagittal = 2
+        }
+
+        /// <summary>The same planes named by the view they are seen in: the camera image, the side, the depth from above.</summary>
+        public enum ViewCoordinateID
+        {
+            PHASE_2D = 1,
+            PHASE_3D = 2,
+            PHASE_DEPTH_3D = 3
+        }
+
+        /// <summary>Index of the trunk angles in GetEulerAngle3's result (frontal plane, sagittal plane).</summary>
+        public enum Angle3
+        {
+            TrunkLeftRight = 0,
+            TrunkFrontBack = 1
+        }
+
+        public enum TypeOfAxes
+        {
+            X = 0,
+            Y = 1,
+            Z = 2
+        }
+
+        /// <summary>The 3D bone switch of a view (its byte value): joints and bones off, or the body off with its joints shown.</summary>
+        public static class Bone
+        {
+            public const byte JOINT_DESENABLE = 0;
+            public const byte BODY_DESENABLE = 2;
+        }
+
         public enum tipoState
         {
             select0,
@@ -948,6 +984,22 @@ namespace DRABEVEL
         /// Indices outside the list are ignored without an error in all ModifPositionSphere
         /// overloads.
         /// </summary>
+        // The body joints come with the camera's joint type and tracking state (same values as JointType and Sphere.JointTrackingState).
+        public void AddSphere(System.Drawing.Color color, float x, float y, float z, float kinectX, float kinectY, float kinectZ, float radio, ushort sectors, Microsoft.Kinect.JointType type, Sphere.JointTrackingState jointTrackindState)
+        {
+            AddSphere(color, x, y, z, kinectX, kinectY, kinectZ, radio, sectors, (JointType)type, jointTrackindState);
+        }
+
+        public void AddSphere(System.Drawing.Color color, float x, float y, float z, float kinectX, float kinectY, float kinectZ, float radio, ushort sectors, Microsoft.Kinect.JointType type, TrackingState trackingState)
+        {
+            AddSphere(color, x, y, z, kinectX, kinectY, kinectZ, radio, sectors, (JointType)type, (Sphere.JointTrackingState)trackingState);
+        }
+
+        public void ModifPositionSphere(int index, float x, float y, float z, float kinectX, float kinectY, float kinectZ, System.Drawing.Color color, float radio, TrackingState trackingState)
+        {
+            ModifPositionSphere(index, x, y, z, kinectX, kinectY, kinectZ, color, radio, (Sphere.JointTrackingState)trackingState);
+        }
+
         public void ModifPositionSphere(int index, float x, float y, float z, float kinectX, float kinectY, float kinectZ, System.Drawing.Color color, float radio, Sphere.JointTrackingState jointTrackindState)
         {
             if (index >= 0 && index < spheresList.Count)

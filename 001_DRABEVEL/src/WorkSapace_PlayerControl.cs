@@ -72,8 +72,9 @@ namespace DRABEVEL
         private readonly Button btExit = new Button { Content = "✕", MinWidth = 48 };
         private readonly Button btLink = new Button { Content = "LINK", MinWidth = 48 };
         private readonly Button btLive = new Button { Content = "LIVE", MinWidth = 48 };
-        private readonly Slider slider = new Slider { Minimum = 0, IsSnapToTickEnabled = true, TickFrequency = 1, VerticalAlignment = VerticalAlignment.Center };
-        private readonly TextBlock txtFrame = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(8, 0, 8, 0) };
+        private readonly Slider slider = new Slider { Minimum = 0, VerticalAlignment = VerticalAlignment.Center };
+        /// <summary>The frame number shown (measures bind to its Text).</summary>
+        public readonly TextBlock lbFrame = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(8, 0, 8, 0) };
         private readonly TextBlock imgLoading = new TextBlock { Text = "…", Visibility = Visibility.Hidden, VerticalAlignment = VerticalAlignment.Center };
         private bool sliderFromCode = false;
 
@@ -83,7 +84,7 @@ namespace DRABEVEL
             this.trainingVideo = trainingVideo;
 
             DockPanel panel = new DockPanel();
-            foreach (UIElement element in new UIElement[] { btPlay, btStop, btExit, btLink, btLive, txtFrame, imgLoading })
+            foreach (UIElement element in new UIElement[] { btPlay, btStop, btExit, btLink, btLive, lbFrame, imgLoading })
             {
                 DockPanel.SetDock(element, Dock.Left);
                 panel.Children.Add(element);
@@ -377,7 +378,7 @@ namespace DRABEVEL
                 }
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    txtFrame.Text = numFrame.ToString("N0") + " / " + Max_NumFrame.ToString("N0");
+                    lbFrame.Text = numFrame.ToString("N0") + " / " + Max_NumFrame.ToString("N0");
                     sliderFromCode = true;
                     slider.Value = numFrame;
                     sliderFromCode = false;
@@ -429,6 +430,40 @@ namespace DRABEVEL
                 slider.SelectionStart = startFrame;
                 slider.SelectionEnd = endFrame;
                 slider.IsSelectionRangeEnabled = startFrame != 0 || endFrame != Max_NumFrame;
+            });
+        }
+
+        private readonly List<long> frameMarks = new List<long>();
+
+        /// <summary>Marks a frame on the time line (a tick of the slider).</summary>
+        public void FrameMark_Add(long numFrame)
+        {
+            if (!frameMarks.Contains(numFrame))
+            {
+                frameMarks.Add(numFrame);
+                RefreshFrameMarks();
+            }
+        }
+
+        public void FrameMark_Delete(long numFrame)
+        {
+            if (frameMarks.Remove(numFrame))
+            {
+                RefreshFrameMarks();
+            }
+        }
+
+        public List<long> FrameMark_GetList()
+        {
+            return new List<long>(frameMarks);
+        }
+
+        private void RefreshFrameMarks()
+        {
+            Dispatcher.Invoke(() =>
+            {
+                slider.Ticks = new DoubleCollection(frameMarks.ConvertAll(f => (double)f));
+                slider.TickPlacement = frameMarks.Count > 0 ? System.Windows.Controls.Primitives.TickPlacement.BottomRight : System.Windows.Controls.Primitives.TickPlacement.None;
             });
         }
 

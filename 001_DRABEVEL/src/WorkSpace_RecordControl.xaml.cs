@@ -280,7 +280,7 @@ namespace DRABEVEL
 
                 bool flag_change_snapshoot = false;
 
-                if (WorkSpace.state_view1 == WorkSpace.Mode_View1.Normal || WorkSpace.state_view2 == WorkSpace.Mode_View2.WorkSpace2_Normal)
+                if (WorkSpace.state_view1 == WorkSpace.State.LIVE || WorkSpace.state_view2 == WorkSpace.State.LIVE)
                 {
                     // 写真ボタンを表示に
                     flag_change_snapshoot = true;
@@ -548,7 +548,7 @@ namespace DRABEVEL
             // 自由練習の場合
             if (WorkSpace.trainingMode && screen_number == 2)
             {
-                if (WorkSpace.trainingType == WorkSpace.TrainingType.RECORD)
+                if (WorkSpace.trainingType == WorkSpace.TrainingType.VIDEO)
                 {
                     if (btRec != null)
                     {

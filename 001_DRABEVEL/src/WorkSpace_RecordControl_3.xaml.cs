@@ -231,8 +231,8 @@ namespace DRABEVEL
                     bool all_stop = false;
                     // The snapshot controls come back only when one of the two views shows Color.
                     // If neither does, they stay hidden after the stop.
-                    if (WorkSpace.state_view1 == WorkSpace.State_View.Color ||
-                        WorkSpace.state_view2 == WorkSpace.State_View.Color)
+                    if (WorkSpace.workSpace_view1 is WorkSpace_ColorView ||
+                        WorkSpace.workSpace_view2 is WorkSpace_ColorView)
                     {
                         all_stop = true;
                     }
@@ -477,7 +477,7 @@ namespace DRABEVEL
             if (WorkSpace.trainingMode == true
             && screen_number == 2)
             {
-                if (WorkSpace.trainingType == WorkSpace.TrainingType.NONE)
+                if (WorkSpace.trainingType == WorkSpace.TrainingType.VIDEO)
                 {
                     if (btRec != null)
                         btRec.Visibility = System.Windows.Visibility.Visible;

@@ -73,7 +73,7 @@ namespace DRABEVEL
                 // raises the event back on the UI thread.
                 Thread thread = new Thread(() =>
                 {
-                    while (WorkSpace.state_view2 == State_WS_DP2.Training_View2_WorkSpace)
+                    while (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                         Thread.Sleep(100);//100ms
 
                     this.Dispatcher.Invoke(() => //invoke WPF components
