@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Windows;
+using System.Windows.Media.Imaging;
+
+namespace DRABEVEL.Lib
+{
+    /// <summary>
+    /// 帳票PDFの自動出力：出力フォルダの設定と、ページ画像からのPDF作成。
+    /// </summary>
+    class PDFOutput
+    {
+        /// <summary>
+        /// 設定ファイルに書かれたPDF出力フォルダ。未設定、または作れないときは ""。
+        /// フォルダを作れずエラーを表示したときは errorShown が true。
+        /// </summary>
+        public static string GetPdfOutputDirectory(out bool errorShown, string settingFileName = "DRABEVEL_PDF_OutputFolderPath.txt")
+        {
+            errorShown = false;
+            var setting_file = Path.Combine(HpgSettings.m_HpgAppDataFolder, "JalraLor", settingFileName);
+            if (!File.Exists(setting_file)) return "";
+
+            string directory = File.ReadAllText(setting_file).Trim();
+            if (string.IsNullOrEmpty(directory)) return "";
+
+            if (!Directory.Exists(directory))
+            {
+                try
+                {
+                    Directory.CreateDirectory(directory);
+                }
+                catch (Exception ex)
+                {
+                    LogOut.Write(ex, LogOut.LogLevel.Normal);
+                    string title = Application.Current.TryFindResource("AutoOutput_Error_Title")?.ToString();
+                    string message = Application.Current.TryFindResource("AutoOutput_Error_Folder")?.ToString();
+                    Application.Current.Dispatcher.Invoke(() => new AlertDialog(title, message, AlertDialog.typeButton.OK, true).ShowDialog());
+                    errorShown = true;
+                    return "";
+                }
+            }
+            return directory;
+        }
+
+        /// <summary>
+        /// 各画像を１ページ（JPEG、96dpi の大きさ）にしたPDFを書く。
+        /// </summary>
+        public static void WriteImagesPdf(string path, List<BitmapSource> pages)
+        {
+            var offsets = new List<long>();
+            using (var stream = new FileStream(path, FileMode.Create))
+            {
+                Action<string> write = s => { byte[] b = Encoding.ASCII.GetBytes(s); stream.Write(b, 0, b.Length); };
+                Action<int> begin = n => { offsets.Add(stream.Position); write(n + " 0 obj\n"); };
+
+                write("%PDF-1.4\n");
+                begin(1);
+                write("<< /Type /Catalog /Pages 2 0 R >>\nendobj\n");
+
+                var kids = new StringBuilder();
+                for (int i = 0; i < pages.Count; i++) kids.Append((3 + i * 3) + " 0 R ");
+                begin(2);
+                write("<< /Type /Pages /Kids [" + kids + "] /Count " + pages.Count + " >>\nendobj\n");
+
+                for (int i = 0; i < pages.Count; i++)
+                {
+                    int page = 3 + i * 3, content = page + 1, image = page + 2;
+                    // 96dpi の画素を 72dpi のポイントへ。
+                    double w = pages[i].PixelWidth * 72.0 / 96.0, h = pages[i].PixelHeight * 72.0 / 96.0;
+                    string size = w.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + " " + h.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+
+                    var encoder = new JpegBitmapEncoder { QualityLevel = 90 };
+                    encoder.Frames.Add(BitmapFrame.Create(pages[i]));
+                    byte[] jpeg;
+                    using (var ms = new MemoryStream()) { encoder.Save(ms); jpeg = ms.ToArray(); }
+
+                    begin(page);
+                    write("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 " + size + "] /Resources << /XObject << /Im0 " + image + " 0 R >> >> /Contents " + content + " 0 R >>\nendobj\n");
+
+                    string draw = "q " + size.Replace(" ", " 0 0 ") + " 0 0 cm /Im0 Do Q";
+                    begin(content);
+                    write("<< /Length " + draw.Length + " >>\nstream\n" + draw + "\nendstream\nendobj\n");
+
+                    begin(image);
+                    write("<< /Type /XObject /Subtype /Image /Width " + pages[i].PixelWidth + " /Height " + pages[i].PixelHeight +
+                          " /ColorSpace /DeviceRGB /BitsPerComponent 8 /Filter /DCTDecode /Length " + jpeg.Length + " >>\nstream\n");
+                    stream.Write(jpeg, 0, jpeg.Length);
+                    write("\nendstream\nendobj\n");
+                }
+
+                long xref = stream.Position;
+                write("xref\n0 " + (offsets.Count + 1) + "\n0000000000 65535 f \n");
+                foreach (long o in offsets) write(o.ToString("D10") + " 00000 n \n");
+                write("trailer\n<< /Size " + (offsets.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+            }
+        }
+    }
+}
