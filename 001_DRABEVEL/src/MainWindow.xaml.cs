@@ -310,32 +310,32 @@ namespace DRABEVEL
         }
 
         /// <summary>
-        /// Puts the colour scheme into the element's resources under the scheme's names, so its
-        /// markup can use them as {DynamicResource MainBackground} and so on.
+        /// Puts the colour scheme into the element's resources under the scheme's names, with "Brush"
+        /// added, so its markup can use them as {DynamicResource MainBackgroundBrush} and so on.
         /// </summary>
         public static void ChargeDataBinding(FrameworkElement element)
         {
             if (element == null) return;
-            element.Resources["MainBackground"] = MainBackground;
-            element.Resources["PatientHeadTitle"] = PatientHeadTitle;
-            element.Resources["PatientTitleText"] = PatientTitleText;
-            element.Resources["PatientBotton"] = PatientBotton;
-            element.Resources["PatientButtonText"] = PatientButtonText;
-            element.Resources["DefaultColorText"] = DefaultColorText;
-            element.Resources["DefaultWriteSpace"] = DefaultWriteSpace;
-            element.Resources["DefaultBlueText"] = DefaultBlueText;
-            element.Resources["DefaultDataGridColor"] = DefaultDataGridColor;
-            element.Resources["AlternativeDataGridColor"] = AlternativeDataGridColor;
-            element.Resources["SelectedRowDataGridColor"] = SelectedRowDataGridColor;
-            element.Resources["SubAlternativeCourseDataGridColor"] = SubAlternativeCourseDataGridColor;
-            element.Resources["ExerciseNotDone"] = ExerciseNotDone;
-            element.Resources["ControlBottonColor"] = ControlBottonColor;
-            element.Resources["WorkSpace_MainBackColor"] = WorkSpace_MainBackColor;
-            element.Resources["WorkSpace_FileTitleBackColor"] = WorkSpace_FileTitleBackColor;
-            element.Resources["Guide_Background"] = Guide_Background;
-            element.Resources["Header_Background"] = Header_Background;
-            element.Resources["SliderBar"] = SliderBar;
-            element.Resources["SliderBar_Border"] = SliderBar_Border;
+            element.Resources["MainBackgroundBrush"] = MainBackground;
+            element.Resources["PatientHeadTitleBrush"] = PatientHeadTitle;
+            element.Resources["PatientTitleTextBrush"] = PatientTitleText;
+            element.Resources["PatientBottonBrush"] = PatientBotton;
+            element.Resources["PatientButtonTextBrush"] = PatientButtonText;
+            element.Resources["DefaultColorTextBrush"] = DefaultColorText;
+            element.Resources["DefaultWriteSpaceBrush"] = DefaultWriteSpace;
+            element.Resources["DefaultBlueTextBrush"] = DefaultBlueText;
+            element.Resources["DefaultDataGridColorBrush"] = DefaultDataGridColor;
+            element.Resources["AlternativeDataGridColorBrush"] = AlternativeDataGridColor;
+            element.Resources["SelectedRowDataGridColorBrush"] = SelectedRowDataGridColor;
+            element.Resources["SubAlternativeCourseDataGridColorBrush"] = SubAlternativeCourseDataGridColor;
+            element.Resources["ExerciseNotDoneBrush"] = ExerciseNotDone;
+            element.Resources["ControlBottonColorBrush"] = ControlBottonColor;
+            element.Resources["WorkSpace_MainBackColorBrush"] = WorkSpace_MainBackColor;
+            element.Resources["WorkSpace_FileTitleBackColorBrush"] = WorkSpace_FileTitleBackColor;
+            element.Resources["Guide_BackgroundBrush"] = Guide_Background;
+            element.Resources["Header_BackgroundBrush"] = Header_Background;
+            element.Resources["SliderBarBrush"] = SliderBar;
+            element.Resources["SliderBar_BorderBrush"] = SliderBar_Border;
         }
         #endregion
 
