@@ -1,10 +1,10 @@
-// Stand-in for the depth camera (Microsoft.Kinect's KinectSensor, its frame sources, readers and frames).
+// Stand-in for the depth camera (Microsoft.Kinect's KinectSensor, its multi-source reader and frames).
 // The camera is a device: this sensor opens as one with no device attached (IsOpen after Open, never
-// IsAvailable), its readers exist but no frame ever arrives and AcquireLatestFrame returns null.
+// IsAvailable); its reader exists but no frame ever arrives, and AcquireLatestFrame returns null.
 using System;
 using System.Collections.Generic;
 
-#pragma warning disable CS0067 // the frame and availability events never fire: no device delivers frames
+#pragma warning disable CS0067 // the frame event never fires: no device delivers frames
 
 namespace Microsoft.Kinect
 {
@@ -14,250 +14,147 @@ namespace Microsoft.Kinect
 
         public static KinectSensor GetDefault() => defaultSensor ?? (defaultSensor = new KinectSensor());
 
-        KinectSensor()
-        {
-            CoordinateMapper = new CoordinateMapper();
-            ColorFrameSource = new ColorFrameSource(this);
-            DepthFrameSource = new DepthFrameSource(this);
-            InfraredFrameSource = new InfraredFrameSource(this);
-            BodyIndexFrameSource = new BodyIndexFrameSource(this);
-            BodyFrameSource = new BodyFrameSource(this);
-        }
+        KinectSensor() { }
 
         public bool IsOpen { get; private set; }
         public bool IsAvailable => false;
         public string UniqueKinectId => string.Empty;
-        public CoordinateMapper CoordinateMapper { get; }
-        public ColorFrameSource ColorFrameSource { get; }
-        public DepthFrameSource DepthFrameSource { get; }
-        public InfraredFrameSource InfraredFrameSource { get; }
-        public BodyIndexFrameSource BodyIndexFrameSource { get; }
-        public BodyFrameSource BodyFrameSource { get; }
-
-        public event EventHandler<IsAvailableChangedEventArgs> IsAvailableChanged;
+        public CoordinateMapper CoordinateMapper { get; } = new CoordinateMapper();
+        public ColorFrameSource ColorFrameSource { get; } = new ColorFrameSource();
 
         public void Open() => IsOpen = true;
         public void Close() => IsOpen = false;
 
         public MultiSourceFrameReader OpenMultiSourceFrameReader(FrameSourceTypes enabledFrameSourceTypes) =>
-            new MultiSourceFrameReader(enabledFrameSourceTypes);
-    }
-
-    public sealed class IsAvailableChangedEventArgs : EventArgs
-    {
-        internal IsAvailableChangedEventArgs(bool isAvailable) { IsAvailable = isAvailable; }
-        public bool IsAvailable { get; }
+            new MultiSourceFrameReader();
     }
 
     public sealed class FrameDescription
     {
-        internal FrameDescription(int width, int height, uint bytesPerPixel, float horizontalFieldOfView, float verticalFieldOfView)
-        {
-            Width = width;
-            Height = height;
-            BytesPerPixel = bytesPerPixel;
-            HorizontalFieldOfView = horizontalFieldOfView;
-            VerticalFieldOfView = verticalFieldOfView;
-        }
-
+        internal FrameDescription(int width, int height) { Width = width; Height = height; }
         public int Width { get; }
         public int Height { get; }
-        public uint BytesPerPixel { get; }
-        public uint LengthInPixels => (uint)(Width * Height);
-        public float HorizontalFieldOfView { get; }
-        public float VerticalFieldOfView { get; }
     }
-
-    public sealed class KinectBuffer : IDisposable
-    {
-        internal KinectBuffer() { }
-        public IntPtr UnderlyingBuffer => IntPtr.Zero;
-        public uint Size => 0;
-        public void Dispose() { }
-    }
-
-    // ---- sources ----
 
     public sealed class ColorFrameSource
     {
-        internal ColorFrameSource(KinectSensor sensor) { KinectSensor = sensor; }
-        public KinectSensor KinectSensor { get; }
-        public bool IsActive => false;
-        // The raw colour image is YUY2, two bytes a pixel.
-        public FrameDescription FrameDescription { get; } =
-            new FrameDescription(CoordinateMapper.ColorWidth, CoordinateMapper.ColorHeight, 2, 84.1f, 53.8f);
-        public FrameDescription CreateFrameDescription(ColorImageFormat format) =>
-            new FrameDescription(CoordinateMapper.ColorWidth, CoordinateMapper.ColorHeight,
-                format == ColorImageFormat.Yuy2 || format == ColorImageFormat.Yuv ? 2u : format == ColorImageFormat.Bayer ? 1u : 4u,
-                84.1f, 53.8f);
-        public ColorFrameReader OpenReader() => new ColorFrameReader();
+        internal ColorFrameSource() { }
+        public FrameDescription FrameDescription { get; } = new FrameDescription(CoordinateMapper.ColorWidth, CoordinateMapper.ColorHeight);
     }
 
-    public sealed class DepthFrameSource
+    public sealed class MultiSourceFrameReader : IDisposable
     {
-        internal DepthFrameSource(KinectSensor sensor) { KinectSensor = sensor; }
-        public KinectSensor KinectSensor { get; }
-        public bool IsActive => false;
-        public FrameDescription FrameDescription { get; } =
-            new FrameDescription(CoordinateMapper.DepthWidth, CoordinateMapper.DepthHeight, 2, 70.6f, 60f);
-        public ushort DepthMinReliableDistance => 500;
-        public ushort DepthMaxReliableDistance => 4500;
-        public DepthFrameReader OpenReader() => new DepthFrameReader();
-    }
-
-    public sealed class InfraredFrameSource
-    {
-        internal InfraredFrameSource(KinectSensor sensor) { KinectSensor = sensor; }
-        public KinectSensor KinectSensor { get; }
-        public bool IsActive => false;
-        public FrameDescription FrameDescription { get; } =
-            new FrameDescription(CoordinateMapper.DepthWidth, CoordinateMapper.DepthHeight, 2, 70.6f, 60f);
-        public InfraredFrameReader OpenReader() => new InfraredFrameReader();
-    }
-
-    public sealed class BodyIndexFrameSource
-    {
-        internal BodyIndexFrameSource(KinectSensor sensor) { KinectSensor = sensor; }
-        public KinectSensor KinectSensor { get; }
-        public bool IsActive => false;
-        public FrameDescription FrameDescription { get; } =
-            new FrameDescription(CoordinateMapper.DepthWidth, CoordinateMapper.DepthHeight, 1, 70.6f, 60f);
-        public BodyIndexFrameReader OpenReader() => new BodyIndexFrameReader();
-    }
-
-    public sealed class BodyFrameSource
-    {
-        internal BodyFrameSource(KinectSensor sensor) { KinectSensor = sensor; }
-        public KinectSensor KinectSensor { get; }
-        public bool IsActive => false;
-        public int BodyCount => 6;
-        public BodyFrameReader OpenReader() => new BodyFrameReader();
-    }
-
-    // ---- readers: they exist, nothing arrives ----
-
-    public abstract class FrameReaderBase : IDisposable
-    {
-        internal FrameReaderBase() { }
+        internal MultiSourceFrameReader() { }
         public bool IsPaused { get; set; }
+        public event EventHandler<MultiSourceFrameArrivedEventArgs> MultiSourceFrameArrived;
+        public MultiSourceFrame AcquireLatestFrame() => null;
         public void Dispose() { }
     }
 
-    public sealed class ColorFrameReader : FrameReaderBase
+    public sealed class MultiSourceFrameArrivedEventArgs : EventArgs
     {
-        public event EventHandler<ColorFrameArrivedEventArgs> FrameArrived;
-        public ColorFrame AcquireLatestFrame() => null;
+        internal MultiSourceFrameArrivedEventArgs(MultiSourceFrame frame) { FrameReference = new MultiSourceFrameReference(frame); }
+        public MultiSourceFrameReference FrameReference { get; }
     }
 
-    public sealed class DepthFrameReader : FrameReaderBase
+    // A reference hands out its frame once; a frame that is gone acquires null.
+    public sealed class MultiSourceFrameReference
     {
-        public event EventHandler<DepthFrameArrivedEventArgs> FrameArrived;
-        public DepthFrame AcquireLatestFrame() => null;
+        MultiSourceFrame frame;
+        internal MultiSourceFrameReference(MultiSourceFrame frame) { this.frame = frame; }
+        public MultiSourceFrame AcquireFrame() { var f = frame; frame = null; return f; }
     }
-
-    public sealed class InfraredFrameReader : FrameReaderBase
-    {
-        public event EventHandler<InfraredFrameArrivedEventArgs> FrameArrived;
-        public InfraredFrame AcquireLatestFrame() => null;
-    }
-
-    public sealed class BodyIndexFrameReader : FrameReaderBase
-    {
-        public event EventHandler<BodyIndexFrameArrivedEventArgs> FrameArrived;
-        public BodyIndexFrame AcquireLatestFrame() => null;
-    }
-
-    public sealed class BodyFrameReader : FrameReaderBase
-    {
-        public event EventHandler<BodyFrameArrivedEventArgs> FrameArrived;
-        public BodyFrame AcquireLatestFrame() => null;
-    }
-
-    public sealed class MultiSourceFrameReader : FrameReaderBase
-    {
-        internal MultiSourceFrameReader(FrameSourceTypes types) { FrameSourceTypes = types; }
-        public FrameSourceTypes FrameSourceTypes { get; }
-        public event EventHandler<MultiSourceFrameArrivedEventArgs> MultiSourceFrameArrived;
-        public MultiSourceFrame AcquireLatestFrame() => null;
-    }
-
-    // ---- event arguments and frame references (a reference to a frame that never came acquires null) ----
-
-    public sealed class ColorFrameReference { internal ColorFrameReference() { } public TimeSpan RelativeTime => TimeSpan.Zero; public ColorFrame AcquireFrame() => null; }
-    public sealed class DepthFrameReference { internal DepthFrameReference() { } public TimeSpan RelativeTime => TimeSpan.Zero; public DepthFrame AcquireFrame() => null; }
-    public sealed class InfraredFrameReference { internal InfraredFrameReference() { } public TimeSpan RelativeTime => TimeSpan.Zero; public InfraredFrame AcquireFrame() => null; }
-    public sealed class BodyIndexFrameReference { internal BodyIndexFrameReference() { } public TimeSpan RelativeTime => TimeSpan.Zero; public BodyIndexFrame AcquireFrame() => null; }
-    public sealed class BodyFrameReference { internal BodyFrameReference() { } public TimeSpan RelativeTime => TimeSpan.Zero; public BodyFrame AcquireFrame() => null; }
-    public sealed class MultiSourceFrameReference { internal MultiSourceFrameReference() { } public MultiSourceFrame AcquireFrame() => null; }
-
-    public sealed class ColorFrameArrivedEventArgs : EventArgs { internal ColorFrameArrivedEventArgs() { } public ColorFrameReference FrameReference { get; } = new ColorFrameReference(); }
-    public sealed class DepthFrameArrivedEventArgs : EventArgs { internal DepthFrameArrivedEventArgs() { } public DepthFrameReference FrameReference { get; } = new DepthFrameReference(); }
-    public sealed class InfraredFrameArrivedEventArgs : EventArgs { internal InfraredFrameArrivedEventArgs() { } public InfraredFrameReference FrameReference { get; } = new InfraredFrameReference(); }
-    public sealed class BodyIndexFrameArrivedEventArgs : EventArgs { internal BodyIndexFrameArrivedEventArgs() { } public BodyIndexFrameReference FrameReference { get; } = new BodyIndexFrameReference(); }
-    public sealed class BodyFrameArrivedEventArgs : EventArgs { internal BodyFrameArrivedEventArgs() { } public BodyFrameReference FrameReference { get; } = new BodyFrameReference(); }
-    public sealed class MultiSourceFrameArrivedEventArgs : EventArgs { internal MultiSourceFrameArrivedEventArgs() { } public MultiSourceFrameReference FrameReference { get; } = new MultiSourceFrameReference(); }
 
     public sealed class MultiSourceFrame
     {
-        internal MultiSourceFrame() { }
-        public ColorFrameReference ColorFrameReference { get; } = new ColorFrameReference();
-        public DepthFrameReference DepthFrameReference { get; } = new DepthFrameReference();
-        public InfraredFrameReference InfraredFrameReference { get; } = new InfraredFrameReference();
-        public BodyIndexFrameReference BodyIndexFrameReference { get; } = new BodyIndexFrameReference();
-        public BodyFrameReference BodyFrameReference { get; } = new BodyFrameReference();
+        internal MultiSourceFrame(ColorFrame color, DepthFrame depth, InfraredFrame infrared, BodyFrame body)
+        {
+            ColorFrameReference = new ColorFrameReference(color);
+            DepthFrameReference = new DepthFrameReference(depth);
+            InfraredFrameReference = new InfraredFrameReference(infrared);
+            BodyFrameReference = new BodyFrameReference(body);
+        }
+        public ColorFrameReference ColorFrameReference { get; }
+        public DepthFrameReference DepthFrameReference { get; }
+        public InfraredFrameReference InfraredFrameReference { get; }
+        public BodyFrameReference BodyFrameReference { get; }
     }
 
-    // ---- frames: no device makes one; they hold the data a frame carries ----
-
-    public abstract class ImageFrameBase<T> : IDisposable
+    public sealed class ColorFrameReference
     {
-        internal readonly T[] data;
-        internal ImageFrameBase(FrameDescription description, T[] data) { FrameDescription = description; this.data = data; }
-        public FrameDescription FrameDescription { get; }
-        public TimeSpan RelativeTime { get; internal set; }
-        public void CopyFrameDataToArray(T[] frameData) => Array.Copy(data, frameData, Math.Min(data.Length, frameData.Length));
-        public KinectBuffer LockImageBuffer() => new KinectBuffer();
-        public void Dispose() { }
+        ColorFrame frame;
+        internal ColorFrameReference(ColorFrame frame) { this.frame = frame; }
+        public ColorFrame AcquireFrame() { var f = frame; frame = null; return f; }
     }
 
-    public sealed class DepthFrame : ImageFrameBase<ushort>
+    public sealed class DepthFrameReference
     {
-        internal DepthFrame(FrameDescription d, ushort[] data) : base(d, data) { }
-        public ushort DepthMinReliableDistance => 500;
-        public ushort DepthMaxReliableDistance => 4500;
+        DepthFrame frame;
+        internal DepthFrameReference(DepthFrame frame) { this.frame = frame; }
+        public DepthFrame AcquireFrame() { var f = frame; frame = null; return f; }
     }
 
-    public sealed class InfraredFrame : ImageFrameBase<ushort>
+    public sealed class InfraredFrameReference
     {
-        internal InfraredFrame(FrameDescription d, ushort[] data) : base(d, data) { }
+        InfraredFrame frame;
+        internal InfraredFrameReference(InfraredFrame frame) { this.frame = frame; }
+        public InfraredFrame AcquireFrame() { var f = frame; frame = null; return f; }
     }
 
-    public sealed class BodyIndexFrame : ImageFrameBase<byte>
+    public sealed class BodyFrameReference
     {
-        internal BodyIndexFrame(FrameDescription d, byte[] data) : base(d, data) { }
+        BodyFrame frame;
+        internal BodyFrameReference(BodyFrame frame) { this.frame = frame; }
+        public BodyFrame AcquireFrame() { var f = frame; frame = null; return f; }
     }
+
+    // ---- frames: no device makes one; each holds the data a frame carries ----
 
     public sealed class ColorFrame : IDisposable
     {
         readonly byte[] bgra;
-        internal ColorFrame(FrameDescription description, byte[] bgra) { FrameDescription = description; this.bgra = bgra; }
-        public FrameDescription FrameDescription { get; }
-        public TimeSpan RelativeTime { get; internal set; }
-        public ColorImageFormat RawColorImageFormat => ColorImageFormat.Bgra;
-        public FrameDescription CreateFrameDescription(ColorImageFormat format) => FrameDescription;
-        public void CopyRawFrameDataToArray(byte[] frameData) => Array.Copy(bgra, frameData, Math.Min(bgra.Length, frameData.Length));
-        public void CopyConvertedFrameDataToArray(byte[] frameData, ColorImageFormat colorFormat) => CopyRawFrameDataToArray(frameData);
-        public KinectBuffer LockRawImageBuffer() => new KinectBuffer();
+        internal ColorFrame(byte[] bgra) { this.bgra = bgra; }
+        public FrameDescription FrameDescription { get; } = new FrameDescription(CoordinateMapper.ColorWidth, CoordinateMapper.ColorHeight);
+        // The frame holds BGRA pixels, the only format the program asks for.
+        public void CopyConvertedFrameDataToArray(byte[] frameData, ColorImageFormat colorFormat) =>
+            Array.Copy(bgra, frameData, Math.Min(bgra.Length, frameData.Length));
+        public void Dispose() { }
+    }
+
+    public sealed class DepthFrame : IDisposable
+    {
+        readonly ushort[] millimetres;
+        internal DepthFrame(ushort[] millimetres) { this.millimetres = millimetres; }
+        public FrameDescription FrameDescription { get; } = new FrameDescription(CoordinateMapper.DepthWidth, CoordinateMapper.DepthHeight);
+        public ushort DepthMinReliableDistance => 500;
+        public ushort DepthMaxReliableDistance => 4500;
+        public void CopyFrameDataToArray(ushort[] frameData) =>
+            Array.Copy(millimetres, frameData, Math.Min(millimetres.Length, frameData.Length));
+        public void Dispose() { }
+    }
+
+    public sealed class InfraredFrame : IDisposable
+    {
+        readonly ushort[] intensity;
+        internal InfraredFrame(ushort[] intensity) { this.intensity = intensity; }
+        public FrameDescription FrameDescription { get; } = new FrameDescription(CoordinateMapper.DepthWidth, CoordinateMapper.DepthHeight);
+        public void CopyFrameDataToArray(ushort[] frameData) =>
+            Array.Copy(intensity, frameData, Math.Min(intensity.Length, frameData.Length));
         public void Dispose() { }
     }
 
     public sealed class BodyFrame : IDisposable
     {
         readonly IList<Body> bodies;
-        internal BodyFrame(IList<Body> bodies) { this.bodies = bodies; }
+        internal BodyFrame(IList<Body> bodies, Vector4 floorClipPlane, TimeSpan relativeTime)
+        {
+            this.bodies = bodies;
+            FloorClipPlane = floorClipPlane;
+            RelativeTime = relativeTime;
+        }
         public int BodyCount => 6;
-        public Vector4 FloorClipPlane { get; internal set; }
-        public TimeSpan RelativeTime { get; internal set; }
+        public Vector4 FloorClipPlane { get; }
+        public TimeSpan RelativeTime { get; }
         public void GetAndRefreshBodyData(IList<Body> bodyData)
         {
             for (int i = 0; i < bodyData.Count; i++)
@@ -268,8 +165,6 @@ namespace Microsoft.Kinect
 
     public sealed class Body
     {
-        public const int JointCount = 25;
-
         internal Body()
         {
             var joints = new Dictionary<JointType, Joint>();
@@ -283,17 +178,11 @@ namespace Microsoft.Kinect
             JointOrientations = orientations;
         }
 
-        public IReadOnlyDictionary<JointType, Joint> Joints { get; }
-        public IReadOnlyDictionary<JointType, JointOrientation> JointOrientations { get; }
         public bool IsTracked { get; internal set; }
-        public ulong TrackingId { get; internal set; }
+        public FrameEdges ClippedEdges { get; internal set; }
         public HandState HandLeftState { get; internal set; }
         public HandState HandRightState { get; internal set; }
-        public TrackingConfidence HandLeftConfidence { get; internal set; }
-        public TrackingConfidence HandRightConfidence { get; internal set; }
-        public FrameEdges ClippedEdges { get; internal set; }
-        public PointF Lean { get; internal set; }
-        public TrackingState LeanTrackingState { get; internal set; }
-        public bool IsRestricted { get; internal set; }
+        public IReadOnlyDictionary<JointType, Joint> Joints { get; }
+        public IReadOnlyDictionary<JointType, JointOrientation> JointOrientations { get; }
     }
 }

@@ -49,12 +49,6 @@ namespace Microsoft.Kinect
         Lasso = 4,
     }
 
-    public enum TrackingConfidence
-    {
-        Low = 0,
-        High = 1,
-    }
-
     [Flags]
     public enum FrameEdges
     {
