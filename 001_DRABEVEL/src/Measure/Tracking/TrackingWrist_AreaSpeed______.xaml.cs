@@ -13,6 +13,7 @@ using System.Security.Cryptography.X509Certificates;
 using DRABEVEL.Measure;
 using MathNet.Numerics.LinearAlgebra.Double;
 using System.Windows.Threading;
+using Microsoft.Kinect;
 
 namespace DRABEVEL.Measure.Tracking
 {
