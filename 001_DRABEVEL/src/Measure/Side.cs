@@ -1,4 +1,4 @@
-namespace DRABEVEL
+namespace DRABEVEL.Measure
 {
     /// <summary>
     /// Body side a measurement is taken on (left = 0, right = 1).

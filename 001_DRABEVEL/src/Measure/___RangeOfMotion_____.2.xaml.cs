@@ -16,7 +16,7 @@ namespace DRABEVEL.Measure
     {
         private MeasureControlType measureType;
         private byte typeScreen;
-        private DRABEVEL.Side side;
+        private Side side;
         private string title;
 
         private string windowsTitle;
