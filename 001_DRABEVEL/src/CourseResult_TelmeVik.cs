@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Windows.Markup;
 using DRABEVEL.Measure;
 using OpenTK.Input;
-using DRABEVEL.Measure.Riha;
 using System.IO.Compression;
 using System.Windows.Threading;
 using CSharp_Theora;

@@ -15,17 +15,14 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.IO;
 using Microsoft.Kinect;
-using PP;
 using System.Runtime.InteropServices;
 using System.Xml.Linq;
 using DRABEVEL.CourseResult;
 using System.Windows.Threading;
-using Accord.MachineLearning;
 using System.Printing;
 using System.Drawing.Printing;
 using MathNet.Numerics.LinearAlgebra.Double;
 using System.Windows.Media.Animation;
-using DRABEVEL.GeneratorImage;
 using ZXing;
 
 namespace DRABEVEL

@@ -2,7 +2,6 @@ using System;
 using System.Threading;
 using System.IO;
 using System.Windows;
-using Configuration;
 
 namespace DRABEVEL
 {

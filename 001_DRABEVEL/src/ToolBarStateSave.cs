@@ -1,5 +1,4 @@
 using System;
-using DRABEVEL.FileManager;
 namespace DRABEVEL
 {
     /// <summary>
