@@ -353,7 +353,7 @@ namespace DRABEVEL
 
                 // The empty path is passed as is. Which file an empty name maps to is decided
                 // inside SaveSetting.
-                ZalridorColorSetting.SaveSetting("");
+                HpgColorSetting.SaveSetting("");
 
                 // The owner must be re-enabled before closing, or it stays disabled after this
                 // window is gone. Both exit paths (OK and ×) do this.
@@ -368,33 +368,33 @@ namespace DRABEVEL
         /// </summary>
         private void WriteToColorSettingStruct()
         {
-            ZalridorColorSetting.akiraColorSetting.MainBackground = tbMainBackground.Text;
-            ZalridorColorSetting.akiraColorSetting.PatientHeadTitle = tbPatientHeadTitle.Text;
-            ZalridorColorSetting.akiraColorSetting.PatientTitleText = tbPatientTitleText.Text;
-            ZalridorColorSetting.akiraColorSetting.PatientBotton = tbPatientBotton.Text;
-            ZalridorColorSetting.akiraColorSetting.PatientButtonText = tbPatientButtonText.Text;
+            HpgColorSetting.akiraColorSetting.MainBackground = tbMainBackground.Text;
+            HpgColorSetting.akiraColorSetting.PatientHeadTitle = tbPatientHeadTitle.Text;
+            HpgColorSetting.akiraColorSetting.PatientTitleText = tbPatientTitleText.Text;
+            HpgColorSetting.akiraColorSetting.PatientBotton = tbPatientBotton.Text;
+            HpgColorSetting.akiraColorSetting.PatientButtonText = tbPatientButtonText.Text;
 
-            ZalridorColorSetting.akiraColorSetting.DefaultColorText = tbDefaultColorText.Text;
-            ZalridorColorSetting.akiraColorSetting.DefaultWriteSpace = tbDefaultWriteSpace.Text;
-            ZalridorColorSetting.akiraColorSetting.DefaultBlueText = tbDefaultBlueText.Text;
+            HpgColorSetting.akiraColorSetting.DefaultColorText = tbDefaultColorText.Text;
+            HpgColorSetting.akiraColorSetting.DefaultWriteSpace = tbDefaultWriteSpace.Text;
+            HpgColorSetting.akiraColorSetting.DefaultBlueText = tbDefaultBlueText.Text;
 
-            ZalridorColorSetting.akiraColorSetting.DefaultDataGridColor = tbDefaultDataGridColor.Text;
-            ZalridorColorSetting.akiraColorSetting.AlternativeDataGridColor = tbAlternativeDataGridColor.Text;
-            ZalridorColorSetting.akiraColorSetting.SelectedRowDataGridColor = tbSelectedRowDataGridColor.Text;
-            ZalridorColorSetting.akiraColorSetting.SubAlternativeCourseDataGridColor = tbSubAlternativeCourseDataGridColor.Text;
+            HpgColorSetting.akiraColorSetting.DefaultDataGridColor = tbDefaultDataGridColor.Text;
+            HpgColorSetting.akiraColorSetting.AlternativeDataGridColor = tbAlternativeDataGridColor.Text;
+            HpgColorSetting.akiraColorSetting.SelectedRowDataGridColor = tbSelectedRowDataGridColor.Text;
+            HpgColorSetting.akiraColorSetting.SubAlternativeCourseDataGridColor = tbSubAlternativeCourseDataGridColor.Text;
 
-            ZalridorColorSetting.akiraColorSetting.ExerciseNotDone = tbExerciseNotDone.Text;
+            HpgColorSetting.akiraColorSetting.ExerciseNotDone = tbExerciseNotDone.Text;
 
-            ZalridorColorSetting.akiraColorSetting.ControlBottonColor = tbControlBottonColor.Text;
+            HpgColorSetting.akiraColorSetting.ControlBottonColor = tbControlBottonColor.Text;
 
-            ZalridorColorSetting.akiraColorSetting.WorkSpace_MainBackColor = tbWorkSpace_MainBackColor.Text;
-            ZalridorColorSetting.akiraColorSetting.WorkSpace_FileTitleBackColor = tbWorkSpace_FileTitleBackColor.Text;
+            HpgColorSetting.akiraColorSetting.WorkSpace_MainBackColor = tbWorkSpace_MainBackColor.Text;
+            HpgColorSetting.akiraColorSetting.WorkSpace_FileTitleBackColor = tbWorkSpace_FileTitleBackColor.Text;
 
-            ZalridorColorSetting.akiraColorSetting.Guide_Background = tbGuide_Background.Text;
-            ZalridorColorSetting.akiraColorSetting.Header_Background = tbHeader_Background.Text;
+            HpgColorSetting.akiraColorSetting.Guide_Background = tbGuide_Background.Text;
+            HpgColorSetting.akiraColorSetting.Header_Background = tbHeader_Background.Text;
 
-            ZalridorColorSetting.akiraColorSetting.SliderBar = tbSliderBar.Text;
-            ZalridorColorSetting.akiraColorSetting.SliderBar_Border = tbSliderBar_Border.Text;
+            HpgColorSetting.akiraColorSetting.SliderBar = tbSliderBar.Text;
+            HpgColorSetting.akiraColorSetting.SliderBar_Border = tbSliderBar_Border.Text;
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace DRABEVEL
         {
             //ZalridorColorSettingで読み込んでみて、ファイルがなければデフォルト値を使用する
 
-            if(ZalridorColorSetting.LoadSetting(ZalridorSettings.ZalridorExecuteFolder + "\\ColorSetting.xml"))//色設定読み込み
+            if(HpgColorSetting.LoadSetting(HpgSettings.HpgExecuteFolder + "\\ColorSetting.xml"))//色設定読み込み
             {
                 AssingValuesFrom_ZalridorColorSetting();
             }
@@ -448,7 +448,7 @@ namespace DRABEVEL
         {
             var dlg = new System.Windows.Forms.SaveFileDialog();
             dlg.Title = "EXPORT COLOR SETTING";
-            dlg.InitialDirectory = ZalridorSettings.ZalridorDocFolder;
+            dlg.InitialDirectory = HpgSettings.HpgDocFolder;
 
             if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
@@ -465,13 +465,13 @@ namespace DRABEVEL
             // does not touch MainWindow or the main saved file.
             WriteToColorSettingStruct();
 
-            ZalridorColorSetting.SaveSetting(dlg.FileName);
+            HpgColorSetting.SaveSetting(dlg.FileName);
         }
 
         private void btnImport_Click(object sender, RoutedEventArgs e)
         {
             var dlg = new System.Windows.Forms.OpenFileDialog();
-            dlg.InitialDirectory = ZalridorSettings.ZalridorDocFolder;
+            dlg.InitialDirectory = HpgSettings.HpgDocFolder;
             dlg.Title = "IMPORT COLOR SETTING";
 
             if (dlg.ShowDialog() != System.Windows.Forms.DialogResult.OK)
@@ -485,7 +485,7 @@ namespace DRABEVEL
 
             // The result of LoadSetting is ignored. If the load fails, the boxes are refilled from
             // whatever akiraColorSetting already held.
-            ZalridorColorSetting.LoadSetting(dlg.FileName);
+            HpgColorSetting.LoadSetting(dlg.FileName);
 
             // Import only fills the boxes. The imported scheme takes effect and is saved only
             // after a successful OK.
@@ -498,33 +498,33 @@ namespace DRABEVEL
         /// </summary>
         private void AssingValuesFrom_ZalridorColorSetting()
         {
-            tbMainBackground.Text = ZalridorColorSetting.akiraColorSetting.MainBackground;
-            tbPatientHeadTitle.Text = ZalridorColorSetting.akiraColorSetting.PatientHeadTitle;
-            tbPatientTitleText.Text = ZalridorColorSetting.akiraColorSetting.PatientTitleText;
-            tbPatientBotton.Text = ZalridorColorSetting.akiraColorSetting.PatientBotton;
-            tbPatientButtonText.Text = ZalridorColorSetting.akiraColorSetting.PatientButtonText;
+            tbMainBackground.Text = HpgColorSetting.akiraColorSetting.MainBackground;
+            tbPatientHeadTitle.Text = HpgColorSetting.akiraColorSetting.PatientHeadTitle;
+            tbPatientTitleText.Text = HpgColorSetting.akiraColorSetting.PatientTitleText;
+            tbPatientBotton.Text = HpgColorSetting.akiraColorSetting.PatientBotton;
+            tbPatientButtonText.Text = HpgColorSetting.akiraColorSetting.PatientButtonText;
 
-            tbDefaultColorText.Text = ZalridorColorSetting.akiraColorSetting.DefaultColorText;
-            tbDefaultWriteSpace.Text = ZalridorColorSetting.akiraColorSetting.DefaultWriteSpace;
-            tbDefaultBlueText.Text = ZalridorColorSetting.akiraColorSetting.DefaultBlueText;
+            tbDefaultColorText.Text = HpgColorSetting.akiraColorSetting.DefaultColorText;
+            tbDefaultWriteSpace.Text = HpgColorSetting.akiraColorSetting.DefaultWriteSpace;
+            tbDefaultBlueText.Text = HpgColorSetting.akiraColorSetting.DefaultBlueText;
 
-            tbDefaultDataGridColor.Text = ZalridorColorSetting.akiraColorSetting.DefaultDataGridColor;
-            tbAlternativeDataGridColor.Text = ZalridorColorSetting.akiraColorSetting.AlternativeDataGridColor;
-            tbSelectedRowDataGridColor.Text = ZalridorColorSetting.akiraColorSetting.SelectedRowDataGridColor;
-            tbSubAlternativeCourseDataGridColor.Text = ZalridorColorSetting.akiraColorSetting.SubAlternativeCourseDataGridColor;
+            tbDefaultDataGridColor.Text = HpgColorSetting.akiraColorSetting.DefaultDataGridColor;
+            tbAlternativeDataGridColor.Text = HpgColorSetting.akiraColorSetting.AlternativeDataGridColor;
+            tbSelectedRowDataGridColor.Text = HpgColorSetting.akiraColorSetting.SelectedRowDataGridColor;
+            tbSubAlternativeCourseDataGridColor.Text = HpgColorSetting.akiraColorSetting.SubAlternativeCourseDataGridColor;
 
-            tbExerciseNotDone.Text = ZalridorColorSetting.akiraColorSetting.ExerciseNotDone;
+            tbExerciseNotDone.Text = HpgColorSetting.akiraColorSetting.ExerciseNotDone;
 
-            tbControlBottonColor.Text = ZalridorColorSetting.akiraColorSetting.ControlBottonColor;
+            tbControlBottonColor.Text = HpgColorSetting.akiraColorSetting.ControlBottonColor;
 
-            tbWorkSpace_MainBackColor.Text = ZalridorColorSetting.akiraColorSetting.WorkSpace_MainBackColor;
-            tbWorkSpace_FileTitleBackColor.Text = ZalridorColorSetting.akiraColorSetting.WorkSpace_FileTitleBackColor;
+            tbWorkSpace_MainBackColor.Text = HpgColorSetting.akiraColorSetting.WorkSpace_MainBackColor;
+            tbWorkSpace_FileTitleBackColor.Text = HpgColorSetting.akiraColorSetting.WorkSpace_FileTitleBackColor;
 
-            tbGuide_Background.Text = ZalridorColorSetting.akiraColorSetting.Guide_Background;
-            tbHeader_Background.Text = ZalridorColorSetting.akiraColorSetting.Header_Background;
+            tbGuide_Background.Text = HpgColorSetting.akiraColorSetting.Guide_Background;
+            tbHeader_Background.Text = HpgColorSetting.akiraColorSetting.Header_Background;
 
-            tbSliderBar.Text = ZalridorColorSetting.akiraColorSetting.SliderBar;
-            tbSliderBar_Border.Text = ZalridorColorSetting.akiraColorSetting.SliderBar_Border;
+            tbSliderBar.Text = HpgColorSetting.akiraColorSetting.SliderBar;
+            tbSliderBar_Border.Text = HpgColorSetting.akiraColorSetting.SliderBar_Border;
         }
 
         #endregion

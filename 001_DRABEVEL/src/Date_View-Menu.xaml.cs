@@ -255,13 +255,13 @@ namespace DRABEVEL
 
                 // Content folders are chosen by the two-letter UI language code, for example
                 // ...\Training\ja.
-                string TrainingFolder = ZalridorSettings.ZalridorTrainingFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+                string TrainingFolder = HpgSettings.HpgTrainingFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
                 this.chargeMenuContent(this.menuTraining, TrainingFolder, filmTrainingPath_HashTable, new RoutedEventHandler(this.newFilmItem_Click));
 
-                string EvalutionFolder = ZalridorSettings.ZalridorEvaluationFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+                string EvalutionFolder = HpgSettings.HpgEvaluationFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
                 this.chargeMenuContent(this.menuEvaluation, EvalutionFolder, menuEvaluationPath_HashTable, new RoutedEventHandler(this.newEvaluationItem_Click));
 
-                string CourseFolder = ZalridorSettings.ZalridorCourseFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+                string CourseFolder = HpgSettings.HpgCourseFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
                 this.chargeMenuContent(this.menuCourse, CourseFolder, menuCoursePath_HashTable, null);
                 this.menuCourse.Visibility = Visibility.Visible;
             }
@@ -286,7 +286,7 @@ namespace DRABEVEL
             if (this.menuCourse.Items.Count == 0 || MainWindow.myMainWindows.Activate() == false)
                 this.menuCourse.IsEnabled = false;
 
-            if (!Directory.Exists(ZalridorSettings.ZalridorExecuteFolder + "\\Manual"))
+            if (!Directory.Exists(HpgSettings.HpgExecuteFolder + "\\Manual"))
                 this.menuManual.IsEnabled = false;
 
             // The distance adjustment entry is hidden while TAKCooperation is enabled.
@@ -749,7 +749,7 @@ namespace DRABEVEL
             menuCoursePath_ID_HashTable.Clear();
             menuCoursePath_HashTable.Clear();
             this.menuCourse.Items.Clear();
-            string CourseFolder = ZalridorSettings.ZalridorCourseFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            string CourseFolder = HpgSettings.HpgCourseFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             this.chargeMenuContent(this.menuCourse, CourseFolder, menuCoursePath_HashTable, null);
         }
 
@@ -766,13 +766,13 @@ namespace DRABEVEL
             this.menuCourse.Items.Clear();
             menuCoursePath_ID_HashTable.Clear();
    
-            string TrainingFolder = ZalridorSettings.ZalridorTrainingFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            string TrainingFolder = HpgSettings.HpgTrainingFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             this.chargeMenuContent(this.menuTraining, TrainingFolder, filmTrainingPath_HashTable, new RoutedEventHandler(this.newFilmItem_Click));
 
-            string EvalutionFolder = ZalridorSettings.ZalridorEvaluationFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            string EvalutionFolder = HpgSettings.HpgEvaluationFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             this.chargeMenuContent(this.menuEvaluation, EvalutionFolder, menuEvaluationPath_HashTable, new RoutedEventHandler(this.newEvaluationItem_Click));
 
-            string CourseFolder = ZalridorSettings.ZalridorCourseFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+            string CourseFolder = HpgSettings.HpgCourseFolder + "\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
             this.chargeMenuContent(this.menuCourse, CourseFolder, menuCoursePath_HashTable, null);
 
             if (this.menuEvaluation.Items.Count == 0)
@@ -1499,9 +1499,9 @@ namespace DRABEVEL
         {
             try
             {
-                if (File.Exists(ZalridorSettings.ZalridorExecuteFolder + "\\Manual\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName + "\\Manual.pdf"))
+                if (File.Exists(HpgSettings.HpgExecuteFolder + "\\Manual\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName + "\\Manual.pdf"))
                 {
-                    System.Diagnostics.Process.Start(ZalridorSettings.ZalridorExecuteFolder + "\\Manual\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName + "\\Manual.pdf");
+                    System.Diagnostics.Process.Start(HpgSettings.HpgExecuteFolder + "\\Manual\\" + CultureInfo.CurrentCulture.TwoLetterISOLanguageName + "\\Manual.pdf");
                 }
             }
             catch (Exception ex)
