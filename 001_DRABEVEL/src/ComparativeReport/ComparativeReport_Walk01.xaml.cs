@@ -942,7 +942,7 @@ namespace DRABEVEL.ComparativeReport
         /// being empty, because it addresses Titles[1] and Series[0] by position. A second call on
         /// the same chart would add duplicates.
         /// </summary>
-        private void Generate_Chart(Chart chart, string dateBefore, string dateLater, double value_Before, double value_Later, double y_max, double y_min, double y_interval, string unity, System.Drawing.Color color, bool oneDecimal, Image img)
+        private void Generate_Chart(System.Windows.Forms.DataVisualization.Charting.Chart chart, string dateBefore, string dateLater, double value_Before, double value_Later, double y_max, double y_min, double y_interval, string unity, System.Drawing.Color color, bool oneDecimal, Image img)
         {
             Title title = new Title("　");
             title.Font = new Font("Arial", 7f); ;

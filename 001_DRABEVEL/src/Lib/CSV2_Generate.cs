@@ -1,5 +1,4 @@
 using DRABEVEL.Lib;
-using DRABEVEL.NetData;
 using Microsoft.Kinect;
 using OpenTK;
 using System;

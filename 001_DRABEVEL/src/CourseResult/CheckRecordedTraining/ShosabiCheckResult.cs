@@ -1,7 +1,3 @@
-using Accord.Statistics.Distributions.Univariate;
-using DRABEVEL.CourseData.Ex02Land;
-using DRABEVEL.CourseData.Ex06SideLift;
-using DRABEVEL.KinectLogger2;
 using DRABEVEL.Measure;
 using Microsoft.Kinect;
 using System;

@@ -1,5 +1,4 @@
 using DRABEVEL.CourseResult;
-using DRABEVEL.Course;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using System.Windows.Media;
 
 using System.IO;
 using System.Windows.Media.Imaging;
-using DRABEVEL.Base;
 using DRABEVEL.Measure;
 using System.Windows.Forms;
 using Microsoft.Kinect;
@@ -18,7 +16,6 @@ using System.Drawing.Printing;
 using System.Windows.Threading;
 using System.Threading;
 using System.Windows.Media.Animation;
-using DRABEVEL.CourseResult.CourseResult_Popup;
 
 namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 {

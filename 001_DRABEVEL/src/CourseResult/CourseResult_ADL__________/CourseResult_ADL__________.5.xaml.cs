@@ -2,18 +2,13 @@ using System;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.DataVisualization;
 using System.Windows.Input;
 using System.Windows.Media.Media3D;
 using Shapes = System.Windows.Shapes;
 using Microsoft.Win32;
-using DRABEVEL.CourseResult.FileWriter;
 
-using CHART = System.Windows.Controls.DataVisualization.Charting;
 using MathNet.Numerics.LinearAlgebra.Single.Solvers;
-using DRABEVEL.StaticSettings;
 using System.Windows.Threading;
-using AKIRA.UtilityLibrary.ExtensionMethod;
 
 namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 {

@@ -9,7 +9,6 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース {
     using System.Windows.Threading;
     using System.IO;
     using DRABEVEL;
-    using DRABEVEL.ModelData;
     using DRABEVEL.Lib;
 
     public partial class CourseResult_ADLアウトカム評価コース : Window {

@@ -1,8 +1,4 @@
-using DRABEVEL.Communicate.HTTP.CloudCommunication;
 using DRABEVEL.Measure;
-using ReachCalculateHelper;
-using SharpMath_copycomplex;
-using ELMERA.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;

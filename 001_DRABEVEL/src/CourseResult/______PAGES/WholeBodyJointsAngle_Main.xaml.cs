@@ -418,7 +418,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         /// Sets a fixed pixel size matching the 347x79 Grid in the XAML, so the bitmap maps onto
         /// the Image without rescaling.
         /// </summary>
-        private void SettingChart(Chart chart, double minY, double maxY, double intervalY, Double minX, Series sr)
+        private void SettingChart(System.Windows.Forms.DataVisualization.Charting.Chart chart, double minY, double maxY, double intervalY, Double minX, Series sr)
         {
             chart.Width = 347;
             chart.Height = 79;
