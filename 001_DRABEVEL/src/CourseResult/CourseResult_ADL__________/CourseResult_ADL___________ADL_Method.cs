@@ -5,7 +5,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using static DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース.CourseResultHelper;
+using static DRABEVEL.CourseResult.CourseResultHelper;
 using Image = System.Drawing.Image;
 
 namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
