@@ -27,7 +27,7 @@ namespace DRABEVEL
         {
             OK, CANCEL_OK, NO_BUTTON
         }
-        public AlertDialog(string title,string message,typeButton type,bool warningIconFlag=false)
+        public AlertDialog(string title,string message,typeButton type,bool ShowAlert=false)
         {
             InitializeComponent();
             MainWindow.ChargeDataBinding(this);
@@ -62,7 +62,7 @@ namespace DRABEVEL
             // Manual so the Top and Left set above are kept when shown.
             WindowStartupLocation = WindowStartupLocation.Manual;
 
-            if (warningIconFlag)
+            if (ShowAlert)
                 imgWarning.Visibility = Visibility.Visible;
         }
 

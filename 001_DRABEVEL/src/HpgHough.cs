@@ -12,6 +12,7 @@ using OpenCvSharp.CPlusPlus;
 using OpenTK;
 
 using Point = System.Windows.Point;
+using Point2f = OpenCvSharp.Point2f;
 
 
 namespace DRABEVEL

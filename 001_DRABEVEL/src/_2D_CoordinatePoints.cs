@@ -1265,7 +1265,7 @@ namespace DRABEVEL
                     distantFloor_Point = Distant_Floor(correctAngleFloor_newPoint, floorClipPlane);
                 }
 
-                _3D_geometric.Sphere(color, correctAngleFloor_newPoint.X * 10, correctAngleFloor_newPoint.Y * 10, correctAngleFloor_newPoint.Z * 10, radius: radius);
+                _3D_geometric.Sphere(color, correctAngleFloor_newPoint.X * 10, correctAngleFloor_newPoint.Y * 10, correctAngleFloor_newPoint.Z * 10, radius, 10);
 
             }
 
