@@ -42,6 +42,12 @@ namespace DRABEVEL
             row.LineText = builder.ToString();
             WriteLine(row.LineText);
         }
+
+        /// <summary>Writes a row whose fields may hold line breaks (a comment); WriteRow quotes them.</summary>
+        public void WriteRow_MultiLinesSupport(CsvRow row)
+        {
+            WriteRow(row);
+        }
     }
 
     /// <summary>Reads CsvRows written by CsvFileWriter (quoted fields may hold commas, quotes and line breaks).</summary>

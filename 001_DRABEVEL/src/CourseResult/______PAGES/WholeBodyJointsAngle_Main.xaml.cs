@@ -47,7 +47,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
             {
                 // The WALK009 course uses its own title resource; every other course appends the
                 // whole-body-joint-angle label to the gait-analysis title.
-                if (Lib.CourseResultHelper.ShowCourseXml.courseInfo.CourseID == "WALK009")
+                if (CourseResultHelper.ShowCourseXml.courseInfo.CourseID == "WALK009")
                 {
                     this.txt_CourseName.Text = Application.Current.TryFindResource("walking_report_title").ToString();
                 }
