@@ -57,6 +57,12 @@ namespace DRABEVEL
         public CsvFileReader(string filename) : base(filename) { }
         public CsvFileReader(string filename, Encoding encoding) : base(filename, encoding) { }
 
+        /// <summary>Reads a row written by WriteRow_MultiLinesSupport; ReadRow already joins quoted line breaks.</summary>
+        public bool ReadRow2(CsvRow row)
+        {
+            return ReadRow(row);
+        }
+
         /// <summary>Fills row with the next line's fields; false at the end of the file.</summary>
         public bool ReadRow(CsvRow row)
         {

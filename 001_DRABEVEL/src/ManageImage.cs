@@ -29,7 +29,7 @@ namespace DRABEVEL
         /// Errors are only logged at Debug level, so a failed save leaves no file and no exception
         /// for the caller.
         /// </summary>
-        public static void SaveDrawingToFile(ImageSource imageSource, string fileName, double scale, bool flip = false)
+        public static void SaveDrawingToFile(ImageSource imageSource, string fileName, double scale = 1, bool flip = false)
         {
             try
             {
