@@ -98,6 +98,8 @@ namespace DRABEVEL.Properties
         internal static Bitmap wait7 { get { return GetBitmap("wait7"); } }
         internal static Bitmap wait8 { get { return GetBitmap("wait8"); } }
 
+        /// <summary>Spoken "measurement failed" notice; a silent placeholder clip stands in for the missing recording.</summary>
+        internal static Stream 計測に失敗しました { get { return Open("計測に失敗しました.wav"); } }
         internal static byte[] vertexShader { get { return GetBytes("vertexShader.glsl"); } }
         internal static byte[] geometryShader { get { return GetBytes("geometryShader.glsl"); } }
         internal static byte[] fragmentShader { get { return GetBytes("fragmentShader.glsl"); } }
