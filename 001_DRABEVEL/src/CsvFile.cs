@@ -42,6 +42,12 @@ namespace DRABEVEL
             row.LineText = builder.ToString();
             WriteLine(row.LineText);
         }
+
+        /// <summary>Writes a row whose fields may hold line breaks (a comment); WriteRow quotes them.</summary>
+        public void WriteRow_MultiLinesSupport(CsvRow row)
+        {
+            WriteRow(row);
+        }
     }
 
     /// <summary>Reads CsvRows written by CsvFileWriter (quoted fields may hold commas, quotes and line breaks).</summary>
@@ -50,6 +56,12 @@ namespace DRABEVEL
         public CsvFileReader(Stream stream) : base(stream) { }
         public CsvFileReader(string filename) : base(filename) { }
         public CsvFileReader(string filename, Encoding encoding) : base(filename, encoding) { }
+
+        /// <summary>Reads a row written by WriteRow_MultiLinesSupport; ReadRow already joins quoted line breaks.</summary>
+        public bool ReadRow2(CsvRow row)
+        {
+            return ReadRow(row);
+        }
 
         /// <summary>Fills row with the next line's fields; false at the end of the file.</summary>
         public bool ReadRow(CsvRow row)
