@@ -126,8 +126,14 @@ namespace DRABEVEL.Measure
             StartTime = start;
             EndTime = end;
             SelectedFrame = IsBodyTracked && KeyFrame >= 0 ? KeyFrame : startFrame;
+            AnalizeDone();
             WriteInfo_Thread();
             IsAnalized = true;
+        }
+
+        /// <summary>Runs after the playback analysis, before IsAnalized is set.</summary>
+        protected virtual void AnalizeDone()
+        {
         }
 
         /// <summary>The frame of the main result (set by Calculate), -1 when none.</summary>

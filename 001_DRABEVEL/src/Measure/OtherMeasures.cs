@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Media;
+using Microsoft.Kinect;
+using OpenTK;
+using DRABEVEL.Lib;
+
+namespace DRABEVEL.Measure
+{
+    /// <summary>
+    /// Timed Up and Go: rising from the chair, walking, turning and sitting down again. The test
+    /// starts when the pelvis (spine base) first rises 10 cm above its seated height and ends when
+    /// it is back within 5 cm of it after walking away at least 1 m. StartTime/EndTime hold the
+    /// two moments (frames at 30 per second), so EndTime - StartTime is the test time.
+    /// </summary>
+    public class TUGテスト計測 : MeasureWindow
+    {
+        const double FramesPerSecond = 30.0;
+        protected bool isAutoStop;
+        bool seated = false;
+        Vector3 seatedPelvis;
+        bool walkedAway = false;
+        long startFrame = -1, endFrame = -1;
+        public double PelvisRise_cm { get; protected set; }
+        public double Distance_m { get; protected set; }
+        public double Time_s { get; protected set; }
+
+        public TUGテスト計測(string title, byte typeScreen, bool isAutoStop)
+            : base(title, typeScreen)
+        {
+            this.isAutoStop = isAutoStop;
+            if (typeScreen != 0)
+                Analize();
+        }
+
+        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
+        {
+            if (!Tracked(sphereList, JointType.SpineBase)) return;
+            IsBodyTracked = true;
+            Vector3 pelvis = Position(sphereList, JointType.SpineBase);
+            if (!seated)
+            {
+                seated = true;
+                seatedPelvis = pelvis;
+            }
+            PelvisRise_cm = (pelvis.Y - seatedPelvis.Y) * 100;
+            Distance_m = new Vector2(pelvis.X - seatedPelvis.X, pelvis.Z - seatedPelvis.Z).Length;
+            if (numFrame < 0) return;
+
+            if (startFrame < 0 && PelvisRise_cm > 10)
+            {
+                startFrame = numFrame;
+                KeyFrame = numFrame;
+            }
+            if (startFrame >= 0 && Distance_m > 1) walkedAway = true;
+            if (walkedAway && endFrame < 0 && Math.Abs(PelvisRise_cm) < 5)
+                endFrame = numFrame;
+            if (startFrame >= 0)
+                Time_s = ((endFrame >= 0 ? endFrame : numFrame) - startFrame) / FramesPerSecond;
+        }
+
+        protected override void AnalizeDone()
+        {
+            if (startFrame >= 0 && endFrame >= 0)
+            {
+                StartTime = TimeSpan.FromSeconds(startFrame / FramesPerSecond);
+                EndTime = TimeSpan.FromSeconds(endFrame / FramesPerSecond);
+            }
+        }
+
+        protected override IEnumerable<KeyValuePair<string, double>> Values()
+        {
+            yield return new KeyValuePair<string, double>("骨盤の上昇 (cm)", PelvisRise_cm);
+            yield return new KeyValuePair<string, double>("移動距離 (m)", Distance_m);
+            yield return new KeyValuePair<string, double>("TUG (s)", Time_s);
+        }
+
+        protected override void ResetValues()
+        {
+            seated = walkedAway = false;
+            startFrame = endFrame = -1;
+            PelvisRise_cm = Distance_m = Time_s = 0;
+        }
+    }
+
+    /// <summary>
+    /// Two-step test: two strides as long as possible, feet together at the end. The length is
+    /// how far both ankles have moved forward from where they stood; the score is the length
+    /// divided by the height (head to the lower foot).
+    /// </summary>
+    public class _２ステップ計測 : MeasureWindow
+    {
+        protected bool isAutoStop;
+        bool started = false;
+        float startLeftZ, startRightZ;
+        public double TwoStepLength_cm { get; protected set; }
+        public double TwoStepLength_cm_Max { get; protected set; }
+        public double Height_cm { get; protected set; }
+        public double Score { get { return Height_cm > 0 ? TwoStepLength_cm_Max / Height_cm : 0; } }
+
+        public _２ステップ計測(string title, byte typeScreen, bool isAutoStop)
+            : base(title, typeScreen)
+        {
+            this.isAutoStop = isAutoStop;
+            if (typeScreen != 0)
+                Analize();
+        }
+
+        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
+        {
+            if (!Tracked(sphereList, JointType.AnkleLeft, JointType.AnkleRight)) return;
+            IsBodyTracked = true;
+            Vector3 left = Position(sphereList, JointType.AnkleLeft), right = Position(sphereList, JointType.AnkleRight);
+            if (!started)
+            {
+                started = true;
+                startLeftZ = left.Z;
+                startRightZ = right.Z;
+                float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
+                Height_cm = (Position(sphereList, JointType.Head).Y - foot) * 100;
+            }
+            // Forward is towards the camera (smaller Z); the foot left behind bounds the length.
+            TwoStepLength_cm = Math.Abs(Math.Min(startLeftZ - left.Z, startRightZ - right.Z)) * 100;
+            if (TwoStepLength_cm > TwoStepLength_cm_Max)
+            {
+                TwoStepLength_cm_Max = TwoStepLength_cm;
+                KeyFrame = numFrame;
+            }
+        }
+
+        protected override IEnumerable<KeyValuePair<string, double>> Values()
+        {
+            yield return new KeyValuePair<string, double>("２ステップ長 (cm)", TwoStepLength_cm);
+            yield return new KeyValuePair<string, double>("２ステップ長（最大） (cm)", TwoStepLength_cm_Max);
+            yield return new KeyValuePair<string, double>("身長 (cm)", Height_cm);
+            yield return new KeyValuePair<string, double>("２ステップ値", Score);
+        }
+
+        protected override void ResetValues()
+        {
+            started = false;
+            TwoStepLength_cm = TwoStepLength_cm_Max = Height_cm = 0;
+        }
+    }
+
+    /// <summary>
+    /// Flexibility (standing forward bend): the height of the lower hand tip above the feet, in
+    /// cm; negative is below the level of the feet. The best is the lowest reached.
+    /// </summary>
+    public class しなやかさ計測 : MeasureWindow
+    {
+        protected bool isAutoStop;
+        bool measured = false;
+        public double FingerToFloor_cm { get; protected set; }
+        public double FingerToFloor_cm_Min { get; protected set; }
+
+        public しなやかさ計測(string title, byte typeScreen, bool isAutoStop)
+            : base(title, typeScreen)
+        {
+            this.isAutoStop = isAutoStop;
+            if (typeScreen != 0)
+                Analize();
+        }
+
+        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
+        {
+            if (!Tracked(sphereList, JointType.HandTipLeft, JointType.HandTipRight)) return;
+            IsBodyTracked = true;
+            float tip = Math.Min(Position(sphereList, JointType.HandTipLeft).Y, Position(sphereList, JointType.HandTipRight).Y);
+            float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
+            FingerToFloor_cm = (tip - foot) * 100;
+            if (!measured || FingerToFloor_cm < FingerToFloor_cm_Min)
+            {
+                measured = true;
+                FingerToFloor_cm_Min = FingerToFloor_cm;
+                KeyFrame = numFrame;
+            }
+        }
+
+        protected override IEnumerable<KeyValuePair<string, double>> Values()
+        {
+            yield return new KeyValuePair<string, double>("指先－床 (cm)", FingerToFloor_cm);
+            yield return new KeyValuePair<string, double>("指先－床（最小） (cm)", FingerToFloor_cm_Min);
+        }
+
+        protected override void ResetValues()
+        {
+            measured = false;
+            FingerToFloor_cm = FingerToFloor_cm_Min = 0;
+        }
+    }
+
+    /// <summary>
+    /// Drawing a figure with the fingertip: the figure (image) is the guide that FingerPencil
+    /// shows; live the trail starts empty, playback loads the trail saved with the recording
+    /// ("Kinect-FigerPaint-DAY.csv", written by RecordMaxScore). cropSize1/cropSize2 are the image
+    /// regions (pixels) that the live screen checks.
+    /// </summary>
+    public class 指で描く計測 : MeasureWindow
+    {
+        protected bool isAutoStop;
+        public Rect CropSize1 { get; private set; }
+        public Rect CropSize2 { get; private set; }
+        public double FingerX_cm { get; protected set; }
+        public double FingerY_cm { get; protected set; }
+        public double FingerZ_cm { get; protected set; }
+
+        public 指で描く計測(string title, byte typeScreen, System.Drawing.Bitmap image, bool isAutoStop, Rect cropSize1 = default(Rect), Rect cropSize2 = default(Rect))
+            : base(title, typeScreen)
+        {
+            this.isAutoStop = isAutoStop;
+            CropSize1 = cropSize1;
+            CropSize2 = cropSize2;
+            FingerPencil.ImageToDraw = image;
+            if (typeScreen == 0)
+            {
+                FingerPencil.Reset();
+                return;
+            }
+            try
+            {
+                string folderPath = typeScreen == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2;
+                string the_day = System.IO.Path.GetFileName(folderPath).Substring(0, 21);
+                FingerPencil.Load(typeScreen, folderPath + "\\" + "Kinect-FigerPaint-" + the_day + ".csv");
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
+            IsAnalized = true;
+        }
+
+        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
+        {
+            Vector3? finger = typeScreen == 0 ? FingerPencil.GetCameraSpace : typeScreen == 1 ? FingerPencil.GetCameraSpace_Play1 : FingerPencil.GetCameraSpace_Play2;
+            if (finger == null) return;
+            IsBodyTracked = true;
+            FingerX_cm = finger.Value.X * 100;
+            FingerY_cm = finger.Value.Y * 100;
+            FingerZ_cm = finger.Value.Z * 100;
+        }
+
+        public override void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
+        {
+            FingerPencil.Paint(typeScreen);
+            base.Paint(sphereList, angleX, angleY, resolution_w, resolution_h, kagami);
+        }
+
+        public override void _2D_Paint(DrawingContext dc, List<Point> _2DPointsInfo, bool crop, bool kagami)
+        {
+            FingerPencil.Paint2D(typeScreen, dc, crop, kagami);
+        }
+
+        /// <summary>Saves the fingertip trail in the recording folder path.</summary>
+        public override void RecordMaxScore(string path)
+        {
+            try
+            {
+                string folder_name = System.IO.Path.GetFileName(path).Substring(0, 21);
+                FingerPencil.Save(path + "\\" + "Kinect-FigerPaint-" + folder_name + ".csv");
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
+        }
+
+        protected override IEnumerable<KeyValuePair<string, double>> Values()
+        {
+            yield return new KeyValuePair<string, double>("指先 X (cm)", FingerX_cm);
+            yield return new KeyValuePair<string, double>("指先 Y (cm)", FingerY_cm);
+            yield return new KeyValuePair<string, double>("指先 Z (cm)", FingerZ_cm);
+        }
+
+        protected override void ResetValues()
+        {
+            FingerX_cm = FingerY_cm = FingerZ_cm = 0;
+        }
+    }
+
+    /// <summary>
+    /// Basic motion planes: the angles of one body segment (from joint1 to joint2) in the frontal
+    /// and sagittal planes (against the vertical) and in the horizontal plane (against the
+    /// left-right axis). Made without joints it follows the first marker and shows its position.
+    /// </summary>
+    public class 基本運動面 : MeasureWindow
+    {
+        readonly bool isMarker;
+        readonly JointType joint1, joint2;
+        public double FrontAngle { get; protected set; }
+        public double SagittalAngle { get; protected set; }
+        public double HorizontalAngle { get; protected set; }
+        public Vector3 MarkerPosition_cm { get; protected set; }
+
+        public 基本運動面(string title, JointType joint1, JointType joint2, byte typeScreen)
+            : base(title, typeScreen)
+        {
+            this.joint1 = joint1;
+            this.joint2 = joint2;
+        }
+
+        public 基本運動面(string title, byte typeScreen)
+            : base(title, typeScreen)
+        {
+            isMarker = true;
+            MeasureType = MeasureControlType.MARKER;
+        }
+
+        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
+        {
+            if (isMarker)
+            {
+                if (sphereList.Count < 1) return;
+                IsBodyTracked = true;
+                MarkerPosition_cm = sphereList.GetPositionSphere(0) * 100;
+                return;
+            }
+            if (!Tracked(sphereList, joint1, joint2)) return;
+            IsBodyTracked = true;
+            Vector3 segment = Position(sphereList, joint2) - Position(sphereList, joint1);
+            FrontAngle = Angle(new Vector3(segment.X, segment.Y, 0), new Vector3(0, -1, 0));
+            SagittalAngle = Angle(new Vector3(0, segment.Y, segment.Z), new Vector3(0, -1, 0));
+            HorizontalAngle = Angle(new Vector3(segment.X, 0, segment.Z), Vector3.UnitX);
+        }
+
+        protected override IEnumerable<KeyValuePair<string, double>> Values()
+        {
+            if (isMarker)
+            {
+                yield return new KeyValuePair<string, double>("X (cm)", MarkerPosition_cm.X);
+                yield return new KeyValuePair<string, double>("Y (cm)", MarkerPosition_cm.Y);
+                yield return new KeyValuePair<string, double>("Z (cm)", MarkerPosition_cm.Z);
+                yield break;
+            }
+            yield return new KeyValuePair<string, double>("前額面", FrontAngle);
+            yield return new KeyValuePair<string, double>("矢状面", SagittalAngle);
+            yield return new KeyValuePair<string, double>("水平面", HorizontalAngle);
+        }
+
+        protected override void ResetValues()
+        {
+            FrontAngle = SagittalAngle = HorizontalAngle = 0;
+            MarkerPosition_cm = Vector3.Zero;
+        }
+    }
+}
