@@ -230,7 +230,7 @@ namespace DRABEVEL.Measure
                 automaticStop_Timer.Stop();
                 automaticStop_Timer = null;
             }
-            if (WorkSpace.state_view2 == WorkSpace.State.RECORD)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // StopRecord_CaseFlag is set before pressing the record button so the record
                 // control can tell this is an automatic stop.
@@ -452,7 +452,7 @@ namespace DRABEVEL.Measure
             {
                 if (CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.State.RECORD && isAutoStop == true)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop == true)
                     {
                         // Version 1 stop: the spine base is within 1.5 m and both ankles are
                         // untracked, which means the subject walked up to the sensor. sphereList
@@ -2582,7 +2582,7 @@ namespace DRABEVEL.Measure
             automaticStop_Timer = null;
 
             //Para de gravar com esse método
-            if (WorkSpace.state_view2 == WorkSpace.State.RECORD)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

@@ -116,7 +116,7 @@ namespace DRABEVEL.Measure
             // window.
             if (!AutoStop)
             {
-                if (typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.NOTHING)
+                if (typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                 {
                     //タイマーの自動終了待ち状態
                     if (isAutoStop)

@@ -94,7 +94,7 @@ namespace DRABEVEL.Measure
 
             // The recording is stopped only when the second view is in the Ready state; otherwise
             // the tick just discards the timer.
-            if (WorkSpace.state_view2 == StateRange.Ready)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // The flag is set before pressing the record button so that press is handled as an
                 // automatic stop.

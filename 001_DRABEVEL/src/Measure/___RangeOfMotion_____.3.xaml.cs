@@ -71,7 +71,7 @@ namespace DRABEVEL.Measure
 				!AutoStop &&
 				typeScreen == 0 &&
 				CourseResult.CourseExecuteHelper.courseExecuteActive &&
-				WorkSpace.state_view2 == RecordControl.RecordState.Record &&
+				WorkSpace.state_view2 == WorkSpace.State.RECORDING &&
 				所作美RangeOfMotion.所作美RangeOfMotion自動終了設定.片足立ち自動終了
 				)
 			{
@@ -165,7 +165,7 @@ namespace DRABEVEL.Measure
         {
 			automaticStop_Timer.Stop();
 			automaticStop_Timer = null;
-			if (WorkSpace.state_view2 == RecordControl.RecordState.Record)
+			if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
 			{
 				WorkSpace.StopRecord_CaseFlag = true;
 				WorkSpace.workSpace_RecordControl2.btRecPress();

@@ -97,7 +97,7 @@ namespace DRABEVEL.Measure
         {
             automaticStop_Timer.Stop();
             automaticStop_Timer = null;
-            if (WorkSpace.state_view2 == State_View.StandBy)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

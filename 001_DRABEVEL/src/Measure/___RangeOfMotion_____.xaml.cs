@@ -174,7 +174,7 @@ namespace DRABEVEL.Measure
 
             // Recording is stopped only if state_view2 is still STATE_REFRECT when the 2 seconds
             // end.
-            if (WorkSpace.state_view2 == CsMaster.STATE_REFRECT)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
 
                 //まとめて計測終了
@@ -261,7 +261,7 @@ namespace DRABEVEL.Measure
             {
                 // Auto-stop applies only to the live window, during a running course, while
                 // state_view2 is STATE_REFRECT and the setting is enabled.
-                if (CourseExecuteHelper.courseExecuteActive == true && WorkSpace.state_view2 == CsMaster.STATE_REFRECT)
+                if (CourseExecuteHelper.courseExecuteActive == true && WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                 {
                     if (所作美RangeOfMotion.所作美RangeOfMotion自動終了設定.側方挙上自動終了)
                     {

@@ -158,7 +158,7 @@ namespace DRABEVEL.Measure
 			automaticStop_Timer.Stop();
 			automaticStop_Timer = null;
 
-			if (WorkSpace.state_view2 == WorkSpace.STATE_VIEW.LIVE)
+			if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
 			{
 				WorkSpace.StopRecord_CaseFlag = true;
 				WorkSpace.workSpace_RecordControl2.btRecPress();

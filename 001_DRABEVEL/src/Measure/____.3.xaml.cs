@@ -174,7 +174,7 @@ namespace DRABEVEL.Measure
                 // Auto stop applies only to live view, only while a course is running, only while
                 // recording (SAVE) and only when the caller enabled it. Replayed data never stops
                 // a recording.
-                if (typeScreen == 0 && CourseResult.CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == ValueStore.VIEW2.SAVE && isAutoStop)
+                if (typeScreen == 0 && CourseResult.CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                 {
                     double angle;
                     if (side == Side.Right/* 右足立ち*/)
@@ -320,7 +320,7 @@ namespace DRABEVEL.Measure
             // The state is checked again because recording may have been stopped by hand during
             // the three seconds. Pressing the record button in that case would start a new
             // recording instead of stopping one.
-            if (WorkSpace.state_view2 == ValueStore.VIEW2.SAVE)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {                                           // 自動計測STOP
                 // The flag is set before the button press so the record control can tell an
                 // automatic stop from a user stop.

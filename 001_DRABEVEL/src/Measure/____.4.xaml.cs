@@ -822,7 +822,7 @@ namespace DRABEVEL.Measure
             {
                 if (CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.STATE_VIEW.NOT_PLAY)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                     {
                         if(isAutoStop)
                         {
@@ -1098,7 +1098,7 @@ namespace DRABEVEL.Measure
 
             // The recording is stopped only if view 2 is still not playing one second after the
             // target count.
-            if (WorkSpace.state_view2 == WorkSpace.STATE_VIEW.NOT_PLAY)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // This flag is set before the button press so the record control can tell an
                 // automatic stop from a manual one.

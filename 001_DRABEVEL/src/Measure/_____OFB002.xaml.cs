@@ -120,7 +120,7 @@ namespace DRABEVEL.Measure
             // The automatic stop is armed only for the live screen, during an active course, while
             // window 2 is in GammenDisp and auto-stop was requested. AutoStop makes it fire once
             // per window.
-            if (!AutoStop && typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.StateWindow2.GammenDisp && isAutoStop)
+            if (!AutoStop && typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
             {
                 //体幹の傾きが45度以上あれば終了
                 if(side == Side.Right)
@@ -230,7 +230,7 @@ namespace DRABEVEL.Measure
 
             // The state is checked again at the tick because the screen may have changed during
             // the 3 s delay.
-            if (WorkSpace.state_view2 == WorkSpace.StateWindow2.GammenDisp)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

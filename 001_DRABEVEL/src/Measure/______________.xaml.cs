@@ -161,7 +161,7 @@ namespace DRABEVEL.Measure
             {
                 if (typeScreen == 0)//ライブ
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.State_View.Playing)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                     {
                         // The first frame with a tracked fingertip becomes the origin. Until one
                         // arrives, no reach is computed.
@@ -232,12 +232,12 @@ namespace DRABEVEL.Measure
                                             {
                                                 if (CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                                                 {
-                                                    if (WorkSpace.state_view2 == WorkSpace.State_View.Playing && isAutoStop)
+                                                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                                                     {
                                                         AutoStop = true;
 
                                                         //現在のWindowsを記録する
-                                                        if (WorkSpace.state_view2 == WorkSpace.State_View.Playing) //再生中
+                                                        if (WorkSpace.state_view2 == WorkSpace.State.RECORDING) //再生中
                                                         {
                                                             // The flag is set before the record button is
                                                             // pressed so the record control can tell this stop
@@ -719,7 +719,7 @@ namespace DRABEVEL.Measure
             automaticStop_Timer = null;
 
             //現在のWindowsを記録する
-            if (WorkSpace.state_view2 == WorkSpace.State_View.Playing) //再生中
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING) //再生中
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

@@ -157,7 +157,7 @@ namespace DRABEVEL.Measure.TelmeVik
         /// </summary>
         public void UpdateInfo(SpheresList sphereList)
         {
-            if (typeScreen == 0 & WorkSpace.state_view2 == WorkSpace.State_View2.Normal)
+            if (typeScreen == 0 & WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 //膝を探す範囲を更新
                 Vector3 hipPosition = side == Side.Right ? sphereList.Get_SphereKinectPosition((int)SpheresList.Joints.HipRight) : sphereList.Get_SphereKinectPosition((int)SpheresList.Joints.HipLeft);
@@ -315,7 +315,7 @@ namespace DRABEVEL.Measure.TelmeVik
             // in the normal view.
             if (!AutoStop && typeScreen == 0)
             {
-                if ((CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode) && WorkSpace.state_view2 == WorkSpace.State_View2.Normal && isAutoStop)
+                if ((CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode) && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                 {
                     if (numRep >= 5)
                     {
@@ -352,7 +352,7 @@ namespace DRABEVEL.Measure.TelmeVik
             automaticStop_Timer = null;
 
             // The stop only goes through if the view is still normal when the timer fires.
-            if (WorkSpace.state_view2 == WorkSpace.State_View2.Normal)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

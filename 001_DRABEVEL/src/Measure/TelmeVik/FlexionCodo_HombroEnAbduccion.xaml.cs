@@ -174,7 +174,7 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.State.Record) //solo aplica en live
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING) //solo aplica en live
                     {
                         if (isAutoStop)
                         {
@@ -209,7 +209,7 @@ namespace DRABEVEL.Measure.TelmeVik
             // may already have stopped during the delay.
             automaticStop_Timer.Stop();
             automaticStop_Timer = null;
-            if (WorkSpace.state_view2 == WorkSpace.State.Record)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

@@ -169,7 +169,7 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == STATE_VIEW2.DEFAULT && isAutoStop &&
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop &&
                         end_turning && spineBase.Z > init_spineBase.Z - 4)
                     {
                         AutoStop = true;

@@ -172,7 +172,7 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == GConst.RecordState.Recording)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                     {
                         if (numRep >= 5 && isAutoStop)
                         {
@@ -208,7 +208,7 @@ namespace DRABEVEL.Measure.TelmeVik
         {
             automaticStop_Timer.Stop();
             automaticStop_Timer = null;
-            if (WorkSpace.state_view2 == GConst.RecordState.Recording)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // This flag is set before btRecPress so the record control can tell this stop
                 // apart from a user pressing the button.

@@ -195,7 +195,7 @@ namespace DRABEVEL.Measure.Tracking
             {
                 if (DRABEVEL.CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.StateView.Live && this.isAutoStop == true && sphereList.Count > 0)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && this.isAutoStop == true && sphereList.Count > 0)
                     {
                         Vector3 nowPoint = sphereList.GetPositionSphere((int)jointType);
                         // The check has two phases, up and then down. With a starting Y of 0.5,
@@ -245,7 +245,7 @@ namespace DRABEVEL.Measure.Tracking
             this.automaticStop_Timer.Stop();
             this.automaticStop_Timer = null;
 
-            if (WorkSpace.state_view2 == WorkSpace.StateView.Live)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();

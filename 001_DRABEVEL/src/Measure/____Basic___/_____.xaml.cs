@@ -556,7 +556,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
                 WriteInfo_Thread();
                 // Auto-stop applies only to the live window, during a course run, while recording
                 // mode 1 is active, and when enabled in the constructor.
-                if (typeScreen == 0 && CourseResult.CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == MyState.MODE_RECORD1 && isAutoStop)
+                if (typeScreen == 0 && CourseResult.CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                 {
                     if (!AutoStop)
                     {
@@ -613,7 +613,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
             automaticStop_Timer = null;
             // The recording state is checked again, because recording may have been stopped by
             // other means during the 3 s.
-            if (WorkSpace.state_view2 == MyState.MODE_RECORD1)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // Setting this flag before pressing the record button tells the recorder that the
                 // stop came from this case.

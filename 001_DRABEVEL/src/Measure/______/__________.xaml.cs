@@ -301,7 +301,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                 // Auto-stop applies only to the live screen while a course is running, recording
                 // is in progress, and the constructor enabled it.
-                if (typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == StateView2.RECORDING && isAutoStop)
+                if (typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                 {
                     if (!AutoStop)
                     {
@@ -359,7 +359,7 @@ namespace DRABEVEL.Measure.フィットネス
             automaticStop_Timer.Stop();
             automaticStop_Timer = null;
 
-            if (WorkSpace.state_view2 == StateView2.RECORDING)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // The flag is set before the record button is pressed, so the press is handled as
                 // an automatic stop.
