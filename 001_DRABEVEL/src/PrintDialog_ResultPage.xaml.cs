@@ -20,7 +20,7 @@ namespace DRABEVEL
         /// <summary>
         /// Kept as a field so Window_Closing can tell whether the print dialog was ever opened.
         /// </summary>
-        PrintDialog print_dlg;
+        System.Windows.Controls.PrintDialog print_dlg;
         private const int GWL_STYLE = -16; //ウィンドウのスタイル
         private const int WS_SYSMENU = 524288; //タイトルバーにシステムメニューを表示
         private const int WM_CLOSE = 0x0010; //印刷ダイアログを閉じる場合
@@ -75,7 +75,7 @@ namespace DRABEVEL
         private void Window_ContentRendered(object sender, EventArgs e)
         {
             //印刷ダイアログを表示する
-            print_dlg = new PrintDialog();
+            print_dlg = new System.Windows.Controls.PrintDialog();
             print_dlg.PageRangeSelection = PageRangeSelection.AllPages;
             print_dlg.UserPageRangeEnabled = true;
             //印刷ダイアログを表示する

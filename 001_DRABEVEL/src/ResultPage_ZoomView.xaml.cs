@@ -16,7 +16,7 @@ namespace DRABEVEL
         /// <summary>
         /// The print dialog field is never assigned in this window.
         /// </summary>
-        PrintDialog print_dlg;
+        System.Windows.Controls.PrintDialog print_dlg;
         private const int GWL_STYLE = -16;
         private const int WS_MAXIMIZEBOX = 0x10000;
         private const int WS_MINIMIZEBOX = 0x20000;
