@@ -163,14 +163,14 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 			//関節角度計測Pageがない場合、開く
 			try
 			{
-				if (Measure.MeasureHelper.measureControlPlay1 == null ||
-					 (Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(Measure.歩行計測_関節角度) == false &&
-					 Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(Measure.歩行計測_総合) == false &&
-					 Measure.MeasureHelper.measureControlPlay1.GetType().BaseType == typeof(Measure.歩行計測_総合) == false))
+				if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 == null ||
+					 (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(DRABEVEL.Measure.歩行計測_関節角度) == false &&
+					 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(DRABEVEL.Measure.歩行計測_総合) == false &&
+					 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType().BaseType == typeof(DRABEVEL.Measure.歩行計測_総合) == false))
 				{
 					this.Dispatcher.Invoke(new Action(delegate ()
 					{
-						Measure.MeasureHelper.Charge_MeasureControl("歩行計測_関節角度", WorkSpace.playFileName1, 1);
+						DRABEVEL.Measure.MeasureHelper.Charge_MeasureControl("歩行計測_関節角度", WorkSpace.playFileName1, 1);
 					}));
 				}
 			}
@@ -310,7 +310,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                         if (joints.Count >= 1)
                         {
                             bodyId = KinectDrive.CalculateBodyID(1, joints);
-                            Measure.MeasureHelper.Charge_NewJointsValues(ref spheresList1, floor, joints,
+                            DRABEVEL.Measure.MeasureHelper.Charge_NewJointsValues(ref spheresList1, floor, joints,
                                 leftHandState, rightHandState, bodyId);
 
                             if (capacity > 0)
@@ -342,24 +342,24 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                                                 //chart3
                                                 double num3;
-                                                if (Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(Measure.歩行計測_関節角度))
+                                                if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(DRABEVEL.Measure.歩行計測_関節角度))
                                                 {
-                                                    num3 = Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, Measure.Side.Left);
+                                                    num3 = DRABEVEL.Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Left);
                                                 }
                                                 else
                                                 {
-                                                    num3 = Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, Measure.Side.Left);
+                                                    num3 = DRABEVEL.Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Left);
                                                 }
                                                 serieKnee_L.Points.AddXY(spheresList1.GetPositionSphere(0).Z / 10.0f, num3);
 
                                                 double num4;
-                                                if (Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(Measure.歩行計測_関節角度))
+                                                if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(DRABEVEL.Measure.歩行計測_関節角度))
                                                 {
-                                                    num4 = Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, Measure.Side.Right);
+                                                    num4 = DRABEVEL.Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Right);
                                                 }
                                                 else
                                                 {
-                                                    num4 = Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, Measure.Side.Right);
+                                                    num4 = DRABEVEL.Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Right);
                                                 }
                                                 serieKnee_R.Points.AddXY(spheresList1.GetPositionSphere(0).Z / 10.0f, num4);
 
