@@ -56,11 +56,11 @@ namespace DRABEVEL
 		/// <summary>
 		/// プロパティ：理学療法士
 		/// </summary>
-		public string Pt { get { return this.pt; } set { this.pt = value; this.NotifyPropertyChanged("Pt"); } }
+		public string Pt { get { return this.apz; } set { this.apz = value; this.NotifyPropertyChanged("Pt"); } }
 		/// <summary>
 		/// プロパティ：作業療法士
 		/// </summary>
-		public string Ot { get { return this.ot; } set { this.ot = value; this.NotifyPropertyChanged("Ot"); } }
+		public string Ot { get { return this.aqa; } set { this.aqa = value; this.NotifyPropertyChanged("Ot"); } }
 		/// <summary>
 		/// プロパティ：備考
 		/// </summary>
