@@ -558,6 +558,10 @@ namespace DRABEVEL
             // Stored settings: the data folder, the display and recording values (these replace the
             // defaults above), then the colour scheme, which keeps the defaults when no file exists.
             HpgSettings.LoadDocFolder();
+            // Starts this run's log in the document folder, which also creates that folder. A
+            // folder that cannot be made (an offline drive) is reported by Login.
+            try { HpgMath.LogOut_(null); }
+            catch (Exception ex) { LogOut.WriteLine(ex.Message, LogOut.LogLevel.Debug); }
             HpgSettings.LoadSetting();
             if (HpgColorSetting.LoadSetting()) ApplyColorSetting(HpgColorSetting.akiraColorSetting);
             ChargeLanguage(language);
