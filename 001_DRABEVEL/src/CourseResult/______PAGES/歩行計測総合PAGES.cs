@@ -5,16 +5,16 @@ using System.Windows.Media;
 namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 {
     /// <summary>
-    /// A page of the gait-measurement summary report: the course result windows keep these pages,
-    /// show or hide them, generate their content, number them and print their grids.
+    /// 歩行計測総合コースの結果画面に並べる帳票ページ。
     /// </summary>
     public interface 歩行計測総合PAGES
     {
-        Visibility Visibility { get; set; }
         bool ControlTime_ForceFinish { get; set; }
         bool IsGenerated { get; }
-        void GenerateContent();
+        Visibility Visibility { get; set; }
         int SetNumPage(int numPage);
         List<Visual> GetGridToPrint();
+        void GenerateCSV(string saveDirectoryPath);
+        void GenerateContent();
     }
 }
