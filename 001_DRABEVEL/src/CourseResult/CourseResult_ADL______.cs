@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Forms.DataVisualization.Charting;
 using MathNet.Numerics;
+using Series = System.Windows.Forms.DataVisualization.Charting.Series;
 using System.Threading;
 using DRABEVEL.Measure;
 using DRABEVEL.Measure.運動機能計測;

@@ -17,17 +17,6 @@ namespace DRABEVEL.CourseResult
   public partial class CourseResult_ADL運動機能計測_OnlyGait : CourseResult_Base
   {
 
-    /// <summary>
-    /// Refresh flag for the score; it starts false, as every bool field does, until code sets it.
-    /// </summary>
-    private bool _refreshScore;
-
-    /// <summary>
-    /// User-facing Japanese text, kept as a constant so every input action that refuses to open
-    /// while another input screen is open shows the same wording.
-    /// </summary>
-    private const string Message_OtherOpen = "入力中の画面があります。他の入力画面を閉じてから行ってください。";
-
     // 各部位の結果画像
     private System.Windows.Media.ImageSource _imageSource_車いす座位姿勢_1;
     /// <summary>

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using System.Windows.Forms.DataVisualization.Charting;
-using OpenCvSharp;
 using OpenTK.Graphics;
 using DRABEVEL.CourseResult;
 

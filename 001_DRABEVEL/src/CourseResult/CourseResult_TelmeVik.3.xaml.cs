@@ -8,7 +8,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Management;
 using System.Drawing;
-using OpenCvSharp;
 using Win = System.Windows;
 using W32 = System.Windows.Controls;
 using NAudio.Wave;

@@ -17,19 +17,14 @@ namespace DRABEVEL.CourseResult
     /// </summary>
     public partial class CourseResult_TelmeVik_Parkinson : Window
     {
-        private string[] folderCoursePath_Content;
 
 
         #region enum
 
-        private ImageSource imageSource_MultyPaintBody;
 
         //未計算項目のフラグ処理項目
-        private bool controlTime_ForceFinish;             //Threadの終了処理が正しくできていないので一時しのぎの処置です。
 
-        byte exerciseNumber_Marcha_Bipedestación;   //０　＝　歩行、１　＝　立位
 
-        List<long> frameList;
 
         #endregion enum
 

@@ -17,16 +17,6 @@ namespace DRABEVEL.CourseResult
     /// </summary>
     public partial class CourseResult_所作美ROM : Window
     {
-        private string[] folderCoursePath_Content;
-
-        private bool controlTime_ForceFinish;
-
-        private System.Windows.Media.ImageSource ImageWeb_04_1;
-        private System.Windows.Media.ImageSource ImageWeb_04_2;
-        private System.Windows.Media.ImageSource ImageWeb_04_3;
-        private System.Windows.Media.ImageSource ImageWeb_04_4;
-        private System.Windows.Media.ImageSource ImageWeb_04_5;
-
         /// <summary>
         /// Captures the subject's 3D depth view at five yaw angles (270, 315, 0, 45, 90) and saves
         /// each one as ImageWeb_04_1 to ImageWeb_04_5 in the course folder. When SaveForUpload is

@@ -35,16 +35,6 @@ namespace DRABEVEL.CourseResult
     public partial class CourseResult_所作美ROM : System.Windows.Window
     {
 
-        private string[] folderCoursePath_Content;
-        private bool controlTime_ForceFinish;
-
-        ImageSource ImageWeb_07_1;
-        ImageSource ImageWeb_07_2;
-        ImageSource ImageWeb_07_3;
-        ImageSource ImageWeb_07_4;
-        ImageSource ImageWeb_07_5;
-        ImageSource ImageWeb_07_6;
-
         /// <summary>
         /// Captures the stride from six fixed 3D camera angles. For each angle it crops the middle
         /// half and saves a PNG into content folder 6, and also into Upload\Stride\RightSlide when

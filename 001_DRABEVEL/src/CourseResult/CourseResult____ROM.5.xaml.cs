@@ -17,7 +17,6 @@ using System.Windows.Forms;
 using MathNet.Numerics.Optimization;
 
 using OpenTK.Graphics.OpenGL;
-using OpenCvSharp;
 using OpenTK.Input;
 using System.Net.Security;
 using System.Net.NetworkInformation;

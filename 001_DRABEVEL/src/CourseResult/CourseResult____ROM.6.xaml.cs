@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Drawing;
 using System.Drawing.Imaging;
-using OpenCvSharp;
 using System.Runtime.Serialization.Formatters.Binary;
 using DRABEVEL.CourseResult;
 using MathNet.Numerics.LinearAlgebra;

@@ -131,7 +131,7 @@ namespace DRABEVEL.CourseResult
         System.Drawing.Color boneColor_Play1_OriginalValue;
         System.Drawing.Color boneColor_Play2_OriginalValue;
 
-        PartRecord recordInfo = new PartRecord();
+        Measure.姿勢計測Basicコース.スクワット.PartRecord recordInfo = new Measure.姿勢計測Basicコース.スクワット.PartRecord();
 
         /// <summary>
         /// The comment file and the subfolder list are read only when Comment.txt exists. If it is

@@ -17,7 +17,6 @@ using Newtonsoft.Json;
 
 
 using Newtonsoft.Json.Converters;
-using OpenCvSharp;
 
 using System.Windows.Forms.DataVisualization;
 using System.Windows.Forms.DataVisualization.Charting;
