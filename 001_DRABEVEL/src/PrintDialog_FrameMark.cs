@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+
+namespace DRABEVEL
+{
+    /// <summary>
+    /// Prints the frames marked on one player ("Print frame marks" of the file menu): the player
+    /// goes to the first marked frame and the usual print window opens for it; when that window
+    /// closes, the next marked frame follows, in frame order. With no marks it prints the current
+    /// frame like PrintDialog.
+    /// </summary>
+    public class PrintDialog_FrameMark : PrintDialog
+    {
+        private readonly byte numFileSide;
+        private readonly List<long> frameMarks;
+        private readonly int markIndex;
+
+        public PrintDialog_FrameMark(byte numFileSide) : this(numFileSide, GetFrameMarks(numFileSide), 0)
+        {
+        }
+
+        private PrintDialog_FrameMark(byte numFileSide, List<long> frameMarks, int markIndex) : base(numFileSide)
+        {
+            this.numFileSide = numFileSide;
+            this.frameMarks = frameMarks;
+            this.markIndex = markIndex;
+
+            if (markIndex < frameMarks.Count)
+            {
+                GetPlayer(numFileSide).GoToFrame(frameMarks[markIndex]);
+            }
+            this.Closed += PrintDialog_FrameMark_Closed;
+        }
+
+        private static WorkSapace_PlayerControl GetPlayer(byte numFileSide)
+        {
+            return numFileSide == 1 ? WorkSpace.workSpace_playerControl1 : WorkSpace.workSpace_playerControl2;
+        }
+
+        private static List<long> GetFrameMarks(byte numFileSide)
+        {
+            WorkSapace_PlayerControl player = GetPlayer(numFileSide);
+            List<long> marks = player == null ? null : player.FrameMark_GetList();
+            marks = marks == null ? new List<long>() : new List<long>(marks);
+            marks.Sort();
+            return marks;
+        }
+
+        private void PrintDialog_FrameMark_Closed(object sender, EventArgs e)
+        {
+            if (markIndex + 1 < frameMarks.Count)
+            {
+                PrintDialog_FrameMark next = new PrintDialog_FrameMark(numFileSide, frameMarks, markIndex + 1);
+                next.Height = this.Height;
+                next.Width = this.Width;
+                next.Top = this.Top;
+                next.Left = this.Left;
+                next.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
+                next.Owner = this.Owner;
+                next.ShowDialog();
+            }
+        }
+    }
+}
