@@ -93,7 +93,7 @@ namespace DRABEVEL
         public static float selectedSphereBoneRadio_Increment;
         public static byte sphereJoint_transparency_level = 255;
         public static byte cylinderBone_transparency_level = 255;
-        public static float axisLength = 0.1f;
+        public static float axisLength = 1f;
 
         public static System.Drawing.Color boneColor_Live;
         public static System.Drawing.Color boneColor_Play1;
@@ -342,15 +342,15 @@ namespace DRABEVEL
         #region - Defaults -
         public static void BoneSize_Default()
         {
-            sphereBoneRadio = 0.03f;
+            sphereBoneRadio = 0.15f;
             cylinderBoneRadio = 0.12f;
             selectedSphereBoneRadio_Increment = 0.02f;
         }
 
         public static void MarkerSize_Default()
         {
-            sphereMarkerRadio = 0.05f;
-            cylinderMarkerRadio = 0.1f;
+            sphereMarkerRadio = 0.1f;
+            cylinderMarkerRadio = 0.05f;
             selectedSphereMarkerRadio_Increment = 0.02f;
         }
 
@@ -364,7 +364,7 @@ namespace DRABEVEL
 
         public static void Grid3D_Default()
         {
-            num_grid3D = 20;
+            num_grid3D = 21;
             width_line_grid3D = 1f;
             width_interline_mm_grid3D = 100f;
             alpha_grid3D = 0.5f;
@@ -466,7 +466,7 @@ namespace DRABEVEL
             cylinderBone_transparency_level = 255;
             sphereMarker_transparency_level = 255;
             cylinderMarker_transparency_level = 255;
-            axisLength = 0.1f;
+            axisLength = 1f;
             body_autoCentering = true;
             CameraAngle_Correct = false;
             PaintTumb_Flag = false;
