@@ -43,7 +43,7 @@ namespace DRABEVEL
             WriteLine(row.LineText);
         }
 
-        /// <summary>WriteRow for rows whose fields hold line breaks (they are quoted).</summary>
+        /// <summary>Writes a row whose fields may hold line breaks (a comment); WriteRow quotes them.</summary>
         public void WriteRow_MultiLinesSupport(CsvRow row)
         {
             WriteRow(row);
@@ -56,6 +56,12 @@ namespace DRABEVEL
         public CsvFileReader(Stream stream) : base(stream) { }
         public CsvFileReader(string filename) : base(filename) { }
         public CsvFileReader(string filename, Encoding encoding) : base(filename, encoding) { }
+
+        /// <summary>Reads a row written by WriteRow_MultiLinesSupport; ReadRow already joins quoted line breaks.</summary>
+        public bool ReadRow2(CsvRow row)
+        {
+            return ReadRow(row);
+        }
 
         /// <summary>Fills row with the next line's fields; false at the end of the file.</summary>
         public bool ReadRow(CsvRow row)
@@ -125,12 +131,6 @@ namespace DRABEVEL
             }
             row.Add(field.ToString());
             return true;
-        }
-
-        /// <summary>ReadRow for files whose quoted fields hold line breaks.</summary>
-        public bool ReadRow2(CsvRow row)
-        {
-            return ReadRow(row);
         }
     }
 }

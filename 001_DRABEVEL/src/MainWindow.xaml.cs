@@ -93,7 +93,7 @@ namespace DRABEVEL
         public static float selectedSphereBoneRadio_Increment;
         public static byte sphereJoint_transparency_level = 255;
         public static byte cylinderBone_transparency_level = 255;
-        public static float axisLength = 0.1f;
+        public static float axisLength = 1f;
 
         public static System.Drawing.Color boneColor_Live;
         public static System.Drawing.Color boneColor_Play1;
@@ -310,47 +310,47 @@ namespace DRABEVEL
         }
 
         /// <summary>
-        /// Puts the colour scheme into the element's resources under the scheme's names, so its
-        /// markup can use them as {DynamicResource MainBackground} and so on.
+        /// Puts the colour scheme into the element's resources under the scheme's names, with "Brush"
+        /// added, so its markup can use them as {DynamicResource MainBackgroundBrush} and so on.
         /// </summary>
         public static void ChargeDataBinding(FrameworkElement element)
         {
             if (element == null) return;
-            element.Resources["MainBackground"] = MainBackground;
-            element.Resources["PatientHeadTitle"] = PatientHeadTitle;
-            element.Resources["PatientTitleText"] = PatientTitleText;
-            element.Resources["PatientBotton"] = PatientBotton;
-            element.Resources["PatientButtonText"] = PatientButtonText;
-            element.Resources["DefaultColorText"] = DefaultColorText;
-            element.Resources["DefaultWriteSpace"] = DefaultWriteSpace;
-            element.Resources["DefaultBlueText"] = DefaultBlueText;
-            element.Resources["DefaultDataGridColor"] = DefaultDataGridColor;
-            element.Resources["AlternativeDataGridColor"] = AlternativeDataGridColor;
-            element.Resources["SelectedRowDataGridColor"] = SelectedRowDataGridColor;
-            element.Resources["SubAlternativeCourseDataGridColor"] = SubAlternativeCourseDataGridColor;
-            element.Resources["ExerciseNotDone"] = ExerciseNotDone;
-            element.Resources["ControlBottonColor"] = ControlBottonColor;
-            element.Resources["WorkSpace_MainBackColor"] = WorkSpace_MainBackColor;
-            element.Resources["WorkSpace_FileTitleBackColor"] = WorkSpace_FileTitleBackColor;
-            element.Resources["Guide_Background"] = Guide_Background;
-            element.Resources["Header_Background"] = Header_Background;
-            element.Resources["SliderBar"] = SliderBar;
-            element.Resources["SliderBar_Border"] = SliderBar_Border;
+            element.Resources["MainBackgroundBrush"] = MainBackground;
+            element.Resources["PatientHeadTitleBrush"] = PatientHeadTitle;
+            element.Resources["PatientTitleTextBrush"] = PatientTitleText;
+            element.Resources["PatientBottonBrush"] = PatientBotton;
+            element.Resources["PatientButtonTextBrush"] = PatientButtonText;
+            element.Resources["DefaultColorTextBrush"] = DefaultColorText;
+            element.Resources["DefaultWriteSpaceBrush"] = DefaultWriteSpace;
+            element.Resources["DefaultBlueTextBrush"] = DefaultBlueText;
+            element.Resources["DefaultDataGridColorBrush"] = DefaultDataGridColor;
+            element.Resources["AlternativeDataGridColorBrush"] = AlternativeDataGridColor;
+            element.Resources["SelectedRowDataGridColorBrush"] = SelectedRowDataGridColor;
+            element.Resources["SubAlternativeCourseDataGridColorBrush"] = SubAlternativeCourseDataGridColor;
+            element.Resources["ExerciseNotDoneBrush"] = ExerciseNotDone;
+            element.Resources["ControlBottonColorBrush"] = ControlBottonColor;
+            element.Resources["WorkSpace_MainBackColorBrush"] = WorkSpace_MainBackColor;
+            element.Resources["WorkSpace_FileTitleBackColorBrush"] = WorkSpace_FileTitleBackColor;
+            element.Resources["Guide_BackgroundBrush"] = Guide_Background;
+            element.Resources["Header_BackgroundBrush"] = Header_Background;
+            element.Resources["SliderBarBrush"] = SliderBar;
+            element.Resources["SliderBar_BorderBrush"] = SliderBar_Border;
         }
         #endregion
 
         #region - Defaults -
         public static void BoneSize_Default()
         {
-            sphereBoneRadio = 0.03f;
+            sphereBoneRadio = 0.15f;
             cylinderBoneRadio = 0.12f;
             selectedSphereBoneRadio_Increment = 0.02f;
         }
 
         public static void MarkerSize_Default()
         {
-            sphereMarkerRadio = 0.05f;
-            cylinderMarkerRadio = 0.1f;
+            sphereMarkerRadio = 0.1f;
+            cylinderMarkerRadio = 0.05f;
             selectedSphereMarkerRadio_Increment = 0.02f;
         }
 
@@ -364,7 +364,7 @@ namespace DRABEVEL
 
         public static void Grid3D_Default()
         {
-            num_grid3D = 20;
+            num_grid3D = 21;
             width_line_grid3D = 1f;
             width_interline_mm_grid3D = 100f;
             alpha_grid3D = 0.5f;
@@ -466,7 +466,7 @@ namespace DRABEVEL
             cylinderBone_transparency_level = 255;
             sphereMarker_transparency_level = 255;
             cylinderMarker_transparency_level = 255;
-            axisLength = 0.1f;
+            axisLength = 1f;
             body_autoCentering = true;
             CameraAngle_Correct = false;
             PaintTumb_Flag = false;
@@ -558,6 +558,10 @@ namespace DRABEVEL
             // Stored settings: the data folder, the display and recording values (these replace the
             // defaults above), then the colour scheme, which keeps the defaults when no file exists.
             HpgSettings.LoadDocFolder();
+            // Starts this run's log in the document folder, which also creates that folder. A
+            // folder that cannot be made (an offline drive) is reported by Login.
+            try { HpgMath.LogOut_(null); }
+            catch (Exception ex) { LogOut.WriteLine(ex.Message, LogOut.LogLevel.Debug); }
             HpgSettings.LoadSetting();
             if (HpgColorSetting.LoadSetting()) ApplyColorSetting(HpgColorSetting.akiraColorSetting);
             ChargeLanguage(language);

@@ -47,7 +47,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
             {
                 // The WALK009 course uses its own title resource; every other course appends the
                 // whole-body-joint-angle label to the gait-analysis title.
-                if (Lib.CourseResultHelper.ShowCourseXml.courseInfo.CourseID == "WALK009")
+                if (CourseResultHelper.ShowCourseXml.courseInfo.CourseID == "WALK009")
                 {
                     this.txt_CourseName.Text = Application.Current.TryFindResource("walking_report_title").ToString();
                 }
@@ -418,7 +418,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         /// Sets a fixed pixel size matching the 347x79 Grid in the XAML, so the bitmap maps onto
         /// the Image without rescaling.
         /// </summary>
-        private void SettingChart(Chart chart, double minY, double maxY, double intervalY, Double minX, Series sr)
+        private void SettingChart(System.Windows.Forms.DataVisualization.Charting.Chart chart, double minY, double maxY, double intervalY, Double minX, Series sr)
         {
             chart.Width = 347;
             chart.Height = 79;
