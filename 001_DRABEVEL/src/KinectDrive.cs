@@ -346,6 +346,11 @@ namespace DRABEVEL
                 {
                     File_Mapping.Add_ColorToDepthTable(depthPointArray);
                 }
+                // The first shot of a 3D figure is its back: its joints stay shown until the front shot.
+                if (multiPhotoPending && WorkSpace_RecordControl._3DFugure_Modo && BodyFile.Record_num_frame == 0 && numBody > 0)
+                {
+                    PointCloud_BackFigure.SetBackJoints(listOfjoints[Math.Max(0, (int)CalculateBodyID(0, listOfjoints))]);
+                }
                 BodyFile.Record_BodyFrame(numRealFrame, relativeTime, frameColor, frameDepth, frameIr, floorClipPlane, numBody,
                                           listOfjoints, listHandLeftState, listHandRightState, listJointOrientations);
                 BodyFile.Marker_FileWriter(myMarker);

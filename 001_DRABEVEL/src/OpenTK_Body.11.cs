@@ -345,6 +345,14 @@ namespace DRABEVEL
         };
 
 
+        // typeScreen の値 (0 = live, 1 = Play1, 2 = Play2)
+        public enum ScreenType
+        {
+            LIVE_SCREEN = 0,
+            PLAY_SCREEN1 = 1,
+            PLAY_SCREEN2 = 2
+        }
+
         // 円グラフの吹き出し方向
         public enum Direction
         {

@@ -175,7 +175,7 @@ namespace DRABEVEL
         {
           if (DRABEVEL.Measure.MeasureHelper.measureControlLive != null)
           {
-            if (DRABEVEL.Measure.MeasureHelper.measureControlLive.MeasureType == DRABEVEL.Measure.AngleMeasure1.MeasureTypeEnum.LiveAngle)
+            if (DRABEVEL.Measure.MeasureHelper.measureControlLive.MeasureType == DRABEVEL.Measure.MeasureControlType.JOINT)
             {
               if (MainWindow.maxNumBodyLive > 0)
               {
@@ -188,7 +188,7 @@ namespace DRABEVEL
         {
           if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
           {
-            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.MeasureType == DRABEVEL.Measure.AngleMeasure1.MeasureTypeEnum.LiveAngle)
+            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.MeasureType == DRABEVEL.Measure.MeasureControlType.JOINT)
             {
               if (MainWindow.maxNumBody1 > 0)
               {
@@ -201,7 +201,7 @@ namespace DRABEVEL
         {
           if (DRABEVEL.Measure.MeasureHelper.measureControlPlay2 != null)
           {
-            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay2.MeasureType == DRABEVEL.Measure.AngleMeasure1.MeasureTypeEnum.LiveAngle)
+            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay2.MeasureType == DRABEVEL.Measure.MeasureControlType.JOINT)
             {
               if (MainWindow.maxNumBody2 > 0)
               {
