@@ -44,7 +44,7 @@ namespace DRABEVEL.Properties
         internal static Bitmap BoneV3_Blue { get { return GetBitmap("BoneV3_Blue"); } }
         internal static Bitmap BoneV3_Blue_2 { get { return GetBitmap("BoneV3_Blue_2"); } }
         internal static Bitmap BoneV3_Gray { get { return GetBitmap("BoneV3_Gray"); } }
-        internal static Bitmap CameraShutter { get { return GetBitmap("CameraShutter"); } }
+        internal static Stream CameraShutter { get { return Open("CameraShutter.wav"); } }
         internal static Bitmap Depth3D { get { return GetBitmap("Depth3D"); } }
         internal static Bitmap Depth3D_BodySelected { get { return GetBitmap("Depth3D_BodySelected"); } }
         internal static Bitmap Depth3D_NoEnable { get { return GetBitmap("Depth3D_NoEnable"); } }
@@ -100,6 +100,7 @@ namespace DRABEVEL.Properties
 
         /// <summary>Spoken "measurement failed" notice; a silent placeholder clip stands in for the missing recording.</summary>
         internal static Stream 計測に失敗しました { get { return Open("計測に失敗しました.wav"); } }
+        internal static Stream 所作美RangeOfMotion_Completed { get { return Open("所作美RangeOfMotion_Completed.wav"); } }
         internal static byte[] vertexShader { get { return GetBytes("vertexShader.glsl"); } }
         internal static byte[] geometryShader { get { return GetBytes("geometryShader.glsl"); } }
         internal static byte[] fragmentShader { get { return GetBytes("fragmentShader.glsl"); } }

@@ -3673,9 +3673,9 @@ namespace DRABEVEL
                         List<FileChoose.FolderFile> List_Files = FileChoose.GetFolderContent(Path.Combine(HpgSettings.HpgTestFolder, fileName));
                         // A folder with a single measurement or evaluation opens directly. Any
                         // other non-empty folder opens as a course result.
-                        if (List_Files.Count == 1 && (List_Files[0].type == FileChoose.FolderFile.FileType.Evaluation || List_Files[0].type == FileChoose.FolderFile.FileType.RSAT))
+                        if (List_Files.Count == 1 && (List_Files[0].type == FileChoose.FolderFile.FileType.Evaluation || List_Files[0].type == FileChoose.FolderFile.FileType.KinectData))
                         {
-                            if (List_Files[0].type == FileChoose.FolderFile.FileType.RSAT)
+                            if (List_Files[0].type == FileChoose.FolderFile.FileType.KinectData)
                             {
                                 LogOut.WriteLine("QRCodeで-測定を開く「" + List_Files[0].path + " －　WorkSpace.QR_Reader_Helper_Send_QRreadedTextEvent(string text)", LogOut.LogLevel.Normal);
                                 workSpace_View_Menu1_sendPlayFileSlected(Path.Combine(HpgSettings.HpgTestFolder, fileName), "");
