@@ -358,7 +358,8 @@ namespace DRABEVEL
                 if (Snapshoot_state)
                 {
                     Snapshoot_state = false;
-                    Send_SnapshootEnd_Event?.Invoke();
+                    // Raised after this frame is done (its handler closes the file and asks for a comment).
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => Send_SnapshootEnd_Event?.Invoke()));
                 }
             }
 

@@ -192,7 +192,7 @@ namespace DRABEVEL
 
         #region "Painting"
         /// <summary>The image of this view out of a frame (the colour or the depth image).</summary>
-        protected abstract ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg);
+        protected abstract ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, KinectDrive.FrameDepth frameDepth);
 
         /// <summary>Where a camera point falls on the image.</summary>
         protected abstract Point MapPoint(CoordinateMapper coordinateMapper, CameraSpacePoint position);
@@ -204,7 +204,7 @@ namespace DRABEVEL
                                   List<HandState> listHandRightState, List<IReadOnlyDictionary<JointType, JointOrientation>> listJointOrientations,
                                   HpgHough myMarker = null, KinectDrive.FrameDepth myFrameDepth = default, _2D_CoordinatePoints _2D_Points = null)
         {
-            ImageSource source = SelectImage(colorCameraImg, DepthImg, IrImg);
+            ImageSource source = SelectImage(colorCameraImg, DepthImg, IrImg, myFrameDepth);
             if (source == null)
             {
                 return;

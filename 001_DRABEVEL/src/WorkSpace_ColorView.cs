@@ -51,7 +51,7 @@ namespace DRABEVEL
             privacyModo[Math.Max(0, Math.Min(2, numPlayerVar))] = tool_bar_stateXml != null && tool_bar_stateXml.Color_PrivacyModo;
         }
 
-        protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg)
+        protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, KinectDrive.FrameDepth frameDepth)
         {
             if (colorCameraImg == null || !privacyModo[num_player] || privacyModeHidden)
             {

@@ -11,8 +11,13 @@ namespace DRABEVEL
         {
         }
 
-        protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg)
+        protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, KinectDrive.FrameDepth frameDepth)
         {
+            // A played take hands on its depth frame only: its image is made here.
+            if (DepthImg == null && frameDepth.data != null)
+            {
+                return KinectDrive.FrameDepthToColorBitmap(frameDepth);
+            }
             return DepthImg;
         }
 
