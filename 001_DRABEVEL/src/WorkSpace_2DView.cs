@@ -204,6 +204,38 @@ namespace DRABEVEL
                                   List<HandState> listHandRightState, List<IReadOnlyDictionary<JointType, JointOrientation>> listJointOrientations,
                                   HpgHough myMarker = null, KinectDrive.FrameDepth myFrameDepth = default, _2D_CoordinatePoints _2D_Points = null)
         {
+            // Frames come from worker threads; the drawing needs the UI thread. A frame that
+            // arrives while the last one is still waiting to be drawn is dropped.
+            if (paintPending)
+            {
+                return;
+            }
+            paintPending = true;
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                try
+                {
+                    PaintFrame(coordinateMapper, numBody, clippedEdge, colorCameraImg, DepthImg, IrImg, listOfjoints, listHandLeftState, listHandRightState, myMarker, myFrameDepth);
+                }
+                catch (Exception e)
+                {
+                    LogOut.WriteLine(e.Message + Environment.NewLine + e.StackTrace, LogOut.LogLevel.Debug);
+                }
+                finally
+                {
+                    paintPending = false;
+                }
+            }));
+        }
+
+        private volatile bool paintPending = false;
+
+        private void PaintFrame(CoordinateMapper coordinateMapper, ushort numBody, FrameEdges clippedEdge,
+                                ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg,
+                                List<IReadOnlyDictionary<JointType, Joint>> listOfjoints,
+                                List<HandState> listHandLeftState, List<HandState> listHandRightState,
+                                HpgHough myMarker, KinectDrive.FrameDepth myFrameDepth)
+        {
             ImageSource source = SelectImage(colorCameraImg, DepthImg, IrImg, myFrameDepth);
             if (source == null)
             {
@@ -260,12 +292,9 @@ namespace DRABEVEL
             bodies.Render(visual);
             bodies.Freeze();
 
-            Dispatcher.BeginInvoke(new Action(() =>
-            {
-                image.Source = source;
-                overlay.Source = bodies;
-                OnPainted(source);
-            }));
+            image.Source = source;
+            overlay.Source = bodies;
+            OnPainted(source);
         }
 
         /// <summary>Called on the UI thread after a frame is shown.</summary>
