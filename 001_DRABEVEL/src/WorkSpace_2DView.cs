@@ -14,7 +14,7 @@ namespace DRABEVEL
     /// What the colour view and the depth view share: the camera image of the live sensor or of
     /// a played take, with the skeletons, markers and guide lines drawn over it, a title line
     /// (file name, comment, body ID) and the per-source switches of the tool panel (live,
-    /// player 1, player 2). The 3D-only members of WorkSpace_View do nothing here.
+    /// player 1, player 2).
     /// </summary>
     public abstract class WorkSpace_2DView : Page, WorkSpace_View
     {
@@ -327,9 +327,6 @@ namespace DRABEVEL
         public bool Protractor_live => protractorOn[0];
         public bool Protractor_play1 => protractorOn[1];
         public bool Protractor_play2 => protractorOn[2];
-        public byte Depth3D_Live => 0;
-        public byte Depth3D_Play1 => 0;
-        public byte Depth3D_Play2 => 0;
         public bool IsToolPanelActive => toolPanel.Visibility == Visibility.Visible;
         public bool ToolPanelExist => true;
 
@@ -432,20 +429,5 @@ namespace DRABEVEL
         }
         #endregion
 
-        #region "3D-only members of WorkSpace_View (no 3D scene here)"
-        public void ToolPanel_FusionSelect(bool isSelected) { }
-        public void ToolPanel_depth3DSelect(byte value) { }
-        public ushort[] GetAnglesValues() { return new ushort[] { 0, 0 }; }
-        public void Change3DPointView(HudDirectionControl.Camera camera) { }
-        public void Change3DZoomIn(int times = 1) { }
-        public void Change3DZoomOut(int times = 1) { }
-        public void Move3DScene(WorkSpace_3DView.Direction direction, int times = 1) { }
-        public void Set_FusionPoint(JointType joint) { }
-        public void AddTraking(string joint) { }
-        public void AddMarkerTraking(int index) { }
-        public void TrakingDesactivate(string joint) { }
-        public void TrakingSpeedTraking_Change(string joint, bool state) { }
-        public void TrakingAreaTraking_Change(string joint, bool state) { }
-        #endregion
     }
 }

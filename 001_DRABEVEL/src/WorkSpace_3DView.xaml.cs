@@ -1588,10 +1588,6 @@ namespace DRABEVEL {
       }
     }
 
-    public void ToolPanel_BoneSelect(bool isSelected) {
-      ToolPanel_BoneSelect((byte)(isSelected ? 1 : 0));
-    }
-
     public void ToolPanel_BoneSelect(byte isSelected) {
       if (toolPanel == null)
         return;

@@ -111,14 +111,14 @@ namespace DRABEVEL
         public static State state_view1 = State.LIVE;
         public static State state_view2 = State.LIVE;
 
-        public static WorkSpace_View workSpace_view1_color = null;
-        public static WorkSpace_View workSpace_view2_color = null;
+        public static WorkSpace_ColorView workSpace_view1_color = null;
+        public static WorkSpace_ColorView workSpace_view2_color = null;
 
         public static WorkSpace_TrainingVideo workSpace_TrainingPlayer = null;
         public static WorkSpace_DepthVideo workSpace_DepthVideo1 = null;
         public static WorkSpace_DepthVideo workSpace_DepthVideo2 = null;
-        public static WorkSpace_View workSpace_view1_3D = null;
-        public static WorkSpace_View workSpace_view2_3D = null;
+        public static WorkSpace_3DView workSpace_view1_3D = null;
+        public static WorkSpace_3DView workSpace_view2_3D = null;
         public static WorkSpace_View workSpace_view1 = null;
         public static WorkSpace_View workSpace_view2 = null;
         public static WorkSpace_Guide workSpace_Guide = null;
