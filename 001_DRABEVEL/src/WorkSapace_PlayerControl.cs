@@ -335,10 +335,7 @@ namespace DRABEVEL
                     BodyFile.PlayFile_GetFrameDepthIndex(numFrame, ref frameDepth);
                     BodyFile.PlayFile_GetFrameIrIndex(numFrame, ref frameIr, ref timeStampIr);
                     BodyFile.PlayFile_GetFrameMarkerIndex(numFrame, ref marker);
-                    if (File_Mapping.Check_ColorToDepthTableOpened(1))
-                    {
-                        File_Mapping.Update_DepthToColorMappingArray_play1(numFrame);
-                    }
+                    File_Mapping.Update_DepthToColorMappingArray_play1(numFrame);
                 }
                 else
                 {
@@ -348,10 +345,7 @@ namespace DRABEVEL
                     BodyFile.PlayFile_GetFrameDepthIndex2(numFrame, ref frameDepth);
                     BodyFile.PlayFile_GetFrameIrIndex2(numFrame, ref frameIr, ref timeStampIr);
                     BodyFile.PlayFile_GetFrameMarkerIndex2(numFrame, ref marker);
-                    if (File_Mapping.Check_ColorToDepthTableOpened(2))
-                    {
-                        File_Mapping.Update_DepthToColorMappingArray_play2(numFrame);
-                    }
+                    File_Mapping.Update_DepthToColorMappingArray_play2(numFrame);
                 }
                 Body2D_Helper.ReadFrameAtIndex(screen_number, numFrame);
                 BodyDepth_Helper.ReadFrameAtIndex(screen_number, numFrame);
