@@ -1686,7 +1686,7 @@ namespace DRABEVEL
 
 
         //index1_BaseSphereは+1,-1で決めて、それ以上はつかってはいけない
-        public double DrawCompareBonesOnPlane(int plane,int index_BaseSphere1, int index_BaseSphere2, int index_SelectSphere1, int index_SelectSphere2, float currentAngleX, float currentAngleY, int resolution_w, int resolution_h, bool kagami, bool rigth = true, bool paint = true, TypeOfAngleDivision typeOfAngleDivision = TypeOfAngleDivision._270,bool invertSign=false,bool displayAngleOnCenter=false)
+        public double DrawCompareBonesOnPlane(int plane,int index_BaseSphere1, int index_BaseSphere2, int index_SelectSphere1, int index_SelectSphere2, float currentAngleX, float currentAngleY, int resolution_w, int resolution_h, bool kagami = true, bool rigth = true, bool paint = true, TypeOfAngleDivision typeOfAngleDivision = TypeOfAngleDivision._270,bool invertSign=false,bool displayAngleOnCenter=false)
         {
            
             
@@ -2682,7 +2682,7 @@ namespace DRABEVEL
         /// reference axes can be replaced through frontVector, sagittalVector and horizontalVector,
         /// and each *_oposite flag flips the sign of its result.
         /// </summary>
-        public double[] GetEulerAngle3(int index_AngleSphere1, int index_AngleSphere2, float currentAngleX, float currentAngleY, int resolution_w, int resolution_h, bool front, bool sagittal, bool horizontal, bool kagami, bool isMarker, bool paint_front = true, bool paint_sagittal = true, bool paint_horizontal = true,Vector3? frontVector= null, Vector3? sagittalVector = null, Vector3? horizontalVector = null,bool front_oposite=false,bool sagittal_oposite=false,bool horizontal_oposite=false)
+        public double[] GetEulerAngle3(int index_AngleSphere1, int index_AngleSphere2, float currentAngleX = 0, float currentAngleY = 0, int resolution_w = 1280, int resolution_h = 720, bool front = true, bool sagittal = true, bool horizontal = true, bool kagami = true, bool isMarker = false, bool paint_front = true, bool paint_sagittal = true, bool paint_horizontal = true,Vector3? frontVector= null, Vector3? sagittalVector = null, Vector3? horizontalVector = null,bool front_oposite=false,bool sagittal_oposite=false,bool horizontal_oposite=false)
         {
             string input = "";
             Vector3 vecBase1 = new Vector3(
