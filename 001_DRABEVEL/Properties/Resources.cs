@@ -1,6 +1,7 @@
-// The program's images and shader sources. Each is a file in Properties/Resources, built in as
-// an embedded resource named DRABEVEL.Properties.Resources.<file name>. The images are blank
-// placeholders (32 x 32, transparent) standing in for the missing art.
+// The program's images, sounds and shader sources. Each is a file in Properties/Resources, built
+// in as an embedded resource named DRABEVEL.Properties.Resources.<file name>. The images are blank
+// placeholders (32 x 32, transparent) and the sounds silent ones (0.1 s), standing in for the
+// missing art.
 using System.Drawing;
 using System.IO;
 
@@ -28,6 +29,11 @@ namespace DRABEVEL.Properties
             }
         }
 
+        private static UnmanagedMemoryStream GetSound(string name)
+        {
+            return (UnmanagedMemoryStream)Open(name + ".wav");
+        }
+
         private static byte[] GetBytes(string name)
         {
             using (Stream stream = Open(name))
@@ -44,7 +50,6 @@ namespace DRABEVEL.Properties
         internal static Bitmap BoneV3_Blue { get { return GetBitmap("BoneV3_Blue"); } }
         internal static Bitmap BoneV3_Blue_2 { get { return GetBitmap("BoneV3_Blue_2"); } }
         internal static Bitmap BoneV3_Gray { get { return GetBitmap("BoneV3_Gray"); } }
-        internal static Bitmap CameraShutter { get { return GetBitmap("CameraShutter"); } }
         internal static Bitmap Depth3D { get { return GetBitmap("Depth3D"); } }
         internal static Bitmap Depth3D_BodySelected { get { return GetBitmap("Depth3D_BodySelected"); } }
         internal static Bitmap Depth3D_NoEnable { get { return GetBitmap("Depth3D_NoEnable"); } }
@@ -89,6 +94,7 @@ namespace DRABEVEL.Properties
         internal static Bitmap viewControler { get { return GetBitmap("viewControler"); } }
         internal static Bitmap viewControlerDisable { get { return GetBitmap("viewControlerDisable"); } }
         internal static Bitmap viewControlerSelect { get { return GetBitmap("viewControlerSelect"); } }
+        internal static Bitmap 所作美RangeOfMotion_Report_GraphBackground { get { return GetBitmap("RangeOfMotion_Report_GraphBackground"); } }
         internal static Bitmap wait1 { get { return GetBitmap("wait1"); } }
         internal static Bitmap wait2 { get { return GetBitmap("wait2"); } }
         internal static Bitmap wait3 { get { return GetBitmap("wait3"); } }
@@ -98,8 +104,12 @@ namespace DRABEVEL.Properties
         internal static Bitmap wait7 { get { return GetBitmap("wait7"); } }
         internal static Bitmap wait8 { get { return GetBitmap("wait8"); } }
 
+        // Sounds (silent placeholders), as streams for SoundPlayer.
+        internal static UnmanagedMemoryStream CameraShutter { get { return GetSound("CameraShutter"); } }
+        internal static UnmanagedMemoryStream 所作美RangeOfMotion_Completed { get { return GetSound("RangeOfMotion_Completed"); } }
         /// <summary>Spoken "measurement failed" notice; a silent placeholder clip stands in for the missing recording.</summary>
         internal static Stream 計測に失敗しました { get { return Open("計測に失敗しました.wav"); } }
+
         internal static byte[] vertexShader { get { return GetBytes("vertexShader.glsl"); } }
         internal static byte[] geometryShader { get { return GetBytes("geometryShader.glsl"); } }
         internal static byte[] fragmentShader { get { return GetBytes("fragmentShader.glsl"); } }
