@@ -222,6 +222,18 @@ namespace DRABEVEL
 
         private void btn_uploadData_Click(object sender, RoutedEventArgs e)
         {
+            // QRCode読み込みを一時的に止める
+            Lib.QR_Reader_Helper.Send_QRreadedTextEvent -= QR_Reader_Helper_Send_QRreadedTextEvent;
+            try
+            {
+                ShosabiFileUploadSelectionDialog dialog = new ShosabiFileUploadSelectionDialog();
+                dialog.Owner = MainWindow.myMainWindows;
+                dialog.ShowDialog();
+            }
+            finally
+            {
+                Lib.QR_Reader_Helper.Send_QRreadedTextEvent += QR_Reader_Helper_Send_QRreadedTextEvent;
+            }
         }
 
         private void Btn_自動終了設定画面(object sender, RoutedEventArgs e)
