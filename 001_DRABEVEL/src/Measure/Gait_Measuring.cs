@@ -164,7 +164,7 @@ namespace DRABEVEL.Measure
         List<long> chartFrameReference = new List<long>();
         #endregion
 
-        private readonly string _unitLenSep = NORBERIACooperation.IsEnabled ? "cm" : "m";
+        private readonly string _unitLenSep = TAKCooperation.IsEnabled ? "cm" : "m";
         #endregion
 
         /// <summary>

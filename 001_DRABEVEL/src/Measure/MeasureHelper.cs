@@ -1924,7 +1924,7 @@ namespace DRABEVEL.Measure
                 {
                     // Data binding and the owner are set before Show() so that CenterOwner can
                     // place the window over the main window.
-                    MainWindow.ChargeDataBinding(measureControlLive);
+                    MainWindow.ChargeDataBinding((FrameworkElement)measureControlLive);
                     measureControlLive.Owner = MainWindow.myMainWindows;
                     measureControlLive.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     // On the live screen the tool panel setting hides the window only while no
@@ -1954,7 +1954,7 @@ namespace DRABEVEL.Measure
             {
                 if (measureControlPlay1 != null)
                 {
-                    MainWindow.ChargeDataBinding(measureControlPlay1);
+                    MainWindow.ChargeDataBinding((FrameworkElement)measureControlPlay1);
                     measureControlPlay1.Owner = MainWindow.myMainWindows;
                     measureControlPlay1.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     // The playback screens hide on the tool panel setting alone and do not check
@@ -1980,7 +1980,7 @@ namespace DRABEVEL.Measure
             {
                 if (measureControlPlay2 != null)
                 {
-                    MainWindow.ChargeDataBinding(measureControlPlay2);
+                    MainWindow.ChargeDataBinding((FrameworkElement)measureControlPlay2);
                     measureControlPlay2.Owner = MainWindow.myMainWindows;
                     measureControlPlay2.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
                     if (WorkSpace.NotShow_ToolPanel)

@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using static DRABEVEL.Measure.MeasureHelper;
 
 namespace DRABEVEL.Measure
 {

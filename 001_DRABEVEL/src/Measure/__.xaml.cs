@@ -568,7 +568,7 @@ namespace DRABEVEL.Measure
 
             // Last used save location is remembered in MeasureHelper.beforeSelectedFolder; until
             // then the documents folder is used.
-            if (MeasureHelper.beforeSelectedFolder == "") sfd_CSV.InitialDirectory = ZalridorSettings.ZalridorDocFolder;
+            if (MeasureHelper.beforeSelectedFolder == "") sfd_CSV.InitialDirectory = HpgSettings.HpgDocFolder;
             else sfd_CSV.InitialDirectory = MeasureHelper.beforeSelectedFolder;
 
             SpheresList sphereList = null;
@@ -627,7 +627,7 @@ namespace DRABEVEL.Measure
                 List<IReadOnlyDictionary<JointType, JointOrientation>> dicJointOrientations = new List<IReadOnlyDictionary<JointType, JointOrientation>>();
 
                 //計算技用のクラス
-                ZalridorHough myHough = new ZalridorHough(MainWindow.MyKinectDrive);
+                HpgHough myHough = new HpgHough(MainWindow.MyKinectDrive);
                 SpheresList sphereList2 = new SpheresList(SpheresList.TypeOfSpheresList.Bone);
 
                 //Extract file name from path

@@ -10,6 +10,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Microsoft.Kinect;
 using static DRABEVEL.SpheresList;
+using JointType = Microsoft.Kinect.JointType;
+using JointID = DRABEVEL.SpheresList.JointType;
 using Vector3 = OpenTK.Vector3;
 using Quaternion = OpenTK.Quaternion;
 
@@ -607,7 +609,7 @@ namespace DRABEVEL.Measure
                         radian_1 += Math.PI;
                     }
 
-                    Quaternion quaternion = Quaternion.FromEulerAngles(0f, 0f, (float)radian_1);
+                    OpenTK.Quaternion quaternion = OpenTK.Quaternion.FromEulerAngles(0f, 0f, (float)radian_1);
 
                     Vector3 tmp = original_end - original_start;
                     // Only the rotated offset from SpineBase is added, so SpineBase itself stays
@@ -638,7 +640,7 @@ namespace DRABEVEL.Measure
                         radian_2 += Math.PI;
                     }
 
-                    Quaternion quaternion = Quaternion.FromEulerAngles(0f, 0f, (float)radian_2);
+                    OpenTK.Quaternion quaternion = OpenTK.Quaternion.FromEulerAngles(0f, 0f, (float)radian_2);
 
                     Vector3 tmp = angle_end - angle_start;
                     angle_end += (Vector3.Transform(tmp, quaternion) - tmp);

@@ -325,7 +325,7 @@ namespace DRABEVEL.Measure
                                 if (buffer.rightAngle_Max < nx) { buffer.rightAngle_Max = nx; buffer.rightAngle_Max_Frame = lF; }
                                 if (buffer.leftAngle_Max > nx) { buffer.leftAngle_Max = nx; buffer.leftAngle_Max_Frame = lF; }
 
-                                Vector3 pos = dss_b.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                Vector3 pos = dss_b.GetPositionSphere((int)SpheresList.JointType.Head);
                                 // Head X extremes per unit give the sway range written as BLUR.
                                 if (buffer.x_min > pos.X) { buffer.x_min = pos.X; }
                                 if (buffer.x_max < pos.X) { buffer.x_max = pos.X; }
@@ -371,12 +371,12 @@ namespace DRABEVEL.Measure
                                         // While seated, the head high mark tracks the current head
                                         // so the ToStand peak search starts from the seated
                                         // height.
-                                        posHeadMax = dss_b.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                        posHeadMax = dss_b.GetPositionSphere((int)SpheresList.JointType.Head);
                                         break;
                                     }
                                 case PositionState.ToStand:
                                     {
-                                        posHead = dss_b.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                        posHead = dss_b.GetPositionSphere((int)SpheresList.JointType.Head);
                                         // While the head is still rising (or level), only the peak
                                         // is updated and the torso is not tested.
                                         if(posHeadMax.Y <= posHead.Y)
@@ -405,7 +405,7 @@ namespace DRABEVEL.Measure
                                 case PositionState.Stand:
                                     {
                                         //ここでは最大の立ち位置を検出する
-                                        posHead = dss_b.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                        posHead = dss_b.GetPositionSphere((int)SpheresList.JointType.Head);
                                         // A new head high while standing sends the state back to
                                         // ToStand, so the Stand frame can be recorded again for
                                         // the same repetition.
@@ -716,12 +716,12 @@ namespace DRABEVEL.Measure
                                         positionState = PositionState.ToStand;
                                     }
 
-                                    posHeadMax = sphereList.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                    posHeadMax = sphereList.GetPositionSphere((int)SpheresList.JointType.Head);
                                     break;
                                 }
                             case PositionState.ToStand:
                                 {
-                                    posHead = sphereList.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                    posHead = sphereList.GetPositionSphere((int)SpheresList.JointType.Head);
                                     if (posHeadMax.Y <= posHead.Y)
                                     {
                                         posHeadMax = posHead;
@@ -742,7 +742,7 @@ namespace DRABEVEL.Measure
                             case PositionState.Stand:
                                 {
                                     //ここでは最大の立ち位置を検出する
-                                    posHead = sphereList.GetPositionSphere((int)ExifHelper.PreSpecification.Head);
+                                    posHead = sphereList.GetPositionSphere((int)SpheresList.JointType.Head);
                                     if (posHeadMax.Y < posHead.Y)
                                     {
                                         //まだ最大値を持ち続けている       

@@ -257,15 +257,15 @@ namespace DRABEVEL.Measure
                 Vector3 E = center + vecAN;
                 Vector3 H = center + vecAH;
 
-                _3DGeometric._3D_geometric.Cylinder(Color.Red, center, center + vecAN, 0.05, 10, 255);
-                _3DGeometric._3D_geometric.Cylinder(Color.Green, E, E + vecCN, 0.1, 10, 255);
-                _3DGeometric._3D_geometric.Cylinder(Color.Green, E, E - vecCN, 0.1, 10, 255);
-                _3DGeometric._3D_geometric.Cylinder(Color.Blue, center, center + vecAH, 0.05, 10, 255);
+                _3D_geometric.Cylinder(Color.Red, center, center + vecAN, 0.05, 10, 255);
+                _3D_geometric.Cylinder(Color.Green, E, E + vecCN, 0.1, 10, 255);
+                _3D_geometric.Cylinder(Color.Green, E, E - vecCN, 0.1, 10, 255);
+                _3D_geometric.Cylinder(Color.Blue, center, center + vecAH, 0.05, 10, 255);
                 // This thin cylinder continues the blue axis from H to twice vecAH as an extension
                 // line.
-                _3DGeometric._3D_geometric.Cylinder(Color.Blue, center + vecAH, center + 2 * vecAH, 0.01, 10, 255);
-                _3DGeometric._3D_geometric.Cylinder(Color.Khaki, H, H + vecCH, 0.05, 10, 255);
-                _3DGeometric._3D_geometric.Cylinder(Color.Khaki, H, H - vecCH, 0.05, 10, 255);
+                _3D_geometric.Cylinder(Color.Blue, center + vecAH, center + 2 * vecAH, 0.01, 10, 255);
+                _3D_geometric.Cylinder(Color.Khaki, H, H + vecCH, 0.05, 10, 255);
+                _3D_geometric.Cylinder(Color.Khaki, H, H - vecCH, 0.05, 10, 255);
             }
 
             // The first flag tells the tracker whether Tracking mode is on. The other three pass
@@ -442,7 +442,7 @@ namespace DRABEVEL.Measure
                 return;
             }
 
-            sfd.FileName = "SHUJUTSU-Csv-" + MainWindows.WorkSpace.myPatient.Code + "-" + windowsTitle + "-" + startFrame.ToString() + "-" + endFrame.ToString() + ".csv";
+            sfd.FileName = "SHUJUTSU-Csv-" + WorkSpace.myPatient.Code + "-" + windowsTitle + "-" + startFrame.ToString() + "-" + endFrame.ToString() + ".csv";
             
             if (sfd.ShowDialog() != Forms.DialogResult.OK) return;
 

@@ -408,7 +408,7 @@ namespace DRABEVEL.Measure
             saveFileDialog1.Title = "Save a CSV File";
             if (MeasureHelper.beforeSelectedFolder == "")
             {
-                saveFileDialog1.InitialDirectory = ZalridorSettings.ZalridorDocFolder;
+                saveFileDialog1.InitialDirectory = HpgSettings.HpgDocFolder;
             }
             else
             {
@@ -478,7 +478,7 @@ namespace DRABEVEL.Measure
                 List<HandState> RightHandState = new List<HandState>();
                 List<IReadOnlyDictionary<JointType, JointOrientation>> Orientations = new List<IReadOnlyDictionary<JointType, JointOrientation>>();
 
-                ZalridorHough _houghCalc = new ZalridorHough(MainWindow.MyKinectDrive);
+                HpgHough _houghCalc = new HpgHough(MainWindow.MyKinectDrive);
 
                 SpheresList skeletalSpheresList = new SpheresList(SpheresList.TypeOfSpheresList.Bone);
                 

@@ -160,8 +160,8 @@ namespace DRABEVEL.Measure.TelmeVik
             if (typeScreen == 0 & WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 //膝を探す範囲を更新
-                Vector3 hipPosition = side == Side.Right ? sphereList.Get_SphereKinectPosition((int)SpheresList.Joints.HipRight) : sphereList.Get_SphereKinectPosition((int)SpheresList.Joints.HipLeft);
-                Vector3 spineShoulderPosition = sphereList.Get_SphereKinectPosition((int)SpheresList.Joints.SpineShoulder);
+                Vector3 hipPosition = side == Side.Right ? sphereList.Get_SphereKinectPosition((int)SpheresList.JointType.HipRight) : sphereList.Get_SphereKinectPosition((int)SpheresList.JointType.HipLeft);
+                Vector3 spineShoulderPosition = sphereList.Get_SphereKinectPosition((int)SpheresList.JointType.SpineShoulder);
                 // Hip depth in millimetres, used to map the image corners to camera space at the
                 // hip's distance.
                 ushort hipDepth = (ushort)(hipPosition.Z * 1000);
@@ -239,9 +239,9 @@ namespace DRABEVEL.Measure.TelmeVik
                         // the hip.
                         kneePosition = new Vector3(kneePosition.Value.X * 10, kneePosition.Value.Y * 10, kneePosition.Value.Z * 10);
 
-                        var kneeAngle = side == Side.Right ? _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread) : _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread);
+                        var kneeAngle = side == Side.Right ? _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread) : _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread);
 
-                        var lastHipKneeLenght = side == Side.Right ? _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight)) : _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft));
+                        var lastHipKneeLenght = side == Side.Right ? _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight)) : _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft));
 
                         // Keeps the last five hip-knee lengths for a running mean that rejects
                         // outlier knee points.
@@ -268,7 +268,7 @@ namespace DRABEVEL.Measure.TelmeVik
                         }
                         else
                         {
-                            hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.Joints.HipRight : SpheresList.Joints.HipLeft), (int)(side == Side.Right ? SpheresList.Joints.KneeRight : SpheresList.Joints.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, forceNormal, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
+                            hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.JointType.HipRight : SpheresList.JointType.HipLeft), (int)(side == Side.Right ? SpheresList.JointType.KneeRight : SpheresList.JointType.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, forceNormal, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
 
                             if (!(Math.Abs(ave_lenght - lastHipKneeLenght) < ave_lenght * 0.2))
                             {
@@ -277,10 +277,10 @@ namespace DRABEVEL.Measure.TelmeVik
                         }
                     }
                     else
-                        hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.Joints.HipRight : SpheresList.Joints.HipLeft), (int)(side == Side.Right ? SpheresList.Joints.KneeRight : SpheresList.Joints.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, forceNormal, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
+                        hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.JointType.HipRight : SpheresList.JointType.HipLeft), (int)(side == Side.Right ? SpheresList.JointType.KneeRight : SpheresList.JointType.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, forceNormal, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
                 }
                 else
-                    hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.Joints.HipRight : SpheresList.Joints.HipLeft), (int)(side == Side.Right ? SpheresList.Joints.KneeRight : SpheresList.Joints.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, forceNormal, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
+                    hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.JointType.HipRight : SpheresList.JointType.HipLeft), (int)(side == Side.Right ? SpheresList.JointType.KneeRight : SpheresList.JointType.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, forceNormal, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
 
                 if (typeScreen != 0)
                 {
@@ -385,9 +385,9 @@ namespace DRABEVEL.Measure.TelmeVik
                         }
                         kneePosition = new Vector3(kneePosition.Value.X * 10, kneePosition.Value.Y * 10, kneePosition.Value.Z * 10);
 
-                        var kneeAngle = side == Side.Right ? _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread) : _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread);
+                        var kneeAngle = side == Side.Right ? _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread) : _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread);
 
-                        var lastHipKneeLenght = side == Side.Right ? _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight)) : _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft));
+                        var lastHipKneeLenght = side == Side.Right ? _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight)) : _3D_geometric.CheckDistant(kneePosition.Value, sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft));
 
                         if (ave_lenght_list.Count == 5)
                         {
@@ -410,7 +410,7 @@ namespace DRABEVEL.Measure.TelmeVik
                         }
                         else
                         {
-                            hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.Joints.HipRight : SpheresList.Joints.HipLeft), (int)(side == Side.Right ? SpheresList.Joints.KneeRight : SpheresList.Joints.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
+                            hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.JointType.HipRight : SpheresList.JointType.HipLeft), (int)(side == Side.Right ? SpheresList.JointType.KneeRight : SpheresList.JointType.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
 
                             if (!(Math.Abs(ave_lenght - lastHipKneeLenght) < ave_lenght * 0.2))
                             {
@@ -422,7 +422,7 @@ namespace DRABEVEL.Measure.TelmeVik
                 }
                 else
                 {
-                    hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.Joints.HipRight : SpheresList.Joints.HipLeft), (int)(side == Side.Right ? SpheresList.Joints.KneeRight : SpheresList.Joints.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
+                    hipFlexion_angle = sphereList.GetEulerAngle3((int)(side == Side.Right ? SpheresList.JointType.HipRight : SpheresList.JointType.HipLeft), (int)(side == Side.Right ? SpheresList.JointType.KneeRight : SpheresList.JointType.KneeLeft), angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, 0, -1), null, false, true, false)[1];
                 }
 
             }
@@ -465,13 +465,13 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (side == Side.Right)
                 {
-                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight);
+                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight);
 
                     Vector3 normilzedVector_knee = Vector3.Normalize(kneeToHip - kneePosition.Value);
                     // The drawn knee is moved 0.5 toward the hip.
                     Vector3 cp_knee = kneePosition.Value + (normilzedVector_knee * 0.5f);
                     _3D_geometric.Sphere(System.Drawing.Color.Red, cp_knee.X, cp_knee.Y, cp_knee.Z, MainWindow.sphereBoneRadio, 10, MainWindow.sphereJoint_transparency_level);
-                    _3D_geometric.Cylinder(System.Drawing.Color.Red, cp_knee, sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight), MainWindow.cylinderBoneRadio, 10, MainWindow.cylinderBone_transparency_level);
+                    _3D_geometric.Cylinder(System.Drawing.Color.Red, cp_knee, sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight), MainWindow.cylinderBoneRadio, 10, MainWindow.cylinderBone_transparency_level);
 
                     Vector3 normilzedVector_hip = Vector3.Normalize(kneePosition.Value - kneeToHip);
                     Vector3 target_from = new Vector3(0, normilzedVector_hip.Y, normilzedVector_hip.Z);
@@ -484,12 +484,12 @@ namespace DRABEVEL.Measure.TelmeVik
                 }
                 else
                 {
-                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft);
+                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft);
 
                     Vector3 normilzedVector_knee = Vector3.Normalize(kneeToHip - kneePosition.Value);
                     Vector3 cp_knee = kneePosition.Value + (normilzedVector_knee * 0.5f);
                     _3D_geometric.Sphere(System.Drawing.Color.Red, cp_knee.X, cp_knee.Y, cp_knee.Z, MainWindow.sphereBoneRadio, 10, MainWindow.sphereJoint_transparency_level);
-                    _3D_geometric.Cylinder(System.Drawing.Color.Red, cp_knee, sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft), MainWindow.cylinderBoneRadio, 10, MainWindow.cylinderBone_transparency_level);
+                    _3D_geometric.Cylinder(System.Drawing.Color.Red, cp_knee, sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft), MainWindow.cylinderBoneRadio, 10, MainWindow.cylinderBone_transparency_level);
 
                     Vector3 normilzedVector_hip = Vector3.Normalize(kneePosition.Value - kneeToHip);
                     Vector3 target_from = new Vector3(0, normilzedVector_hip.Y, normilzedVector_hip.Z);
@@ -504,8 +504,8 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (side == Side.Right)
                 {
-                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.Joints.HipRight);
-                    Vector3 normilzedVector_hip = Vector3.Normalize(sphereList.GetPositionSphere((int)SpheresList.Joints.KneeRight) - kneeToHip);
+                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.JointType.HipRight);
+                    Vector3 normilzedVector_hip = Vector3.Normalize(sphereList.GetPositionSphere((int)SpheresList.JointType.KneeRight) - kneeToHip);
                     Vector3 target_from = new Vector3(0, normilzedVector_hip.Y, normilzedVector_hip.Z);
                     Vector3 upward_vector = new Vector3(0, 0, -1);
 
@@ -514,14 +514,14 @@ namespace DRABEVEL.Measure.TelmeVik
                     hipAngle = -_3D_geometric.RadianToDegree(hipAngle);
 
                     {
-                        var hipPos = sphereList.GetPositionSphere((int)SpheresList.Joints.KneeRight);
+                        var hipPos = sphereList.GetPositionSphere((int)SpheresList.JointType.KneeRight);
                         _3D_geometric.DrawText(new Vector3(hipPos.X, hipPos.Y + 1, hipPos.Z), hipAngle.ToString("N1") + "°", System.Drawing.Color.White, angleX, angleY, resolution_w, resolution_h, kagami);
                     }
                 }
                 else
                 {
-                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.Joints.HipLeft);
-                    Vector3 normilzedVector_hip = Vector3.Normalize(sphereList.GetPositionSphere((int)SpheresList.Joints.KneeLeft) - kneeToHip);
+                    Vector3 kneeToHip = sphereList.GetPositionSphere((int)SpheresList.JointType.HipLeft);
+                    Vector3 normilzedVector_hip = Vector3.Normalize(sphereList.GetPositionSphere((int)SpheresList.JointType.KneeLeft) - kneeToHip);
                     Vector3 target_from = new Vector3(0, normilzedVector_hip.Y, normilzedVector_hip.Z);
                     Vector3 upward_vector = new Vector3(0, 0, -1);
 
@@ -530,7 +530,7 @@ namespace DRABEVEL.Measure.TelmeVik
                     hipAngle = -_3D_geometric.RadianToDegree(hipAngle);
 
                     {
-                        var hipPos = sphereList.GetPositionSphere((int)SpheresList.Joints.KneeLeft);
+                        var hipPos = sphereList.GetPositionSphere((int)SpheresList.JointType.KneeLeft);
                         _3D_geometric.DrawText(new Vector3(hipPos.X, hipPos.Y + 1, hipPos.Z), hipAngle.ToString("N1") + "°", System.Drawing.Color.White, angleX, angleY, resolution_w, resolution_h, kagami);
                     }
 
@@ -1071,7 +1071,7 @@ namespace DRABEVEL.Measure.TelmeVik
                             // add no entries to any list.
                             if (LineInterval > 0)
                             {
-                                double[] dta = side == Side.Right ? list.GetEulerAngle3((int)SpheresList.Joints.HipRight, (int)SpheresList.Joints.KneeRight, 0, 0, 0, 0, false, true, false, true, false, false, false, false, null, new Vector3(0, 0, -1), null, false, true, false) : list.GetEulerAngle3((int)SpheresList.Joints.HipLeft, (int)SpheresList.Joints.KneeLeft, 0, 0, 0, 0, false, true, false, true, false, false, false, false, null, new Vector3(0, 0, -1), null, false, true, false);
+                                double[] dta = side == Side.Right ? list.GetEulerAngle3((int)SpheresList.JointType.HipRight, (int)SpheresList.JointType.KneeRight, 0, 0, 0, 0, false, true, false, true, false, false, false, false, null, new Vector3(0, 0, -1), null, false, true, false) : list.GetEulerAngle3((int)SpheresList.JointType.HipLeft, (int)SpheresList.JointType.KneeLeft, 0, 0, 0, 0, false, true, false, true, false, false, false, false, null, new Vector3(0, 0, -1), null, false, true, false);
 
                                 if (bool_ShearchKnee)
                                 {
@@ -1095,9 +1095,9 @@ namespace DRABEVEL.Measure.TelmeVik
 
                                         kneePosition = new Vector3(kneePosition.Value.X * 10, kneePosition.Value.Y * 10, kneePosition.Value.Z * 10);
 
-                                        var kneeAngle = side == Side.Right ? _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), list.GetPositionSphere((int)SpheresList.Joints.HipRight), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread) : _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), list.GetPositionSphere((int)SpheresList.Joints.HipLeft), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread);
+                                        var kneeAngle = side == Side.Right ? _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), list.GetPositionSphere((int)SpheresList.JointType.HipRight), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread) : _3D_geometric.Caluculate_SagittalPlaneAngle(new Vector3(0, 0, 0), new Vector3(0, 0, -1), list.GetPositionSphere((int)SpheresList.JointType.HipLeft), kneePosition.Value, Math.PI, _3D_geometric.AngleDirection.RightHandThread);
 
-                                        var lastHipKneeLenght = side == Side.Right ? _3D_geometric.CheckDistant(kneePosition.Value, list.GetPositionSphere((int)SpheresList.Joints.HipRight)) : _3D_geometric.CheckDistant(kneePosition.Value, list.GetPositionSphere((int)SpheresList.Joints.HipLeft));
+                                        var lastHipKneeLenght = side == Side.Right ? _3D_geometric.CheckDistant(kneePosition.Value, list.GetPositionSphere((int)SpheresList.JointType.HipRight)) : _3D_geometric.CheckDistant(kneePosition.Value, list.GetPositionSphere((int)SpheresList.JointType.HipLeft));
 
                                         if (averageLenght_list.Count == 5)
                                         {

@@ -694,7 +694,7 @@ namespace DRABEVEL.Measure.TelmeVik
                     }
 
                     bodyID = KinectDrive.CalculateBodyID(typeScreen, joints);
-                    Measure.MeasureHelper.Charge_NewJointsValues(ref sphereList_bone, floorClipPlane, joints, leftHandStates, rightHandStates, bodyID);
+                    MeasureHelper.Charge_NewJointsValues(ref sphereList_bone, floorClipPlane, joints, leftHandStates, rightHandStates, bodyID);
 
                     if (bodyCount <= 0)
                     {

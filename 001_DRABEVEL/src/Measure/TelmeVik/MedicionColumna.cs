@@ -70,7 +70,7 @@ namespace DRABEVEL.Measure.TelmeVik
                 List<IReadOnlyDictionary<JointType, JointOrientation>> JointsRotation = new List<IReadOnlyDictionary<JointType, JointOrientation>>();
 
 
-                ZalridorHough ZalridorHough1 = new ZalridorHough(MainWindow.MyKinectDrive);
+                HpgHough HpgHough1 = new HpgHough(MainWindow.MyKinectDrive);
                 SpheresList JointsBone = new SpheresList(SpheresList.TypeOfSpheresList.Bone);
 
                 // Takes exactly 21 characters after the last backslash of the folder path; a
@@ -141,7 +141,7 @@ namespace DRABEVEL.Measure.TelmeVik
                             // The three returned values are the trunk's X, Y and Z orientation
                             // angles, written in the same order as the three listDataInfo column
                             // titles.
-                            var vts = JointsBone.GetEulerAngle3(1, 20, 0, 0, 1280, 720, true, true, true, true);//トルソ
+                            var vts = JointsBone.GetEulerAngle3(1, 20, 0, 0, 1280, 720, true, true, true, true, false);//トルソ
                             AngleOutputX = vts[0];
                             AngleOutputY = vts[1];
                             AngleOutputZ = vts[2];

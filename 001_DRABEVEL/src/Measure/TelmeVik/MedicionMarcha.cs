@@ -9,6 +9,11 @@ namespace DRABEVEL.Measure.TelmeVik
 {
     class MedicionMarcha : 歩行計測_2019_V2, MeasureControl
     {
+        public MedicionMarcha(string title, byte typeScreen, bool isAutoStop, bool isSpecialAutoStart, byte version)
+            : base(title, typeScreen, isAutoStop, isSpecialAutoStart, version)
+        {
+        }
+
         /// <summary>
         /// Writes one header row and then one row per frame in the trial range; any exception is
         /// logged at debug level and leaves whatever rows were written before it.
@@ -26,13 +31,13 @@ namespace DRABEVEL.Measure.TelmeVik
             string workFile = "";
             Int64 start = 0, end = 0;
 
-            if (typeScreen == ScreenType.First)
+            if (typeScreen == 1)
             {
                 start = (Int64)WorkSpace.workSpace_playerControl1.startFrame; ;
                 end   = (Int64)WorkSpace.workSpace_playerControl1.endFrame;
                 workFile = WorkSpace.workSpace_playerControl1.FileName;
             }
-            else if (typeScreen == ScreenType.Two)
+            else if (typeScreen == 2)
             {
                 start = (Int64)WorkSpace.workSpace_playerControl2.startFrame; ;
                 end = (Int64)WorkSpace.workSpace_playerControl2.endFrame;

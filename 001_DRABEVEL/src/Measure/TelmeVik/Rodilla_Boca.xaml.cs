@@ -16,6 +16,7 @@ using System.Windows.Threading;
 using static DRABEVEL.KinectDrive;
 using static DRABEVEL.SpheresList;
 using static DRABEVEL.SpheresList.Sphere;
+using JointType = Microsoft.Kinect.JointType;
 
 namespace DRABEVEL.Measure.TelmeVik
 {

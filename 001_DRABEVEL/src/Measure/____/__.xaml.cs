@@ -475,7 +475,7 @@ namespace DRABEVEL.Measure.基本運動
 								activeBodyID = DRABEVEL.KinectDrive.CalculateBodyID(typeScreen, m_listOrSkeleton);
 
 
-								DRABEVEL.MeasureHelper.Charge_NewJointsValues(ref mySpheresList, floorClipPlane, m_listOrSkeleton, temp_leftHandState_ListOrSkeleton, temp_rightHandState_ListOrSkeleton, activeBodyID);
+								DRABEVEL.Measure.MeasureHelper.Charge_NewJointsValues(ref mySpheresList, floorClipPlane, m_listOrSkeleton, temp_leftHandState_ListOrSkeleton, temp_rightHandState_ListOrSkeleton, activeBodyID);
 
 
 								// The view and resolution arguments are fixed here, so the

@@ -1065,7 +1065,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
                 writer.WriteRow(row);
 
                 #region スクワット
-                sumFrame = BodyFile.PlayFileGeneric_Open(PathFile, out s, out clipOffset, ref clipLength);
+                sumFrame = BodyFile.PlayFileGeneric_Open(PathFile, ref s, ref clipOffset, ref clipLength);
 
                 // The end frame is inclusive. Frames that are negative or beyond the clip index
                 // are skipped, so they produce no row at all.
@@ -1084,7 +1084,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
                         // Each frame is read by seeking to its indexed offset, so frames can be
                         // read in any order.
                         s.Seek(clipOffset[(int)numFrame], System.IO.SeekOrigin.Begin);
-                        BodyFile.PlayFileGeneric_GetFrame(clipLength, s, out Record_Time, out Record_TimeStamp, out Record_relativeTime, out Record_GroundPlane, out Floor_Clipped_Edge, Record_JointsList, Record_handStatesL, Record_handStatesR, Record_jointOrientationsList);
+                        BodyFile.PlayFileGeneric_GetFrame(clipLength, s, ref Record_Time, ref Record_TimeStamp, ref Record_relativeTime, ref Record_GroundPlane, ref Floor_Clipped_Edge, Record_JointsList, Record_handStatesL, Record_handStatesR, Record_jointOrientationsList);
                         if ((int)measureType == 0)//　スクワット
                         {
                             CsvRow row2;
@@ -1265,7 +1265,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
 
                 //角度初期化
                 #region スクワット
-                sumFrame = BodyFile.PlayFileGeneric_Open(PathFile, out s, out clipOffset, ref clipLength);
+                sumFrame = BodyFile.PlayFileGeneric_Open(PathFile, ref s, ref clipOffset, ref clipLength);
 
                 // These mirror the live fields but are local, so analysis does not disturb the
                 // values shown on screen.
@@ -1358,7 +1358,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
                     else
                     {
                         s.Seek(clipOffset[(int)numFrame], System.IO.SeekOrigin.Begin);
-                        BodyFile.PlayFileGeneric_GetFrame(clipLength, s, out Record_Time, out Record_TimeStamp, out Record_relativeTime, out Record_GroundPlane, out Floor_Clipped_Edge, Record_JointsList, Record_handStatesL, Record_handStatesR, Record_jointOrientationsList);
+                        BodyFile.PlayFileGeneric_GetFrame(clipLength, s, ref Record_Time, ref Record_TimeStamp, ref Record_relativeTime, ref Record_GroundPlane, ref Floor_Clipped_Edge, Record_JointsList, Record_handStatesL, Record_handStatesR, Record_jointOrientationsList);
 
                         if (Record_JointsList.Count >= 1)
                         {

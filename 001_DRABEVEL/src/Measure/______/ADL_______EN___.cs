@@ -79,7 +79,7 @@ namespace DRABEVEL.Measure.運動機能計測
                 bool side= false;
                 bool rotation = false;
                 double[] reachAngle = sphereList.GetEulerAngle3(
-               0, (int)SpheresList.Sphere.SphereName.ChestUpper, 0, 0, 0, 0, true, true, true, front, side, rotation,false, rotation,null,null,null,false,false,false);
+               0, (int)SpheresList.JointType.SpineShoulder, 0, 0, 0, 0, true, true, true, front, side, rotation,false, rotation,null,null,null,false,false,false);
 
                 // 立位時の正面の角度と側面の角度を算出
                 if (Math.Abs(AbsMaxFrontAngle) < Math.Abs(reachAngle[0]))

@@ -123,11 +123,11 @@ namespace DRABEVEL.Measure.運動機能計測
                 // Every frame that reaches the callback counts as tracked. No joint tracking state
                 // is checked.
                 IsBodyTracked = true;
-                Vector3 headSphere = sphereList.GetPositionSphere((int)SpheresList.Sphere.SphereName.Head) * 10;
+                Vector3 headSphere = sphereList.GetPositionSphere((int)SpheresList.JointType.Head) * 10;
 
-                Vector3 rHand = sphereList.GetPositionSphere((int)SpheresList.Sphere.SphereName.HandRight) * 10;
+                Vector3 rHand = sphereList.GetPositionSphere((int)SpheresList.JointType.HandRight) * 10;
 
-                Vector3 lHand = sphereList.GetPositionSphere((int)SpheresList.Sphere.SphereName.HandLeft) * 10;
+                Vector3 lHand = sphereList.GetPositionSphere((int)SpheresList.JointType.HandLeft) * 10;
 
                 // Height is hand Y minus head Y in the ×10 scale. For example, a hand at 16.0 with
                 // the head at 15.2 gives 0.8, meaning the hand is above the head.

@@ -69,12 +69,12 @@ namespace DRABEVEL.Measure.運動機能計測
             if (side == Side.Right)
             {
                 sphereList.GetEulerAngle3(
-                    (int)SpheresList.Sphere.SphereName.HipRight, (int)SpheresList.Sphere.SphereName.KneeRight, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, -1, 0), null, false, true, false);
+                    (int)SpheresList.JointType.HipRight, (int)SpheresList.JointType.KneeRight, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, -1, 0), null, false, true, false);
             }
             else if (side == Side.Left)
             {
                 sphereList.GetEulerAngle3(
-                    (int)SpheresList.Sphere.SphereName.HipLeft, (int)SpheresList.Sphere.SphereName.KneeLeft, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, -1, 0), null, false, true, false);
+                    (int)SpheresList.JointType.HipLeft, (int)SpheresList.JointType.KneeLeft, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, false, true, false, null, new Vector3(0, -1, 0), null, false, true, false);
             }
             WriteInfo_Thread();
             updateInfo = false;
@@ -93,9 +93,9 @@ namespace DRABEVEL.Measure.運動機能計測
             {
                 SpheresList.Sphere.JointTrackingState trackingState;
                 if (side == Side.Left)
-                    trackingState = sphereList.GetJointTrakingState((int)SpheresList.Sphere.SphereName.KneeLeft);
+                    trackingState = sphereList.GetJointTrakingState((int)SpheresList.JointType.KneeLeft);
                 else
-                    trackingState = sphereList.GetJointTrakingState((int)SpheresList.Sphere.SphereName.KneeRight);
+                    trackingState = sphereList.GetJointTrakingState((int)SpheresList.JointType.KneeRight);
 
                 if (trackingState == SpheresList.Sphere.JointTrackingState.Tracking)
                 {
@@ -103,9 +103,9 @@ namespace DRABEVEL.Measure.運動機能計測
                     // The tracked points are refreshed and pushed to the OpenTK body before the
                     // angle is read, so the drawing matches the frame being measured.
                     if (side == Side.Left)
-                        sphereList.changeTraking((int)SpheresList.Sphere.SphereName.KneeLeft);
+                        sphereList.changeTraking((int)SpheresList.JointType.KneeLeft);
                     else
-                        sphereList.changeTraking((int)SpheresList.Sphere.SphereName.KneeRight);
+                        sphereList.changeTraking((int)SpheresList.JointType.KneeRight);
 
                     List<Vector3> points = new List<Vector3>();
                     List<int> indices = new List<int>();
@@ -125,12 +125,12 @@ namespace DRABEVEL.Measure.運動機能計測
                     if (side == Side.Right)
                     {
                         legAngle = sphereList.GetEulerAngle3(
-                            (int)SpheresList.Sphere.SphereName.HipRight, (int)SpheresList.Sphere.SphereName.KneeRight, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, rotation, rotation, rotation, null, new Vector3(0, -1, 0), null, false, true, false);
+                            (int)SpheresList.JointType.HipRight, (int)SpheresList.JointType.KneeRight, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, rotation, rotation, rotation, null, new Vector3(0, -1, 0), null, false, true, false);
                     }
                     else
                     {
                         legAngle = sphereList.GetEulerAngle3(
-                            (int)SpheresList.Sphere.SphereName.HipLeft, (int)SpheresList.Sphere.SphereName.KneeLeft, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, rotation, rotation, rotation, null, new Vector3(0, -1, 0), null, false, true, false);
+                            (int)SpheresList.JointType.HipLeft, (int)SpheresList.JointType.KneeLeft, angleX, angleY, resolution_w, resolution_h, false, true, false, kagami, false, rotation, rotation, rotation, null, new Vector3(0, -1, 0), null, false, true, false);
                     }
 
                     if (first || LegFlexionAngle_Max < legAngle[1])

@@ -138,9 +138,9 @@ namespace DRABEVEL.Measure.運動機能計測
             {
                 // Positions are scaled by 10 before they are compared, so reach values are in that
                 // scaled unit.
-                Vector3 rHand = sphereList.GetPositionSphere((int)SpheresList.Sphere.SphereName.HandRight) * 10;
+                Vector3 rHand = sphereList.GetPositionSphere((int)SpheresList.JointType.HandRight) * 10;
 
-                Vector3 lHand = sphereList.GetPositionSphere((int)SpheresList.Sphere.SphereName.HandLeft) * 10;
+                Vector3 lHand = sphereList.GetPositionSphere((int)SpheresList.JointType.HandLeft) * 10;
 
                 // The first frame the callback receives sets the baseline Z for both hands. Every
                 // later reach is measured from that frame.
@@ -176,7 +176,7 @@ namespace DRABEVEL.Measure.運動機能計測
                 bool rotation = false;
 
                 double[] reachAngle = sphereList.GetEulerAngle3(
-                    0, (int)SpheresList.Sphere.SphereName.ChestUpper, 0, 0, 0, 0, true, true, true, front, side, rotation, false, rotation, null, null, null, false, false, false);
+                    0, (int)SpheresList.JointType.SpineShoulder, 0, 0, 0, 0, true, true, true, front, side, rotation, false, rotation, null, null, null, false, false, false);
 
                 // Magnitudes are compared but the signed value is stored, so the direction of the
                 // largest front tilt is kept.
