@@ -2602,11 +2602,11 @@ namespace DRABEVEL.Measure
         #region Playing analyze
         /// <summary>
         /// Reads the recorded body file of playback screen 1 or 2 and passes the sphere list and
-        /// frame number to callback for each frame that has a body and at least one image. Any
+        /// frame number to action_step_of_analize for each frame that has a body and at least one image. Any
         /// other screen returns with every out value zero. Exceptions propagate to the caller after
         /// the file is closed.
         /// </summary>
-        public static void Generic_AnalyzeBody(byte typeScreen, Action<SpheresList, long> callback, out long init_frame, out long end_Frame, out TimeSpan startTime, out TimeSpan endTime, bool onlyFirstLast = false)
+        public static void Generic_AnalyzeBody(byte typeScreen, Action<SpheresList, long> action_step_of_analize, out long init_frame, out long end_Frame, out TimeSpan startTime, out TimeSpan endTime, bool onlyFirstLast = false, Action<long, TimeSpan> frame_time = null)
         {
             init_frame = 0;
             end_Frame = 0;
@@ -2691,9 +2691,13 @@ namespace DRABEVEL.Measure
 
                             if (imageCount > 0)
                             {
-                                if (callback != null)
+                                if (action_step_of_analize != null)
                                 {
-                                    callback(spheresList, Frame);
+                                    action_step_of_analize(spheresList, Frame);
+                                }
+                                if (frame_time != null)
+                                {
+                                    frame_time(Frame, FrameOffsetTime);
                                 }
 
                             }
@@ -2711,6 +2715,37 @@ namespace DRABEVEL.Measure
             {
                 if (file != null)
                     file.Close();
+            }
+        }
+
+        /// <summary>
+        /// The same pass for the ADL windows. StartTime is the time of the first frame read,
+        /// SelectedFrame the last frame handed to action_step_of_analize (the posture the exercise
+        /// ends in; -1 when none), ResultStartTime/ResultEndTime the times of the first and last
+        /// frames handed on. With linearRegression those two come from the straight line fitted to
+        /// the frame times, which evens out frames recorded late.
+        /// </summary>
+        public static void Generic_AnalyzeBody(byte typeScreen, Action<SpheresList, long> action_step_of_analize, out TimeSpan StartTime, out long SelectedFrame, out TimeSpan ResultStartTime, out TimeSpan ResultEndTime, bool linearRegression)
+        {
+            List<double> frames = new List<double>();
+            List<double> seconds = new List<double>();
+            Generic_AnalyzeBody(typeScreen, action_step_of_analize, out _, out _, out StartTime, out _, false,
+                (frame, time) => { frames.Add(frame); seconds.Add(time.TotalSeconds); });
+
+            SelectedFrame = frames.Count > 0 ? (long)frames[frames.Count - 1] : -1;
+            ResultStartTime = TimeSpan.Zero;
+            ResultEndTime = TimeSpan.Zero;
+            if (frames.Count == 0) return;
+            if (linearRegression && frames.Count > 1 && frames[0] != frames[frames.Count - 1])
+            {
+                var line = MathNet.Numerics.Fit.Line(frames.ToArray(), seconds.ToArray());
+                ResultStartTime = TimeSpan.FromSeconds(line.A + line.B * frames[0]);
+                ResultEndTime = TimeSpan.FromSeconds(line.A + line.B * frames[frames.Count - 1]);
+            }
+            else
+            {
+                ResultStartTime = TimeSpan.FromSeconds(seconds[0]);
+                ResultEndTime = TimeSpan.FromSeconds(seconds[seconds.Count - 1]);
             }
         }
         #endregion Playing analyze

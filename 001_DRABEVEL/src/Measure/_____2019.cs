@@ -343,7 +343,7 @@ namespace DRABEVEL.Measure
 						value = Math.Min(Math.Max(value + xmlWalkSettingReader.XmlInfo.OmitFrames, 0d), controller.endFrame);
 						if (value != controller.startFrame)
 						{
-							controller.startFrame = value;
+							controller.startFrame = (long)value;
 
 							fileStateSave.fileStateInfo.Start_Frame = (long)value;
 							fileStateSave.fileStateInfo.End_Frame = (long)controller.endFrame;

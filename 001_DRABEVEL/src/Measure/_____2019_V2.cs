@@ -619,7 +619,7 @@ namespace DRABEVEL.Measure
             double dif = sphereList.GetPositionSphere((int)JointType.AnkleRight).Z - sphereList.GetPositionSphere((int)JointType.AnkleLeft).Z;
             // GetEulerAngle3 returns the spine angles: [0] is side-to-side and [1] is
             // front-to-back, as the Left/Right and Front/Back maxima below use them.
-            double[] thisEuler = sphereList.GetEulerAngle3(0, 20);
+            double[] thisEuler = sphereList.GetEulerAngle3(0, 20, 0, 0, 0, 0, true, true, true, true, false, false, false, false);
             // On the first accepted frame all four extremes start at that frame's angles.
             // Afterwards Back and Left keep the minimum and Front and Right keep the maximum.
             if (initial < 1)
@@ -1313,7 +1313,7 @@ namespace DRABEVEL.Measure
 
             //Basic parameters
             double dif = sphereList.GetPositionSphere((int)JointType.AnkleRight).Z - sphereList.GetPositionSphere((int)JointType.AnkleLeft).Z;
-            double[] thisEuler = sphereList.GetEulerAngle3(0, 20);
+            double[] thisEuler = sphereList.GetEulerAngle3(0, 20, 0, 0, 0, 0, true, true, true, true, false, false, false, false);
             if (initial < 1)
             {
                 SpineBase_BackMax_Angle = thisEuler[1];
@@ -3140,7 +3140,7 @@ namespace DRABEVEL.Measure
                                                         serieKneeRight_HipFootLine_Distant.Points.AddXY(tempList.GetPositionSphere((int)JointType.KneeRight).Z / 10, _2D_geometric.Point_to_2PointLine_Distant(lineP1, lineP2, punt) / 10);
                                                     }
 
-                                                    var euler3 = tempList.GetEulerAngle3(0, 20);
+                                                    var euler3 = tempList.GetEulerAngle3(0, 20, 0, 0, 0, 0, true, true, true, true, false, false, false, false);
                                                     serieSpineFrontView.Points.AddXY(index, euler3[0]);
                                                     serieSpineSideView.Points.AddXY(index, euler3[1]);
 

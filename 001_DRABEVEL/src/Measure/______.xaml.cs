@@ -499,10 +499,10 @@ namespace DRABEVEL.Measure
                 // The body and marker files are read from inside the recording folder. Both names
                 // embed the same 21-character name.
                 fullPath = System.IO.Path.Combine(path, "Kinect-Body-" + fileName + ".kb");
-                Int64 recordTimePASS = BodyFile.PlayFileGeneric_Open(fullPath, out skeleton, out skeletonPosition, out version);
+                Int64 recordTimePASS = BodyFile.PlayFileGeneric_Open(fullPath, ref skeleton, ref skeletonPosition, ref version);
 
                 fullPath = System.IO.Path.Combine(path, "Kinect-Marker-" + fileName + ".km");
-                BodyFile.PlayFileMarkerGeneric_Open(fullPath, out marker, out markerPosition, out version);
+                BodyFile.PlayFileMarkerGeneric_Open(fullPath, ref marker, ref markerPosition, ref version);
 
                 for (long i = frameFirst; i <= frameNum; i++)
                 {
@@ -514,8 +514,8 @@ namespace DRABEVEL.Measure
                     // list, so it must contain at least as many entries.
                     marker.Seek(markerPosition[(int)i], SeekOrigin.Begin);
                     skeleton.Seek(skeletonPosition[(int)i], SeekOrigin.Begin);
-                    BodyFile.PlayFileGeneric_GetFrameMarker(version, ref hpgHough, marker, out timeStampPLAY);
-                    BodyFile.PlayFileGeneric_GetFrame(version, skeleton, out timeStampPLAY, out timeStampPC, out relativeTime, out floorClipPlane, out maxBodies,
+                    BodyFile.PlayFileGeneric_GetFrameMarker(version, ref hpgHough, marker, ref timeStampPLAY);
+                    BodyFile.PlayFileGeneric_GetFrame(version, skeleton, ref timeStampPLAY, ref timeStampPC, ref relativeTime, ref floorClipPlane, ref maxBodies,
                                                        joints, leftHandStates, rightHandStates, jointOrientations);
 
                     // Data rows are written only for the MARKER measure type. For any other type
@@ -718,7 +718,7 @@ namespace DRABEVEL.Measure
                 byte version = 3;
                 List<Int64> skeletonPosition = new List<Int64>();
                 string fullPath = System.IO.Path.Combine(path, "Kinect-Body-" + path.Substring(path.LastIndexOf('\\') + 1, 21) + ".kb");
-                Int64 recordTimePASS = BodyFile.PlayFileGeneric_Open(fullPath, out skeleton, out skeletonPosition, out version);
+                Int64 recordTimePASS = BodyFile.PlayFileGeneric_Open(fullPath, ref skeleton, ref skeletonPosition, ref version);
                 short activetedBodyIndex = 0;
 
                 long frameFirst, frameNum;
@@ -740,7 +740,7 @@ namespace DRABEVEL.Measure
                 // The end frame is read once before the loop so that the sphere list holds a body
                 // before the averaging loop starts.
                 skeleton.Seek(skeletonPosition[(int)frameNum], SeekOrigin.Begin);
-                BodyFile.PlayFileGeneric_GetFrame(version, skeleton, out timeStampPLAY, out timeStampPC, out relativeTime, out floorClipPlane, out maxBodies,
+                BodyFile.PlayFileGeneric_GetFrame(version, skeleton, ref timeStampPLAY, ref timeStampPC, ref relativeTime, ref floorClipPlane, ref maxBodies,
                                                    joints, leftHandStates, rightHandStates, jointOrientations);
                 SpheresList bone_sphereList = new SpheresList(SpheresList.TypeOfSpheresList.Bone);
                 activetedBodyIndex = (short)KinectDrive.CalculateBodyID(typeScreen, joints);
@@ -755,7 +755,7 @@ namespace DRABEVEL.Measure
                 for (long idx = frameNum - 4; idx <= frameNum; idx++)
                 {
                     skeleton.Seek(skeletonPosition[(int)idx], SeekOrigin.Begin);
-                    BodyFile.PlayFileGeneric_GetFrame(version, skeleton, out timeStampPLAY, out timeStampPC, out relativeTime, out floorClipPlane, out maxBodies,
+                    BodyFile.PlayFileGeneric_GetFrame(version, skeleton, ref timeStampPLAY, ref timeStampPC, ref relativeTime, ref floorClipPlane, ref maxBodies,
                                                        joints, leftHandStates, rightHandStates, jointOrientations);
                     activetedBodyIndex = (short)KinectDrive.CalculateBodyID(typeScreen, joints);
                     MeasureHelper.Charge_NewJointsValues(ref bone_sphereList, floorClipPlane, joints, leftHandStates, rightHandStates, activetedBodyIndex);

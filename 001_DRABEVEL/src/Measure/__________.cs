@@ -128,12 +128,12 @@ namespace DRABEVEL.Measure
                 // is labelled F or L for display.
                 if (Math.Abs(xaxisAngle) > Math.Abs(ZaxisAngle))
                 {
-                    _3D_geometric.DrawText2(pointHip, "F" + xaxisAngle.ToString("N2"), System.Drawing.Color.Red);
+                    _3D_geometric.DrawText2(pointHip, "F" + xaxisAngle.ToString("N2"), System.Drawing.Color.Red, 0, 0, 0, 0, false);
                     ZaxisAngle = xaxisAngle;
                 }
                 else
                 {
-                    _3D_geometric.DrawText2(pointHip, "L" + ZaxisAngle.ToString("N2"), System.Drawing.Color.Red);
+                    _3D_geometric.DrawText2(pointHip, "L" + ZaxisAngle.ToString("N2"), System.Drawing.Color.Red, 0, 0, 0, 0, false);
                 }
 
                 //Y軸回転角度

@@ -224,7 +224,7 @@ namespace DRABEVEL.Measure.運動機能計測
 				// This matches the bend computed in Analize, so the drawn value and the recorded
 				// maximum use the same formula.
 				float arg = 180f - sphereList.CheckAngle_Spheres(17, 16, 18);
-				_3D_geometric.Arc_line(sphereList.GetPositionSphere(17), v_n, sphereList.GetPositionSphere(18), arg);
+				_3D_geometric.Arc_line(sphereList.GetPositionSphere(17), v_n, sphereList.GetPositionSphere(18), arg, 1, 30);
 				_3D_geometric.DrawText2(v_n, arg.ToString("N0") + "°", System.Drawing.Color.White, angleX, angleY, resolution_w, resolution_h, kagami);
 			}
 			//左膝 : 折りたたみ角度
@@ -232,7 +232,7 @@ namespace DRABEVEL.Measure.運動機能計測
 				Vector3 v = (sphereList.GetPositionSphere(13) - sphereList.GetPositionSphere(12)).Normalized();
 				Vector3 v_n = sphereList.GetPositionSphere(13) + v * 2.2f;
 				float arg = 180f - sphereList.CheckAngle_Spheres(13, 12, 14);
-				_3D_geometric.Arc_line(sphereList.GetPositionSphere(13), v_n, sphereList.GetPositionSphere(14), arg);
+				_3D_geometric.Arc_line(sphereList.GetPositionSphere(13), v_n, sphereList.GetPositionSphere(14), arg, 1, 30);
 				_3D_geometric.DrawText2(v_n, arg.ToString("N0") + "°", System.Drawing.Color.White, angleX, angleY, resolution_w, resolution_h, kagami);
 			}
 

@@ -169,7 +169,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                         string wk = ((ShoulderRight).ToString("N0") + "°");
                         textDisplay = new _2DTextDisplay(new System.Drawing.Size(resolution_w, resolution_h), new System.Drawing.Size(85, 30), System.Drawing.Color.White, 24);
-                        textDisplay.AddLine(wk, new PointF(0, 0), 0);
+                        textDisplay.AddLine(wk, new System.Drawing.PointF(0, 0), 0);
 
                         // In mirrored (kagami) mode the label is offset to the other side of the
                         // anchor point.
@@ -204,7 +204,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                         string wk = ((ShoulderLeft).ToString("N0") + "°");
                         textDisplay = new _2DTextDisplay(new System.Drawing.Size(resolution_w, resolution_h), new System.Drawing.Size(85, 30), System.Drawing.Color.White, 24);
-                        textDisplay.AddLine(wk, new PointF(0, 0), 0);
+                        textDisplay.AddLine(wk, new System.Drawing.PointF(0, 0), 0);
 
                         if (kagami)
                         {
