@@ -67,9 +67,9 @@ namespace DRABEVEL
         public static short ActiveBody1 = 0;
         public static short ActiveBody2 = 0;
         public static short ActiveBodyLive = 0;
-        public static int maxNumBody1 = 0;
-        public static int maxNumBody2 = 0;
-        public static int maxNumBodyLive = 0;
+        public static ushort maxNumBody1 = 0;
+        public static ushort maxNumBody2 = 0;
+        public static ushort maxNumBodyLive = 0;
 
         public static int Bone_Widht = 800;
         public static bool Bone_Widht_Widht_Active = false;
@@ -93,7 +93,7 @@ namespace DRABEVEL
         public static float selectedSphereBoneRadio_Increment;
         public static byte sphereJoint_transparency_level = 255;
         public static byte cylinderBone_transparency_level = 255;
-        public static float axisLength = 0.1f;
+        public static float axisLength = 1f;
 
         public static System.Drawing.Color boneColor_Live;
         public static System.Drawing.Color boneColor_Play1;
@@ -342,15 +342,15 @@ namespace DRABEVEL
         #region - Defaults -
         public static void BoneSize_Default()
         {
-            sphereBoneRadio = 0.03f;
+            sphereBoneRadio = 0.15f;
             cylinderBoneRadio = 0.12f;
             selectedSphereBoneRadio_Increment = 0.02f;
         }
 
         public static void MarkerSize_Default()
         {
-            sphereMarkerRadio = 0.05f;
-            cylinderMarkerRadio = 0.1f;
+            sphereMarkerRadio = 0.1f;
+            cylinderMarkerRadio = 0.05f;
             selectedSphereMarkerRadio_Increment = 0.02f;
         }
 
@@ -364,7 +364,7 @@ namespace DRABEVEL
 
         public static void Grid3D_Default()
         {
-            num_grid3D = 20;
+            num_grid3D = 21;
             width_line_grid3D = 1f;
             width_interline_mm_grid3D = 100f;
             alpha_grid3D = 0.5f;
@@ -466,7 +466,7 @@ namespace DRABEVEL
             cylinderBone_transparency_level = 255;
             sphereMarker_transparency_level = 255;
             cylinderMarker_transparency_level = 255;
-            axisLength = 0.1f;
+            axisLength = 1f;
             body_autoCentering = true;
             CameraAngle_Correct = false;
             PaintTumb_Flag = false;
@@ -558,6 +558,10 @@ namespace DRABEVEL
             // Stored settings: the data folder, the display and recording values (these replace the
             // defaults above), then the colour scheme, which keeps the defaults when no file exists.
             HpgSettings.LoadDocFolder();
+            // Starts this run's log in the document folder, which also creates that folder. A
+            // folder that cannot be made (an offline drive) is reported by Login.
+            try { HpgMath.LogOut_(null); }
+            catch (Exception ex) { LogOut.WriteLine(ex.Message, LogOut.LogLevel.Debug); }
             HpgSettings.LoadSetting();
             if (HpgColorSetting.LoadSetting()) ApplyColorSetting(HpgColorSetting.akiraColorSetting);
             ChargeLanguage(language);

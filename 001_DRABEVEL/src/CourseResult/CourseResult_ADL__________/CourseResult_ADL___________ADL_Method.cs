@@ -1,15 +1,11 @@
-using DRABEVEL.Communicate.HTTP.CloudCommunication;
 using DRABEVEL.Measure;
-using ReachCalculateHelper;
-using SharpMath_copycomplex;
-using ELMERA.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using static DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース.CourseResultHelper;
+using static DRABEVEL.CourseResult.CourseResultHelper;
 using Image = System.Drawing.Image;
 
 namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
