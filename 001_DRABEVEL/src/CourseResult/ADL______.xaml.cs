@@ -48,7 +48,7 @@ namespace DRABEVEL.CourseResult
                         // Crop 0 from the top and 2 tenths from the bottom of the 3D side image.
                         // With a 1080-pixel-high image: height_trim 108, y 0, height 1080 - 216 =
                         // 864.
-                        bool wasGenerated = GetImages<ADL運動機能計測_スクワット>(fileIndex, menuIndex, Measure.Side.Left, out img1, out img2, out img3, 0, 2);
+                        bool wasGenerated = GetImages<ADL運動機能計測_スクワット>(fileIndex, menuIndex, DRABEVEL.Measure.Side.Left, out img1, out img2, out img3, 0, 2);
                         this.Dispatcher.Invoke(new Action(() =>
                         {
                             img_SitDown_1.Source = img1;
@@ -67,10 +67,10 @@ namespace DRABEVEL.CourseResult
                                 // When no body was tracked, the text boxes keep whatever they
                                 // already show, and that text is still written to Result.txt
                                 // below.
-                                if ((Measure.MeasureHelper.measureControlPlay1 as ADL運動機能計測_スクワット).IsBodyTracked == true)
+                                if ((DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as ADL運動機能計測_スクワット).IsBodyTracked == true)
                                 {
-                                    double leftAngle = (Measure.MeasureHelper.measureControlPlay1 as ADL運動機能計測_スクワット).KneeExtensionAngle_Max_L;
-                                    double rightAngle = (Measure.MeasureHelper.measureControlPlay1 as ADL運動機能計測_スクワット).KneeExtensionAngle_Max_R;
+                                    double leftAngle = (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as ADL運動機能計測_スクワット).KneeExtensionAngle_Max_L;
+                                    double rightAngle = (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as ADL運動機能計測_スクワット).KneeExtensionAngle_Max_R;
                                     // "N0" rounds to whole degrees with group separators, for
                                     // example 12.6 becomes "13".
                                     txt_SitDown_1.Text = leftAngle.ToString("N0");
@@ -459,7 +459,7 @@ namespace DRABEVEL.CourseResult
             // The player is reloaded when a different menu was selected, or when the loaded
             // measure control is of another type. IsVideoCharged is cleared first so that the
             // following wait loop blocks until the reload is complete.
-            if (CourseResultHelper.SelectedItem != menuIndex || Measure.MeasureHelper.measureControlPlay1 == null || Measure.MeasureHelper.measureControlPlay1.GetType() != typeof(measureType))
+            if (CourseResultHelper.SelectedItem != menuIndex || DRABEVEL.Measure.MeasureHelper.measureControlPlay1 == null || DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() != typeof(measureType))
             {
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(new Action(() =>
                 {
@@ -478,24 +478,24 @@ namespace DRABEVEL.CourseResult
                     return true;
                 }
             }
-            if (Measure.MeasureHelper.measureControlPlay1 == null || Measure.MeasureHelper.measureControlPlay1.GetType() != typeof(measureType))
+            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 == null || DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() != typeof(measureType))
             {
                 string measure_name = typeof(measureType).Name;
                 // Only the hip and knee measures have separate left and right variants, so only
                 // those names get the _右 or _左 suffix expected by Charge_MeasureControl.
                 if (measure_name == "ADL運動機能計測_股関節" || measure_name == "ADL運動機能計測_膝関節")
                 {
-                    measure_name += side == Measure.Side.Right ? "_右" : "_左";
+                    measure_name += side == DRABEVEL.Measure.Side.Right ? "_右" : "_左";
                 }
                 this.Dispatcher.Invoke(new Action(() =>
                 {
                     LogOut.WriteLine("注意！　必要の計測「" + measure_name + "」が合ってない。開く。（データのコメントが空だかもしれない。）", LogOut.LogLevel.Normal);
-                    Measure.MeasureHelper.Charge_MeasureControl(measure_name, WorkSpace.playFileName1, 1, "", true, false);
+                    DRABEVEL.Measure.MeasureHelper.Charge_MeasureControl(measure_name, WorkSpace.playFileName1, 1, "", true, false);
                 }));
             }
 
             // 解析が終わるまで待つ
-            while (!(Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).IsAnalized)
+            while (!(DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).IsAnalized)
             {
                 if (WaitAndCheckFinalice() == true)
                 {
@@ -534,10 +534,10 @@ namespace DRABEVEL.CourseResult
                 }));
                 // -1 means no frame is selected, so the current frame is captured. Otherwise the
                 // wait continues until the player reports that exact frame.
-                if ((Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).SelectedFrame != -1)
+                if ((DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).SelectedFrame != -1)
                 {
-                    WorkSpace.workSpace_playerControl1.GoToFrame((Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).SelectedFrame);
-                    while (WorkSapace_PlayerControl.NumFrameVideo1 != (Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).SelectedFrame)
+                    WorkSpace.workSpace_playerControl1.GoToFrame((DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).SelectedFrame);
+                    while (WorkSapace_PlayerControl.NumFrameVideo1 != (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 as DRABEVEL.Measure.運動機能計測.MeasureControlExtend).SelectedFrame)
                     {
                         if (WaitAndCheckFinalice() == true)
                         {
@@ -574,7 +574,7 @@ namespace DRABEVEL.CourseResult
                     // With W = 1920, x is 480 and the width is 960. With side crop: trim is W/6
                     // and the width is still W/2. x is W/3 for the left side, for example 640, and
                     // W/6 for the right side, for example 320.
-                    int crop_left = crop_front_image_side && side == Measure.Side.Left ? 2 : 1;
+                    int crop_left = crop_front_image_side && side == DRABEVEL.Measure.Side.Left ? 2 : 1;
                     int crop_right = crop_front_image_side ? 3 : 2;
                     int width_trim = (int)imageColor_aux.Width / (crop_front_image_side ? 6 : 4);
                     imageColor_aux = new CroppedBitmap(ManageImage.ToBitmapSource(imageColor_aux as DrawingImage), new System.Windows.Int32Rect(width_trim * crop_left, 0, (int)imageColor_aux.Width - width_trim * crop_right, (int)imageColor_aux.Height));
@@ -614,7 +614,7 @@ namespace DRABEVEL.CourseResult
 
                     // 取得した画像にアクセス
                     ImageSource image3D_Front_aux = PrintDialog.Current3DImage2.Clone();
-                    int crop_left = crop_front_image_side && side == Measure.Side.Left ? 2 : 1;
+                    int crop_left = crop_front_image_side && side == DRABEVEL.Measure.Side.Left ? 2 : 1;
                     int crop_right = crop_front_image_side ? 3 : 2;
                     int width_trim = (int)image3D_Front_aux.Width / (crop_front_image_side ? 6 : 4);
                     // Height is cut in tenths: cropTop tenths from the top and cropBottom tenths
@@ -636,7 +636,7 @@ namespace DRABEVEL.CourseResult
                     // 00状態で移動しないところがあるので、1回ずらす
                     WorkSpace.myWorkSpace.Dispatcher.Invoke(new Action(() =>
                     {
-                        if (side == Measure.Side.Left)
+                        if (side == DRABEVEL.Measure.Side.Left)
                         {
                             // Left-side measurements view the model from 270 degrees and
                             // right-side ones from 90 degrees. The change is pumped and given 100
@@ -680,7 +680,7 @@ namespace DRABEVEL.CourseResult
                     // The side view always uses a sixth-based trim and keeps half the width. x
                     // starts at one sixth for the left side and at two sixths for the right side.
                     int height_trim = (int)image3D_Side_aux.Height / 10;
-                    int crop_left = side == Measure.Side.Left ? 1 : 2;
+                    int crop_left = side == DRABEVEL.Measure.Side.Left ? 1 : 2;
                     image3D_Side_aux = new CroppedBitmap((image3D_Side_aux as BitmapImage) as BitmapSource, new System.Windows.Int32Rect(width_trim * crop_left, height_trim * cropTop, (int)image3D_Side_aux.Width - width_trim * 3, (int)image3D_Side_aux.Height - height_trim * (cropTop + cropBottom)));
                     image3D_Side = image3D_Side_aux;
                     image3D_Side.Freeze();

@@ -121,12 +121,12 @@ namespace DRABEVEL.CourseResult
                         if (!currentGuideLine1)
                         {
                             guideLine_Changed1 = true;
-                            ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelected(true);
+                            ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelect(true);
                         }
                         if (!currentGuideLine2)
                         {
                             guideLine_Changed2 = true;
-                            ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelected(true);
+                            ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelect(true);
                         }
 
                     }
@@ -318,11 +318,11 @@ namespace DRABEVEL.CourseResult
 
                             if (guideLine_Changed1)
                             {
-                                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelected(currentGuideLine1);
+                                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelect(currentGuideLine1);
                             }
                             if (guideLine_Changed2)
                             {
-                                ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelected(currentGuideLine2);
+                                ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelect(currentGuideLine2);
                             }
                             WorkSpace.workSpace_Guide.TitleText = "";
                             courseExecuteActive = false;
@@ -482,11 +482,11 @@ namespace DRABEVEL.CourseResult
 
                                 if (guideLine_Changed1)
                                 {
-                                    ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelected(currentGuideLine1);
+                                    ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelect(currentGuideLine1);
                                 }
                                 if (guideLine_Changed2)
                                 {
-                                    ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelected(currentGuideLine2);
+                                    ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelect(currentGuideLine2);
                                 }
                                 WorkSpace.workSpace_Guide.TitleText = "";
                                 courseExecuteActive = false;
@@ -614,11 +614,11 @@ namespace DRABEVEL.CourseResult
 
                         if (guideLine_Changed1)
                         {
-                            ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelected(currentGuideLine1);
+                            ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelect(currentGuideLine1);
                         }
                         if (guideLine_Changed2)
                         {
-                            ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelected(currentGuideLine2);
+                            ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).ToolPanel_GuideLineSelect(currentGuideLine2);
                         }
                         WorkSpace.workSpace_Guide.TitleText = "";
                     }));

@@ -454,7 +454,7 @@ namespace DRABEVEL.CourseResult
         /// 帳票の各ページを画像にして、設定されたPDF出力フォルダへ１つのPDFとして書く。
         /// 出力日時を返す（CSVの自動出力でも同じ日時を使う）。
         /// </summary>
-        public static DateTime CreateCoursePDF(List<Visual> pages, bool showMessage = true)
+        public static DateTime CreateCoursePDF(List<Visual> pages, bool isDispAni = true)
         {
             DateTime exportTime = DateTime.Now;
             try
@@ -466,7 +466,7 @@ namespace DRABEVEL.CourseResult
                 string path = Path.Combine(dir, OutputFileName("REPORT", exportTime) + ".pdf");
                 Lib.PDFOutput.WriteImagesPdf(path, pages.Select(RenderPage).Where(b => b != null).ToList());
 
-                if (showMessage)
+                if (isDispAni)
                     new AlertDialog("PDF", path, AlertDialog.typeButton.OK, false).ShowDialog();
             }
             catch (Exception ex)

@@ -574,10 +574,10 @@ namespace DRABEVEL.CourseResult
                 ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_1", "歩行", Get_Walk_Score().ToString());
                 ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_2", "座位前方リーチ", Get_FrontReach_Score(txt_SitReach_2.Text).ToString());
                 ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_3", "立位前方リーチ", Get_FrontReach_Score(txt_StandReach_2.Text).ToString());
-                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_4", "座位下方リーチ（左）", Get_SideReach_Score(txt_SitReach_Left.Text, Measure.Side.Left).ToString());
-                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_5", "座位下方リーチ（右）", Get_SideReach_Score(txt_SitReach_right.Text, Measure.Side.Right).ToString());
-                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_6", "立位下方リーチ（左）", Get_SideReach_Score(txt_StandReach_Left.Text, Measure.Side.Left).ToString());
-                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_7", "立位下方リーチ（右）", Get_SideReach_Score(txt_StandReach_right.Text, Measure.Side.Right).ToString());
+                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_4", "座位下方リーチ（左）", Get_SideReach_Score(txt_SitReach_Left.Text, DRABEVEL.Measure.Side.Left).ToString());
+                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_5", "座位下方リーチ（右）", Get_SideReach_Score(txt_SitReach_right.Text, DRABEVEL.Measure.Side.Right).ToString());
+                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_6", "立位下方リーチ（左）", Get_SideReach_Score(txt_StandReach_Left.Text, DRABEVEL.Measure.Side.Left).ToString());
+                ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_7", "立位下方リーチ（右）", Get_SideReach_Score(txt_StandReach_right.Text, DRABEVEL.Measure.Side.Right).ToString());
                 ADL運動機能計測.Common.WriteLineInfo(csvFileWriter, "スコア_8", "スクワット", Get_Squat_Score().ToString());
 
                 // Closed explicitly so the file is complete before it is passed on for report

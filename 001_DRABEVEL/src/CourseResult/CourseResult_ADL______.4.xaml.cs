@@ -61,15 +61,15 @@ namespace DRABEVEL.CourseResult
             series_Client.Points.AddXY("歩行", score_Walk);
             int score_FrontReach = Get_FrontReach_Score(txt_StandReach_2.Text);
             series_Client.Points.AddXY("立位前方リーチ", score_FrontReach);
-            int score_Reach_Left = Get_SideReach_Score(txt_StandReach_Left.Text, Measure.Side.Left);
+            int score_Reach_Left = Get_SideReach_Score(txt_StandReach_Left.Text, DRABEVEL.Measure.Side.Left);
             series_Client.Points.AddXY("立位下方リーチ（左）",score_Reach_Left);
-            int score_Reach_Right = Get_SideReach_Score(txt_StandReach_right.Text, Measure.Side.Right);
+            int score_Reach_Right = Get_SideReach_Score(txt_StandReach_right.Text, DRABEVEL.Measure.Side.Right);
             series_Client.Points.AddXY("立位下方リーチ（右）", score_Reach_Right);
             int score_Squat = Get_Squat_Score();
             series_Client.Points.AddXY("スクワット", score_Squat);
-            int score_SitReach_Right = Get_SideReach_Score(txt_SitReach_right.Text, Measure.Side.Right);
+            int score_SitReach_Right = Get_SideReach_Score(txt_SitReach_right.Text, DRABEVEL.Measure.Side.Right);
             series_Client.Points.AddXY("座位下方リーチ（右）",score_SitReach_Right);
-            int score_SitReach_Left = Get_SideReach_Score(txt_SitReach_Left.Text, Measure.Side.Left);
+            int score_SitReach_Left = Get_SideReach_Score(txt_SitReach_Left.Text, DRABEVEL.Measure.Side.Left);
             series_Client.Points.AddXY("座位下方リーチ（左）",score_SitReach_Left);
             int score_SitFrontReach = Get_FrontReach_Score(txt_SitReach_2.Text);
             series_Client.Points.AddXY("座位前方リーチ", score_SitFrontReach);
@@ -106,7 +106,7 @@ namespace DRABEVEL.CourseResult
         private int Get_UpperLimbs_Score(Measure.Side side)
         {
             // マイナス値対応用に符号を呼び出し変換
-            string text = (side == Measure.Side.Left) ? txt_UpperLimb_left.Text : txt_UpperLimb_right.Text;
+            string text = (side == DRABEVEL.Measure.Side.Left) ? txt_UpperLimb_left.Text : txt_UpperLimb_right.Text;
             // Reads a two-character sign prefix: the text must begin with "- " for a negative
             // value, and whatever its first two characters are, they are always dropped before
             // parsing. Text shorter than two characters throws here.
@@ -164,7 +164,7 @@ namespace DRABEVEL.CourseResult
                 // Left-side distances are negated before scoring, so a left reach counts only when
                 // its sign-converted value is negative. For example, -32 on the left becomes 32
                 // and scores 7, while +32 on the left scores 0.
-                if (side == Measure.Side.Left)
+                if (side == DRABEVEL.Measure.Side.Left)
                     dist *= (-1);
 
                 score = (dist >= 45) ? 10 :

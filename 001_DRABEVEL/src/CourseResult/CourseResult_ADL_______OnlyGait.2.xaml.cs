@@ -678,10 +678,10 @@ namespace DRABEVEL.CourseResult
                 Common.WriteLineInfo(writer, "スコア_1", "歩行", Get_Walk_Score().ToString());
                 Common.WriteLineInfo(writer, "スコア_2", "座位前方リーチ", Get_FrontReach_Score(txt_SitReach_2.Text).ToString());
                 Common.WriteLineInfo(writer, "スコア_3", "立位前方リーチ", Get_FrontReach_Score(txt_StandReach_2.Text).ToString());
-                Common.WriteLineInfo(writer, "スコア_4", "座位下方リーチ（左）", Get_SideReach_Score(txt_SitReach_Left.Text, Measure.Side.Left).ToString());
-                Common.WriteLineInfo(writer, "スコア_5", "座位下方リーチ（右）", Get_SideReach_Score(txt_SitReach_right.Text, Measure.Side.Right).ToString());
-                Common.WriteLineInfo(writer, "スコア_6", "立位下方リーチ（左）", Get_SideReach_Score(txt_StandReach_Left.Text, Measure.Side.Left).ToString());
-                Common.WriteLineInfo(writer, "スコア_7", "立位下方リーチ（右）", Get_SideReach_Score(txt_StandReach_right.Text, Measure.Side.Right).ToString());
+                Common.WriteLineInfo(writer, "スコア_4", "座位下方リーチ（左）", Get_SideReach_Score(txt_SitReach_Left.Text, DRABEVEL.Measure.Side.Left).ToString());
+                Common.WriteLineInfo(writer, "スコア_5", "座位下方リーチ（右）", Get_SideReach_Score(txt_SitReach_right.Text, DRABEVEL.Measure.Side.Right).ToString());
+                Common.WriteLineInfo(writer, "スコア_6", "立位下方リーチ（左）", Get_SideReach_Score(txt_StandReach_Left.Text, DRABEVEL.Measure.Side.Left).ToString());
+                Common.WriteLineInfo(writer, "スコア_7", "立位下方リーチ（右）", Get_SideReach_Score(txt_StandReach_right.Text, DRABEVEL.Measure.Side.Right).ToString());
                 Common.WriteLineInfo(writer, "スコア_8", "スクワット", Get_Squat_Score().ToString());
                 writer.Close();
             }

@@ -266,20 +266,20 @@ namespace DRABEVEL.CourseResult
         {
             if (CourseResultHelper.SelectedItem != menuIndex || MeasureHelper.measureControlPlay1 == null || MeasureHelper.measureControlPlay1.GetType() != typeof(ADL運動機能計測_歩行計測))
             {
-                this.WorkSpace.myWorkSpace.Dispatcher.Invoke(() =>
+                WorkSpace.myWorkSpace.Dispatcher.Invoke(() =>
                 {
-                    this.WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
+                    WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
                     CourseResultHelper.SelectedItem = menuIndex;
-                    this.WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(this._folderCoursePath_Content[fileIndex], CourseResultHelper.CourseResult_title);
+                    WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(this._folderCoursePath_Content[fileIndex], CourseResultHelper.CourseResult_title);
                 });
             }
-            while (this.WorkSpace.workSpace_playerControl1 == null || !this.WorkSpace.workSpace_playerControl1.IsVideoCharged) { if (WaitAndCheckFinalice()) { return false; } }
+            while (WorkSpace.workSpace_playerControl1 == null || !WorkSpace.workSpace_playerControl1.IsVideoCharged) { if (WaitAndCheckFinalice()) { return false; } }
             if (MeasureHelper.measureControlPlay1 == null || MeasureHelper.measureControlPlay1.GetType() != typeof(ADL運動機能計測_歩行計測))
             {
                 this.Dispatcher.Invoke(() =>
                 {
                     LogOut.WriteLine("注意！　必要の計測「ADL運動機能計測_歩行計測」が合ってない。開く。（データのコメントが空だかもしれない。）", LogOut.LogLevel.Normal);
-                    MeasureHelper.Charge_MeasureControl("ADL運動機能計測_歩行計測", this.WorkSpace.playFileName1, 1, "", true, false);
+                    MeasureHelper.Charge_MeasureControl("ADL運動機能計測_歩行計測", WorkSpace.playFileName1, 1, "", true, false);
                 });
             }
             ///ファイルを読み込んだが解析が終わったまだ

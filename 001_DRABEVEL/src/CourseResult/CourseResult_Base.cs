@@ -180,7 +180,7 @@ namespace DRABEVEL.CourseResult
             WorkSpace.myWorkSpace.Dispatcher.Invoke(() =>
             {
                 // ビデオ画像に切り替えるコマンド
-                if (this._originalScreenType == WorkSpace.ScreenType.LIVE) WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
+                if (this._originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR) WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
 
                 // デプスフルカラーの画像に切り替えるコマンド
                 if (this._originalScreenType == WorkSpace.ScreenType.DEPTH_COLOR) WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToDepth();
@@ -189,7 +189,7 @@ namespace DRABEVEL.CourseResult
                 if (this._originalScreenType == WorkSpace.ScreenType._3D) WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(_originalAngleX, _originalAngleY, true);
 
                 // ビデオ画像に切り替えるコマンド
-                if (this._originalScreenType2 == WorkSpace.ScreenType.LIVE) WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
+                if (this._originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR) WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
 
                 // デプスフルカラーの画像に切り替えるコマンド
                 if (this._originalScreenType2 == WorkSpace.ScreenType.DEPTH_COLOR) WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToDepth();

@@ -537,7 +537,7 @@ namespace DRABEVEL.CourseResult
             {
                 using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
                 {
-                    dialog.SelectedPath = ZalridorSettings.ZalridorDocumentFolder;
+                    dialog.SelectedPath = HpgSettings.HpgDocumentFolder;
                     System.Windows.Forms.DialogResult resultWindowsForms = dialog.ShowDialog();
                     if (resultWindowsForms == System.Windows.Forms.DialogResult.OK && dialog.SelectedPath != null && dialog.SelectedPath != "")
                     {
@@ -1135,7 +1135,7 @@ namespace DRABEVEL.CourseResult
             // left as it is. 3D screens get back the angles saved in SaveOriginalValues.
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
             {
-                if (originalScreenType == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 }
@@ -1147,7 +1147,7 @@ namespace DRABEVEL.CourseResult
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX, originalAngleY, true);
                 }
-                if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }

@@ -1329,17 +1329,11 @@ namespace DRABEVEL.CourseResult
                     {
                         switch (originalScreenType)
                         {
-                            case WorkSpace.ScreenType.DEPTH:
-
-                                break;
                             case WorkSpace.ScreenType.DEPTH_COLOR:
                                 WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToDepth();
                                 break;
-                            case WorkSpace.ScreenType.VIDEO:
-                                WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
-                                break;
                             case WorkSpace.ScreenType.VIDEO_COLOR:
-
+                                WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                                 break;
                             case WorkSpace.ScreenType._3D:
                                 WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX,
@@ -1351,17 +1345,11 @@ namespace DRABEVEL.CourseResult
 
                         switch (originalScreenType2)
                         {
-                            case WorkSpace.ScreenType.DEPTH:
-
-                                break;
                             case WorkSpace.ScreenType.DEPTH_COLOR:
                                 WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToDepth();
                                 break;
-                            case WorkSpace.ScreenType.VIDEO:
-                                WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
-                                break;
                             case WorkSpace.ScreenType.VIDEO_COLOR:
-
+                                WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                                 break;
                             case WorkSpace.ScreenType._3D:
                                 WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D(originalAngleX2,

@@ -199,7 +199,7 @@ namespace DRABEVEL.CourseResult
             }
             catch (Exception ex)
             {
-                Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
             }
         }
 
@@ -518,7 +518,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_WheelchairSittingPosture_2.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -530,7 +530,7 @@ namespace DRABEVEL.CourseResult
                                         txt_WheelchairSittingPosture_2.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -580,7 +580,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_UpperLimb_right.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -591,7 +591,7 @@ namespace DRABEVEL.CourseResult
                                         txt_UpperLimb_right.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -640,7 +640,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_UpperLimb_left.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -651,7 +651,7 @@ namespace DRABEVEL.CourseResult
                                         txt_UpperLimb_left.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -756,7 +756,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_Hip_right.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -767,7 +767,7 @@ namespace DRABEVEL.CourseResult
                                         txt_Hip_right.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -816,7 +816,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_Hip_Left.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -827,7 +827,7 @@ namespace DRABEVEL.CourseResult
                                         txt_Hip_Left.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -876,7 +876,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_Knee_right.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -887,7 +887,7 @@ namespace DRABEVEL.CourseResult
                                         txt_Knee_right.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -937,7 +937,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_Knee_left.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -948,7 +948,7 @@ namespace DRABEVEL.CourseResult
                                         txt_Knee_left.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -1066,7 +1066,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_RiseMovement_2.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -1078,7 +1078,7 @@ namespace DRABEVEL.CourseResult
                                         txt_RiseMovement_2.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -1155,7 +1155,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_StandingPosture_2.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -1167,7 +1167,7 @@ namespace DRABEVEL.CourseResult
                                         txt_StandingPosture_2.Text = tr.ReadLine();
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                         }));
                     }
@@ -1240,7 +1240,7 @@ namespace DRABEVEL.CourseResult
                                         tw.WriteLine(txt_Walk_Speed.Text);
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
                             else if (File.Exists(_folderCoursePath_Content[numExercise] + "\\Result.txt"))
                             {
@@ -1253,7 +1253,7 @@ namespace DRABEVEL.CourseResult
                                         txt_Walk_Speed.Text = Check_WalkAverageText(tr.ReadLine());
                                     }
                                 }
-                                catch (Exception ex) { Lib.LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
+                                catch (Exception ex) { LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug); }
                             }
 
                             // The charts are built on every pass, whether the images were captured

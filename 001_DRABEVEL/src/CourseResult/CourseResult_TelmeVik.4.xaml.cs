@@ -679,7 +679,7 @@ namespace DRABEVEL.CourseResult
 
                     // Only Color, DEPTH_COLOR and _3D are handled. Any other saved type leaves
                     // that view as it currently is.
-                    if (originalScreenType == WorkSpace.ScreenType.Color)
+                    if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                     {
                         WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                     }
@@ -693,7 +693,7 @@ namespace DRABEVEL.CourseResult
                     }
 
 
-                    if (originalScreenType2 == WorkSpace.ScreenType.Color)
+                    if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                     {
                         WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                     }

@@ -723,7 +723,7 @@ namespace DRABEVEL.CourseResult
                             WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
 
                             // Activar 3D
-                            WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D();
+                            WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D(0, 0, false);
                         }));
                         // Gives the colour and 3D switches time to take effect before the 3D tool
                         // panel is changed.

@@ -1525,7 +1525,7 @@ namespace DRABEVEL.CourseResult
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
                 //screen1
-                if (originalScreenType == WorkSpace.ScreenType.realTime)
+                if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                     
@@ -1540,7 +1540,7 @@ namespace DRABEVEL.CourseResult
                 }
 
                 //screen2
-                if (originalScreenType2 == WorkSpace.ScreenType.realTime)
+                if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }

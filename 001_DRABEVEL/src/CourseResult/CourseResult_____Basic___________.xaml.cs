@@ -1,3 +1,4 @@
+using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL;
 using DRABEVEL.Lib;
 using DRABEVEL.Measure;
@@ -1476,7 +1477,7 @@ namespace DRABEVEL.CourseResult
         {
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
-                if (originalScreenType == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 }
@@ -1491,7 +1492,7 @@ namespace DRABEVEL.CourseResult
 
 
 
-                if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }

@@ -1250,7 +1250,7 @@ namespace DRABEVEL.CourseResult
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                     delegate()
                     {
-                        if (originalScreenType == WorkSpace.ScreenType.COLOR)
+                        if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                         {
                             WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                         }
@@ -1267,7 +1267,7 @@ namespace DRABEVEL.CourseResult
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
         delegate()
         {
-            if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+            if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
             {
                 WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
             }

@@ -1,3 +1,4 @@
+using DRABEVEL.Properties;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1425,14 +1425,14 @@ namespace DRABEVEL.CourseResult
             WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
             delegate
             {
-                if (originalScreenType == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 else if (originalScreenType == WorkSpace.ScreenType.DEPTH_COLOR)
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToDepth();
                 else if (originalScreenType == WorkSpace.ScreenType._3D)
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX, originalAngleY, true);
 
-                if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 else if (originalScreenType2 == WorkSpace.ScreenType.DEPTH_COLOR)
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToDepth();

@@ -897,7 +897,7 @@ namespace DRABEVEL.CourseResult
         {
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
             {
-                if (originalScreenType == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 }
@@ -910,7 +910,7 @@ namespace DRABEVEL.CourseResult
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX, originalAngleY, true);
                 }
 
-                if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }

@@ -1339,7 +1339,7 @@ namespace DRABEVEL.CourseResult {
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => {
 
                 // 左画面
-                if (this.originalScreenType == WorkSpace.ScreenType.COLOR) {
+                if (this.originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR) {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 } else if (this.originalScreenType == WorkSpace.ScreenType.DEPTH_COLOR) {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToDepth();
@@ -1348,7 +1348,7 @@ namespace DRABEVEL.CourseResult {
                 }
 
                 // 右画面
-                if (this.originalScreenType2 == WorkSpace.ScreenType.COLOR) {
+                if (this.originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR) {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 } else if (this.originalScreenType2 == WorkSpace.ScreenType.DEPTH_COLOR) {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToDepth();

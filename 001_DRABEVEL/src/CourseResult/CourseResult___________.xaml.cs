@@ -577,7 +577,7 @@ namespace DRABEVEL.CourseResult
                     // The callback runs once per analysed frame of body 1. The CSV reader and
                     // writer stay open until it finishes, because the call sits inside both using
                     // blocks.
-                    Measure.MeasureHelper.Generic_AnalyzeBody(bodyNum: 1, body_analyzed: delegate (SpheresList sphereList, long numFrame)
+                    DRABEVEL.Measure.MeasureHelper.Generic_AnalyzeBody(bodyNum: 1, body_analyzed: delegate (SpheresList sphereList, long numFrame)
                     {
                         bool l_hand_tracking_flag = (sphereList.GetJointTrakingState(14) != SpheresList.Sphere.JointTrackingState.Tracking);
                         bool r_hand_tracking_flag = (sphereList.GetJointTrakingState(18) != SpheresList.Sphere.JointTrackingState.Tracking);

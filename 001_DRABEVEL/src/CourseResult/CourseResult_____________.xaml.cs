@@ -1175,7 +1175,7 @@ namespace DRABEVEL.CourseResult
             {
                 // Only COLOR, DEPTH_COLOR and _3D are restored. Any other saved type leaves the
                 // view as it is.
-                if (originalScreenType == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 }
@@ -1188,7 +1188,7 @@ namespace DRABEVEL.CourseResult
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX, originalAngleY, true);
                 }
 
-                if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+                if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }

@@ -1,3 +1,4 @@
+using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL.ComparativeReport;
 using DRABEVEL.CourseResult.歩行計測総合PAGES;
 using DRABEVEL.Lib;

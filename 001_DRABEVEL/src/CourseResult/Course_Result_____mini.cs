@@ -414,7 +414,7 @@ namespace DRABEVEL.CourseResult
             WorkSpace.myWorkSpace.Dispatcher.Invoke(new Action(() =>
             {
                 WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
-                WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D(270, 0, is3DTrance: true);
+                WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D(270, 0, true);
             }
             ));
 
@@ -441,7 +441,7 @@ namespace DRABEVEL.CourseResult
                 ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_GuideLineSelect(true);
 
                 //矢状面のみ
-                WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D(90, 0, is3DTrance: true);
+                WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeTo3D(90, 0, true);
 
             }
             ));

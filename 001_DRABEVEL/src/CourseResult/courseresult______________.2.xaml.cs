@@ -1311,7 +1311,7 @@ namespace DRABEVEL.CourseResult
 									new Action(delegate ()
 									{
 										//カラー描画画面・3D描画画面の表示状態を元に戻す
-										if (originalScreenType == WorkSpace.ScreenType.COLOR)
+										if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
 										{
 											WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
 										}
@@ -1326,7 +1326,7 @@ namespace DRABEVEL.CourseResult
 
 
 										//カラー描画画面・3D描画画面の表示状態を元に戻す
-										if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+										if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
 										{
 											WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
 										}

@@ -369,7 +369,7 @@ namespace DRABEVEL.CourseResult
                 new Action(
                     () =>
                     {
-                        if (originalScreenType == WorkSpace.ScreenType._2D)
+                        if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                         {
                             WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                         }
@@ -382,7 +382,7 @@ namespace DRABEVEL.CourseResult
                             WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX, originalAngleY, true);
                         }
 
-                        if (originalScreenType2 == WorkSpace.ScreenType._2D)
+                        if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                         {
                             WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                         }

@@ -383,7 +383,7 @@ namespace DRABEVEL.CourseResult
             // from a close on another thread.
             WorkSpace.myWorkSpace.Dispatcher.Invoke((Action)(() =>
             {
-                if (this.originalScreenType == WorkSpace.ScreenType.Normal)
+                if (this.originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 }
@@ -398,7 +398,7 @@ namespace DRABEVEL.CourseResult
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(this.originalAngleX, this.originalAngleY, true);
                 }
 
-                if (this.originalScreenType2 == WorkSpace.ScreenType.Normal)
+                if (this.originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }
