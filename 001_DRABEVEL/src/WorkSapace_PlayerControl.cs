@@ -56,7 +56,7 @@ namespace DRABEVEL
         public long Max_NumFrame { get; private set; } = 0;
         public long startFrame = 0;
         public long endFrame = 0;
-        public bool IsVideoCharged { get; private set; } = false;
+        public bool IsVideoCharged { get; set; } = false;
         public bool pause = true;
         public bool Repeat = false;
         public bool IsTraining_AKIRADATA = false;

@@ -34,7 +34,7 @@ namespace DRABEVEL.ComparativeReport
 
         DateTime file_timeStamp;
 
-        string path_printXSP = WorkSpace.HpgSettings.HpgCurrentPatientFolder;
+        string path_printXSP = HpgSettings.HpgCurrentPatientFolder;
 
         /// <summary>
         /// エクササイズ番号（起立：表）
@@ -172,20 +172,20 @@ namespace DRABEVEL.ComparativeReport
                 #region png
                 try
                 {
-                    img_front_4.Source = new WorkSpace.BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content[exerciseNumber_FrontSnap] + "\\resultImage_1.png")).Clone();
-                    img_front_1.Source = new WorkSpace.BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content_Before[exerciseNumber_FrontSnap] + "\\resultImage_1.png")).Clone();
+                    img_front_4.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content[exerciseNumber_FrontSnap] + "\\resultImage_1.png")).Clone();
+                    img_front_1.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content_Before[exerciseNumber_FrontSnap] + "\\resultImage_1.png")).Clone();
                 }
                 catch { }
                 try
                 {
-                    img_banzai_video_2.Source = new WorkSpace.BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content[exerciseNumber_Banzai] + "\\resultImage_1.png")).Clone();
-                    img_banzai_video.Source = new WorkSpace.BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content_Before[exerciseNumber_Banzai] + "\\resultImage_1.png")).Clone();
+                    img_banzai_video_2.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content[exerciseNumber_Banzai] + "\\resultImage_1.png")).Clone();
+                    img_banzai_video.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content_Before[exerciseNumber_Banzai] + "\\resultImage_1.png")).Clone();
                 }
                 catch { }
                 try
                 {
-                    img_squat_1_2.Source = new WorkSpace.BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content[exerciseNumber_Squat] + "\\ColorVideo_Last.png")).Clone();
-                    img_squat_1_1.Source = new WorkSpace.BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content_Before[exerciseNumber_Squat] + "\\ColorVideo_Last.png")).Clone();
+                    img_squat_1_2.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content[exerciseNumber_Squat] + "\\ColorVideo_Last.png")).Clone();
+                    img_squat_1_1.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Bitmap.FromFile(folderCoursePath_Content_Before[exerciseNumber_Squat] + "\\ColorVideo_Last.png")).Clone();
                 }
                 catch { }
                 #endregion png
@@ -361,7 +361,7 @@ namespace DRABEVEL.ComparativeReport
             if (DRABEVEL.MainWindow.boneColor_Play1 == System.Drawing.Color.White) DRABEVEL.MainWindow.boneColor_Play1 = System.Drawing.Color.DarkGray;
             if (DRABEVEL.MainWindow.boneColor_Play2 == System.Drawing.Color.White) DRABEVEL.MainWindow.boneColor_Play2 = System.Drawing.Color.DarkGray;
             
-            DRABEVEL.Measure.OpenTK_Body.Background = System.Drawing.Color.WhiteSmoke;
+            OpenTK_Body.Background = System.Drawing.Color.WhiteSmoke;
 
             // The snapshot sequence runs on a background thread because it busy-waits on the
             // workspace viewers. Every UI change it makes goes through Dispatcher.Invoke.
@@ -416,7 +416,7 @@ namespace DRABEVEL.ComparativeReport
                 DRABEVEL.MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                 DRABEVEL.MainWindow.boneColor_Play2 = boneColor_Play2_OriginalValue;
 
-                DRABEVEL.Measure.OpenTK_Body.Background = System.Drawing.Color.Black;
+                OpenTK_Body.Background = System.Drawing.Color.Black;
 
                 dispatcherTimer.Stop();
 
@@ -458,7 +458,7 @@ namespace DRABEVEL.ComparativeReport
             DRABEVEL.MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
             DRABEVEL.MainWindow.boneColor_Play2 = boneColor_Play2_OriginalValue;
 
-            DRABEVEL.Measure.OpenTK_Body.Background = System.Drawing.Color.Black;
+            OpenTK_Body.Background = System.Drawing.Color.Black;
 
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                        delegate
@@ -488,9 +488,9 @@ namespace DRABEVEL.ComparativeReport
                                    {
                                        try
                                        {
-                                           ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
-                                           ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
-                                           ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
+                                           ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
+                                           ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
+                                           ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
                                        }
                                        catch { }
 
@@ -516,7 +516,7 @@ namespace DRABEVEL.ComparativeReport
             DRABEVEL.MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
             DRABEVEL.MainWindow.boneColor_Play2 = boneColor_Play2_OriginalValue;
 
-            DRABEVEL.Measure.OpenTK_Body.Background = System.Drawing.Color.Black;
+            OpenTK_Body.Background = System.Drawing.Color.Black;
 
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                        delegate
@@ -546,9 +546,9 @@ namespace DRABEVEL.ComparativeReport
                                    {
                                        try
                                        {
-                                           ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
-                                           ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
-                                           ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
+                                           ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
+                                           ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
+                                           ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
                                        }
                                        catch { }
 
@@ -929,7 +929,7 @@ namespace DRABEVEL.ComparativeReport
             UInt16[] angleValue = null;
             if (WorkSpace.workSpace_view1_3D != null)
             {
-                angleValue = ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).GetAnglesValues();
+                angleValue = ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).GetAnglesValues();
                 originalAngleX = angleValue[0];
                 originalAngleY = angleValue[1];
             }
@@ -960,7 +960,7 @@ namespace DRABEVEL.ComparativeReport
             }
             if (WorkSpace.workSpace_view2_3D != null)
             {
-                angleValue = ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).GetAnglesValues();
+                angleValue = ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).GetAnglesValues();
                 originalAngleX2 = angleValue[0];
                 originalAngleY2 = angleValue[1];
             }
@@ -997,7 +997,7 @@ namespace DRABEVEL.ComparativeReport
             WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                    delegate
                    {
-                       if (originalScreenType == WorkSpace.ScreenType._COLOR)
+                       if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                        {
                            WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                        }
@@ -1009,7 +1009,7 @@ namespace DRABEVEL.ComparativeReport
                        {
                            WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(originalAngleX, originalAngleY, true);
                        }
-                       if (originalScreenType2 == WorkSpace.ScreenType._COLOR)
+                       if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                        {
                            WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                        }
@@ -1079,13 +1079,13 @@ namespace DRABEVEL.ComparativeReport
                                Thread.Sleep(100);
                            }
                        ));
-                while ((WorkSpace.workSpace_view1_3D as WorkSpace.WorkSpace_3DView) == null || ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).IsToolPanelActive == false)
+                while ((WorkSpace.workSpace_view1_3D as WorkSpace_3DView) == null || ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).IsToolPanelActive == false)
                 {
                     Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
                     if (controlTime_ForceFinish == true) return;
                 }
-                while ((WorkSpace.workSpace_view2_3D as WorkSpace.WorkSpace_3DView) == null || ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).IsToolPanelActive == false)
+                while ((WorkSpace.workSpace_view2_3D as WorkSpace_3DView) == null || ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).IsToolPanelActive == false)
                 {
                     Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
@@ -1101,18 +1101,18 @@ namespace DRABEVEL.ComparativeReport
                     System.Windows.Forms.Application.DoEvents();
                     if (controlTime_ForceFinish == true) return;
                 }
-                ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KeepValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KeepValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KeepValues();
+                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KeepValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KeepValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KeepValues();
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_BoneSelect(1);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_depth3DSelect(0);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KagamiSelect(false);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_FusionSelect(true);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_BoneSelect(1);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_depth3DSelect(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KagamiSelect(false);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_FusionSelect(true);
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_BoneSelect(1);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_depth3DSelect(0);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KagamiSelect(false);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_BoneSelect(1);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_depth3DSelect(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KagamiSelect(false);
 
                 Thread.Sleep(500);
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
@@ -1124,7 +1124,7 @@ namespace DRABEVEL.ComparativeReport
                              }
                        ));
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 // The capture is requested twice in a row, and only the image from the second
@@ -1138,7 +1138,7 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1181,7 +1181,7 @@ namespace DRABEVEL.ComparativeReport
                        }
                    ));
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1192,7 +1192,7 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1221,9 +1221,9 @@ namespace DRABEVEL.ComparativeReport
                 }
 
                 #region 終了時の設定
-                ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
+                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
                 #endregion
             }
             #endregion
@@ -1323,13 +1323,13 @@ namespace DRABEVEL.ComparativeReport
                                Thread.Sleep(100);
                            }
                        ));
-                while ((WorkSpace.workSpace_view1_3D as WorkSpace.WorkSpace_3DView) == null || ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).IsToolPanelActive == false)
+                while ((WorkSpace.workSpace_view1_3D as WorkSpace_3DView) == null || ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).IsToolPanelActive == false)
                 {
                     Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
                     if (controlTime_ForceFinish == true) return;
                 }
-                while ((WorkSpace.workSpace_view2_3D as WorkSpace.WorkSpace_3DView) == null || ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).IsToolPanelActive == false)
+                while ((WorkSpace.workSpace_view2_3D as WorkSpace_3DView) == null || ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).IsToolPanelActive == false)
                 {
                     Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
@@ -1343,17 +1343,17 @@ namespace DRABEVEL.ComparativeReport
                     System.Windows.Forms.Application.DoEvents();
                     if (controlTime_ForceFinish == true) return;
                 }
-                ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KeepValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KeepValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KeepValues();
+                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KeepValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KeepValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KeepValues();
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_BoneSelect(1);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_depth3DSelect(0);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KagamiSelect(false);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_FusionSelect(true);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_BoneSelect(1);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_depth3DSelect(0);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KagamiSelect(false);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_BoneSelect(1);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_depth3DSelect(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KagamiSelect(false);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_FusionSelect(true);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_BoneSelect(1);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_depth3DSelect(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_KagamiSelect(false);
 
                 Thread.Sleep(500);
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
@@ -1365,7 +1365,7 @@ namespace DRABEVEL.ComparativeReport
                              }
                        ));
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1376,7 +1376,7 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1412,7 +1412,7 @@ namespace DRABEVEL.ComparativeReport
                        }
                    ));
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1423,7 +1423,7 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 DRABEVEL.PrintDialog.GetImage_Flag = true;
                 DRABEVEL.PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1451,9 +1451,9 @@ namespace DRABEVEL.ComparativeReport
                 }
 
                 #region 終了時の設定
-                ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
+                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
                 #endregion
             }
         }
@@ -1552,13 +1552,13 @@ namespace DRABEVEL.ComparativeReport
                                Thread.Sleep(100);
                            }
                        ));
-                while ((WorkSpace.workSpace_view1_3D as WorkSpace.WorkSpace_3DView) == null || ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).IsToolPanelActive == false)
+                while ((WorkSpace.workSpace_view1_3D as WorkSpace_3DView) == null || ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).IsToolPanelActive == false)
                 {
                     Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
                     if (controlTime_ForceFinish == true) return;
                 }
-                while ((WorkSpace.workSpace_view2_3D as WorkSpace.WorkSpace_3DView) == null || ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view2_3D).IsToolPanelActive == false)
+                while ((WorkSpace.workSpace_view2_3D as WorkSpace_3DView) == null || ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).IsToolPanelActive == false)
                 {
                     Thread.Sleep(10);
                     System.Windows.Forms.Application.DoEvents();
@@ -1573,13 +1573,13 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KeepValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KeepValues();
+                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KeepValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KeepValues();
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_BoneSelect(1);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_depth3DSelect(0);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KagamiSelect(false);
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_FusionSelect(true);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_BoneSelect(1);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_depth3DSelect(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_KagamiSelect(false);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_FusionSelect(true);
 
                 Thread.Sleep(500);
                 #region 下
@@ -1601,7 +1601,7 @@ namespace DRABEVEL.ComparativeReport
                              }
                        ));
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 PrintDialog.GetImage_Flag = true;
                 PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1612,7 +1612,7 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 PrintDialog.GetImage_Flag = true;
                 PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1648,7 +1648,7 @@ namespace DRABEVEL.ComparativeReport
                            }
                       ));
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 PrintDialog.GetImage_Flag = true;
                 PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1659,7 +1659,7 @@ namespace DRABEVEL.ComparativeReport
                     if (controlTime_ForceFinish == true) return;
                 }
 
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Set_FusionPoint(0);
                 //誤差が出るかもしれないので二重に
                 PrintDialog.GetImage_Flag = true;
                 PrintDialog.GetFront3DImage_Flag1 = true;
@@ -1690,8 +1690,8 @@ namespace DRABEVEL.ComparativeReport
                 }
 
                 #region 終了時の設定
-                ((WorkSpace.WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
-                ((WorkSpace.WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
+                ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
+                ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).ToolPanel_RestoreValues();
                 #endregion
                 #endregion
             }

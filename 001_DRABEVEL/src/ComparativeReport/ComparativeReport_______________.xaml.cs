@@ -319,7 +319,7 @@ namespace DRABEVEL.ComparativeReport
             {
                 MainWindow.boneColor_Play2 = System.Drawing.Color.DarkGray;
             }
-            this.OpenTK_Body.Background = System.Drawing.Color.WhiteSmoke;
+            OpenTK_Body.Background = System.Drawing.Color.WhiteSmoke;
 
                 
             ////スレッドを立ち上げ
@@ -371,7 +371,7 @@ namespace DRABEVEL.ComparativeReport
                     MainWindow.boneColor_Play2 = this.boneColor_Play2_OriginalValue;
                     // The colour reset and the background reset run on this worker thread, not
                     // through a dispatcher.
-                    this.OpenTK_Body.Background = System.Drawing.Color.Black;
+                    OpenTK_Body.Background = System.Drawing.Color.Black;
 
 
                     ////タイマーストップ
@@ -426,7 +426,7 @@ namespace DRABEVEL.ComparativeReport
             MainWindow.boneColor_Live = this.boneColor_Live_OriginalValue;
             MainWindow.boneColor_Play1 = this.boneColor_Play1_OriginalValue;
             MainWindow.boneColor_Play2 = this.boneColor_Play2_OriginalValue;
-            this.OpenTK_Body.Background = System.Drawing.Color.Black;
+            OpenTK_Body.Background = System.Drawing.Color.Black;
 
 
             //シグナルを上げてダイアログを閉じる
@@ -488,7 +488,7 @@ namespace DRABEVEL.ComparativeReport
             MainWindow.boneColor_Live = this.boneColor_Live_OriginalValue;
             MainWindow.boneColor_Play1 = this.boneColor_Play1_OriginalValue;
             MainWindow.boneColor_Play2 = this.boneColor_Play2_OriginalValue;
-            this.OpenTK_Body.Background = System.Drawing.Color.Black;
+            OpenTK_Body.Background = System.Drawing.Color.Black;
 
             //シグナルを上げてダイアログを閉じる
             this.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
@@ -1004,7 +1004,7 @@ namespace DRABEVEL.ComparativeReport
             WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() =>
             {
                 // A screen type other than Color, DEPTH_COLOR or _3D is left as it is.
-                if (this.originalScreenType == WorkSpace.ScreenType.Color)
+                if (this.originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
                 }
@@ -1017,7 +1017,7 @@ namespace DRABEVEL.ComparativeReport
                     WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeTo3D(this.originalAngleX, this.originalAngleY, true);
                 }
 
-                if (this.originalScreenType2 == WorkSpace.ScreenType.Color)
+                if (this.originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
                 {
                     WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
                 }

@@ -59,7 +59,7 @@ namespace DRABEVEL.Lib {
                 // A service-side error is shown to the user and returns null, even when
                 // catchEexception is false.
                 if(!string.IsNullOrEmpty(responseObject.ErrorResponsString)) {
-                    new AlertDialog("ERROR", responseObject.ErrorResponsString, AlertDialog.typeButton.OK, warningIconFlag: true).ShowDialog();
+                    new AlertDialog("ERROR", responseObject.ErrorResponsString, AlertDialog.typeButton.OK, ShowAlert: true).ShowDialog();
                     return null;
                 }
 
@@ -78,7 +78,7 @@ namespace DRABEVEL.Lib {
                 // returned. When it is false, the exception is logged and then rethrown to the
                 // caller.
                 if(catchEexception) {
-                    new AlertDialog("GET EVENT NAME - ERROR", "例外がありました。イベント識別IDの検証に失敗しました。"+Environment.NewLine + ex.Message, AlertDialog.typeButton.OK, warningIconFlag: true).ShowDialog();
+                    new AlertDialog("GET EVENT NAME - ERROR", "例外がありました。イベント識別IDの検証に失敗しました。"+Environment.NewLine + ex.Message, AlertDialog.typeButton.OK, ShowAlert: true).ShowDialog();
 
                     LogOut.WriteLine(ex.Message + System.Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Normal);
 

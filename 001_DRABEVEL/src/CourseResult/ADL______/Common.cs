@@ -161,7 +161,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     var courseName = CourseResultHelper.ShowCourseXml.courseInfo.CourseName;
                     MainWindow.myMainWindows.Dispatcher.Invoke(new Action(() =>
                     {
-                        CourseResultHelper.ShowResultScreen(courseName, CourseResultHelper.GetCourseFolderPath, ref CourseResultHelper.myCourseResult, false, false);
+                        CourseResultHelper.ShowResultScreen(courseName, CourseResultHelper.GetCourseFolderPath, out CourseResultHelper.myCourseResult, false, false);
                     }));
                     // Only course "NEDO002" casts to CourseResult_ADL運動機能計測; every other course is
                     // treated as the gait-only result. This wait runs on the worker thread and

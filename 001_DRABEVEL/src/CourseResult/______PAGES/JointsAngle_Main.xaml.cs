@@ -477,8 +477,8 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                                                 // point has a place on the chart.
                                                 if (dist_m >= chartMinDistance && dist_m <= chartMaxDistance)
                                                 {
-                                                    double angleHip_L = body.DrawCompareBonesOnPlane(2,20,0, 12, 13, 0, 0, 1280, 720);
-                                                    double angleHip_R = body.DrawCompareBonesOnPlane(2, 20, 0, 16, 17, 0, 0, 1280, 720);
+                                                    double angleHip_L = body.DrawCompareBonesOnPlane(2,20,0, 12, 13, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180);
+                                                    double angleHip_R = body.DrawCompareBonesOnPlane(2, 20, 0, 16, 17, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180);
 
                                                     serieHip_L.Points.AddXY(dist_m, angleHip_L);
                                                     serieHip_R.Points.AddXY(dist_m, angleHip_R);
@@ -502,7 +502,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                                                     // Index 0 of the Euler result feeds the
                                                     // frontal-plane chart and index 1 feeds the
                                                     // sagittal-plane chart.
-                                                    var spineEuler = body.GetEulerAngle3(0, 20);
+                                                    var spineEuler = body.GetEulerAngle3(0, 20, 0, 0, 1280, 720, true, true, true, true, false, false, false, false);
                                                     serieSpineAngleFront.Points.AddXY(dist_m, spineEuler[0]);
                                                     serieSpineAngleSide.Points.AddXY(dist_m, spineEuler[1]);
 

@@ -56,7 +56,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                     this.txt_CourseName.Text = Application.Current.TryFindResource("CourseResult_GaitAnalysis_Title").ToString()
                     + "「全身関節角度」";
                 }
-                this.txt_patientCode.Text = Application.Current.TryFindResource("MeasureControl_Walking_CodeNo")?.ToString() + " " + Lib.WorkSpace.myPatient.Code;
+                this.txt_patientCode.Text = Application.Current.TryFindResource("MeasureControl_Walking_CodeNo")?.ToString() + " " + WorkSpace.myPatient.Code;
                 try
                 {
                     // The first 14 characters of the folder name are read as a timestamp.
@@ -83,7 +83,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                 }
                 catch { }
                 //QR_Reader_Helperのフォーマットに合わせる
-                string strQR = QR_Reader_Helper.GenerateQRCodeInfo_Version1(Lib.WorkSpace.myPatient.Code, Path.GetFileName(folderCoursePath));
+                string strQR = QR_Reader_Helper.GenerateQRCodeInfo_Version1(WorkSpace.myPatient.Code, Path.GetFileName(folderCoursePath));
                 this.img_QR.Source = QR_Reader_Helper.GenerateQRCode(strQR);
             });
         }

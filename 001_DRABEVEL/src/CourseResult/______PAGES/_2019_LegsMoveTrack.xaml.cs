@@ -209,8 +209,8 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                 // Both files share one fileVersion variable; the value from the depth open is the
                 // one later passed to the frame readers.
-                long frameCount_Body = BodyFile.PlayFileGeneric_Open(bodyFilePath, out filestream_b, out seekList_b, out fileVersion);
-                BodyFile.PlayFileDepthGeneric_Open(depthFilePath, out filestream_d, out seekList_d, out fileVersion);
+                long frameCount_Body = BodyFile.PlayFileGeneric_Open(bodyFilePath, ref filestream_b, ref seekList_b, ref fileVersion);
+                BodyFile.PlayFileDepthGeneric_Open(depthFilePath, ref filestream_d, ref seekList_d, ref fileVersion);
 
                 FileStateSave fileState = new FileStateSave(folder + "\\" + "FileState.info");
 
@@ -263,11 +263,11 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                         BodyFile.PlayFileGeneric_GetFrame(fileVersion,
                             filestream_b,
-                            out timeStamp_marginal,
-                            out timeStampRelative_marginal,
-                            out recordedTime_marginal,
-                            out floor_marginal,
-                            out numberOfBodies_marginal,
+                            ref timeStamp_marginal,
+                            ref timeStampRelative_marginal,
+                            ref recordedTime_marginal,
+                            ref floor_marginal,
+                            ref numberOfBodies_marginal,
                             learnedData_marginal,
                             handStateLeft_marginal,
                             handStateRight_marginal,
@@ -275,7 +275,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                         BodyFile.PlayFileGeneric_GetFrameDepth(
                                 fileVersion,
-                                out theseDepths,
+                                ref theseDepths,
                                 filestream_d,
                                 ref timeStamp_marginal);
 
@@ -754,11 +754,11 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                         BodyFile.PlayFileGeneric_GetFrame(fileVersion,
                             filestream_b,
-                            out timeStamp_marginal,
-                            out timeStampRelative_marginal,
-                            out recordedTime_marginal,
-                            out floor_marginal,
-                            out numberOfBodies_marginal,
+                            ref timeStamp_marginal,
+                            ref timeStampRelative_marginal,
+                            ref recordedTime_marginal,
+                            ref floor_marginal,
+                            ref numberOfBodies_marginal,
                             learnedData_marginal,
                             handStateLeft_marginal,
                             handStateRight_marginal,

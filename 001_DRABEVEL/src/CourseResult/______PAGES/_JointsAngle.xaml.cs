@@ -344,22 +344,22 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                                                 double num3;
                                                 if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(DRABEVEL.Measure.歩行計測_関節角度))
                                                 {
-                                                    num3 = DRABEVEL.Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Left);
+                                                    num3 = DRABEVEL.Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Left, false);
                                                 }
                                                 else
                                                 {
-                                                    num3 = DRABEVEL.Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Left);
+                                                    num3 = DRABEVEL.Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Left, false);
                                                 }
                                                 serieKnee_L.Points.AddXY(spheresList1.GetPositionSphere(0).Z / 10.0f, num3);
 
                                                 double num4;
                                                 if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1.GetType() == typeof(DRABEVEL.Measure.歩行計測_関節角度))
                                                 {
-                                                    num4 = DRABEVEL.Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Right);
+                                                    num4 = DRABEVEL.Measure.歩行計測_関節角度.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Right, false);
                                                 }
                                                 else
                                                 {
-                                                    num4 = DRABEVEL.Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Right);
+                                                    num4 = DRABEVEL.Measure.歩行計測_総合.CheckAngle_Knee(spheresList1, DRABEVEL.Measure.Side.Right, false);
                                                 }
                                                 serieKnee_R.Points.AddXY(spheresList1.GetPositionSphere(0).Z / 10.0f, num4);
 
