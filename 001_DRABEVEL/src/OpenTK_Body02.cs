@@ -10,13 +10,12 @@ using System.Net.Sockets;
 using System.Drawing;
 using System.Drawing.Imaging;
 using ZXing.Common;
-using Accord.Statistics.Analysis;
-using DRABEVEL.Utilities;
 using OpenCvSharp;
 using System.Diagnostics;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Numerics;
+using Vector3 = OpenTK.Vector3;
 
 namespace DRABEVEL
 {

@@ -12,7 +12,6 @@ using System.Windows.Interop;
 using Microsoft.Kinect;
 using OpenTK;
 using System.Windows.Threading;
-using DALROREX.Classes.KinectBodies;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Measure;
 using Jalralor.Bravaza;
@@ -1587,6 +1586,10 @@ namespace DRABEVEL {
       } else if (num_player == 2) {
         ToolPanel_MarkerSelect(!marker_play2);
       }
+    }
+
+    public void ToolPanel_BoneSelect(bool isSelected) {
+      ToolPanel_BoneSelect((byte)(isSelected ? 1 : 0));
     }
 
     public void ToolPanel_BoneSelect(byte isSelected) {

@@ -5,20 +5,16 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using DRABEVEL.CourseData;
 using DRABEVEL.CourseResult;
 using System.Windows.Interop;
-using DRABEVEL.RestAPI;
 using System.Windows.Media.Imaging;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using OpenCvSharp;
-using OpenCvSharp.Blob;
 using System.Media;
 using System.Windows.Media.Effects;
 using DRABEVEL.Measure;
 using DRABEVEL.Properties;
-using DRABEVEL.TrainingMode;
 
 
 namespace DRABEVEL
@@ -235,8 +231,8 @@ namespace DRABEVEL
                     bool all_stop = false;
                     // The snapshot controls come back only when one of the two views shows Color.
                     // If neither does, they stay hidden after the stop.
-                    if (WorkSpace.state_view1 == WorkSpace.State_View.Color ||
-                        WorkSpace.state_view2 == WorkSpace.State_View.Color)
+                    if (WorkSpace.workSpace_view1 is WorkSpace_ColorView ||
+                        WorkSpace.workSpace_view2 is WorkSpace_ColorView)
                     {
                         all_stop = true;
                     }
@@ -481,7 +477,7 @@ namespace DRABEVEL
             if (WorkSpace.trainingMode == true
             && screen_number == 2)
             {
-                if (WorkSpace.trainingType == WorkSpace.TrainingType.NONE)
+                if (WorkSpace.trainingType == WorkSpace.TrainingType.VIDEO)
                 {
                     if (btRec != null)
                         btRec.Visibility = System.Windows.Visibility.Visible;

@@ -3,47 +3,19 @@ using System.Drawing.Printing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using DRABEVEL.Common.Utils;
-using DRABEVEL.MainWindow.Utils;
-using Gardero;
 using Window = System.Windows.Window;
-using DRABEVEL.MainWindow;
 using System.Windows.Threading;
 using OpenCvSharp;
-using OpenCvSharp.Extensions;
 using Point = OpenCvSharp.Point;
 using Size = OpenCvSharp.Size;
-using Jalralor.Bravaza.Utils;
-using DRABEVEL.ProgramAnalysis;
-using APA.Data.Share;
-using DRABEVEL.CourseOperate.AdlPanel;
-using DRABEVEL.CommonModoles.XrossBlendDisplay;
-using DRABEVEL.CommonModoles.XrossBlendDisplay.Model;
-using System.Windows.Controls.DatavisualizationSettings;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
-using DRABEVEL.CommonModoles.XrossBlendDisplay.XBD_ObjectPicker;
-using DRABEVEL.CourseOperate;
-using DRABEVEL.CourseOperate.AdlPanel.Walking;
-using DRABEVEL.CourseResult.Utils;
-using DRABEVEL.Settings;
 using MessageBox = System.Windows.MessageBox;
 
 namespace DRABEVEL.CourseResult
 {
   public partial class CourseResult_ADL運動機能計測_OnlyGait : CourseResult_Base
   {
-
-    /// <summary>
-    /// Refresh flag for the score; it starts false, as every bool field does, until code sets it.
-    /// </summary>
-    private bool _refreshScore;
-
-    /// <summary>
-    /// User-facing Japanese text, kept as a constant so every input action that refuses to open
-    /// while another input screen is open shows the same wording.
-    /// </summary>
-    private const string Message_OtherOpen = "入力中の画面があります。他の入力画面を閉じてから行ってください。";
 
     // 各部位の結果画像
     private System.Windows.Media.ImageSource _imageSource_車いす座位姿勢_1;

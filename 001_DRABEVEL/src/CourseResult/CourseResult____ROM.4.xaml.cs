@@ -23,7 +23,6 @@ using OpenTK.Graphics.OpenGL;
 using System.Reactive.Linq;
 using NAudio.Wave;
 using OpenCvSharp;
-using OpenCvSharp.CPlusPlus;
 using OpenTK;
 using System.Windows.Interop;
 
@@ -35,16 +34,6 @@ namespace DRABEVEL.CourseResult
     /// </summary>
     public partial class CourseResult_所作美ROM : System.Windows.Window
     {
-
-        private string[] folderCoursePath_Content;
-        private bool controlTime_ForceFinish;
-
-        ImageSource ImageWeb_07_1;
-        ImageSource ImageWeb_07_2;
-        ImageSource ImageWeb_07_3;
-        ImageSource ImageWeb_07_4;
-        ImageSource ImageWeb_07_5;
-        ImageSource ImageWeb_07_6;
 
         /// <summary>
         /// Captures the stride from six fixed 3D camera angles. For each angle it crops the middle

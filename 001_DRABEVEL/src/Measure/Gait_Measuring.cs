@@ -45,7 +45,7 @@ namespace DRABEVEL.Measure
         internal Byte typeScreen;
 
         private bool AutoStop = false;
-        internal DRABEVEL.Measure._3D_Steps stepsHelper = new _3D_Steps();
+        internal _3D_Steps stepsHelper = new _3D_Steps();
 
         private bool isAutoStop = true;
         private byte autoStopVersion = 1;
@@ -230,7 +230,7 @@ namespace DRABEVEL.Measure
                 automaticStop_Timer.Stop();
                 automaticStop_Timer = null;
             }
-            if (WorkSpace.state_view2 == WorkSpace.State.RECORD)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // StopRecord_CaseFlag is set before pressing the record button so the record
                 // control can tell this is an automatic stop.
@@ -452,7 +452,7 @@ namespace DRABEVEL.Measure
             {
                 if (CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.State.RECORD && isAutoStop == true)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop == true)
                     {
                         // Version 1 stop: the spine base is within 1.5 m and both ankles are
                         // untracked, which means the subject walked up to the sensor. sphereList
@@ -2582,7 +2582,7 @@ namespace DRABEVEL.Measure
             automaticStop_Timer = null;
 
             //Para de gravar com esse método
-            if (WorkSpace.state_view2 == WorkSpace.State.RECORD)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();
@@ -2610,7 +2610,7 @@ namespace DRABEVEL.Measure
         /// 前か後ろかでかえす
         /// numFrameが0の場合、取得失敗
         /// </summary>
-        public DRABEVEL.Measure._3D_Steps.Step Get_2mStep_Frame()
+        public _3D_Steps.Step Get_2mStep_Frame()
         {
             try
             {

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using DRABEVEL.CourseResult;
 using DRABEVEL.Lib;
-using DRABEVEL.Math_Class;
 using Microsoft.Kinect;
 using OpenTK;
 using OpenTK.Graphics.OpenGL;
@@ -170,7 +169,7 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == STATE_VIEW2.DEFAULT && isAutoStop &&
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop &&
                         end_turning && spineBase.Z > init_spineBase.Z - 4)
                     {
                         AutoStop = true;

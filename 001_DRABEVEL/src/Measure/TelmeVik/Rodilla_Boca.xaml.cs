@@ -1,6 +1,4 @@
-using DRABEVEL.LANGUAGE;
 using Microsoft.Kinect;
-using ShosabiApi;
 using System;
 using System.Collections.Generic;
 using System.CodeDom.Compiler;
@@ -15,7 +13,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using static DRABEVEL.GConst;
 using static DRABEVEL.KinectDrive;
 using static DRABEVEL.SpheresList;
 using static DRABEVEL.SpheresList.Sphere;
@@ -175,7 +172,7 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 if (CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == GConst.RecordState.Recording)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
                     {
                         if (numRep >= 5 && isAutoStop)
                         {
@@ -211,7 +208,7 @@ namespace DRABEVEL.Measure.TelmeVik
         {
             automaticStop_Timer.Stop();
             automaticStop_Timer = null;
-            if (WorkSpace.state_view2 == GConst.RecordState.Recording)
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
             {
                 // This flag is set before btRecPress so the record control can tell this stop
                 // apart from a user pressing the button.
