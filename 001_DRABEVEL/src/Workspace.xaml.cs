@@ -27,12 +27,16 @@ namespace DRABEVEL
 
         public enum State
         {
-            RECORDING = 0, PLAY = 1, LIVE = 2, END = 3
+            RECORDING = 0, PLAY = 1, LIVE = 2, END = 3,
+            // A view that shows nothing, under the three names its callers use.
+            NONE = 4, NOTHING = NONE, NotActive = NONE
         }
 
         public enum ScreenType
         {
-            VIDEO_COLOR = 0, DEPTH_COLOR = 1, _3D = 2
+            VIDEO_COLOR = 0, DEPTH_COLOR = 1, _3D = 2,
+            // COLOR is the colour view under the name the print window uses; REVIEW is never set.
+            COLOR = VIDEO_COLOR, REVIEW = 3
         }
 
         public enum TypeOfRecordedFile
