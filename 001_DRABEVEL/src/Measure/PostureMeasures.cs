@@ -3,21 +3,27 @@ using System.Collections.Generic;
 using Microsoft.Kinect;
 using OpenTK;
 
-namespace DRABEVEL.Measure
+namespace DRABEVEL.Measure.運動機能計測
 {
     /// <summary>
     /// Standing posture: the trunk (spine base to spine shoulder) against the vertical.
     /// FrontAngle is the tilt seen from the front (positive to the right), SideAngle the tilt seen
-    /// from the side (positive forward, towards the camera). Both hold the last frame painted.
+    /// from the side (positive forward, towards the camera). Both hold the last frame painted;
+    /// playback selects the frame with the largest sideways tilt.
     /// </summary>
     public class 立位姿勢 : MeasureWindow
     {
         public double FrontAngle { get; protected set; }
         public double SideAngle { get; protected set; }
+        double frontAngle_AbsMax;
 
         public 立位姿勢(byte typeScreen) : this("立位姿勢", typeScreen) { }
 
-        protected 立位姿勢(string title, byte typeScreen) : base(title, typeScreen) { }
+        protected 立位姿勢(string title, byte typeScreen) : base(title, typeScreen)
+        {
+            if (typeScreen != 0)
+                Analize();
+        }
 
         protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
         {
@@ -26,6 +32,11 @@ namespace DRABEVEL.Measure
             Vector3 trunk = Position(sphereList, JointType.SpineShoulder) - Position(sphereList, JointType.SpineBase);
             FrontAngle = Math.Sign(trunk.X) * Angle(new Vector3(trunk.X, trunk.Y, 0), Vector3.UnitY);
             SideAngle = Math.Sign(-trunk.Z) * Angle(new Vector3(0, trunk.Y, trunk.Z), Vector3.UnitY);
+            if (Math.Abs(FrontAngle) > frontAngle_AbsMax)
+            {
+                frontAngle_AbsMax = Math.Abs(FrontAngle);
+                KeyFrame = numFrame;
+            }
         }
 
         protected override IEnumerable<KeyValuePair<string, double>> Values()
@@ -36,7 +47,7 @@ namespace DRABEVEL.Measure
 
         protected override void ResetValues()
         {
-            FrontAngle = SideAngle = 0;
+            FrontAngle = SideAngle = frontAngle_AbsMax = 0;
         }
     }
 

@@ -9,7 +9,7 @@ namespace DRABEVEL.Measure.運動機能計測
     /// <summary>
     /// ADL運動機能計測_EN_立位姿勢.xaml の相互作用ロジック
     /// </summary>
-    internal class ADL運動機能計測_立位 : DRABEVEL.Measure.立位姿勢,MeasureControlExtend
+    internal class ADL運動機能計測_立位 : 立位姿勢,MeasureControlExtend
     {
         public double AbsMaxFrontAngle { get; private set; } = 0;
         public double AbsMaxSagittalAngle { get; private set; } = 0;
