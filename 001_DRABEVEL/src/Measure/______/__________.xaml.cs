@@ -169,7 +169,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                         string wk = ((ShoulderRight).ToString("N0") + "°");
                         textDisplay = new _2DTextDisplay(new System.Drawing.Size(resolution_w, resolution_h), new System.Drawing.Size(85, 30), System.Drawing.Color.White, 24);
-                        textDisplay.AddLine(wk, new PointF(0, 0), 0);
+                        textDisplay.AddLine(wk, new System.Drawing.PointF(0, 0), 0);
 
                         // In mirrored (kagami) mode the label is offset to the other side of the
                         // anchor point.
@@ -204,7 +204,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                         string wk = ((ShoulderLeft).ToString("N0") + "°");
                         textDisplay = new _2DTextDisplay(new System.Drawing.Size(resolution_w, resolution_h), new System.Drawing.Size(85, 30), System.Drawing.Color.White, 24);
-                        textDisplay.AddLine(wk, new PointF(0, 0), 0);
+                        textDisplay.AddLine(wk, new System.Drawing.PointF(0, 0), 0);
 
                         if (kagami)
                         {
@@ -641,7 +641,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                                     // The first two components of this result fill the second and
                                     // third columns.
-                                    double[] wkBonesRotate = boneList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true);
+                                    double[] wkBonesRotate = boneList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true, false);
 
                                     row.Add(wkBonesRotate[0].ToString("N2"));
                                     row.Add(wkBonesRotate[1].ToString("N2"));
