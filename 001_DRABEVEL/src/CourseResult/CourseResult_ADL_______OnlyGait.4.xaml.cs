@@ -57,10 +57,10 @@ namespace DRABEVEL.CourseResult
                 ca.Position = new System.Windows.Forms.DataVisualization.Charting.ElementPosition(5.0f, 5.0f, 93.0f, 94.0f);
 
                 //x-axis
-                chart2_1.ChartAreas[0].AxisX.TitleFont = new Font("MS Gothic", 9, FontStyle.Regular);
+                chart2_1.ChartAreas[0].AxisX.TitleFont = new Font("MS Gothic", 9, System.Drawing.FontStyle.Regular);
                 chart2_1.ChartAreas[0].AxisX.Title = "Ⅹ（ｍ）";
                 chart2_1.ChartAreas[0].AxisX.TitleAlignment = StringAlignment.Near;
-                chart2_1.ChartAreas[0].AxisX.LabelStyle.Font = new Font("MS Gothic", 11, FontStyle.Regular);
+                chart2_1.ChartAreas[0].AxisX.LabelStyle.Font = new Font("MS Gothic", 11, System.Drawing.FontStyle.Regular);
                 chart2_1.ChartAreas[0].AxisX.Interval = 0.05;
                 minRange = Fix_RangeToInterval(minRange, false, 0.05);
                 maxRange = Fix_RangeToInterval(maxRange, true, 0.05);
@@ -73,9 +73,9 @@ namespace DRABEVEL.CourseResult
                 chart2_1.ChartAreas[0].AxisX.LabelStyle.Angle = 90;
 
                 //y-axis
-                chart2_1.ChartAreas[0].AxisY.TitleFont = new Font("MS Gothic", 9, FontStyle.Regular);
+                chart2_1.ChartAreas[0].AxisY.TitleFont = new Font("MS Gothic", 9, System.Drawing.FontStyle.Regular);
                 chart2_1.ChartAreas[0].AxisY.Title = "距離Ｚ（ｍ）";
-                chart2_1.ChartAreas[0].AxisY.LabelStyle.Font = new Font("MS Gothic", 11, FontStyle.Regular);
+                chart2_1.ChartAreas[0].AxisY.LabelStyle.Font = new Font("MS Gothic", 11, System.Drawing.FontStyle.Regular);
                 chart2_1.ChartAreas[0].AxisY.Minimum = 1;
                 chart2_1.ChartAreas[0].AxisY.Interval = 0.5;
                 chart2_1.ChartAreas[0].AxisY.IsReversed = false;
@@ -95,18 +95,18 @@ namespace DRABEVEL.CourseResult
                 ca2.Position = new System.Windows.Forms.DataVisualization.Charting.ElementPosition(5.0f, 3.0f, 90.0f, 90.0f);
 
                 //y-axis
-                chart2_2.ChartAreas[0].AxisY.TitleFont = new Font("MS Gothic", 9, FontStyle.Regular);
+                chart2_2.ChartAreas[0].AxisY.TitleFont = new Font("MS Gothic", 9, System.Drawing.FontStyle.Regular);
                 chart2_2.ChartAreas[0].AxisY.Title = "上下Ｙ（ｍ）";
-                chart2_2.ChartAreas[0].AxisY.LabelStyle.Font = new Font("MS Gothic", 11, FontStyle.Regular);
+                chart2_2.ChartAreas[0].AxisY.LabelStyle.Font = new Font("MS Gothic", 11, System.Drawing.FontStyle.Regular);
                 chart2_2.ChartAreas[0].AxisY.Interval = 0.1;
                 chart2_2.ChartAreas[0].AxisY.Minimum = -0.2;
                 chart2_2.ChartAreas[0].AxisY.Maximum = 0.2;
                 chart2_2.ChartAreas[0].AxisY.IsLabelAutoFit = false;
 
                 //x-axis
-                chart2_2.ChartAreas[0].AxisX.TitleFont = new Font("MS Gothic", 9, FontStyle.Regular);
+                chart2_2.ChartAreas[0].AxisX.TitleFont = new Font("MS Gothic", 9, System.Drawing.FontStyle.Regular);
                 chart2_2.ChartAreas[0].AxisX.Title = "距離Ｚ（ｍ）";
-                chart2_2.ChartAreas[0].AxisX.LabelStyle.Font = new Font("MS Gothic", 11, FontStyle.Regular);
+                chart2_2.ChartAreas[0].AxisX.LabelStyle.Font = new Font("MS Gothic", 11, System.Drawing.FontStyle.Regular);
                 chart2_2.ChartAreas[0].AxisX.Minimum = 1;
                 chart2_2.ChartAreas[0].AxisX.Maximum = 5;
                 chart2_2.ChartAreas[0].AxisX.Interval = 0.5;
@@ -300,8 +300,8 @@ namespace DRABEVEL.CourseResult
             ca.Position = new System.Windows.Forms.DataVisualization.Charting.ElementPosition(0.0f, 0.0f, 100.0f, 100.0f);
             chart_Client.ChartAreas[0].AxisY.Maximum = 10;
             chart_Client.ChartAreas[0].AxisY.Interval = 1;
-            chart_Client.ChartAreas[0].AxisY.LabelStyle.Font = new Font("MS Gothic", 20, FontStyle.Regular);
-            chart_Client.ChartAreas[0].AxisX.LabelStyle.Font = new Font("MS Gothic", 20, FontStyle.Regular);
+            chart_Client.ChartAreas[0].AxisY.LabelStyle.Font = new Font("MS Gothic", 20, System.Drawing.FontStyle.Regular);
+            chart_Client.ChartAreas[0].AxisX.LabelStyle.Font = new Font("MS Gothic", 20, System.Drawing.FontStyle.Regular);
 
             Series series = new Series();
             series.ChartType = SeriesChartType.Radar;

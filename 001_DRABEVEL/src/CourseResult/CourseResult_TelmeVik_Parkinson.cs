@@ -49,7 +49,7 @@ namespace DRABEVEL.CourseResult
 
             // The same wait, this time until the measurement analysis has completed.
             while (MeasureHelper.measureControlPlay1 == null ||
-                !MeasureHelper.measureControlPlay1.IsAnalized)
+                !((MedicionMarcha)MeasureHelper.measureControlPlay1).IsAnalized)
             {
                 Thread.Sleep(10);
                 System.Windows.Forms.Application.DoEvents();
@@ -134,7 +134,7 @@ namespace DRABEVEL.CourseResult
                 {
                     int heightTrimAdd;
                     //身長に合わせてトリムするサイズを変える
-                    if (MeasureHelper.measureControlPlay1.AnkleToHead_cm < 160)
+                    if (((MedicionMarcha)MeasureHelper.measureControlPlay1).AnkleToHead_cm < 160)
                     {
                         // The same margin is cut from top and bottom, so the crop height is Height
                         // - 2*heightTrimAdd; e.g. height 800 gives 200 px each side below 160 cm
@@ -221,9 +221,9 @@ namespace DRABEVEL.CourseResult
 
             try
             {
-                for (var i = 0; i < MeasureHelper.measureControlPlay1.stepsHelper.Count; i++)
+                for (var i = 0; i < ((MedicionMarcha)MeasureHelper.measureControlPlay1).stepsHelper.Count; i++)
                 {
-                    frameList.Add(MeasureHelper.measureControlPlay1.stepsHelper.Get(i).numFrame);
+                    frameList.Add(((MedicionMarcha)MeasureHelper.measureControlPlay1).stepsHelper.Get(i).numFrame);
                 }
             }
             catch

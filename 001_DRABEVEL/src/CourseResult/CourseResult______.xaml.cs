@@ -802,8 +802,8 @@ namespace DRABEVEL.CourseResult
                     path_Marker = Path.Combine(coursePath, "Kinect-Marker-" + fileExtension + ".km");
                 }
                 long endStream_Body;
-                endStream_Body = BodyFile.PlayFileGeneric_Open(path_Body, out fileStream_Body, out streamPos_List, ref bodyFileVersion);
-                endStream_Body = BodyFile.PlayFileMarkerGeneric_Open(path_Marker, out fileStream_Marker, out streamPos_Marker_List, ref bodyFileVersion);
+                endStream_Body = BodyFile.PlayFileGeneric_Open(path_Body, ref fileStream_Body, ref streamPos_List, ref bodyFileVersion);
+                endStream_Body = BodyFile.PlayFileMarkerGeneric_Open(path_Marker, ref fileStream_Marker, ref streamPos_Marker_List, ref bodyFileVersion);
 
                 (MeasureHelper.measureControlPlay1 as 足首グルグル).frameCount = startFrame - 1;
 
@@ -815,8 +815,8 @@ namespace DRABEVEL.CourseResult
 
                     fileStream_Body.Seek(streamPos_List[(int)i], SeekOrigin.Begin);
                     BodyFile.PlayFileGeneric_GetFrame(bodyFileVersion, fileStream_Body,
-                        out colorFrame, out skeletonFrame, out tmp,
-                        out playerCenterPosition, out player3DAngle,
+                        ref colorFrame, ref skeletonFrame, ref tmp,
+                        ref playerCenterPosition, ref player3DAngle,
                         skeV, lHV, rHV, jointOrientationV);
 
                     fileStream_Marker.Seek(streamPos_Marker_List[(int)i], SeekOrigin.Begin);
@@ -863,9 +863,9 @@ namespace DRABEVEL.CourseResult
                         // Angles are always taken from the lower marker toward the higher one, so
                         // the sign does not depend on marker order.
                         if (spheresUnit.GetPositionSphere(0).Y >= spheresUnit.GetPositionSphere(1).Y)
-                            angles = spheresUnit.GetEulerAngle3(1, 0);
+                            angles = spheresUnit.GetEulerAngle3(1, 0, 0, 0, 0, 0, false, true, false, true, true);
                         else
-                            angles = spheresUnit.GetEulerAngle3(0, 1);
+                            angles = spheresUnit.GetEulerAngle3(0, 1, 0, 0, 0, 0, false, true, false, true, true);
 
                         if (angles[1] < min_angle_Z)
                         {
@@ -1040,8 +1040,8 @@ namespace DRABEVEL.CourseResult
                     path_Marker = Path.Combine(coursePath, "Kinect-Marker-" + fileExtension + ".km");
                 }
                 long endStream_Body;
-                endStream_Body = BodyFile.PlayFileGeneric_Open(path_Body, out fileStream_Body, out streamPos_List, ref bodyFileVersion);
-                endStream_Body = BodyFile.PlayFileMarkerGeneric_Open(path_Marker, out fileStream_Marker, out streamPos_Marker_List, ref bodyFileVersion);
+                endStream_Body = BodyFile.PlayFileGeneric_Open(path_Body, ref fileStream_Body, ref streamPos_List, ref bodyFileVersion);
+                endStream_Body = BodyFile.PlayFileMarkerGeneric_Open(path_Marker, ref fileStream_Marker, ref streamPos_Marker_List, ref bodyFileVersion);
 
                 FileStateSave fileStateSave = new FileStateSave(folderCoursePath_Content[num_Exercise] + "\\FileState.info");
                 // Uses the trimmed range saved in FileState.info when both ends are non-negative.
@@ -1069,8 +1069,8 @@ namespace DRABEVEL.CourseResult
 
                     fileStream_Body.Seek(streamPos_List[(int)i], SeekOrigin.Begin);
                     BodyFile.PlayFileGeneric_GetFrame(bodyFileVersion, fileStream_Body,
-                        out colorFrame, out skeletonFrame, out tmp,
-                        out playerCenterPosition, out player3DAngle,
+                        ref colorFrame, ref skeletonFrame, ref tmp,
+                        ref playerCenterPosition, ref player3DAngle,
                         skeV, lHV, rHV, jointOrientationV);
 
                     fileStream_Marker.Seek(streamPos_Marker_List[(int)i], SeekOrigin.Begin);
@@ -1099,9 +1099,9 @@ namespace DRABEVEL.CourseResult
 
                         double[] angles = null;
                         if (spheresUnit.GetPositionSphere(0).Y >= spheresUnit.GetPositionSphere(1).Y)
-                            angles = spheresUnit.GetEulerAngle3(1, 0, 0f, 0f, 0, 0, false);
+                            angles = spheresUnit.GetEulerAngle3(1, 0, 0f, 0f, 0, 0, false, true, false, true, true);
                         else
-                            angles = spheresUnit.GetEulerAngle3(0, 1, 0f, 0f, 0, 0, false);
+                            angles = spheresUnit.GetEulerAngle3(0, 1, 0f, 0f, 0, 0, false, true, false, true, true);
 
                         // The initial-angle offset is subtracted only when the correction setting
                         // saved with the recording matches the current one and the special

@@ -303,7 +303,7 @@ namespace DRABEVEL.CourseResult
                     page.Visibility = reportPage.OutputFlag ? Visibility.Visible : Visibility.Collapsed;
                     
                     // ページを追加
-                    this.stackPanel_Main.Children.Add(page);
+                    this.stackPanel_Main.Children.Add((UIElement)page);
 
                     if (reportPage.SelectFlag)
                     {

@@ -292,7 +292,7 @@ namespace DRABEVEL.CourseResult
                         // OutputFlag sets both the starting visibility and the checkbox state so
                         // they stay in step.
                         repotPage.Visibility = (reportPage.OutputFlag) ? Visibility.Visible : Visibility.Collapsed;
-                        stackPanel_Main.Children.Add(repotPage);
+                        stackPanel_Main.Children.Add((UIElement)repotPage);
 
                         if (reportPage.SelectFlag)
                         {

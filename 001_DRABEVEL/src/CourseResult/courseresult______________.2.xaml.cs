@@ -364,7 +364,7 @@ namespace DRABEVEL.CourseResult
 						//動画終了際まで早送り
 						if (WorkSpace.workSpace_playerControl1 != null)
 						{
-							((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+							((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 									(DispatcherPriority.Normal,
 									new Action(delegate ()
 									{
@@ -650,7 +650,7 @@ namespace DRABEVEL.CourseResult
 						//動画終了際まで早送り
 						if (WorkSpace.workSpace_playerControl1 != null)
 						{
-							((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+							((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 									(DispatcherPriority.Normal,
 									new Action(delegate ()
 									{
@@ -990,7 +990,7 @@ namespace DRABEVEL.CourseResult
 					this.IsEnabled = true;
 					if (WorkSpace.workSpace_playerControl1 != null)
 					{
-						((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+						((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 												(DispatcherPriority.Normal,
 												new Action(delegate ()
 												{
@@ -1051,7 +1051,7 @@ namespace DRABEVEL.CourseResult
 					this.IsEnabled = true;
 					if (WorkSpace.workSpace_playerControl1 != null)
 					{
-						((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+						((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 												(DispatcherPriority.Normal,
 												new Action(delegate ()
 												{
