@@ -796,7 +796,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
             }
         }
 
-        private sealed class ChartInfoBinder : SerializationBinder
+        internal sealed class ChartInfoBinder : SerializationBinder
         {
             /// <summary>
             /// Resolves the type without throwing; unknown or disallowed types end in
