@@ -27,12 +27,16 @@ namespace DRABEVEL
 
         public enum State
         {
-            RECORDING = 0, PLAY = 1, LIVE = 2, END = 3
+            RECORDING = 0, PLAY = 1, LIVE = 2, END = 3,
+            // A view that shows nothing, under the three names its callers use.
+            NONE = 4, NOTHING = NONE, NotActive = NONE
         }
 
         public enum ScreenType
         {
-            VIDEO_COLOR = 0, DEPTH_COLOR = 1, _3D = 2
+            VIDEO_COLOR = 0, DEPTH_COLOR = 1, _3D = 2,
+            // COLOR is the colour view under the name the print window uses; REVIEW is never set.
+            COLOR = VIDEO_COLOR, REVIEW = 3
         }
 
         public enum TypeOfRecordedFile
@@ -111,14 +115,14 @@ namespace DRABEVEL
         public static State state_view1 = State.LIVE;
         public static State state_view2 = State.LIVE;
 
-        public static WorkSpace_View workSpace_view1_color = null;
-        public static WorkSpace_View workSpace_view2_color = null;
+        public static WorkSpace_ColorView workSpace_view1_color = null;
+        public static WorkSpace_ColorView workSpace_view2_color = null;
 
         public static WorkSpace_TrainingVideo workSpace_TrainingPlayer = null;
         public static WorkSpace_DepthVideo workSpace_DepthVideo1 = null;
         public static WorkSpace_DepthVideo workSpace_DepthVideo2 = null;
-        public static WorkSpace_View workSpace_view1_3D = null;
-        public static WorkSpace_View workSpace_view2_3D = null;
+        public static WorkSpace_3DView workSpace_view1_3D = null;
+        public static WorkSpace_3DView workSpace_view2_3D = null;
         public static WorkSpace_View workSpace_view1 = null;
         public static WorkSpace_View workSpace_view2 = null;
         public static WorkSpace_Guide workSpace_Guide = null;
@@ -3673,9 +3677,9 @@ namespace DRABEVEL
                         List<FileChoose.FolderFile> List_Files = FileChoose.GetFolderContent(Path.Combine(HpgSettings.HpgTestFolder, fileName));
                         // A folder with a single measurement or evaluation opens directly. Any
                         // other non-empty folder opens as a course result.
-                        if (List_Files.Count == 1 && (List_Files[0].type == FileChoose.FolderFile.FileType.Evaluation || List_Files[0].type == FileChoose.FolderFile.FileType.RSAT))
+                        if (List_Files.Count == 1 && (List_Files[0].type == FileChoose.FolderFile.FileType.Evaluation || List_Files[0].type == FileChoose.FolderFile.FileType.KinectData))
                         {
-                            if (List_Files[0].type == FileChoose.FolderFile.FileType.RSAT)
+                            if (List_Files[0].type == FileChoose.FolderFile.FileType.KinectData)
                             {
                                 LogOut.WriteLine("QRCodeで-測定を開く「" + List_Files[0].path + " －　WorkSpace.QR_Reader_Helper_Send_QRreadedTextEvent(string text)", LogOut.LogLevel.Normal);
                                 workSpace_View_Menu1_sendPlayFileSlected(Path.Combine(HpgSettings.HpgTestFolder, fileName), "");
