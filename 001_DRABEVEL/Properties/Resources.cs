@@ -107,8 +107,7 @@ namespace DRABEVEL.Properties
         // Sounds (silent placeholders), as streams for SoundPlayer.
         internal static UnmanagedMemoryStream CameraShutter { get { return GetSound("CameraShutter"); } }
         internal static UnmanagedMemoryStream 所作美RangeOfMotion_Completed { get { return GetSound("RangeOfMotion_Completed"); } }
-        /// <summary>Spoken "measurement failed" notice; a silent placeholder clip stands in for the missing recording.</summary>
-        internal static Stream 計測に失敗しました { get { return Open("計測に失敗しました.wav"); } }
+        internal static UnmanagedMemoryStream 計測に失敗しました { get { return GetSound("計測に失敗しました"); } }
 
         internal static byte[] vertexShader { get { return GetBytes("vertexShader.glsl"); } }
         internal static byte[] geometryShader { get { return GetBytes("geometryShader.glsl"); } }
