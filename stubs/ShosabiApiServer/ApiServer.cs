@@ -86,18 +86,26 @@ public class ApiServer : IDisposable
     {
         while (listener.IsListening)
         {
-            HttpListenerContext context;
-            try { context = await listener.GetContextAsync(); }
-            catch (Exception) { return; }
-            int status;
-            JObject body;
-            lock (this) (status, body) = Answer(context.Request);
-            var bytes = ShiftJis.GetBytes(body.ToString(Newtonsoft.Json.Formatting.None));
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json; charset=Shift_JIS";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            try
+            {
+                var context = await listener.GetContextAsync();
+                int status;
+                JObject body;
+                lock (this) (status, body) = Answer(context.Request);
+                var bytes = ShiftJis.GetBytes(body.ToString(Newtonsoft.Json.Formatting.None));
+                context.Response.StatusCode = status;
+                context.Response.ContentType = "application/json; charset=Shift_JIS";
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            }
+            catch (Exception e) when (listener.IsListening)
+            {
+                Console.Error.WriteLine(e.Message);
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 
