@@ -364,7 +364,7 @@ namespace DRABEVEL.CourseResult
 						//動画終了際まで早送り
 						if (WorkSpace.workSpace_playerControl1 != null)
 						{
-							((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+							((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 									(DispatcherPriority.Normal,
 									new Action(delegate ()
 									{
@@ -650,7 +650,7 @@ namespace DRABEVEL.CourseResult
 						//動画終了際まで早送り
 						if (WorkSpace.workSpace_playerControl1 != null)
 						{
-							((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+							((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 									(DispatcherPriority.Normal,
 									new Action(delegate ()
 									{
@@ -990,7 +990,7 @@ namespace DRABEVEL.CourseResult
 					this.IsEnabled = true;
 					if (WorkSpace.workSpace_playerControl1 != null)
 					{
-						((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+						((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 												(DispatcherPriority.Normal,
 												new Action(delegate ()
 												{
@@ -1051,7 +1051,7 @@ namespace DRABEVEL.CourseResult
 					this.IsEnabled = true;
 					if (WorkSpace.workSpace_playerControl1 != null)
 					{
-						((PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
+						((WorkSapace_PlayerControl)WorkSpace.workSpace_playerControl1).Dispatcher.Invoke
 												(DispatcherPriority.Normal,
 												new Action(delegate ()
 												{
@@ -1311,7 +1311,7 @@ namespace DRABEVEL.CourseResult
 									new Action(delegate ()
 									{
 										//カラー描画画面・3D描画画面の表示状態を元に戻す
-										if (originalScreenType == WorkSpace.ScreenType.COLOR)
+										if (originalScreenType == WorkSpace.ScreenType.VIDEO_COLOR)
 										{
 											WorkSpace.myWorkSpace.workSpace_View_Menu1_sendChangeToColor();
 										}
@@ -1326,7 +1326,7 @@ namespace DRABEVEL.CourseResult
 
 
 										//カラー描画画面・3D描画画面の表示状態を元に戻す
-										if (originalScreenType2 == WorkSpace.ScreenType.COLOR)
+										if (originalScreenType2 == WorkSpace.ScreenType.VIDEO_COLOR)
 										{
 											WorkSpace.myWorkSpace.workSpace_View_Menu2_sendChangeToColor();
 										}
