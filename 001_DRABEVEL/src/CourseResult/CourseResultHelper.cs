@@ -213,6 +213,26 @@ namespace DRABEVEL.CourseResult
         }
 
         /// <summary>
+        /// 表示中のコースフォルダに記録したコース情報のバージョンを、インストールされているコースの
+        /// バージョンに書き換える。書き換えたら true。
+        /// </summary>
+        public static bool UpgradeRecordedCourseVersion()
+        {
+            try
+            {
+                if (ShowCourseXml == null || RecordedCourseInfo.InfoXml == null) return false;
+                var info = RecordedCourseInfo.InfoXml;
+                RecordedCourseInfo.Write(courseFolderPath, info.CourseID, info.CourseTitle, ShowCourseXml.courseInfo.Version);
+                return true;
+            }
+            catch (Exception ex)
+            {
+                LogOut.Write(ex, LogOut.LogLevel.Normal);
+                return false;
+            }
+        }
+
+        /// <summary>
         /// 種目フォルダ（または中のファイル）のコメントから種目の表題を取る。
         /// </summary>
         public static string GetTrainingHeader(string folderPath, CourseXml courseInfo)

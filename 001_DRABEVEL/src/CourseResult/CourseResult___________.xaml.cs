@@ -192,7 +192,7 @@ namespace DRABEVEL.CourseResult
                     Application.Current.Dispatcher.Invoke(new Action(delegate
                     {
                         string txt = Application.Current.TryFindResource("CSV_Create_Error").ToString();
-                        AlertDialog dialog = new AlertDialog(txt, txt_error);
+                        AlertDialog dialog = new AlertDialog(txt, txt_error, AlertDialog.typeButton.OK);
                         dialog.ShowDialog();
                     }));
                 }
