@@ -577,7 +577,7 @@ namespace DRABEVEL.CourseResult
                     // The callback runs once per analysed frame of body 1. The CSV reader and
                     // writer stay open until it finishes, because the call sits inside both using
                     // blocks.
-                    DRABEVEL.Measure.MeasureHelper.Generic_AnalyzeBody(bodyNum: 1, body_analyzed: delegate (SpheresList sphereList, long numFrame)
+                    DRABEVEL.Measure.MeasureHelper.Generic_AnalyzeBody(1, delegate (SpheresList sphereList, long numFrame)
                     {
                         bool l_hand_tracking_flag = (sphereList.GetJointTrakingState(14) != SpheresList.Sphere.JointTrackingState.Tracking);
                         bool r_hand_tracking_flag = (sphereList.GetJointTrakingState(18) != SpheresList.Sphere.JointTrackingState.Tracking);
@@ -713,7 +713,7 @@ namespace DRABEVEL.CourseResult
 
                         csvFileWriter.WriteRow(row_write);
 
-                    }, getTime: out _, getMilliSec: out _, getStemp: out _, getUtcStemp: out _, canMesureInterrupt: false);
+                    }, out long _, out long _, out TimeSpan _, out TimeSpan _, false);
                 }
             }
         }

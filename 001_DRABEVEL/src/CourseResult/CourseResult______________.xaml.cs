@@ -620,8 +620,8 @@ namespace DRABEVEL.CourseResult
                     // The remaining out values are not used here. Only the per-frame callback
                     // writes to the chart CSV.
                     MeasureHelper.Generic_AnalyzeBody(
-                        limit_Second: 1,//計測中は指定しておく　スケルトンを一つでも見つけたら強制Finish
-                        _bodyDoing: delegate (SpheresList sphereList, long numFrame)
+                        1,//計測中は指定しておく　スケルトンを一つでも見つけたら強制Finish
+                        delegate (SpheresList sphereList, long numFrame)
                         {
                             var csv2_ankleLeftTracking = (sphereList.GetJointTrakingState(14) != SpheresList.Sphere.JointTrackingState.Tracking);
                             var csv2_ankleRightTracking = (sphereList.GetJointTrakingState(18) != SpheresList.Sphere.JointTrackingState.Tracking);
