@@ -863,9 +863,9 @@ namespace DRABEVEL.CourseResult
                         // Angles are always taken from the lower marker toward the higher one, so
                         // the sign does not depend on marker order.
                         if (spheresUnit.GetPositionSphere(0).Y >= spheresUnit.GetPositionSphere(1).Y)
-                            angles = spheresUnit.GetEulerAngle3(1, 0, 0, 0, 0, 0, false, true, false, true, true);
+                            angles = spheresUnit.GetEulerAngle3(1, 0);
                         else
-                            angles = spheresUnit.GetEulerAngle3(0, 1, 0, 0, 0, 0, false, true, false, true, true);
+                            angles = spheresUnit.GetEulerAngle3(0, 1);
 
                         if (angles[1] < min_angle_Z)
                         {
@@ -1099,9 +1099,9 @@ namespace DRABEVEL.CourseResult
 
                         double[] angles = null;
                         if (spheresUnit.GetPositionSphere(0).Y >= spheresUnit.GetPositionSphere(1).Y)
-                            angles = spheresUnit.GetEulerAngle3(1, 0, 0f, 0f, 0, 0, false, true, false, true, true);
+                            angles = spheresUnit.GetEulerAngle3(1, 0, 0f, 0f, 0, 0, false);
                         else
-                            angles = spheresUnit.GetEulerAngle3(0, 1, 0f, 0f, 0, 0, false, true, false, true, true);
+                            angles = spheresUnit.GetEulerAngle3(0, 1, 0f, 0f, 0, 0, false);
 
                         // The initial-angle offset is subtracted only when the correction setting
                         // saved with the recording matches the current one and the special
