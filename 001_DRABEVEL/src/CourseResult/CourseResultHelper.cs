@@ -292,10 +292,11 @@ namespace DRABEVEL.CourseResult
         }
 
         /// <summary>
-        /// プレイヤーに読み込んでいる種目のフォルダ（未選択なら最初の種目）。
+        /// プレイヤーに読み込んでいる種目のフォルダ（未選択なら最初の種目）。コースを表示していなければ ""。
         /// </summary>
         public static string GetMeasurementDataFolder()
         {
+            if (string.IsNullOrEmpty(courseFolderPath) || !Directory.Exists(courseFolderPath)) return "";
             string[] contents = Directory.GetDirectories(courseFolderPath);
             if (contents.Length == 0) return courseFolderPath;
             return contents[(SelectedItem >= 0 && SelectedItem < contents.Length) ? SelectedItem : 0];
@@ -307,8 +308,9 @@ namespace DRABEVEL.CourseResult
         public static void GetInfoFromInfoFile(out string kinectID, out string versionNumber, out string region, out string pcName)
         {
             string[] values = new string[4] { "", "", "", "" };
-            string path = Path.Combine(GetMeasurementDataFolder(), "Info.txt");
-            if (File.Exists(path))
+            string folder = GetMeasurementDataFolder();
+            string path = folder == "" ? "" : Path.Combine(folder, "Info.txt");
+            if (path != "" && File.Exists(path))
             {
                 string[] lines = File.ReadAllLines(path);
                 for (int i = 0; i < values.Length && i < lines.Length; i++)
