@@ -64,6 +64,14 @@ namespace DRABEVEL
             return GetDirectories(Path.Combine(HpgSettings.HpgDocumentFolder, EventDataFolderName));
         }
 
+        /// <summary>
+        /// The event data folder of an event on a date, e.g. HpgDocumentFolder\EventData\12345678_20240131.
+        /// </summary>
+        public static string GetEventDataDirectory(string eventStringId, DateTime date)
+        {
+            return Path.Combine(HpgSettings.HpgDocumentFolder, EventDataFolderName, ToEventDataDirName(eventStringId, date));
+        }
+
         public static string GetEventRomDirectory(string eventDataDir)
         {
             return Path.Combine(eventDataDir, EventRomFolderName);

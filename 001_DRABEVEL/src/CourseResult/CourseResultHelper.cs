@@ -498,7 +498,7 @@ namespace DRABEVEL.CourseResult
             return exportTime;
         }
 
-        private static BitmapSource RenderPage(Visual page)
+        internal static BitmapSource RenderPage(Visual page)
         {
             var element = page as FrameworkElement;
             if (element == null || element.ActualWidth <= 0 || element.ActualHeight <= 0) return null;

@@ -312,7 +312,7 @@ namespace DRABEVEL.CourseResult
                         //スコアしたやつを確実に再計算する。ファイルはあるがデータがない場合のため。
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 // RecordMaxScore is called only when measureControlPlay1 exists,
                                 // and it is given the folder of the recording now loaded.
@@ -527,7 +527,7 @@ namespace DRABEVEL.CourseResult
                         Thread.Sleep(100);
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.RecordMaxScore(folderCoursePath_Content[4]);
                             }
@@ -824,7 +824,7 @@ namespace DRABEVEL.CourseResult
                         Thread.Sleep(100);
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.RecordMaxScore(folderCoursePath_Content[2]);
                             }
@@ -1038,7 +1038,7 @@ namespace DRABEVEL.CourseResult
                         Thread.Sleep(100);
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.RecordMaxScore(folderCoursePath_Content[3]);
                             }
@@ -1252,7 +1252,7 @@ namespace DRABEVEL.CourseResult
                         Thread.Sleep(100);
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.RecordMaxScore(folderCoursePath_Content[6]);
                             }
@@ -1490,7 +1490,7 @@ namespace DRABEVEL.CourseResult
                         Thread.Sleep(100);
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.RecordMaxScore(folderCoursePath_Content[7]);
                             }
@@ -1729,7 +1729,7 @@ namespace DRABEVEL.CourseResult
                         Thread.Sleep(100);
                         try
                         {
-                            if (Measure.MeasureHelper.measureControlPlay1 != null)
+                            if (DRABEVEL.Measure.MeasureHelper.measureControlPlay1 != null)
                             {
                                 DRABEVEL.Measure.MeasureHelper.measureControlPlay1.RecordMaxScore(folderCoursePath_Content[5]);
                             }
