@@ -777,7 +777,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
             }
             // The popup is created before the sex check. If comb_Sex matches neither resource
             // string, the window still opens, with a header and no level rows.
-            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価.CourseResult_ADLアウトカム評価_ScoreInfoWindow();
+            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価_ScoreInfoWindow();
             this.scoreInfoWindow.SetHeader(this.scoreLevels_StrongKg_Header, this.scoreLevels_StrongKg_Header_2);
 
             // The sex is matched by comparing the combo box's display text with the localized
@@ -841,7 +841,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
             {
                 return;
             }
-            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価.CourseResult_ADLアウトカム評価_ScoreInfoWindow();
+            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価_ScoreInfoWindow();
             this.scoreInfoWindow.SetHeader(this.scoreLevels_WalkNormal_Header, this.scoreLevels_WalkNormal_Header_2);
 
             if (this.comb_Sex.Text == Application.Current.TryFindResource("CourseResult_ADLアウトカム評価コース_Sex_Man")?.ToString())
@@ -888,7 +888,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
             {
                 return;
             }
-            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価.CourseResult_ADLアウトカム評価_ScoreInfoWindow();
+            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価_ScoreInfoWindow();
             this.scoreInfoWindow.SetHeader(this.scoreLevels_WalkQuick_Header, this.scoreLevels_WalkQuick_Header_2);
 
             if (this.comb_Sex.Text == Application.Current.TryFindResource("CourseResult_ADLアウトカム評価コース_Sex_Man")?.ToString())
@@ -930,7 +930,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
             {
                 return;
             }
-            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価.CourseResult_ADLアウトカム評価_ScoreInfoWindow();
+            this.scoreInfoWindow = new CourseResult_ADLアウトカム評価_ScoreInfoWindow();
             this.scoreInfoWindow.SetHeader(this.scoreLevels_TUG_Header, this.scoreLevels_TUG_Header_2);
 
             if (this.comb_Sex.Text == Application.Current.TryFindResource("CourseResult_ADLアウトカム評価コース_Sex_Man")?.ToString())

@@ -102,7 +102,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                 WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 
                 int numDataFile = numExercise;
-                CourseResult_XmlInfo course_XmlInfo = Get_CourseXmlInfo(folderCoursePath);
+                MenuCourseXml course_XmlInfo = Get_CourseXmlInfo(folderCoursePath);
                 // The data file index is shifted by 6 when the course file's version and the
                 // current version disagree, one being 1 and the other not. For example, exercise 2
                 // maps to item 8 or to item -4.
@@ -449,7 +449,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 
                 WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
                 int numDataFile = numExercise;
-                CourseResult_XmlInfo course_XmlInfo = Get_CourseXmlInfo(folderCoursePath);
+                MenuCourseXml course_XmlInfo = Get_CourseXmlInfo(folderCoursePath);
                 // For the TUG test, the index shift between course file versions is 2 rather than
                 // 6.
                 if (course_XmlInfo.courseInfo.Version == 1) { if (version != 1) { numDataFile = numExercise + 2; } } else { if (version == 1) { numDataFile = numExercise - 2; } }
