@@ -1,3 +1,4 @@
+// Stand-in for the outside cooperation system (sign-in, comment check, measurement records): the link is off.
 using System;
 
 namespace DRABEVEL
