@@ -106,6 +106,8 @@ namespace DRABEVEL.CourseResult
             Type type = typeof(CourseResultHelper).Assembly.GetType(typeof(CourseResultHelper).Namespace + "." + className);
             // 専用フォルダの結果画面は同名の名前空間にある（例：CourseResult_ADLアウトカム評価コース）。
             if (type == null) type = typeof(CourseResultHelper).Assembly.GetType(typeof(CourseResultHelper).Namespace + "." + className + "." + className);
+            // src 直下の結果画面は DRABEVEL 名前空間にある（例：CourseResult_RealLine, CourseResult_SFBBS）。
+            if (type == null) type = typeof(CourseResultHelper).Assembly.GetType("DRABEVEL." + className);
             if (type == null || !typeof(Window).IsAssignableFrom(type))
             {
                 LogOut.WriteLine("コース結果：結果画面がありません " + className, LogOut.LogLevel.Normal);
