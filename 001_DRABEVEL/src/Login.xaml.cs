@@ -97,6 +97,24 @@ namespace DRABEVEL
             //===================================================
             MainWindow.MyKinectDrive.Open(false);   // カメラ位置のセットアップ中にKinectがオフラインになるため起動しておく、強制的な起動。
 
+            // 2画面の場合、QRCode読み込みのヘルプ画面をサブモニタに表示
+            if (SubScreen_Helper.IsMultiDisplay == true && login_QRCodeReadHelp == null)
+            {
+                login_QRCodeReadHelp = new Login_QRCodeReadHelp();
+                var workingArea = SubScreen_Helper.Get_SubMonitor.WorkingArea;
+                login_QRCodeReadHelp.Top = workingArea.Top;
+                login_QRCodeReadHelp.Left = workingArea.Left;
+                login_QRCodeReadHelp.WindowStartupLocation = WindowStartupLocation.Manual;
+                login_QRCodeReadHelp.Show();
+            }
+
+            // イベント識別IDの入力 (Event_Name is "" until the dialog has been answered once; Skip leaves it null)
+            if (MainWindow.Event_Name == "")
+            {
+                new EventID_Dialog() { Owner = MainWindow.myMainWindows }.ShowDialog();
+            }
+            txt_EventName.Text = MainWindow.Event_Name;
+
             // Every load adds a handler, and Page_Unloaded removes it, so the handler is not added
             // twice when the page is shown again.
             Lib.QR_Reader_Helper.Send_QRreadedTextEvent += QR_Reader_Helper_Send_QRreadedTextEvent;
@@ -218,6 +236,12 @@ namespace DRABEVEL
         {
             // This removes the handler that Page_Loaded added.
             Lib.QR_Reader_Helper.Send_QRreadedTextEvent -= QR_Reader_Helper_Send_QRreadedTextEvent;
+
+            if (login_QRCodeReadHelp != null)
+            {
+                login_QRCodeReadHelp.Close();
+                login_QRCodeReadHelp = null;
+            }
         }
 
         private void btn_uploadData_Click(object sender, RoutedEventArgs e)
