@@ -21,6 +21,7 @@ public class ApiServer : IDisposable
     }
 
     private static readonly Encoding ShiftJis;
+    private static readonly TimeSpan TokenLifetime = TimeSpan.FromHours(1);
     private readonly HttpListener listener = new HttpListener();
     private readonly string clientId, clientSecret, userName, password;
     private readonly Dictionary<string, DateTime> tokens = new();          // access token -> expiry
@@ -51,8 +52,6 @@ public class ApiServer : IDisposable
     }
 
     public string Url { get; }
-
-    public TimeSpan TokenLifetime { get; set; } = TimeSpan.FromHours(1);
 
     public void AddEvent(string eventStringId, string trainingName, string eventName)
     {
