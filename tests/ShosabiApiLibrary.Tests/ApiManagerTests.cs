@@ -64,7 +64,8 @@ public class ApiManagerTests : IDisposable
     {
         var manager = Manager();
         Assert.Equal("NG", manager.GetEventName("NOPE").Result);
-        Assert.Equal(("NG", "unknown identification id" + Environment.NewLine), (manager.GetStates("NOPE").Result, manager.GetStates("NOPE").ErrorDescription));
+        var states = manager.GetStates("NOPE");
+        Assert.Equal(("NG", "unknown identification id" + Environment.NewLine), (states.Result, states.ErrorDescription));
         Assert.Equal("NG", manager.SaveData("NOPE").Result);
 
         var refused = Assert.Throws<WebException>(() => Manager("wrong").GetEventName("EV01"));
