@@ -10,7 +10,7 @@ namespace CSharp_Theora
         th_info* format;
         th_comment* comment;
         th_dec_ctx* decoder;
-
+     
         /// <summary>
         /// A decoder set up from an encoder's header packets; the frame size comes from them.
         /// </summary>
