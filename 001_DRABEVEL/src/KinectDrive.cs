@@ -306,10 +306,10 @@ namespace DRABEVEL
                 {
                     clippedEdge = body.ClippedEdges;
                 }
-                listOfjoints.Add(new Dictionary<JointType, Joint>(body.Joints.ToDictionary(k => k.Key, k => k.Value)));
+                listOfjoints.Add(body.Joints.ToDictionary(k => k.Key, k => k.Value));
                 listHandLeftState.Add(body.HandLeftState);
                 listHandRightState.Add(body.HandRightState);
-                listJointOrientations.Add(new Dictionary<JointType, JointOrientation>(body.JointOrientations.ToDictionary(k => k.Key, k => k.Value)));
+                listJointOrientations.Add(body.JointOrientations.ToDictionary(k => k.Key, k => k.Value));
             }
             ushort numBody = (ushort)listOfjoints.Count;
 
