@@ -51,7 +51,6 @@ namespace DRABEVEL
         public WorkSapace_PlayerControl other_control = null;
 
         public string FileName { get; private set; } = "";
-        public string FileComment { get; private set; } = "";
         public long NumFrame { get; private set; } = 0;
         public long Max_NumFrame { get; private set; } = 0;
         public long startFrame = 0;
@@ -113,7 +112,6 @@ namespace DRABEVEL
         {
             StopThread();
             FileName = fileName;
-            FileComment = comment;
             long numFrames;
             if (screen_number == 1)
             {
