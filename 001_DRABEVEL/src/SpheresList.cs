@@ -980,10 +980,6 @@ namespace DRABEVEL
             }
         }
 
-        /// <summary>
-        /// Indices outside the list are ignored without an error in all ModifPositionSphere
-        /// overloads.
-        /// </summary>
         // The body joints come with the camera's joint type and tracking state (same values as JointType and Sphere.JointTrackingState).
         public void AddSphere(System.Drawing.Color color, float x, float y, float z, float kinectX, float kinectY, float kinectZ, float radio, ushort sectors, Microsoft.Kinect.JointType type, Sphere.JointTrackingState jointTrackindState)
         {
@@ -1000,6 +996,10 @@ namespace DRABEVEL
             ModifPositionSphere(index, x, y, z, kinectX, kinectY, kinectZ, color, radio, (Sphere.JointTrackingState)trackingState);
         }
 
+        /// <summary>
+        /// Indices outside the list are ignored without an error in all ModifPositionSphere
+        /// overloads.
+        /// </summary>
         public void ModifPositionSphere(int index, float x, float y, float z, float kinectX, float kinectY, float kinectZ, System.Drawing.Color color, float radio, Sphere.JointTrackingState jointTrackindState)
         {
             if (index >= 0 && index < spheresList.Count)
