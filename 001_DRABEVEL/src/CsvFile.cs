@@ -13,7 +13,6 @@ namespace DRABEVEL
     /// <summary>Writes CsvRows, quoting a field that holds a comma, a quote or a line break.</summary>
     public class CsvFileWriter : StreamWriter
     {
-        public CsvFileWriter(Stream stream) : base(stream) { }
         public CsvFileWriter(string filename) : base(filename) { }
         public CsvFileWriter(string filename, bool append) : base(filename, append) { }
         public CsvFileWriter(string filename, Encoding encoding) : base(filename, false, encoding) { }
@@ -53,7 +52,6 @@ namespace DRABEVEL
     /// <summary>Reads CsvRows written by CsvFileWriter (quoted fields may hold commas, quotes and line breaks).</summary>
     public class CsvFileReader : StreamReader
     {
-        public CsvFileReader(Stream stream) : base(stream) { }
         public CsvFileReader(string filename) : base(filename) { }
         public CsvFileReader(string filename, Encoding encoding) : base(filename, encoding) { }
 
