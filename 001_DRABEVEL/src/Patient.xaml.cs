@@ -118,43 +118,7 @@ namespace DRABEVEL
                 string code = codeToOpen;
                 codeToOpen = null;
                 OpenCode(code);
-                return;
             }
-
-            Lib.QR_Reader_Helper.Send_QRreadedTextEvent += QR_Reader_Helper_Send_QRreadedTextEvent;
-        }
-
-        private void Page_Unloaded(object sender, RoutedEventArgs e)
-        {
-            Lib.QR_Reader_Helper.Send_QRreadedTextEvent -= QR_Reader_Helper_Send_QRreadedTextEvent;
-        }
-
-        /// <summary>
-        /// A scanned subject code opens that subject, read the same way as on the Login page.
-        /// </summary>
-        private void QR_Reader_Helper_Send_QRreadedTextEvent(string text)
-        {
-            LogOut.WriteLine("被験者画面-QRCode 被験者\u3000" + text + "－\u3000Patient.QR_Reader_Helper_Send_QRreadedTextEvent()", LogOut.LogLevel.Normal);
-            try
-            {
-                string id = "";
-                if (text.StartsWith("AKIRA"))
-                {
-                    string[] split_QR = text.Split(',');
-                    if (split_QR[1] == "1")
-                    {
-                        id = split_QR[2];
-                    }
-                }
-                else
-                {
-                    string[] datas = text.Split('/');
-                    id = datas[datas.Length - 1] == "" ? datas[datas.Length - 3] : datas[datas.Length - 2];
-                }
-                Lib.QR_Reader_Helper.Send_QRreadedTextEvent -= QR_Reader_Helper_Send_QRreadedTextEvent;
-                OpenCode(id);
-            }
-            catch { }
         }
 
         private void TxtSearch_TextChanged(object sender, TextChangedEventArgs e)
