@@ -21,6 +21,13 @@ namespace DRABEVEL
             V = max;
         }
 
+        public HSVColor(float h, float s, float v)
+        {
+            H = h;
+            S = s;
+            V = v;
+        }
+
         public System.Drawing.Color ToRGB2()
         {
             float v = Math.Max(0f, Math.Min(255f, V));
