@@ -303,7 +303,6 @@ namespace DRABEVEL
         private void ApplyKagami()
         {
             ScaleTransform mirror = new ScaleTransform(kagami[num_player] ? -1 : 1, 1);
-            imageZone.RenderTransformOrigin = new Point(0.5, 0.5);
             image.RenderTransform = mirror;
             overlay.RenderTransform = mirror;
             image.RenderTransformOrigin = new Point(0.5, 0.5);
