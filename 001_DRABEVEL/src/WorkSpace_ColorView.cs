@@ -25,6 +25,7 @@ namespace DRABEVEL
 
         private readonly bool[] privacyModo = { false, false, false };
         private bool privacyModeHidden = false;
+        private BitmapSource black = null;
 
         public WorkSpace_ColorView(byte screen_number) : base(screen_number, false)
         {
@@ -57,10 +58,14 @@ namespace DRABEVEL
             {
                 return colorCameraImg;
             }
-            // Privacy mode: a black image of the same size, only the skeletons are shown.
+            // Privacy mode: a black image of the same size, only the skeletons are shown. It is made
+            // once for each size rather than for every frame.
             int width = (int)colorCameraImg.Width, height = (int)colorCameraImg.Height;
-            BitmapSource black = BitmapSource.Create(width, height, 96, 96, PixelFormats.Bgr32, null, new byte[width * height * 4], width * 4);
-            black.Freeze();
+            if (black == null || black.PixelWidth != width || black.PixelHeight != height)
+            {
+                black = BitmapSource.Create(width, height, 96, 96, PixelFormats.Bgr32, null, new byte[width * height * 4], width * 4);
+                black.Freeze();
+            }
             return black;
         }
 
