@@ -106,11 +106,11 @@ namespace DRABEVEL
             // value to save.
             if (WorkSpace.workSpace_view1_color != null)
             {
-                save.infoXml_screen1.Color_Bone = ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).Bone_live;
+                save.infoXml_screen1.Color_Bone = WorkSpace.workSpace_view1_color.Bone_live;
                 save.infoXml_screen1.Color_Guide_line = WorkSpace.workSpace_view1_color.GuideLine_live;
                 save.infoXml_screen1.Color_Kagami = WorkSpace.workSpace_view1_color.Kagami_live;
                 save.infoXml_screen1.Color_Marker = WorkSpace.workSpace_view1_color.Marker_live;
-                save.infoXml_screen1.Color_PrivacyModo = ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).PrivacyModo_live;
+                save.infoXml_screen1.Color_PrivacyModo = WorkSpace.workSpace_view1_color.PrivacyModo_live;
                 save.infoXml_screen1.Color_Protractor = WorkSpace.workSpace_view1_color.Protractor_live;
             }
           
@@ -128,7 +128,7 @@ namespace DRABEVEL
             if (WorkSpace.workSpace_view1_3D != null)
             {
 
-                save.infoXml_screen1.P3D_Bone = ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Bone_live;
+                save.infoXml_screen1.P3D_Bone = WorkSpace.workSpace_view1_3D.Bone_live;
                 save.infoXml_screen1.P3D_Guide_line = WorkSpace.workSpace_view1_3D.GuideLine_live;
                 save.infoXml_screen1.P3D_Kagami = WorkSpace.workSpace_view1_3D.Kagami_live;
                 save.infoXml_screen1.P3D_Marker = WorkSpace.workSpace_view1_3D.Marker_live;
@@ -137,11 +137,11 @@ namespace DRABEVEL
             }
             if (WorkSpace.workSpace_view2_color != null)
             {
-                save.infoXml_screen2.Color_Bone = ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).Bone_live;
+                save.infoXml_screen2.Color_Bone = WorkSpace.workSpace_view2_color.Bone_live;
                 save.infoXml_screen2.Color_Guide_line = WorkSpace.workSpace_view2_color.GuideLine_live;
                 save.infoXml_screen2.Color_Kagami = WorkSpace.workSpace_view2_color.Kagami_live;
                 save.infoXml_screen2.Color_Marker = WorkSpace.workSpace_view2_color.Marker_live;
-                save.infoXml_screen2.Color_PrivacyModo = ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).PrivacyModo_live;
+                save.infoXml_screen2.Color_PrivacyModo = WorkSpace.workSpace_view2_color.PrivacyModo_live;
                 save.infoXml_screen2.Color_Protractor = WorkSpace.workSpace_view2_color.Protractor_live;
             }
           
@@ -157,7 +157,7 @@ namespace DRABEVEL
             if (WorkSpace.workSpace_view2_3D != null)
             {
 
-                save.infoXml_screen2.P3D_Bone = ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).Bone_live;
+                save.infoXml_screen2.P3D_Bone = WorkSpace.workSpace_view2_3D.Bone_live;
                 save.infoXml_screen2.P3D_Guide_line = WorkSpace.workSpace_view2_3D.GuideLine_live;
                 save.infoXml_screen2.P3D_Kagami = WorkSpace.workSpace_view2_3D.Kagami_live;
                 save.infoXml_screen2.P3D_Marker = WorkSpace.workSpace_view2_3D.Marker_live;
@@ -181,11 +181,11 @@ namespace DRABEVEL
 
             if (WorkSpace.workSpace_view1_color != null)
             {
-                save.infoXml_screen1.Color_Bone = ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).Bone_play1;
+                save.infoXml_screen1.Color_Bone = WorkSpace.workSpace_view1_color.Bone_play1;
                 save.infoXml_screen1.Color_Guide_line = WorkSpace.workSpace_view1_color.GuideLine_play1;
                 save.infoXml_screen1.Color_Kagami = WorkSpace.workSpace_view1_color.Kagami_play1;
                 save.infoXml_screen1.Color_Marker = WorkSpace.workSpace_view1_color.Marker_play1;
-                save.infoXml_screen1.Color_PrivacyModo = ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).PrivacyModo_play1;
+                save.infoXml_screen1.Color_PrivacyModo = WorkSpace.workSpace_view1_color.PrivacyModo_play1;
                 save.infoXml_screen1.Color_Protractor = WorkSpace.workSpace_view1_color.Protractor_play1;
             }
         
@@ -202,7 +202,7 @@ namespace DRABEVEL
             if (WorkSpace.workSpace_view1_3D != null)
             {
 
-                save.infoXml_screen1.P3D_Bone = ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Bone_play1;
+                save.infoXml_screen1.P3D_Bone = WorkSpace.workSpace_view1_3D.Bone_play1;
                 save.infoXml_screen1.P3D_Guide_line = WorkSpace.workSpace_view1_3D.GuideLine_play1;
                 save.infoXml_screen1.P3D_Kagami = WorkSpace.workSpace_view1_3D.Kagami_play1;
                 save.infoXml_screen1.P3D_Marker = WorkSpace.workSpace_view1_3D.Marker_play1;
@@ -211,11 +211,11 @@ namespace DRABEVEL
             }
             if (WorkSpace.workSpace_view2_color != null)
             {
-                save.infoXml_screen2.Color_Bone = ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).Bone_play1;
+                save.infoXml_screen2.Color_Bone = WorkSpace.workSpace_view2_color.Bone_play1;
                 save.infoXml_screen2.Color_Guide_line = WorkSpace.workSpace_view2_color.GuideLine_play1;
                 save.infoXml_screen2.Color_Kagami = WorkSpace.workSpace_view2_color.Kagami_play1;
                 save.infoXml_screen2.Color_Marker = WorkSpace.workSpace_view2_color.Marker_play1;
-                save.infoXml_screen2.Color_PrivacyModo = ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).PrivacyModo_play1;
+                save.infoXml_screen2.Color_PrivacyModo = WorkSpace.workSpace_view2_color.PrivacyModo_play1;
                 save.infoXml_screen2.Color_Protractor = WorkSpace.workSpace_view2_color.Protractor_play1;
             }
       
@@ -230,7 +230,7 @@ namespace DRABEVEL
             }
             if (WorkSpace.workSpace_view2_3D != null)
             {
-                save.infoXml_screen2.P3D_Bone = ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).Bone_play1;
+                save.infoXml_screen2.P3D_Bone = WorkSpace.workSpace_view2_3D.Bone_play1;
                 save.infoXml_screen2.P3D_Guide_line = WorkSpace.workSpace_view2_3D.GuideLine_play1;
                 save.infoXml_screen2.P3D_Kagami = WorkSpace.workSpace_view2_3D.Kagami_play1;
                 save.infoXml_screen2.P3D_Marker = WorkSpace.workSpace_view2_3D.Marker_play1;
@@ -253,11 +253,11 @@ namespace DRABEVEL
 
             if (WorkSpace.workSpace_view1_color != null)
             {
-                save.infoXml_screen1.Color_Bone = ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).Bone_play2;
+                save.infoXml_screen1.Color_Bone = WorkSpace.workSpace_view1_color.Bone_play2;
                 save.infoXml_screen1.Color_Guide_line = WorkSpace.workSpace_view1_color.GuideLine_play2;
                 save.infoXml_screen1.Color_Kagami = WorkSpace.workSpace_view1_color.Kagami_play2;
                 save.infoXml_screen1.Color_Marker = WorkSpace.workSpace_view1_color.Marker_play2;
-                save.infoXml_screen1.Color_PrivacyModo = ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).PrivacyModo_play2;
+                save.infoXml_screen1.Color_PrivacyModo = WorkSpace.workSpace_view1_color.PrivacyModo_play2;
                 save.infoXml_screen1.Color_Protractor = WorkSpace.workSpace_view1_color.Protractor_play2;
             }
            
@@ -273,7 +273,7 @@ namespace DRABEVEL
             if (WorkSpace.workSpace_view1_3D != null)
             {
 
-                save.infoXml_screen1.P3D_Bone = ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).Bone_play2;
+                save.infoXml_screen1.P3D_Bone = WorkSpace.workSpace_view1_3D.Bone_play2;
                 save.infoXml_screen1.P3D_Guide_line = WorkSpace.workSpace_view1_3D.GuideLine_play2;
                 save.infoXml_screen1.P3D_Kagami = WorkSpace.workSpace_view1_3D.Kagami_play2;
                 save.infoXml_screen1.P3D_Marker = WorkSpace.workSpace_view1_3D.Marker_play2;
@@ -282,11 +282,11 @@ namespace DRABEVEL
             }
             if (WorkSpace.workSpace_view2_color != null)
             {
-                save.infoXml_screen2.Color_Bone = ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).Bone_play2;
+                save.infoXml_screen2.Color_Bone = WorkSpace.workSpace_view2_color.Bone_play2;
                 save.infoXml_screen2.Color_Guide_line = WorkSpace.workSpace_view2_color.GuideLine_play2;
                 save.infoXml_screen2.Color_Kagami = WorkSpace.workSpace_view2_color.Kagami_play2;
                 save.infoXml_screen2.Color_Marker = WorkSpace.workSpace_view2_color.Marker_play2;
-                save.infoXml_screen2.Color_PrivacyModo = ((WorkSpace_ColorView)WorkSpace.workSpace_view2_color).PrivacyModo_play2;
+                save.infoXml_screen2.Color_PrivacyModo = WorkSpace.workSpace_view2_color.PrivacyModo_play2;
                 save.infoXml_screen2.Color_Protractor = WorkSpace.workSpace_view2_color.Protractor_play2;
             }
            
@@ -302,7 +302,7 @@ namespace DRABEVEL
             if (WorkSpace.workSpace_view2_3D != null)
             {
 
-                save.infoXml_screen2.P3D_Bone = ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).Bone_play2;
+                save.infoXml_screen2.P3D_Bone = WorkSpace.workSpace_view2_3D.Bone_play2;
                 save.infoXml_screen2.P3D_Guide_line = WorkSpace.workSpace_view2_3D.GuideLine_play2;
                 save.infoXml_screen2.P3D_Kagami = WorkSpace.workSpace_view2_3D.Kagami_play2;
                 save.infoXml_screen2.P3D_Marker = WorkSpace.workSpace_view2_3D.Marker_play2;
