@@ -222,7 +222,7 @@ namespace DRABEVEL.Measure.TelmeVik
                         // the CSV export and must stay in step with it.
                         shoulderFront = sphereList.DrawCompareBonesOnPlane(1, 20, 1, 8, 9, angleX, angleY, resolution_w, resolution_h, kagami, true, flag_shoulder, SpheresList.TypeOfAngleDivision._270);
                         if (flag) EulerAngle = sphereList.GetEulerAngle3(8, 9, angleX, angleY, resolution_w, resolution_h, false, false, true, kagami, false, false, false, this.viewData3.Active);
-                        else EulerAngle = sphereList.GetEulerAngle3(8, 9, angleX, angleY, resolution_w, resolution_h, false, true, true, kagami, false);
+                        else EulerAngle = sphereList.GetEulerAngle3(8, 9, angleX, angleY, resolution_w, resolution_h, false, true, true, kagami);
                         shoulderSagittal = EulerAngle[1];
                         shoulderHorizontal = EulerAngle[2];
 
@@ -237,7 +237,7 @@ namespace DRABEVEL.Measure.TelmeVik
                         flag_shoulder = flag && this.viewData1.Active;//肩のみぴったり
                         shoulderFront = sphereList.DrawCompareBonesOnPlane(1, 20, 1, 4, 5, angleX, angleY, resolution_w, resolution_h, kagami, false, flag_shoulder, SpheresList.TypeOfAngleDivision._270);
                         if (flag) EulerAngle = sphereList.GetEulerAngle3(4, 5, angleX, angleY, resolution_w, resolution_h, false, false, true, kagami, false, false, false, this.viewData3.Active);
-                        else EulerAngle = sphereList.GetEulerAngle3(4, 5, angleX, angleY, resolution_w, resolution_h, false, true, true, kagami, false);
+                        else EulerAngle = sphereList.GetEulerAngle3(4, 5, angleX, angleY, resolution_w, resolution_h, false, true, true, kagami);
                         shoulderSagittal = EulerAngle[1];
                         shoulderHorizontal = EulerAngle[2];
 
@@ -249,7 +249,7 @@ namespace DRABEVEL.Measure.TelmeVik
                     }
 
                     if (flag) EulerAngle = sphereList.GetEulerAngle3(1, 20, angleX, angleY, resolution_w, resolution_h, true, true, false, kagami, false, this.viewData4.Active, this.viewData5.Active);
-                    else EulerAngle = sphereList.GetEulerAngle3(1, 20, angleX, angleY, resolution_w, resolution_h, true, true, false, kagami, false);
+                    else EulerAngle = sphereList.GetEulerAngle3(1, 20, angleX, angleY, resolution_w, resolution_h, true, true, false, kagami);
                     spineFront = EulerAngle[0];
                     spineSagittal = EulerAngle[1];
 
@@ -929,10 +929,10 @@ namespace DRABEVEL.Measure.TelmeVik
                                             // mirroring flag is always true here.
                                             tempData1 = sphereList.DrawCompareBonesOnPlane(1, 20, 1, 8, 9, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270);
                                             row2.Add(tempData1.ToString("N2"));
-                                            double[] tempData2 = sphereList.GetEulerAngle3(8, 9, 0, 0, 0, 0, false, true, true, true, false);
+                                            double[] tempData2 = sphereList.GetEulerAngle3(8, 9, 0, 0, 0, 0, false, true, true, true);
                                             double[] tempData3 = sphereList.GetEulerAngle3(9, 10, 0, 0, 0, 0, true, false, true, true, false, false, false, false, new Vector3(0, -1, 0), null, null, true);
                                             row2.Add(tempData2[2].ToString("N2"));
-                                            double[] tempData4 = sphereList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true, false);
+                                            double[] tempData4 = sphereList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true);
                                             row2.Add(tempData4[0].ToString("N2"));
                                             row2.Add(tempData4[1].ToString("N2"));
                                             row2.Add(sphereList.CheckAngle_Spheres(9, 8, 10).ToString("N2"));
@@ -943,10 +943,10 @@ namespace DRABEVEL.Measure.TelmeVik
                                         {
                                             tempData1 = sphereList.DrawCompareBonesOnPlane(1, 20, 1, 4, 5, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270);
                                             row2.Add(tempData1.ToString("N2"));
-                                            double[] tempData2 = sphereList.GetEulerAngle3(4, 5, 0, 0, 0, 0, false, true, true, true, false);
+                                            double[] tempData2 = sphereList.GetEulerAngle3(4, 5, 0, 0, 0, 0, false, true, true, true);
                                             double[] tempData3 = sphereList.GetEulerAngle3(5, 6, 0, 0, 0, 0, true, false, true, true, false, false, false, false, new Vector3(0, -1, 0), null, null, false);
                                             row2.Add(tempData2[2].ToString("N2"));
-                                            double[] tempData4 = sphereList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true, false);
+                                            double[] tempData4 = sphereList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true);
                                             row2.Add(tempData4[0].ToString("N2"));
                                             row2.Add(tempData4[1].ToString("N2"));
                                             row2.Add(sphereList.CheckAngle_Spheres(5, 4, 6).ToString("N2"));

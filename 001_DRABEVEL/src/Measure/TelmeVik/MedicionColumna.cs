@@ -141,7 +141,7 @@ namespace DRABEVEL.Measure.TelmeVik
                             // The three returned values are the trunk's X, Y and Z orientation
                             // angles, written in the same order as the three listDataInfo column
                             // titles.
-                            var vts = JointsBone.GetEulerAngle3(1, 20, 0, 0, 1280, 720, true, true, true, true, false);//トルソ
+                            var vts = JointsBone.GetEulerAngle3(1, 20, 0, 0, 1280, 720, true, true, true, true);//トルソ
                             AngleOutputX = vts[0];
                             AngleOutputY = vts[1];
                             AngleOutputZ = vts[2];

@@ -641,7 +641,7 @@ namespace DRABEVEL.Measure.フィットネス
 
                                     // The first two components of this result fill the second and
                                     // third columns.
-                                    double[] wkBonesRotate = boneList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true, false);
+                                    double[] wkBonesRotate = boneList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true);
 
                                     row.Add(wkBonesRotate[0].ToString("N2"));
                                     row.Add(wkBonesRotate[1].ToString("N2"));
