@@ -2722,31 +2722,19 @@ namespace DRABEVEL.Measure
         /// The same pass for the ADL windows. StartTime is the time of the first frame read,
         /// SelectedFrame the last frame handed to action_step_of_analize (the posture the exercise
         /// ends in; -1 when none), ResultStartTime/ResultEndTime the times of the first and last
-        /// frames handed on. With linearRegression those two come from the straight line fitted to
-        /// the frame times, which evens out frames recorded late.
+        /// frames handed on. Every caller passes linearRegression false.
         /// </summary>
         public static void Generic_AnalyzeBody(byte typeScreen, Action<SpheresList, long> action_step_of_analize, out TimeSpan StartTime, out long SelectedFrame, out TimeSpan ResultStartTime, out TimeSpan ResultEndTime, bool linearRegression)
         {
-            List<double> frames = new List<double>();
-            List<double> seconds = new List<double>();
+            long lastFrame = -1;
+            TimeSpan? firstTime = null;
+            TimeSpan lastTime = TimeSpan.Zero;
             Generic_AnalyzeBody(typeScreen, action_step_of_analize, out _, out _, out StartTime, out _, false,
-                (frame, time) => { frames.Add(frame); seconds.Add(time.TotalSeconds); });
+                (frame, time) => { lastFrame = frame; firstTime = firstTime ?? time; lastTime = time; });
 
-            SelectedFrame = frames.Count > 0 ? (long)frames[frames.Count - 1] : -1;
-            ResultStartTime = TimeSpan.Zero;
-            ResultEndTime = TimeSpan.Zero;
-            if (frames.Count == 0) return;
-            if (linearRegression && frames.Count > 1 && frames[0] != frames[frames.Count - 1])
-            {
-                var line = MathNet.Numerics.Fit.Line(frames.ToArray(), seconds.ToArray());
-                ResultStartTime = TimeSpan.FromSeconds(line.A + line.B * frames[0]);
-                ResultEndTime = TimeSpan.FromSeconds(line.A + line.B * frames[frames.Count - 1]);
-            }
-            else
-            {
-                ResultStartTime = TimeSpan.FromSeconds(seconds[0]);
-                ResultEndTime = TimeSpan.FromSeconds(seconds[seconds.Count - 1]);
-            }
+            SelectedFrame = lastFrame;
+            ResultStartTime = firstTime ?? TimeSpan.Zero;
+            ResultEndTime = lastTime;
         }
         #endregion Playing analyze
 
