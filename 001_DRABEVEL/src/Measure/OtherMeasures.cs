@@ -17,7 +17,6 @@ namespace DRABEVEL.Measure
     public class TUGテスト計測 : MeasureWindow
     {
         const double FramesPerSecond = 30.0;
-        protected bool isAutoStop;
         bool seated = false;
         Vector3 seatedPelvis;
         bool walkedAway = false;
@@ -29,7 +28,6 @@ namespace DRABEVEL.Measure
         public TUGテスト計測(string title, byte typeScreen, bool isAutoStop)
             : base(title, typeScreen)
         {
-            this.isAutoStop = isAutoStop;
             if (typeScreen != 0)
                 Analize();
         }
@@ -91,7 +89,6 @@ namespace DRABEVEL.Measure
     /// </summary>
     public class _２ステップ計測 : MeasureWindow
     {
-        protected bool isAutoStop;
         bool started = false;
         float startLeftZ, startRightZ;
         public double TwoStepLength_cm { get; protected set; }
@@ -102,7 +99,6 @@ namespace DRABEVEL.Measure
         public _２ステップ計測(string title, byte typeScreen, bool isAutoStop)
             : base(title, typeScreen)
         {
-            this.isAutoStop = isAutoStop;
             if (typeScreen != 0)
                 Analize();
         }
@@ -150,7 +146,6 @@ namespace DRABEVEL.Measure
     /// </summary>
     public class しなやかさ計測 : MeasureWindow
     {
-        protected bool isAutoStop;
         bool measured = false;
         public double FingerToFloor_cm { get; protected set; }
         public double FingerToFloor_cm_Min { get; protected set; }
@@ -158,7 +153,6 @@ namespace DRABEVEL.Measure
         public しなやかさ計測(string title, byte typeScreen, bool isAutoStop)
             : base(title, typeScreen)
         {
-            this.isAutoStop = isAutoStop;
             if (typeScreen != 0)
                 Analize();
         }
@@ -194,14 +188,10 @@ namespace DRABEVEL.Measure
     /// <summary>
     /// Drawing a figure with the fingertip: the figure (image) is the guide that FingerPencil
     /// shows; live the trail starts empty, playback loads the trail saved with the recording
-    /// ("Kinect-FigerPaint-DAY.csv", written by RecordMaxScore). cropSize1/cropSize2 are the image
-    /// regions (pixels) that the live screen checks.
+    /// ("Kinect-FigerPaint-DAY.csv", written by RecordMaxScore).
     /// </summary>
     public class 指で描く計測 : MeasureWindow
     {
-        protected bool isAutoStop;
-        public Rect CropSize1 { get; private set; }
-        public Rect CropSize2 { get; private set; }
         public double FingerX_cm { get; protected set; }
         public double FingerY_cm { get; protected set; }
         public double FingerZ_cm { get; protected set; }
@@ -209,9 +199,6 @@ namespace DRABEVEL.Measure
         public 指で描く計測(string title, byte typeScreen, System.Drawing.Bitmap image, bool isAutoStop, Rect cropSize1 = default(Rect), Rect cropSize2 = default(Rect))
             : base(title, typeScreen)
         {
-            this.isAutoStop = isAutoStop;
-            CropSize1 = cropSize1;
-            CropSize2 = cropSize2;
             FingerPencil.ImageToDraw = image;
             if (typeScreen == 0)
             {

@@ -13,7 +13,6 @@ namespace DRABEVEL.Measure.TelmeVik
     {
         protected Side side;
         protected byte target;
-        protected bool isAutoStop;
         public double FlexionAngle { get; protected set; }
         public double FlexionAngle_Max { get; protected set; }
         public bool TargetReached { get { return target == 2 ? FlexionAngle_Max >= 90 : target == 3 ? FlexionAngle_Max >= 180 : true; } }
@@ -23,7 +22,6 @@ namespace DRABEVEL.Measure.TelmeVik
         {
             this.side = side;
             this.target = target;
-            this.isAutoStop = isAutoStop;
             if (typeScreen != 0)
                 Analize();
         }
