@@ -242,8 +242,8 @@ namespace DRABEVEL.Measure
                 }                
                 listDataInfo[0].Now = sphereList.CheckAngle_Spheres((int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, (int)Microsoft.Kinect.JointType.SpineShoulder);
                 listDataInfo[1].Now = sphereList.CheckAngle_Spheres((int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, (int)Microsoft.Kinect.JointType.SpineShoulder);
-                listDataInfo[2].Now = sphereList.DrawCompareBonesOnPlane(2, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, height1, height2, hEquation1Count, hEquation2Count, if_Plate, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
-                listDataInfo[3].Now = sphereList.DrawCompareBonesOnPlane(2, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, height1, height2, hEquation1Count, hEquation2Count, if_Plate, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                listDataInfo[2].Now = sphereList.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, height1, height2, hEquation1Count, hEquation2Count, if_Plate, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                listDataInfo[3].Now = sphereList.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, height1, height2, hEquation1Count, hEquation2Count, if_Plate, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
 
 
@@ -439,8 +439,8 @@ namespace DRABEVEL.Measure
                 listDataInfo[4].Now = (height_AverageFilter);
             }
 
-            listDataInfo[2].Now = sphereList.DrawCompareBonesOnPlane(2, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, angleX, angleY, resolution_w, resolution_h, kagami, true, viewData3.Active, SpheresList.TypeOfAngleDivision._270, true, false);
-            listDataInfo[3].Now = sphereList.DrawCompareBonesOnPlane(2, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, angleX, angleY, resolution_w, resolution_h, kagami, false, viewData4.Active, SpheresList.TypeOfAngleDivision._270, true, false);
+            listDataInfo[2].Now = sphereList.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, angleX, angleY, resolution_w, resolution_h, kagami, true, viewData3.Active, SpheresList.TypeOfAngleDivision._270, true, false);
+            listDataInfo[3].Now = sphereList.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, angleX, angleY, resolution_w, resolution_h, kagami, false, viewData4.Active, SpheresList.TypeOfAngleDivision._270, true, false);
 
             // 左肩から右肩へ水平線を引く
             Vector3 a3 = sphereList.GetPositionSphere((int)JointType.ShoulderLeft);
@@ -815,8 +815,8 @@ namespace DRABEVEL.Measure
                       
                                         row.Add(joinSpheresList.CheckAngle_Spheres((int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, (int)Microsoft.Kinect.JointType.SpineShoulder).ToString("N2"));
                                         row.Add(joinSpheresList.CheckAngle_Spheres((int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, (int)Microsoft.Kinect.JointType.SpineShoulder).ToString("N2"));
-                                        row.Add(joinSpheresList.DrawCompareBonesOnPlane(2, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false).ToString("N2"));
-                                        row.Add(joinSpheresList.DrawCompareBonesOnPlane(2, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false).ToString("N2"));
+                                        row.Add(joinSpheresList.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderRight, (int)Microsoft.Kinect.JointType.ElbowRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false).ToString("N2"));
+                                        row.Add(joinSpheresList.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)Microsoft.Kinect.JointType.ShoulderLeft, (int)Microsoft.Kinect.JointType.ElbowLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false).ToString("N2"));
                                     }
                                     catch
                                     {
@@ -1077,7 +1077,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("左_上腕矢状面角度");
                 {
-                    double v = jointValuesAtLast.DrawCompareBonesOnPlane(2, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
                     row.Add(v.ToString("N2"));
                 }
@@ -1092,7 +1092,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("右_上腕矢状面角度");
                 {
-                    double v = jointValuesAtLast.DrawCompareBonesOnPlane(2, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
                     row.Add(v.ToString("N2"));
                 }
                 writer.WriteRow(row);
@@ -1106,7 +1106,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("左_上腕前額面角度");
                 {
-                    double v = jointValuesAtLast.DrawCompareBonesOnPlane(1, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast.DrawCompareBonesOnPlane((int)SpheresList.Plane.Frontal, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
                     row.Add(v.ToString("N3"));
                 }
@@ -1114,7 +1114,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("右_上腕前額面角度");
                 {
-                    double v = jointValuesAtLast.DrawCompareBonesOnPlane(1, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast.DrawCompareBonesOnPlane((int)SpheresList.Plane.Frontal, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
                     row.Add(v.ToString("N3"));
                 }
                 writer.WriteRow(row);
@@ -1338,7 +1338,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("左_上腕矢状面角度2");
                 {
-                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane(2, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
                     row.Add(v.ToString("N2"));
                 }
@@ -1353,7 +1353,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("右_上腕矢状面角度2");
                 {
-                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane(2, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
                     row.Add(v.ToString("N2"));
                 }
                 writer.WriteRow(row);
@@ -1367,7 +1367,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("左_上腕前額面角度2");
                 {
-                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane(1, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane((int)SpheresList.Plane.Frontal, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
                     row.Add(v.ToString("N3"));
                 }
@@ -1375,7 +1375,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("右_上腕前額面角度2");
                 {
-                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane(1, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast2.DrawCompareBonesOnPlane((int)SpheresList.Plane.Frontal, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
                     row.Add(v.ToString("N3"));
                 }
                 writer.WriteRow(row);
@@ -1607,7 +1607,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("左_上腕矢状面角度3");
                 {
-                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane(2, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
                     row.Add(v.ToString("N2"));
                 }
@@ -1622,7 +1622,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("右_上腕矢状面角度3");
                 {
-                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane(2, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane((int)SpheresList.Plane.Sagittal, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
                     row.Add(v.ToString("N2"));
                 }
                 writer.WriteRow(row);
@@ -1636,7 +1636,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("左_上腕前額面角度3");
                 {
-                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane(1, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane((int)SpheresList.Plane.Frontal, -2, -2, (int)JointType.ShoulderLeft, (int)JointType.ElbowLeft, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._270, true, false);
 
                     row.Add(v.ToString("N3"));
                 }
@@ -1644,7 +1644,7 @@ namespace DRABEVEL.Measure
                 row.Clear();
                 row.Add("右_上腕前額面角度3");
                 {
-                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane(1, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
+                    double v = jointValuesAtLast3.DrawCompareBonesOnPlane((int)SpheresList.Plane.Frontal, -2, -2, (int)JointType.ShoulderRight, (int)JointType.ElbowRight, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._270, true, false);
                     row.Add(v.ToString("N3"));
                 }
                 writer.WriteRow(row);
