@@ -668,7 +668,7 @@ namespace DRABEVEL.Measure.TelmeVik
                 this.AngularAceleration = this.AngularVelocity / (this.endTurning_timeSpan - this.initTurning_timeSpan).TotalSeconds;
 
                 // 面積(m^2)
-                this.Area_m2 = (Math.Truncate(tracking.CalculateAreaOnBasicPlane(0)[(int)Traking.TypeArea.HORIZONTAL]) / 100);
+                this.Area_m2 = (Math.Truncate(tracking.CalculateAreaOnBasicPlane(0)[(int)SpheresList.TypeOfAxes.Z]) / 100);
             }
             catch (Exception ex)
             {
