@@ -182,11 +182,11 @@ namespace DRABEVEL.Measure
                         // This is the same call Paint uses for the raised thigh, but with drawing
                         // disabled (the third-from-last bool is false), so here it only returns
                         // the angle.
-                        angle = sphereList.DrawCompareBonesOnPlane(2, -1, -1, 12, 13, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                        angle = sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_3D, -1, -1, 12, 13, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     }
                     else /*左足立ち*/
                     {
-                        angle = sphereList.DrawCompareBonesOnPlane(2, -1, -1, 16, 17, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                        angle = sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_3D, -1, -1, 16, 17, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     }
 
                     if (45 <= angle)
@@ -226,17 +226,17 @@ namespace DRABEVEL.Measure
         {
             if (side == Side.Right/* 右足立ち*/)
             {
-                sphereList.DrawCompareBonesOnPlane(2, -1, -1, 12, 13, angleX, angleY, 1280, 720, kagami, false, true, SpheresList.TypeOfAngleDivision._180, false, false);
+                sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_3D, -1, -1, 12, 13, angleX, angleY, 1280, 720, kagami, false, true, SpheresList.TypeOfAngleDivision._180, false, false);
 
                 // 遊脚大腿部水平面角度
-                sphereList.DrawCompareBonesOnPlane(3, -1, -2, 12, 13, angleX, angleY, 1280, 720, kagami, false, true, SpheresList.TypeOfAngleDivision._180, false, false);
+                sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, -1, -2, 12, 13, angleX, angleY, 1280, 720, kagami, false, true, SpheresList.TypeOfAngleDivision._180, false, false);
             }
             else
             {
-                sphereList.DrawCompareBonesOnPlane(2, -1, -1, 16, 17, angleX, angleY, 1280, 720, kagami, true, true, SpheresList.TypeOfAngleDivision._180, false, false);
+                sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_3D, -1, -1, 16, 17, angleX, angleY, 1280, 720, kagami, true, true, SpheresList.TypeOfAngleDivision._180, false, false);
 
                 // 遊脚大腿部水平面角度
-                sphereList.DrawCompareBonesOnPlane(3, -1, -2, 16, 17, angleX, angleY, 1280, 720, kagami, true, true, SpheresList.TypeOfAngleDivision._180, false, false);
+                sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, -1, -2, 16, 17, angleX, angleY, 1280, 720, kagami, true, true, SpheresList.TypeOfAngleDivision._180, false, false);
             }
 
             // 体幹線描画
@@ -478,7 +478,7 @@ namespace DRABEVEL.Measure
                     // The snapshot is drawn with the same bone pair as the live angle, with
                     // rendering off, so the angle is taken from the snapshot frame and not from
                     // the current frame.
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(3, -1, -2, 12, 13, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, -1, -2, 12, 13, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
@@ -487,25 +487,25 @@ namespace DRABEVEL.Measure
                     // Pelvis and shoulder angles swap both the joint order and the -1/0 arguments
                     // between sides, so each angle is measured from the stance side toward the
                     // swing side.
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(3, -1, 0, (int)JointType.HipRight, (int)JointType.HipLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, true, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, -1, 0, (int)JointType.HipRight, (int)JointType.HipLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, true, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("前額面での骨盤角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(1, -1, 0, (int)JointType.HipRight, (int)JointType.HipLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_2D, -1, 0, (int)JointType.HipRight, (int)JointType.HipLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("水平面での左右肩間の角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(3, -1, 0, (int)JointType.ShoulderRight, (int)JointType.ShoulderLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, true, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, -1, 0, (int)JointType.ShoulderRight, (int)JointType.ShoulderLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, true, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("前額面での左右肩間の角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(1, -1, 0, (int)JointType.ShoulderRight, (int)JointType.ShoulderLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_2D, -1, 0, (int)JointType.ShoulderRight, (int)JointType.ShoulderLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
                 }
@@ -513,31 +513,31 @@ namespace DRABEVEL.Measure
                 {
                     headerRow.Clear();
                     headerRow.Add("立脚大腿部水平面の角度が遊脚側に開く");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(3, -1, -2, 16, 17, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, -1, -2, 16, 17, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("水平面での骨盤角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(3, 0, -1, (int)JointType.HipLeft, (int)JointType.HipRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, true, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, 0, -1, (int)JointType.HipLeft, (int)JointType.HipRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, true, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("前額面での骨盤角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(1, 0, -1, (int)JointType.HipLeft, (int)JointType.HipRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_2D, 0, -1, (int)JointType.HipLeft, (int)JointType.HipRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("水平面での左右肩間の角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(3, 0, -1, (int)JointType.ShoulderLeft, (int)JointType.ShoulderRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, true, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_DEPTH_3D, 0, -1, (int)JointType.ShoulderLeft, (int)JointType.ShoulderRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, true, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
 
                     headerRow.Clear();
                     headerRow.Add("前額面での左右肩間の角度");
-                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane(1, 0, -1, (int)JointType.ShoulderLeft, (int)JointType.ShoulderRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    val45 = values.jointsValuesAt45.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_2D, 0, -1, (int)JointType.ShoulderLeft, (int)JointType.ShoulderRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     headerRow.Add(val45.ToString("N3"));
                     csvFileWriter.WriteRow(headerRow);
                 }
@@ -799,37 +799,37 @@ namespace DRABEVEL.Measure
                     // Positive trunk angles feed the right or front maximum. Negative angles are
                     // negated and feed the left or back maximum. Both maxima start at 0, so a side
                     // the trunk never leans toward stays 0.
-                    if (angle3[0] >= 0)
+                    if (angle3[(int)SpheresList.Angle3.TrunkLeftRight] >= 0)
                     {
-                        if (angle3[0] > returnValues.bodyTrunk_Coronal_MaxRight)
+                        if (angle3[(int)SpheresList.Angle3.TrunkLeftRight] > returnValues.bodyTrunk_Coronal_MaxRight)
                         {
-                            returnValues.bodyTrunk_Coronal_MaxRight = angle3[0];
+                            returnValues.bodyTrunk_Coronal_MaxRight = angle3[(int)SpheresList.Angle3.TrunkLeftRight];
                         }
                     }
                     else
                     {
-                        if (-angle3[0] > returnValues.bodyTrunk_Coronal_MaxLeft)
+                        if (-angle3[(int)SpheresList.Angle3.TrunkLeftRight] > returnValues.bodyTrunk_Coronal_MaxLeft)
                         {
-                            returnValues.bodyTrunk_Coronal_MaxLeft = -angle3[0];
+                            returnValues.bodyTrunk_Coronal_MaxLeft = -angle3[(int)SpheresList.Angle3.TrunkLeftRight];
                         }
                     }
-                    if (angle3[1] >= 0)
+                    if (angle3[(int)SpheresList.Angle3.TrunkFrontBack] >= 0)
                     {
-                        if (angle3[1] > returnValues.bodyTrunk_Sagital_MaxFront)
+                        if (angle3[(int)SpheresList.Angle3.TrunkFrontBack] > returnValues.bodyTrunk_Sagital_MaxFront)
                         {
-                            returnValues.bodyTrunk_Sagital_MaxFront = angle3[1];
+                            returnValues.bodyTrunk_Sagital_MaxFront = angle3[(int)SpheresList.Angle3.TrunkFrontBack];
                         }
                     }
                     else
                     {
-                        if (-angle3[1] > returnValues.bodyTrunk_Sagital_MaxBack)
+                        if (-angle3[(int)SpheresList.Angle3.TrunkFrontBack] > returnValues.bodyTrunk_Sagital_MaxBack)
                         {
-                            returnValues.bodyTrunk_Sagital_MaxBack = -angle3[1];
+                            returnValues.bodyTrunk_Sagital_MaxBack = -angle3[(int)SpheresList.Angle3.TrunkFrontBack];
                         }
                     }
 
                     // 肩の角度
-                    double angleShoulder = sphereList.DrawCompareBonesOnPlane(1, -1, -1, 4, 8, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                    double angleShoulder = sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_2D, -1, -1, 4, 8, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
                     // These values are overwritten on every frame, so the final values come from
                     // the last skeleton frame read, not from a maximum. The factor 100 scales the
                     // Z difference; for example, 0.05 becomes 5.
@@ -845,7 +845,7 @@ namespace DRABEVEL.Measure
                         if (sphereList.GetJointTrakingState((int)JointType.HipLeft) == SpheresList.Sphere.JointTrackingState.Tracking &&
                             sphereList.GetJointTrakingState((int)JointType.KneeLeft) == SpheresList.Sphere.JointTrackingState.Tracking)
                         {
-                            double angle = sphereList.DrawCompareBonesOnPlane(2, -1, -1, (int)JointType.HipLeft, (int)JointType.KneeLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                            double angle = sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_3D, -1, -1, (int)JointType.HipLeft, (int)JointType.KneeLeft, 0, 0, 1280, 720, true, false, false, SpheresList.TypeOfAngleDivision._180, false, false);
 
                             // その時点の各フレームを記憶
                             if (angle <= 45 || !get45)
@@ -933,7 +933,7 @@ namespace DRABEVEL.Measure
                         if (sphereList.GetJointTrakingState((int)JointType.HipRight) == SpheresList.Sphere.JointTrackingState.Tracking &&
                             sphereList.GetJointTrakingState((int)JointType.KneeRight) == SpheresList.Sphere.JointTrackingState.Tracking)
                         {
-                            double angle = sphereList.DrawCompareBonesOnPlane(2, -1, -1, (int)JointType.HipRight, (int)JointType.KneeRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
+                            double angle = sphereList.DrawCompareBonesOnPlane((int)SpheresList.ViewCoordinateID.PHASE_3D, -1, -1, (int)JointType.HipRight, (int)JointType.KneeRight, 0, 0, 1280, 720, true, true, false, SpheresList.TypeOfAngleDivision._180, false, false);
 
                             // その時点の各フレームを記憶
                             if (angle <= 45 || !get45)
