@@ -120,7 +120,6 @@ namespace DRABEVEL
                 else if (view.question.SliderLevelAnswer != null)
                 {
                     SliderLevel level = view.question.SliderLevelAnswer;
-                    QuestionView sliderView = view;
                     view.slider = new Slider
                     {
                         Minimum = level.Min,
@@ -131,7 +130,7 @@ namespace DRABEVEL
                         Height = sliderPxSize,
                         Margin = new Thickness(answerIndentPxSize, 0, answerIndentPxSize, 0)
                     };
-                    view.slider.ValueChanged += (s, e) => sliderView.sliderAnswered = true;
+                    view.slider.ValueChanged += (s, e) => view.sliderAnswered = true;
                     AddRow(view, view.slider);
 
                     // 最小率と最大率の間に10段階で表示する
