@@ -40,8 +40,7 @@ namespace DRABEVEL
         private static List<long> GetFrameMarks(byte numFileSide)
         {
             WorkSapace_PlayerControl player = GetPlayer(numFileSide);
-            List<long> marks = player == null ? null : player.FrameMark_GetList();
-            marks = marks == null ? new List<long>() : new List<long>(marks);
+            List<long> marks = player == null ? new List<long>() : player.FrameMark_GetList();
             marks.Sort();
             return marks;
         }
