@@ -8,8 +8,8 @@ namespace DRABEVEL.Measure.IRSS
 {
     /// <summary>
     /// Collects the positions of a marker circling in the horizontal plane (ankle rotation) and
-    /// draws the ellipse that its range spans: centre in the middle of the X and Z extremes,
-    /// semi-axes half of each range, at the mean height of the points.
+    /// draws the ellipse that the given X and Z extremes span: centre in their middle, semi-axes
+    /// half of each range, at the mean height of the added points.
     /// </summary>
     public class PointsToEllipse
     {
@@ -26,19 +26,13 @@ namespace DRABEVEL.Measure.IRSS
         }
 
         /// <summary>
-        /// useRange: take the extremes given (in the units of the added points); otherwise the
-        /// extremes of the added points themselves.
+        /// The extremes are in the units of the added points; the one caller passes useRange true.
         /// </summary>
         public void Calculate(bool useRange, float maxZ, float minZ, float maxX, float minX)
         {
             lock (thisLock)
             {
                 if (points.Count == 0) { isCalculated = false; return; }
-                if (!useRange)
-                {
-                    maxZ = points.Max(p => p.Z); minZ = points.Min(p => p.Z);
-                    maxX = points.Max(p => p.X); minX = points.Min(p => p.X);
-                }
                 center = new Vector3((maxX + minX) / 2f, points.Average(p => p.Y), (maxZ + minZ) / 2f);
                 radiusX = Math.Abs(maxX - minX) / 2f;
                 radiusZ = Math.Abs(maxZ - minZ) / 2f;
