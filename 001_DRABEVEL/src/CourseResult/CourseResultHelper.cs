@@ -490,7 +490,7 @@ namespace DRABEVEL.CourseResult
                 if (dir == "" || pages == null || pages.Count == 0) return exportTime;
 
                 string path = Path.Combine(dir, OutputFileName("REPORT", exportTime) + ".pdf");
-                Lib.PDFOutput.WriteImagesPdf(path, pages.Select(RenderPage).Where(b => b != null).ToList());
+                Lib.PDFOutput.WriteImagesPdf(path, pages);
 
                 if (isDispAni)
                     new AlertDialog("PDF", path, AlertDialog.typeButton.OK, false).ShowDialog();
@@ -500,16 +500,6 @@ namespace DRABEVEL.CourseResult
                 LogOut.Write(ex, LogOut.LogLevel.Normal);
             }
             return exportTime;
-        }
-
-        internal static BitmapSource RenderPage(Visual page)
-        {
-            var element = page as FrameworkElement;
-            if (element == null || element.ActualWidth <= 0 || element.ActualHeight <= 0) return null;
-
-            var bitmap = new RenderTargetBitmap((int)Math.Ceiling(element.ActualWidth), (int)Math.Ceiling(element.ActualHeight), 96, 96, PixelFormats.Pbgra32);
-            bitmap.Render(page);
-            return bitmap;
         }
 
         #endregion

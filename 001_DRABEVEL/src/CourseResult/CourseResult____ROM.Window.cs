@@ -254,11 +254,7 @@ namespace DRABEVEL.CourseResult
         {
             try
             {
-                this.Dispatcher.Invoke(() =>
-                {
-                    var pages = new List<Visual> { gridToPrint_Vertical, gridToPrint_Vertical2 };
-                    Lib.PDFOutput.WriteImagesPdf(path, pages.Select(CourseResultHelper.RenderPage).Where(b => b != null).ToList());
-                });
+                this.Dispatcher.Invoke(() => Lib.PDFOutput.WriteImagesPdf(path, new List<Visual> { gridToPrint_Vertical, gridToPrint_Vertical2 }));
             }
             catch (Exception ex)
             {

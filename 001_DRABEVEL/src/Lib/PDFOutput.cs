@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace DRABEVEL.Lib
@@ -45,10 +47,11 @@ namespace DRABEVEL.Lib
         }
 
         /// <summary>
-        /// 各画像を１ページ（JPEG、96dpi の大きさ）にしたPDFを書く。
+        /// 帳票の各ページを画像にし、１ページずつ（JPEG、96dpi の大きさ）PDFに書く。大きさのないページは飛ばす。
         /// </summary>
-        public static void WriteImagesPdf(string path, List<BitmapSource> pages)
+        public static void WriteImagesPdf(string path, IEnumerable<Visual> visuals)
         {
+            List<BitmapSource> pages = visuals.Select(RenderPage).Where(b => b != null).ToList();
             var offsets = new List<long>();
             using (var stream = new FileStream(path, FileMode.Create))
             {
@@ -95,6 +98,16 @@ namespace DRABEVEL.Lib
                 foreach (long o in offsets) write(o.ToString("D10") + " 00000 n \n");
                 write("trailer\n<< /Size " + (offsets.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
             }
+        }
+
+        private static BitmapSource RenderPage(Visual page)
+        {
+            var element = page as FrameworkElement;
+            if (element == null || element.ActualWidth <= 0 || element.ActualHeight <= 0) return null;
+
+            var bitmap = new RenderTargetBitmap((int)Math.Ceiling(element.ActualWidth), (int)Math.Ceiling(element.ActualHeight), 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(page);
+            return bitmap;
         }
     }
 }
