@@ -15,34 +15,16 @@ namespace DRABEVEL.Lib
     class PDFOutput
     {
         /// <summary>
-        /// 設定ファイルに書かれたPDF出力フォルダ。未設定、または作れないときは ""。
-        /// フォルダを作れずエラーを表示したときは errorShown が true。
+        /// 設定ファイルに書かれたPDF出力フォルダ。CSVの出力フォルダと同じく CSV_Output.GetCsvOutputDirectory で読む。
+        /// 未設定、または作れないときは ""。フォルダを作れずエラーを表示したときは errorShown が true。
         /// </summary>
-        public static string GetPdfOutputDirectory(out bool errorShown, string settingFileName = "DRABEVEL_PDF_OutputFolderPath.txt")
+        public static string GetPdfOutputDirectory(out bool errorShown)
         {
-            errorShown = false;
-            var setting_file = Path.Combine(HpgSettings.m_HpgAppDataFolder, "JalraLor", settingFileName);
-            if (!File.Exists(setting_file)) return "";
-
-            string directory = File.ReadAllText(setting_file).Trim();
-            if (string.IsNullOrEmpty(directory)) return "";
-
-            if (!Directory.Exists(directory))
-            {
-                try
-                {
-                    Directory.CreateDirectory(directory);
-                }
-                catch (Exception ex)
-                {
-                    LogOut.Write(ex, LogOut.LogLevel.Normal);
-                    string title = Application.Current.TryFindResource("AutoOutput_Error_Title")?.ToString();
-                    string message = Application.Current.TryFindResource("AutoOutput_Error_Folder")?.ToString();
-                    Application.Current.Dispatcher.Invoke(() => new AlertDialog(title, message, AlertDialog.typeButton.OK, true).ShowDialog());
-                    errorShown = true;
-                    return "";
-                }
-            }
+            const string settingFileName = "DRABEVEL_PDF_OutputFolderPath.txt";
+            string directory = CSV_Output.GetCsvOutputDirectory(settingFileName);
+            // フォルダが設定されているのに "" なら、作れずにエラーを表示している。
+            string setting_file = Path.Combine(HpgSettings.m_HpgAppDataFolder, "JalraLor", settingFileName);
+            errorShown = directory == "" && File.Exists(setting_file) && File.ReadAllText(setting_file) != "";
             return directory;
         }
 
