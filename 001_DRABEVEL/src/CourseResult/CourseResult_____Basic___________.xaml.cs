@@ -1,5 +1,5 @@
-using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL;
+using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL.Lib;
 using DRABEVEL.Measure;
 using Microsoft.Win32;

@@ -1,4 +1,3 @@
-using DRABEVEL.Properties;
 using System;
 using System.Linq;
 using System.Windows;
@@ -15,6 +14,7 @@ using System.Drawing.Text;
 using System.Printing;
 using System.Drawing.Printing;
 using System.Threading;
+using DRABEVEL.Properties;
 
 namespace DRABEVEL.CourseResult
 {

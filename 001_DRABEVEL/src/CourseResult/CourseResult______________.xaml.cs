@@ -1,5 +1,5 @@
-using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL.ComparativeReport;
+using DRABEVEL.ComparativeReport.OpenDialog;
 using DRABEVEL.CourseResult.歩行計測総合PAGES;
 using DRABEVEL.Lib;
 using DRABEVEL.Measure;
