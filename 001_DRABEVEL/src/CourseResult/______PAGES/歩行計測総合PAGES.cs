@@ -14,7 +14,6 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         Visibility Visibility { get; set; }
         int SetNumPage(int numPage);
         List<Visual> GetGridToPrint();
-        void GenerateCSV(string saveDirectoryPath);
         void GenerateContent();
     }
 }
