@@ -340,9 +340,7 @@ namespace DRABEVEL.CourseResult
                 !DateTime.TryParseExact(GetCourseFolderName.Substring(0, 8), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out recorded))
                 return -1;
 
-            int years = recorded.Year - birth.Year;
-            if (recorded.Month < birth.Month || (recorded.Month == birth.Month && recorded.Day < birth.Day)) years--;
-            return years;
+            return HpgMath.GetAge(recorded, birth);
         }
 
         private static string ReadBracketedFirstLine(string path)
