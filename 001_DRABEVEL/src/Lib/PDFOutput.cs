@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace DRABEVEL.Lib
@@ -13,42 +15,25 @@ namespace DRABEVEL.Lib
     class PDFOutput
     {
         /// <summary>
-        /// 設定ファイルに書かれたPDF出力フォルダ。未設定、または作れないときは ""。
-        /// フォルダを作れずエラーを表示したときは errorShown が true。
+        /// 設定ファイルに書かれたPDF出力フォルダ。CSVの出力フォルダと同じく CSV_Output.GetCsvOutputDirectory で読む。
+        /// 未設定、または作れないときは ""。フォルダを作れずエラーを表示したときは errorShown が true。
         /// </summary>
-        public static string GetPdfOutputDirectory(out bool errorShown, string settingFileName = "DRABEVEL_PDF_OutputFolderPath.txt")
+        public static string GetPdfOutputDirectory(out bool errorShown)
         {
-            errorShown = false;
-            var setting_file = Path.Combine(HpgSettings.m_HpgAppDataFolder, "JalraLor", settingFileName);
-            if (!File.Exists(setting_file)) return "";
-
-            string directory = File.ReadAllText(setting_file).Trim();
-            if (string.IsNullOrEmpty(directory)) return "";
-
-            if (!Directory.Exists(directory))
-            {
-                try
-                {
-                    Directory.CreateDirectory(directory);
-                }
-                catch (Exception ex)
-                {
-                    LogOut.Write(ex, LogOut.LogLevel.Normal);
-                    string title = Application.Current.TryFindResource("AutoOutput_Error_Title")?.ToString();
-                    string message = Application.Current.TryFindResource("AutoOutput_Error_Folder")?.ToString();
-                    Application.Current.Dispatcher.Invoke(() => new AlertDialog(title, message, AlertDialog.typeButton.OK, true).ShowDialog());
-                    errorShown = true;
-                    return "";
-                }
-            }
+            const string settingFileName = "DRABEVEL_PDF_OutputFolderPath.txt";
+            string directory = CSV_Output.GetCsvOutputDirectory(settingFileName);
+            // フォルダが設定されているのに "" なら、作れずにエラーを表示している。
+            string setting_file = Path.Combine(HpgSettings.m_HpgAppDataFolder, "JalraLor", settingFileName);
+            errorShown = directory == "" && File.Exists(setting_file) && File.ReadAllText(setting_file) != "";
             return directory;
         }
 
         /// <summary>
-        /// 各画像を１ページ（JPEG、96dpi の大きさ）にしたPDFを書く。
+        /// 帳票の各ページを画像にし、１ページずつ（JPEG、96dpi の大きさ）PDFに書く。大きさのないページは飛ばす。
         /// </summary>
-        public static void WriteImagesPdf(string path, List<BitmapSource> pages)
+        public static void WriteImagesPdf(string path, IEnumerable<Visual> visuals)
         {
+            List<BitmapSource> pages = visuals.Select(RenderPage).Where(b => b != null).ToList();
             var offsets = new List<long>();
             using (var stream = new FileStream(path, FileMode.Create))
             {
@@ -95,6 +80,16 @@ namespace DRABEVEL.Lib
                 foreach (long o in offsets) write(o.ToString("D10") + " 00000 n \n");
                 write("trailer\n<< /Size " + (offsets.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
             }
+        }
+
+        private static BitmapSource RenderPage(Visual page)
+        {
+            var element = page as FrameworkElement;
+            if (element == null || element.ActualWidth <= 0 || element.ActualHeight <= 0) return null;
+
+            var bitmap = new RenderTargetBitmap((int)Math.Ceiling(element.ActualWidth), (int)Math.Ceiling(element.ActualHeight), 96, 96, PixelFormats.Pbgra32);
+            bitmap.Render(page);
+            return bitmap;
         }
     }
 }
