@@ -9,9 +9,9 @@ using Microsoft.Kinect;
 namespace DRABEVEL
 {
     /// <summary>
-    /// Owns the depth camera: the sensor, its multi-source reader and the frame events the
-    /// work space, the QR reader and the calibration dialog subscribe to. While recording (or
-    /// taking a snapshot) each frame is also handed to BodyFile.
+    /// Owns the depth camera: the sensor, its multi-source reader, the colour frames it hands
+    /// the QR reader and the frame events the work space and the calibration dialog subscribe
+    /// to. While recording (or taking a snapshot) each frame is also handed to BodyFile.
     /// </summary>
     public class KinectDrive
     {
@@ -266,6 +266,7 @@ namespace DRABEVEL
                 frameColor.height = colorFrame.FrameDescription.Height;
                 frameColor.data = new byte[frameColor.width * frameColor.height * 4];
                 colorFrame.CopyConvertedFrameDataToArray(frameColor.data, ColorImageFormat.Bgra);
+                ReadQRCode(frameColor);
 
                 frameDepth.width = depthFrame.FrameDescription.Width;
                 frameDepth.height = depthFrame.FrameDescription.Height;
@@ -383,6 +384,41 @@ namespace DRABEVEL
                 frameCount = 0;
                 frameCountStart = DateTime.Now;
             }
+        }
+
+        private bool qrReading = false;
+
+        /// <summary>
+        /// Hands the part of the colour frame that Login_QRCodeReadHelp shows to the QR reader, on a
+        /// worker thread, every 10th frame and one frame at a time, while BodyFile leaves it enabled.
+        /// </summary>
+        private void ReadQRCode(FrameColor frameColor)
+        {
+            if (!Lib.QR_Reader_Helper.IsEnable || qrReading || numRealFrame % 10 != 0)
+            {
+                return;
+            }
+            qrReading = true;
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                // The bitmap reads the crop straight from the frame's pixels, pinned until it is done.
+                System.Runtime.InteropServices.GCHandle pixels = System.Runtime.InteropServices.GCHandle.Alloc(frameColor.data, System.Runtime.InteropServices.GCHandleType.Pinned);
+                try
+                {
+                    int stride = frameColor.width * 4;
+                    IntPtr crop = pixels.AddrOfPinnedObject() + WorkSpace_ColorView.COLOR_CAMERA_CROP_RECT_Y * stride + WorkSpace_ColorView.COLOR_CAMERA_CROP_RECT_X * 4;
+                    using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(WorkSpace_ColorView.COLOR_CAMERA_CROP_RECT_WIDTH, WorkSpace_ColorView.COLOR_CAMERA_CROP_RECT_HEIGHT,
+                                                                                   stride, System.Drawing.Imaging.PixelFormat.Format32bppRgb, crop))
+                    {
+                        Lib.QR_Reader_Helper.ExtractQRCodeMessageFromImage(bitmap);
+                    }
+                }
+                finally
+                {
+                    pixels.Free();
+                    qrReading = false;
+                }
+            });
         }
 
         #region "Images"

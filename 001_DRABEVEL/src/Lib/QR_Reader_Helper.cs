@@ -46,9 +46,9 @@ namespace DRABEVEL.Lib
                 {
                     readedText = result.Text;
 
-                    // Listeners are notified only on a successful decode; the last read text stays
-                    // in ReadedText afterwards.
-                    if (Send_QRreadedTextEvent != null) Send_QRreadedTextEvent(readedText);
+                    // Listeners are notified only on a successful decode, on the UI thread (KinectDrive
+                    // decodes on a worker); the last read text stays in ReadedText afterwards.
+                    Application.Current.Dispatcher.Invoke(() => Send_QRreadedTextEvent?.Invoke(readedText));
                     return readedText;
                 }
                 
