@@ -63,6 +63,9 @@ namespace DRABEVEL
             //===================================================
             LogOut.WriteLine("スタート画面-ユーザー：" + System.Environment.UserName + "\u3000－\u3000Login.Page_Loaded()", LogOut.LogLevel.Normal);
 
+            // A subject opened from a QR code sets this; back at the start it is off again.
+            MainWindow.QRCode_Used = false;
+
             //===================================================
             // 言語選択
             //===================================================

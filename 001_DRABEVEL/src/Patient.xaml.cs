@@ -104,7 +104,13 @@ namespace DRABEVEL
         {
             PatientModel patient = PatientModel.LoadByPatientCode(code ?? "");
             if (patient != null)
+            {
+                // A subject opened from a QR code: the WorkSpace runs in QR mode under the QR start
+                // window (owned by the main window so that it stays over the WorkSpace).
+                MainWindow.QRCode_Used = true;
                 OpenWorkSpace(patient);
+                new Login_QRReadStart_MainMonitor(patient.Name) { Owner = MainWindow.myMainWindows }.Show();
+            }
             else
                 NavigationService.Navigate(new PatientNew((code ?? "").Trim()));
         }
