@@ -3,6 +3,11 @@
 // GET /api/v1/check/{id}/event, GET /api/v1/check/{id}/status and POST /api/v1/check/{id}/data
 // from the events and checks it holds. An unknown token gets 401, an expired one 403, bad
 // credentials 401; an unknown id is answered with result "NG". Text goes out in Shift_JIS.
+// It also stands in for the S3 storage of the evidence upload: path-style PUT /{bucket}/{id}/{file}
+// (signatures are not checked) keeps the object under objects/ beside the stand-in's binary and
+// puts that id's check to Processing; the first status call after that answers Processing and
+// checks the upload, so the next one answers CheckOk, or CheckError when the upload holds no .json
+// file (the measurement values that the ROM result writes into each event-data folder).
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -18,6 +23,7 @@ public class ApiServer : IDisposable
     {
         public int Status;
         public JArray Results = new JArray();
+        public string Upload;                                               // folder of its uploaded objects
     }
 
     private static readonly Encoding ShiftJis;
@@ -27,6 +33,7 @@ public class ApiServer : IDisposable
     private readonly Dictionary<string, DateTime> tokens = new();          // access token -> expiry
     private readonly Dictionary<string, string[]> events = new();          // event id -> training, event name
     private readonly Dictionary<string, Check> checks = new();             // identification id -> check
+    private readonly string objectsFolder = Path.Combine(AppContext.BaseDirectory, "objects");  // uploads: {bucket}/{id}/{file}
 
     static ApiServer()
     {
@@ -91,7 +98,7 @@ public class ApiServer : IDisposable
                 int status;
                 JObject body;
                 lock (this) (status, body) = Answer(context.Request);
-                var bytes = ShiftJis.GetBytes(body.ToString(Newtonsoft.Json.Formatting.None));
+                var bytes = body == null ? new byte[0] : ShiftJis.GetBytes(body.ToString(Newtonsoft.Json.Formatting.None));
                 context.Response.StatusCode = status;
                 context.Response.ContentType = "application/json; charset=Shift_JIS";
                 context.Response.ContentLength64 = bytes.Length;
@@ -115,6 +122,7 @@ public class ApiServer : IDisposable
             using var reader = new StreamReader(request.InputStream, Encoding.ASCII);
             return Token(HttpUtility.ParseQueryString(reader.ReadToEnd()));
         }
+        if (request.HttpMethod == "PUT") return Put(request);
         var call = Regex.Match(request.Url.AbsolutePath, "^/api/v1/check/([^/]+)/(event|status|data)$");
         if (!call.Success) return (404, Error("not_found", "no such call"));
 
@@ -130,7 +138,9 @@ public class ApiServer : IDisposable
                     ? new JObject { ["result"] = "OK", ["training_name"] = names[0], ["event_name"] = names[1] }
                     : new JObject { ["result"] = "NG", ["message"] = "unknown event id" });
             case "status GET":
-                return (200, States(id));
+                var answer = States(id);
+                if (checks.TryGetValue(id, out var uploaded) && uploaded.Status == 4 && uploaded.Upload != null) Inspect(uploaded);
+                return (200, answer);
             case "data POST":
                 if (checks.TryGetValue(id, out var check) && check.Status == 2) check.Status = 3;
                 else if (check != null) return (200, States(id, "data status " + check.Status + " cannot be saved"));
@@ -138,6 +148,47 @@ public class ApiServer : IDisposable
             default:
                 return (405, Error("method_not_allowed", request.HttpMethod + " is not allowed here"));
         }
+    }
+
+    // S3 PutObject, path-style PUT /{bucket}/{identification id}/{file}: keeps the object and puts
+    // the id's check to Processing (4). The body is raw, or aws-chunked when the client streams it.
+    private (int, JObject) Put(HttpListenerRequest request)
+    {
+        var key = Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/').Split('/', 3);
+        if (key.Length < 3) return (400, Error("invalid_key", "the key needs an identification id and a file name"));
+        var path = Path.Combine(objectsFolder, key[0], key[1], key[2]);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        using (var file = File.Create(path))
+        {
+            if ((request.Headers["x-amz-content-sha256"] ?? "").StartsWith("STREAMING-")) CopyChunks(request.InputStream, file);
+            else request.InputStream.CopyTo(file);
+        }
+        checks[key[1]] = new Check { Status = 4, Upload = Path.Combine(objectsFolder, key[0], key[1]) };
+        return (200, null);
+    }
+
+    // aws-chunked: "{hex size}[;chunk-signature=...]\r\n{data}\r\n" until size 0; the trailer
+    // lines after it (checksum, signature) are read and dropped.
+    private static void CopyChunks(Stream input, Stream output)
+    {
+        var reader = new BinaryReader(input);
+        string Line()
+        {
+            var line = new StringBuilder();
+            for (char c; (c = (char)reader.ReadByte()) != '\n';) line.Append(c);
+            return line.ToString();
+        }
+        for (int size; (size = Convert.ToInt32(Line().Split(';')[0].Trim(), 16)) > 0; Line()) output.Write(reader.ReadBytes(size));
+        input.CopyTo(Stream.Null);
+    }
+
+    // The check, done on the first status call after the upload: it needs the measurement values,
+    // a .json file; without one the check is CheckError (1), with one CheckOk (2).
+    private static void Inspect(Check check)
+    {
+        var found = Directory.GetFiles(check.Upload, "*.json", SearchOption.AllDirectories).Length > 0;
+        check.Status = found ? 2 : 1;
+        if (!found) check.Results.Add(new JObject { ["shosabi_id"] = "", ["measurement_time"] = "", ["description"] = "the upload holds no .json file (measurement values)", ["target_path"] = Path.GetFileName(check.Upload) + "/", ["json_path"] = "" });
     }
 
     private (int, JObject) Token(System.Collections.Specialized.NameValueCollection form)

@@ -1,4 +1,4 @@
-// Stand-in for the evidence API server: starts ApiServer on 127.0.0.1 and serves until stopped.
+// Stand-in for the evidence API server and the S3 storage of its upload: starts ApiServer on 127.0.0.1 and serves until stopped.
 // Arguments: PORT CLIENT_ID CLIENT_SECRET USER PASSWORD [event:ID=TRAINING/EVENT_NAME ...] [check:ID=DATA_STATUS ...]
 using ShosabiApiServer;
 
