@@ -1,8 +1,13 @@
+using Amazon.S3;
+using Amazon.S3.Model;
 using ShosabiApiLibrary;
 using System;
 using System.Configuration;
+using System.IO;
 using System.Net;
 using System.Net.NetworkInformation;
+using System.Threading;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
@@ -129,7 +134,39 @@ namespace DRABEVEL.Lib {
         }
 
 
+        /// <summary>
+        /// Puts the folder's files into the bucket as {identificationId}/{path in the folder}, waits for the
+        /// evidence check and registers the data when it passed. CheckError, NG or no answer within two minutes
+        /// throws ShosabiFileUploadCheckErrorException with what the check said.
+        /// </summary>
         public static void ShosabiS3_UploadV3(string targetDirPath, string identificationId) {
+            // The storage address (S3ServiceURL) is taken path-style: {address}/{bucket}/{key}.
+            var config = new AmazonS3Config { ServiceURL = System.Configuration.ConfigurationManager.AppSettings.Get("S3ServiceURL"), ForcePathStyle = true };
+            using(var client = new AmazonS3Client(ShosabiS3_AccessKey, ShosabiS3_SecretKey, config)) {
+                foreach(var file in Directory.GetFiles(targetDirPath, "*", SearchOption.AllDirectories)) {
+                    client.PutObject(new PutObjectRequest { BucketName = ShosabiS3_BucketName, Key = identificationId + "/" + file.Substring(targetDirPath.Length + 1).Replace('\\', '/'), FilePath = file });
+                }
+            }
+
+            // The timer ticks on the UI thread, which keeps running while this upload waits on its own thread.
+            isTimeOut = false;
+            var timer = new DispatcherTimer(new TimeSpan(0, 2, 0), DispatcherPriority.Normal, dispatcherTimer_Tick, Application.Current.Dispatcher);
+            var apiManager = GetApiManager();
+            ResponseGetStates states;
+            try {
+                states = apiManager.GetStates(identificationId);
+                while((states.DataStatus == DataStatus.Unsent || states.DataStatus == DataStatus.Processing) && !isTimeOut) {
+                    Thread.Sleep(1000);
+                    states = apiManager.GetStates(identificationId);
+                }
+            } finally {
+                timer.Stop();
+            }
+
+            if(states.Result == "NG" || states.DataStatus != DataStatus.CheckOk) {
+                throw new ShosabiFileUploadCheckErrorException((isTimeOut ? "TIMEOUT " : "") + states.Result + " " + states.DataStatus + " " + states.ErrorDescription?.TrimEnd());
+            }
+            apiManager.SaveData(identificationId);
         }
 
         #endregion
