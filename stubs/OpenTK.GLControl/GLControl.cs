@@ -1,6 +1,7 @@
 // Stand-in for OpenTK's WinForms GLControl (assembly OpenTK.GLControl), the control the 3D views render
-// into. It is a renderer: this stand-in is a plain UserControl that makes no GL context; its Context only
-// records whether it was made current, and SwapBuffers has nothing to present.
+// into. When its window handle is made, it makes an OpenTK GraphicsContext on that handle (Windows only,
+// OpenTK's native backend), makes it current and loads the GL entry points. Where no context can be
+// made, Load and Paint are not raised, so no GL call is made without one.
 using System;
 using System.Windows.Forms;
 using OpenTK.Graphics;
@@ -10,48 +11,64 @@ namespace OpenTK
 {
     public class GLControl : UserControl
     {
-        readonly NoGraphicsContext context = new NoGraphicsContext();
+        IGraphicsContext context;
+        IWindowInfo window;
 
         public GLControl()
         {
+            SetStyle(ControlStyles.Opaque | ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint, true);
         }
 
         public IGraphicsContext Context => context;
 
-        public void MakeCurrent() => context.MakeCurrentOnThisThread();
+        public void MakeCurrent() => context?.MakeCurrent(window);
 
-        public void SwapBuffers() => context.SwapBuffers();
+        public void SwapBuffers() => context?.SwapBuffers();
 
-        protected override void Dispose(bool disposing)
+        protected override void OnHandleCreated(EventArgs e)
         {
-            if (disposing)
-                context.Dispose();
-            base.Dispose(disposing);
+            try
+            {
+                if (Configuration.RunningOnWindows)
+                {
+                    Toolkit.Init(new ToolkitOptions { Backend = PlatformBackend.PreferNative });
+                    window = Utilities.CreateWindowsWindowInfo(Handle);
+                    context = new GraphicsContext(GraphicsMode.Default, window);
+                    context.MakeCurrent(window);
+                    context.LoadAll();
+                }
+            }
+            catch (Exception)
+            {
+                ReleaseContext();
+            }
+            base.OnHandleCreated(e);
         }
 
-        sealed class NoGraphicsContext : IGraphicsContext
+        protected override void OnHandleDestroyed(EventArgs e)
         {
-            [ThreadStatic] static NoGraphicsContext current;
+            ReleaseContext();
+            base.OnHandleDestroyed(e);
+        }
 
-            public bool IsCurrent => current == this;
-            public bool IsDisposed { get; private set; }
-            public bool VSync { get; set; }
-            public int SwapInterval { get; set; }
-            public GraphicsMode GraphicsMode => null; // no context, no pixel format
-            public bool ErrorChecking { get; set; }
+        protected override void OnLoad(EventArgs e)
+        {
+            if (context != null)
+                base.OnLoad(e);
+        }
 
-            // Making it current with no window releases the thread's context, as a real context does.
-            public void MakeCurrent(IWindowInfo window) => current = window == null ? null : this;
-            internal void MakeCurrentOnThisThread() => current = this;
-            public void SwapBuffers() { }
-            public void Update(IWindowInfo window) { }
-            public void LoadAll() { }
-            public void Dispose()
-            {
-                if (IsCurrent)
-                    current = null;
-                IsDisposed = true;
-            }
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            if (context != null)
+                base.OnPaint(e);
+        }
+
+        void ReleaseContext()
+        {
+            context?.Dispose();
+            window?.Dispose();
+            context = null;
+            window = null;
         }
     }
 }
