@@ -82,6 +82,7 @@ namespace Microsoft.Kinect
         Audio = 64,
     }
 
+    [Serializable]
     public struct CameraSpacePoint
     {
         public float X;
@@ -89,24 +90,28 @@ namespace Microsoft.Kinect
         public float Z;
     }
 
+    [Serializable]
     public struct DepthSpacePoint
     {
         public float X;
         public float Y;
     }
 
+    [Serializable]
     public struct ColorSpacePoint
     {
         public float X;
         public float Y;
     }
 
+    [Serializable]
     public struct PointF
     {
         public float X;
         public float Y;
     }
 
+    [Serializable]
     public struct Vector4
     {
         public float X;
@@ -115,6 +120,7 @@ namespace Microsoft.Kinect
         public float W;
     }
 
+    [Serializable]
     public struct Joint
     {
         public JointType JointType;
@@ -122,6 +128,7 @@ namespace Microsoft.Kinect
         public TrackingState TrackingState;
     }
 
+    [Serializable]
     public struct JointOrientation
     {
         public JointType JointType;
