@@ -13,8 +13,8 @@ namespace DRABEVEL
     /// Player of a recorded take on screen 1 or 2 (the control under the view while a file
     /// plays). Play_RecordFile opens the take's streams through BodyFile and File_Mapping; a
     /// playing thread reads frame by frame at the recorded pace and hands each frame to the
-    /// work space (sendPlayFrameEvent). Stop closes the streams (sendStopEvent), Exit goes back
-    /// to live (sendStopExitEvent). Two linked players (other_control) move together.
+    /// work space (sendPlayFrameEvent). Stop pauses at the first frame of the range (Stop_Action),
+    /// Exit goes back to live (sendStopExitEvent). Two linked players (other_control) move together.
     /// </summary>
     public class WorkSapace_PlayerControl : Page
     {
@@ -92,7 +92,7 @@ namespace DRABEVEL
             Content = panel;
 
             btPlay.Click += Button_Click;
-            btStop.Click += (s, e) => StopPlay();
+            btStop.Click += (s, e) => Stop_Action();
             btExit.Click += (s, e) => StopPlayExit();
             btLink.Click += btLinkModo_Click;
             btLive.Click += (s, e) => SendBackToRealTimeEvent?.Invoke();
@@ -185,7 +185,7 @@ namespace DRABEVEL
             BodyDepth_Helper.CloseFile(screen_number);
         }
 
-        /// <summary>Stops and closes the take; the screen goes back to recording (sendStopEvent).</summary>
+        /// <summary>Stops and closes the take; the work space drops this player (sendStopEvent).</summary>
         public void StopPlay()
         {
             StopThread();
@@ -310,21 +310,21 @@ namespace DRABEVEL
         /// <summary>Reads frame numFrame of every stream, hands it on and returns its recorded time step (ms).</summary>
         private long ShowFrame(long numFrame)
         {
+            long timeStamp = 0, numRealFrame = 0, timeStampIr = 0;
+            TimeSpan frameTimeSpan = TimeSpan.Zero;
+            Vector4 floorClipPlane = new Vector4();
+            ushort numBody = 0;
+            List<IReadOnlyDictionary<JointType, Joint>> listOfjoints = new List<IReadOnlyDictionary<JointType, Joint>>();
+            List<HandState> listHandLeftState = new List<HandState>();
+            List<HandState> listHandRightState = new List<HandState>();
+            List<IReadOnlyDictionary<JointType, JointOrientation>> listJointOrientations = new List<IReadOnlyDictionary<JointType, JointOrientation>>();
+            ImageSource colorCamera = null;
+            KinectDrive.FrameDepth frameDepth = new KinectDrive.FrameDepth();
+            KinectDrive.FrameIr frameIr = new KinectDrive.FrameIr();
+            HpgHough marker = null;
+            bool ok;
             lock (playLock)
             {
-                long timeStamp = 0, numRealFrame = 0, timeStampIr = 0;
-                TimeSpan frameTimeSpan = TimeSpan.Zero;
-                Vector4 floorClipPlane = new Vector4();
-                ushort numBody = 0;
-                List<IReadOnlyDictionary<JointType, Joint>> listOfjoints = new List<IReadOnlyDictionary<JointType, Joint>>();
-                List<HandState> listHandLeftState = new List<HandState>();
-                List<HandState> listHandRightState = new List<HandState>();
-                List<IReadOnlyDictionary<JointType, JointOrientation>> listJointOrientations = new List<IReadOnlyDictionary<JointType, JointOrientation>>();
-                ImageSource colorCamera = null;
-                KinectDrive.FrameDepth frameDepth = new KinectDrive.FrameDepth();
-                KinectDrive.FrameIr frameIr = new KinectDrive.FrameIr();
-                HpgHough marker = null;
-                bool ok;
                 if (screen_number == 1)
                 {
                     ok = BodyFile.PlayFile_GetFrameIndex(numFrame, ref timeStamp, ref numRealFrame, ref frameTimeSpan, ref floorClipPlane, ref numBody,
@@ -375,11 +375,13 @@ namespace DRABEVEL
                     slider.Value = numFrame;
                     sliderFromCode = false;
                 }));
-
-                sendPlayFrameEvent?.Invoke(numBody, colorCamera, frameDepth, frameIr, floorClipPlane, listOfjoints,
-                                           listHandLeftState, listHandRightState, listJointOrientations, marker);
-                return timeStamp;
             }
+
+            // Raised outside playLock: the handler waits on the UI thread, which may be waiting for
+            // playLock in GoToFrame.
+            sendPlayFrameEvent?.Invoke(numBody, colorCamera, frameDepth, frameIr, floorClipPlane, listOfjoints,
+                                       listHandLeftState, listHandRightState, listJointOrientations, marker);
+            return timeStamp;
         }
         #endregion
 
