@@ -290,7 +290,8 @@ namespace DRABEVEL
             numRealFrame++;
             CountFrameRate();
 
-            // Only tracked bodies are handed on; numBody is their count.
+            // Only tracked bodies inside the body range of Setting_MeasureDistant (mm, judged at the
+            // spine base) are handed on; numBody is their count.
             List<IReadOnlyDictionary<JointType, Joint>> listOfjoints = new List<IReadOnlyDictionary<JointType, Joint>>();
             List<HandState> listHandLeftState = new List<HandState>();
             List<HandState> listHandRightState = new List<HandState>();
@@ -299,6 +300,12 @@ namespace DRABEVEL
             foreach (Body body in bodies)
             {
                 if (body == null || !body.IsTracked)
+                {
+                    continue;
+                }
+                CameraSpacePoint spine = body.Joints[JointType.SpineBase].Position;
+                if (spine.Z * 1000 < MainWindow.Bone_MinZ || spine.Z * 1000 > MainWindow.Bone_MaxZ ||
+                    (MainWindow.Bone_Widht_Widht_Active && Math.Abs(spine.X * 1000) > MainWindow.Bone_Widht / 2f))
                 {
                     continue;
                 }
