@@ -22,11 +22,11 @@ namespace DRABEVEL
 
         #region - Types -
         /// <summary>
-        /// Colouring of the 3D point cloud.
+        /// Colouring of the 3D point cloud. REAL_COLOR (the camera colour) is NORMAL_COLOR by another name.
         /// </summary>
         public enum TypeOf_Color_3DDepth
         {
-            NORMAL_COLOR = 0, REAL_COLOR = 1, DEPTH_COLOR = 2, MONO_COLOR = 3
+            NORMAL_COLOR = 0, REAL_COLOR = NORMAL_COLOR, DEPTH_COLOR = 2, MONO_COLOR = 3
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace DRABEVEL
 
         public static void MarkerDefault()
         {
-            markerMinimumDistance = 1000;
+            markerMinimumDistance = 100;
             markerMaximumDistance = 1500;
             markerWidth = 800;
             markerWidthActivated = false;
