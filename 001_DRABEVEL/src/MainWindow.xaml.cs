@@ -568,6 +568,10 @@ namespace DRABEVEL
 
             MyKinectDrive = new KinectDrive();
 
+            // Each navigation drops the page left behind from the journal, as DisableFrameNavigation
+            // does for frames: Backspace, Alt+Left and the mouse's back button have nothing to go
+            // back to, and left pages are not kept alive.
+            Navigated += (s, e) => RemoveBackEntry();
             NavigationService.Navigate(new Login());
         }
 
