@@ -22,11 +22,11 @@ namespace DRABEVEL
 
         #region - Types -
         /// <summary>
-        /// Colouring of the 3D point cloud.
+        /// Colouring of the 3D point cloud. REAL_COLOR (the camera colour) is NORMAL_COLOR by another name.
         /// </summary>
         public enum TypeOf_Color_3DDepth
         {
-            NORMAL_COLOR = 0, REAL_COLOR = 1, DEPTH_COLOR = 2, MONO_COLOR = 3
+            NORMAL_COLOR = 0, REAL_COLOR = NORMAL_COLOR, DEPTH_COLOR = 2, MONO_COLOR = 3
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace DRABEVEL
 
         public static void MarkerDefault()
         {
-            markerMinimumDistance = 1000;
+            markerMinimumDistance = 100;
             markerMaximumDistance = 1500;
             markerWidth = 800;
             markerWidthActivated = false;
@@ -568,6 +568,10 @@ namespace DRABEVEL
 
             MyKinectDrive = new KinectDrive();
 
+            // Each navigation drops the page left behind from the journal, as DisableFrameNavigation
+            // does for frames: Backspace, Alt+Left and the mouse's back button have nothing to go
+            // back to, and left pages are not kept alive.
+            Navigated += (s, e) => RemoveBackEntry();
             NavigationService.Navigate(new Login());
         }
 
