@@ -127,8 +127,11 @@ namespace DRABEVEL.CourseResult
                     if (ps[p].Name == "refreshScore") args[p] = refreshScore;
                     else if (ps[p].Name == "isJustAfterCourseExecution") args[p] = justAfterCourseExecution;
                     else if (ps[p].Name == "title" && ps[p].ParameterType == typeof(string)) args[p] = CourseResult_title;
+                    else if (ps[p].Name == "version" && ps[p].ParameterType == typeof(byte))
+                        args[p] = (byte)(RecordedCourseInfo.InfoXml != null ? RecordedCourseInfo.InfoXml.Version : ShowCourseXml.courseInfo.Version);
+                    else if (ps[p].ParameterType == typeof(CourseResult_乳がんコース.Type_Side))
+                        args[p] = (ReadBracketedFirstLine(Path.Combine(folderCoursePath, "Comment.txt")) ?? "").Contains("_右") ? CourseResult_乳がんコース.Type_Side.Right : CourseResult_乳がんコース.Type_Side.Left;
                     else if (ps[p].HasDefaultValue) args[p] = ps[p].DefaultValue;
-                    else if (ps[p].ParameterType.IsEnum) args[p] = Enum.GetValues(ps[p].ParameterType).GetValue(0);
                     else usable = false;
                 }
                 if (!usable) continue;
