@@ -33,7 +33,6 @@ namespace DRABEVEL.CourseResult
         public static Lib.RecordedCourseInfoXml RecordedCourseInfo = new Lib.RecordedCourseInfoXml();
 
         private static string courseFolderPath = "";
-        private static bool isJustAfterCourseExecution = false;
 
         public static string GetCourseFolderPath { get { return courseFolderPath; } }
 
@@ -66,7 +65,6 @@ namespace DRABEVEL.CourseResult
                 }
 
                 courseFolderPath = folderCoursePath;
-                isJustAfterCourseExecution = justAfterCourseExecution;
                 ShowCourseXml = courseXml;
                 RecordedCourseInfo = new Lib.RecordedCourseInfoXml();
                 RecordedCourseInfo.Read(folderCoursePath);
@@ -190,7 +188,7 @@ namespace DRABEVEL.CourseResult
             myCourseResult = null;
             if (old != null) old.Close();
 
-            ShowResultScreen(ShowCourseXml.courseInfo.CourseName, courseFolderPath, out myCourseResult, refreshScore, isJustAfterCourseExecution);
+            ShowResultScreen(ShowCourseXml.courseInfo.CourseName, courseFolderPath, out myCourseResult, refreshScore, false);
         }
 
         #endregion
