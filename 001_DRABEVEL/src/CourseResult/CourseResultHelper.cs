@@ -465,7 +465,7 @@ namespace DRABEVEL.CourseResult
         {
             try
             {
-                string dir = Lib.CSV_Output.GetCsvOutputDirectory("DRABEVEL_CSV_OutputFolderPath.txt");
+                string dir = Lib.CSV_Output.GetCsvOutputDirectory(ShowCourseXml.courseInfo.CourseID == "PHRO001" ? "DRABEVEL_SWE_CSV_OutputFolderPath.txt" : "DRABEVEL_CSV_OutputFolderPath.txt");
                 if (dir == "" || !File.Exists(csvFilePath)) return;
                 File.Copy(csvFilePath, Path.Combine(dir, OutputFileName(kind, exportTime) + ".csv"), true);
             }
