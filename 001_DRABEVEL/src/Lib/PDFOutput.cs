@@ -88,6 +88,10 @@ namespace DRABEVEL.Lib
             if (element == null || element.ActualWidth <= 0 || element.ActualHeight <= 0) return null;
 
             var bitmap = new RenderTargetBitmap((int)Math.Ceiling(element.ActualWidth), (int)Math.Ceiling(element.ActualHeight), 96, 96, PixelFormats.Pbgra32);
+            // JPEG には透過がないので、背景のないページも白の上に描く。
+            var white = new DrawingVisual();
+            using (DrawingContext dc = white.RenderOpen()) dc.DrawRectangle(Brushes.White, null, new Rect(0, 0, bitmap.Width, bitmap.Height));
+            bitmap.Render(white);
             bitmap.Render(page);
             return bitmap;
         }
