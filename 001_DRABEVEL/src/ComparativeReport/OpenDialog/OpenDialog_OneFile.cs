@@ -76,8 +76,6 @@ namespace DRABEVEL.ComparativeReport.OpenDialog
             Window report;
             if (courseTags.Any(t => t.Contains("姿勢計測Basicコーススクワット")))
                 report = new ComparativeReport_姿勢計測Basicコーススクワット(currentPath, beforePath);
-            else if (courseTags.Any(t => t.Contains("立位_挙上_スクワット")))
-                report = new ComparativeReport_立位_挙上_スクワットコース(currentPath, beforePath);
             else
                 report = new ComparativeReport_Walk01(currentPath, beforePath);
 
