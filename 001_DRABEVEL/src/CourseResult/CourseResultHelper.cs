@@ -33,7 +33,6 @@ namespace DRABEVEL.CourseResult
         public static Lib.RecordedCourseInfoXml RecordedCourseInfo = new Lib.RecordedCourseInfoXml();
 
         private static string courseFolderPath = "";
-        private static bool isJustAfterCourseExecution = false;
 
         public static string GetCourseFolderPath { get { return courseFolderPath; } }
 
@@ -66,7 +65,6 @@ namespace DRABEVEL.CourseResult
                 }
 
                 courseFolderPath = folderCoursePath;
-                isJustAfterCourseExecution = justAfterCourseExecution;
                 ShowCourseXml = courseXml;
                 RecordedCourseInfo = new Lib.RecordedCourseInfoXml();
                 RecordedCourseInfo.Read(folderCoursePath);
@@ -127,8 +125,11 @@ namespace DRABEVEL.CourseResult
                     if (ps[p].Name == "refreshScore") args[p] = refreshScore;
                     else if (ps[p].Name == "isJustAfterCourseExecution") args[p] = justAfterCourseExecution;
                     else if (ps[p].Name == "title" && ps[p].ParameterType == typeof(string)) args[p] = CourseResult_title;
+                    else if (ps[p].Name == "version" && ps[p].ParameterType == typeof(byte))
+                        args[p] = (byte)(RecordedCourseInfo.InfoXml != null ? RecordedCourseInfo.InfoXml.Version : ShowCourseXml.courseInfo.Version);
+                    else if (ps[p].ParameterType == typeof(CourseResult_乳がんコース.Type_Side))
+                        args[p] = (ReadBracketedFirstLine(Path.Combine(folderCoursePath, "Comment.txt")) ?? "").Contains("_右") ? CourseResult_乳がんコース.Type_Side.Right : CourseResult_乳がんコース.Type_Side.Left;
                     else if (ps[p].HasDefaultValue) args[p] = ps[p].DefaultValue;
-                    else if (ps[p].ParameterType.IsEnum) args[p] = Enum.GetValues(ps[p].ParameterType).GetValue(0);
                     else usable = false;
                 }
                 if (!usable) continue;
@@ -187,7 +188,7 @@ namespace DRABEVEL.CourseResult
             myCourseResult = null;
             if (old != null) old.Close();
 
-            ShowResultScreen(ShowCourseXml.courseInfo.CourseName, courseFolderPath, out myCourseResult, refreshScore, isJustAfterCourseExecution);
+            ShowResultScreen(ShowCourseXml.courseInfo.CourseName, courseFolderPath, out myCourseResult, refreshScore, false);
         }
 
         #endregion
@@ -464,7 +465,7 @@ namespace DRABEVEL.CourseResult
         {
             try
             {
-                string dir = Lib.CSV_Output.GetCsvOutputDirectory("DRABEVEL_CSV_OutputFolderPath.txt");
+                string dir = Lib.CSV_Output.GetCsvOutputDirectory(ShowCourseXml.courseInfo.CourseID == "PHRO001" ? "DRABEVEL_SWE_CSV_OutputFolderPath.txt" : "DRABEVEL_CSV_OutputFolderPath.txt");
                 if (dir == "" || !File.Exists(csvFilePath)) return;
                 File.Copy(csvFilePath, Path.Combine(dir, OutputFileName(kind, exportTime) + ".csv"), true);
             }
