@@ -24,7 +24,7 @@ namespace DRABEVEL
         public static bool saveImage_SnapShot = false;
 
         private readonly bool[] privacyModo = { false, false, false };
-        private bool privacyModeHidden = false;
+        private bool privacyModeHidden = MainWindow.PrivacyModeHide;
         private BitmapSource black = null;
 
         public WorkSpace_ColorView(byte screen_number) : base(screen_number, false)
@@ -40,7 +40,7 @@ namespace DRABEVEL
             privacyModo[num_player] = isSelected;
         }
 
-        /// <summary>The settings switch privacy mode off for every view (hide) or give it back.</summary>
+        /// <summary>Forced privacy of the settings: masks every source of the view (hide) or gives it back to the tool panel.</summary>
         public void ToolPanel_PrivacyModeHide(bool hide)
         {
             privacyModeHidden = hide;
@@ -54,7 +54,7 @@ namespace DRABEVEL
 
         protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, KinectDrive.FrameDepth frameDepth)
         {
-            if (colorCameraImg == null || !privacyModo[num_player] || privacyModeHidden)
+            if (colorCameraImg == null || !(privacyModo[num_player] || privacyModeHidden))
             {
                 return colorCameraImg;
             }
