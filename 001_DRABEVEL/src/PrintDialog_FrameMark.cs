@@ -19,17 +19,22 @@ namespace DRABEVEL
         {
         }
 
-        private PrintDialog_FrameMark(byte numFileSide, List<long> frameMarks, int markIndex) : base(numFileSide)
+        // The player goes to the mark before the base constructor reads its frame information.
+        private PrintDialog_FrameMark(byte numFileSide, List<long> frameMarks, int markIndex) : base(GoToMark(numFileSide, frameMarks, markIndex))
         {
             this.numFileSide = numFileSide;
             this.frameMarks = frameMarks;
             this.markIndex = markIndex;
+            this.Closed += PrintDialog_FrameMark_Closed;
+        }
 
+        private static byte GoToMark(byte numFileSide, List<long> frameMarks, int markIndex)
+        {
             if (markIndex < frameMarks.Count)
             {
                 GetPlayer(numFileSide).GoToFrame(frameMarks[markIndex]);
             }
-            this.Closed += PrintDialog_FrameMark_Closed;
+            return numFileSide;
         }
 
         private static WorkSapace_PlayerControl GetPlayer(byte numFileSide)
