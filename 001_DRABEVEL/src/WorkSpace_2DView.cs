@@ -42,6 +42,7 @@ namespace DRABEVEL
         private readonly ToggleButton tbProtractor = new ToggleButton { Content = "Protractor" };
         private PaintBody paintBody = null;
         private Protractor protractor = null;
+        private Audio audioComment = null;
 
         public string FileName { get; private set; } = "LIVE";
         public string FileComment { get; private set; } = "";
@@ -93,6 +94,7 @@ namespace DRABEVEL
             tbMarker.Click += (s, e) => marker[num_player] = tbMarker.IsChecked == true;
             tbProtractor.Click += (s, e) => ToolPanel_ProtractorSelect(tbProtractor.IsChecked == true);
             btEdit.Click += BtEdit_Click;
+            btMic.Click += BtMic_Click;
             btClose.Click += (s, e) => CloseFile();
             RefreshToolPanel();
         }
@@ -169,17 +171,41 @@ namespace DRABEVEL
             return Dispatcher.Invoke(() => imageZone.TranslatePoint(new Point(0, 0), this).Y);
         }
 
+        /// <summary>The folder of the played take, as its view menu opened it.</summary>
+        private string PlayedFolder => num_player == 1 ? WorkSpace.workSpace_View_Menu1.fileOpenName : WorkSpace.workSpace_View_Menu2.fileOpenName;
+
+        /// <summary>The comment editor of the played take (as the 3D view's edit button).</summary>
         private void BtEdit_Click(object sender, RoutedEventArgs e)
         {
-            Comment commentWindow = new Comment(FileComment, null, false);
+            CommentEdit commentWindow = new CommentEdit(FileComment, PlayedFolder, screen_number);
+            commentWindow.sendUpdateComment += newComment =>
+            {
+                Change_FileComment(newComment);
+                sendUpdateCommentFile?.Invoke(newComment, FileName);
+            };
             commentWindow.Owner = MainWindow.myMainWindows;
             commentWindow.ShowDialog();
-            string path = System.IO.Path.Combine(num_player == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2, "Comment.txt");
-            if (System.IO.File.Exists(path))
+        }
+
+        /// <summary>Plays the take's voice memo, or stops it (as the 3D view's bt_micPlay_Click).</summary>
+        private void BtMic_Click(object sender, RoutedEventArgs e)
+        {
+            if (audioComment == null)
             {
-                Change_FileComment(System.IO.File.ReadAllText(path));
-                sendUpdateCommentFile?.Invoke(FileComment, FileName);
+                audioComment = new Audio();
+                audioComment.Event_PlayFinished += StopMemo;
+                audioComment.Play_Start(PlayedFolder + "\\comment.wav", false);
             }
+            else
+            {
+                StopMemo();
+            }
+        }
+
+        private void StopMemo()
+        {
+            audioComment?.Play_Stop();
+            audioComment = null;
         }
 
         /// <summary>The close button ends the take of this screen (as the player's exit).</summary>
