@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Kinect;
@@ -34,14 +33,8 @@ namespace DRABEVEL
         private readonly Button btEdit = new Button { Content = "✎", Visibility = Visibility.Collapsed };
         private readonly Button btMic = new Button { Content = "♪", Visibility = Visibility.Collapsed };
         private readonly Button btClose = new Button { Content = "✕" };
-        private readonly StackPanel toolPanel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Bottom };
-        private readonly ToggleButton tbBone = new ToggleButton { Content = "Bone" };
-        private readonly ToggleButton tbKagami = new ToggleButton { Content = "Mirror" };
-        private readonly ToggleButton tbGuide = new ToggleButton { Content = "Guide" };
-        private readonly ToggleButton tbMarker = new ToggleButton { Content = "Marker" };
-        private readonly ToggleButton tbProtractor = new ToggleButton { Content = "Protractor" };
+        protected readonly ToolPanel toolPanel;
         private PaintBody paintBody = null;
-        private Protractor protractor = null;
         private Audio audioComment = null;
 
         public string FileName { get; private set; } = "LIVE";
@@ -73,13 +66,8 @@ namespace DRABEVEL
             DockPanel.SetDock(txtBodyID, Dock.Right);
             title.Children.Add(txtBodyID);
             title.Children.Add(txtFileName);
-            foreach (ToggleButton toggle in new[] { tbBone, tbKagami, tbGuide, tbMarker, tbProtractor })
-            {
-                toolPanel.Children.Add(toggle);
-            }
             imageZone.Children.Add(image);
             imageZone.Children.Add(overlay);
-            imageZone.Children.Add(toolPanel);
             DockPanel root = new DockPanel();
             DockPanel.SetDock(title, Dock.Top);
             DockPanel.SetDock(txtComment, Dock.Top);
@@ -88,29 +76,50 @@ namespace DRABEVEL
             root.Children.Add(imageZone);
             Content = root;
 
-            tbBone.Click += (s, e) => bone[num_player] = tbBone.IsChecked == true;
-            tbKagami.Click += (s, e) => { kagami[num_player] = tbKagami.IsChecked == true; ApplyKagami(); };
-            tbGuide.Click += (s, e) => guideLine[num_player] = tbGuide.IsChecked == true;
-            tbMarker.Click += (s, e) => marker[num_player] = tbMarker.IsChecked == true;
-            tbProtractor.Click += (s, e) => ToolPanel_ProtractorSelect(tbProtractor.IsChecked == true);
+            // The tool panel window, as the 3D view's: its buttons set the switches of the current source.
+            toolPanel = new ToolPanel(MainWindow.myMainWindows, depthView ? ToolPanel.ToolPanel_Type.DEPTH : ToolPanel.ToolPanel_Type.VIDEO, screen_number);
+            toolPanel.sendBoneClick += value => bone[num_player] = value;
+            toolPanel.sendKagamiClick += value => { kagami[num_player] = value; ApplyKagami(); };
+            toolPanel.sendGuideLineClick += value => guideLine[num_player] = value;
+            toolPanel.sendMarkerClick += value => marker[num_player] = value;
+            toolPanel.sendProtractorClick += value => protractorOn[num_player] = value;
+            Loaded += Page_Loaded;
+            Unloaded += (s, e) => { toolPanel.Protrator_Hide(); toolPanel.Visibility = Visibility.Hidden; };
             btEdit.Click += BtEdit_Click;
             btMic.Click += BtMic_Click;
             btClose.Click += (s, e) => CloseFile();
+        }
+
+        /// <summary>The tool panel sits on the bottom left of the image, shown unless the work space holds it back.</summary>
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            Point location = imageZone.PointToScreen(new Point(0, 0));
+            toolPanel.Top = location.Y + imageZone.ActualHeight - toolPanel.Height;
+            toolPanel.Left = location.X;
             RefreshToolPanel();
+            if (!WorkSpace.NotShow_ToolPanel && !MainWindow.QRCode_Used)
+            {
+                toolPanel.Show();
+            }
         }
 
         #region "WorkSpace_View: source, title, screen"
         public int Get_NumPlayer() { return num_player; }
 
+        /// <summary>Called with every frame; the tool panel takes the switches of a new source only when it changes, as in the 3D view.</summary>
         public void Change_NumPlayer(int new_num_player)
         {
+            int old_num_player = num_player;
             num_player = Math.Max(0, Math.Min(2, new_num_player));
             Dispatcher.Invoke(() =>
             {
                 btEdit.Visibility = num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
                 btClose.Visibility = num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
-                RefreshToolPanel();
-                ApplyKagami();
+                if (num_player != old_num_player)
+                {
+                    RefreshToolPanel();
+                    ApplyKagami();
+                }
             });
         }
 
@@ -386,13 +395,13 @@ namespace DRABEVEL
             Dispatcher.Invoke(() => { RefreshToolPanel(); ApplyKagami(); });
         }
 
-        private void RefreshToolPanel()
+        protected virtual void RefreshToolPanel()
         {
-            tbBone.IsChecked = bone[num_player];
-            tbKagami.IsChecked = kagami[num_player];
-            tbGuide.IsChecked = guideLine[num_player];
-            tbMarker.IsChecked = marker[num_player];
-            tbProtractor.IsChecked = protractorOn[num_player];
+            toolPanel.Bone = bone[num_player];
+            toolPanel.Kagami = kagami[num_player];
+            toolPanel.Guide_Line = guideLine[num_player];
+            toolPanel.Marker = marker[num_player];
+            toolPanel.Protractor = protractorOn[num_player];
         }
 
         private void SetSwitch(bool[] values, bool value)
@@ -433,25 +442,8 @@ namespace DRABEVEL
         public void ToolPanel_GuideLineSelect(bool isSelected) { SetSwitch(guideLine, isSelected); }
         public void ToolPanel_MarkerSelect(bool isSelected) { SetSwitch(marker, isSelected); }
 
-        /// <summary>The protractor window over the main window, while switched on.</summary>
-        public void ToolPanel_ProtractorSelect(bool isSelected)
-        {
-            protractorOn[num_player] = isSelected;
-            Dispatcher.Invoke(() =>
-            {
-                if (isSelected && protractor == null)
-                {
-                    protractor = new Protractor(MainWindow.myMainWindows);
-                    protractor.Closed += (s, e) => { protractor = null; protractorOn[num_player] = false; RefreshToolPanel(); };
-                    protractor.Show();
-                }
-                else if (!isSelected && protractor != null)
-                {
-                    protractor.Close();
-                }
-                RefreshToolPanel();
-            });
-        }
+        /// <summary>The tool panel's protractor window over the main window, while switched on.</summary>
+        public void ToolPanel_ProtractorSelect(bool isSelected) { SetSwitch(protractorOn, isSelected); }
         #endregion
 
     }

@@ -29,6 +29,8 @@ namespace DRABEVEL
 
         public WorkSpace_ColorView(byte screen_number) : base(screen_number, false)
         {
+            toolPanel.ChangeVisibility_PrivacyModo(Visibility.Visible);
+            toolPanel.sendPrivacyModoClick += value => privacyModo[num_player] = value;
         }
 
         public bool PrivacyModo_live => privacyModo[0];
@@ -38,6 +40,7 @@ namespace DRABEVEL
         public void ToolPanel_PrivacyModoSelect(bool isSelected)
         {
             privacyModo[num_player] = isSelected;
+            toolPanel.PrivacyModo = isSelected;
         }
 
         /// <summary>Forced privacy of the settings: masks every source of the view (hide) or gives it back to the tool panel.</summary>
@@ -48,8 +51,14 @@ namespace DRABEVEL
 
         public override void Reset_ToolPanel(int numPlayerVar, ToolBarStateXml tool_bar_stateXml = null)
         {
-            base.Reset_ToolPanel(numPlayerVar, tool_bar_stateXml);
             privacyModo[Math.Max(0, Math.Min(2, numPlayerVar))] = tool_bar_stateXml != null && tool_bar_stateXml.Color_PrivacyModo;
+            base.Reset_ToolPanel(numPlayerVar, tool_bar_stateXml);
+        }
+
+        protected override void RefreshToolPanel()
+        {
+            base.RefreshToolPanel();
+            toolPanel.PrivacyModo = privacyModo[num_player];
         }
 
         protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, KinectDrive.FrameDepth frameDepth)
