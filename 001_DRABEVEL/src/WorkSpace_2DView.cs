@@ -330,6 +330,36 @@ namespace DRABEVEL
             image.Source = source;
             overlay.Source = bodies;
             OnPainted(source);
+            AnswerPrint(source, bodies, width, height, player);
+        }
+
+        /// <summary>
+        /// A print (PrintDialog, the course results) raises its flag for this screen and waits: the
+        /// frame as shown, picture and overlay, goes to it as a frozen DrawingImage, then both
+        /// flags are cleared (as the 3D view does for its images).
+        /// </summary>
+        private void AnswerPrint(ImageSource source, ImageSource bodies, int width, int height, int player)
+        {
+            bool first = screen_number == 1;
+            if (!(depthView ? (first ? PrintDialog.GetDepthColorImage_Flag1 : PrintDialog.GetDepthColorImage_Flag2)
+                            : (first ? PrintDialog.GetVideoImage_Flag1 : PrintDialog.GetVideoImage_Flag2)))
+            {
+                return;
+            }
+            DrawingGroup frame = new DrawingGroup();
+            frame.Children.Add(new ImageDrawing(source, new Rect(0, 0, width, height)));
+            frame.Children.Add(new ImageDrawing(bodies, new Rect(0, 0, width, height)));
+            if (kagami[player])
+            {
+                frame.Transform = new ScaleTransform(-1, 1, width / 2.0, 0);
+            }
+            DrawingImage shot = new DrawingImage(frame);
+            shot.Freeze();
+            if (depthView && first) { PrintDialog.DepthColorImage = shot; PrintDialog.GetDepthColorImage_Flag1 = false; }
+            else if (depthView) { PrintDialog.DepthColorImage2 = shot; PrintDialog.GetDepthColorImage_Flag2 = false; }
+            else if (first) { PrintDialog.VideoImage = shot; PrintDialog.GetVideoImage_Flag1 = false; }
+            else { PrintDialog.VideoImage2 = shot; PrintDialog.GetVideoImage_Flag2 = false; }
+            PrintDialog.GetImage_Flag = false;
         }
 
         /// <summary>Called on the UI thread after a frame is shown.</summary>
