@@ -287,9 +287,9 @@ namespace DRABEVEL
                 {
                     paintBody = new PaintBody(width, height, false, depthView);
                 }
+                short active = listOfjoints == null ? (short)-1 : KinectDrive.CalculateBodyID(player, listOfjoints);
                 if (bone[player] && listOfjoints != null && coordinateMapper != null)
                 {
-                    short active = KinectDrive.CalculateBodyID(player, listOfjoints);
                     for (int i = 0; i < listOfjoints.Count && i < numBody; i++)
                     {
                         Dictionary<JointType, Point> jointPoints = new Dictionary<JointType, Point>();
@@ -321,6 +321,20 @@ namespace DRABEVEL
                 if (guideLine[player])
                 {
                     paintBody.DrawGuideLine(width, height, MainWindow.color_line, MainWindow.num_guide_lines, (int)MainWindow.width_guide_lines, MainWindow.alpha_guide_lines, dc);
+                }
+                // The measurement window open for this source draws its 2D part over the colour image,
+                // from the active body's joints (by JointType) in image coordinates: no crop, and no
+                // flip (kagami true), since the view mirrors the overlay with the image (ApplyKagami).
+                DRABEVEL.Measure.MeasureControl measure = player == 0 ? DRABEVEL.Measure.MeasureHelper.measureControlLive
+                    : player == 1 ? DRABEVEL.Measure.MeasureHelper.measureControlPlay1 : DRABEVEL.Measure.MeasureHelper.measureControlPlay2;
+                if (measure != null && !depthView && coordinateMapper != null && active >= 0 && active < listOfjoints.Count)
+                {
+                    List<Point> points = new List<Point>();
+                    foreach (JointType type in Enum.GetValues(typeof(JointType)))
+                    {
+                        points.Add(MapPoint(coordinateMapper, listOfjoints[active][type].Position));
+                    }
+                    measure._2D_Paint(dc, points, false, true);
                 }
             }
             RenderTargetBitmap bodies = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
