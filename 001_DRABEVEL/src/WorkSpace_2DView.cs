@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Microsoft.Kinect;
@@ -34,14 +33,9 @@ namespace DRABEVEL
         private readonly Button btEdit = new Button { Content = "✎", Visibility = Visibility.Collapsed };
         private readonly Button btMic = new Button { Content = "♪", Visibility = Visibility.Collapsed };
         private readonly Button btClose = new Button { Content = "✕" };
-        private readonly StackPanel toolPanel = new StackPanel { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right, VerticalAlignment = VerticalAlignment.Bottom };
-        private readonly ToggleButton tbBone = new ToggleButton { Content = "Bone" };
-        private readonly ToggleButton tbKagami = new ToggleButton { Content = "Mirror" };
-        private readonly ToggleButton tbGuide = new ToggleButton { Content = "Guide" };
-        private readonly ToggleButton tbMarker = new ToggleButton { Content = "Marker" };
-        private readonly ToggleButton tbProtractor = new ToggleButton { Content = "Protractor" };
+        protected readonly ToolPanel toolPanel;
         private PaintBody paintBody = null;
-        private Protractor protractor = null;
+        private Audio audioComment = null;
 
         public string FileName { get; private set; } = "LIVE";
         public string FileComment { get; private set; } = "";
@@ -72,13 +66,8 @@ namespace DRABEVEL
             DockPanel.SetDock(txtBodyID, Dock.Right);
             title.Children.Add(txtBodyID);
             title.Children.Add(txtFileName);
-            foreach (ToggleButton toggle in new[] { tbBone, tbKagami, tbGuide, tbMarker, tbProtractor })
-            {
-                toolPanel.Children.Add(toggle);
-            }
             imageZone.Children.Add(image);
             imageZone.Children.Add(overlay);
-            imageZone.Children.Add(toolPanel);
             DockPanel root = new DockPanel();
             DockPanel.SetDock(title, Dock.Top);
             DockPanel.SetDock(txtComment, Dock.Top);
@@ -87,28 +76,50 @@ namespace DRABEVEL
             root.Children.Add(imageZone);
             Content = root;
 
-            tbBone.Click += (s, e) => bone[num_player] = tbBone.IsChecked == true;
-            tbKagami.Click += (s, e) => { kagami[num_player] = tbKagami.IsChecked == true; ApplyKagami(); };
-            tbGuide.Click += (s, e) => guideLine[num_player] = tbGuide.IsChecked == true;
-            tbMarker.Click += (s, e) => marker[num_player] = tbMarker.IsChecked == true;
-            tbProtractor.Click += (s, e) => ToolPanel_ProtractorSelect(tbProtractor.IsChecked == true);
+            // The tool panel window, as the 3D view's: its buttons set the switches of the current source.
+            toolPanel = new ToolPanel(MainWindow.myMainWindows, depthView ? ToolPanel.ToolPanel_Type.DEPTH : ToolPanel.ToolPanel_Type.VIDEO, screen_number);
+            toolPanel.sendBoneClick += value => bone[num_player] = value;
+            toolPanel.sendKagamiClick += value => { kagami[num_player] = value; ApplyKagami(); };
+            toolPanel.sendGuideLineClick += value => guideLine[num_player] = value;
+            toolPanel.sendMarkerClick += value => marker[num_player] = value;
+            toolPanel.sendProtractorClick += value => protractorOn[num_player] = value;
+            Loaded += Page_Loaded;
+            Unloaded += (s, e) => { toolPanel.Protrator_Hide(); toolPanel.Visibility = Visibility.Hidden; };
             btEdit.Click += BtEdit_Click;
+            btMic.Click += BtMic_Click;
             btClose.Click += (s, e) => CloseFile();
+        }
+
+        /// <summary>The tool panel sits on the bottom left of the image, shown unless the work space holds it back.</summary>
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            Point location = imageZone.PointToScreen(new Point(0, 0));
+            toolPanel.Top = location.Y + imageZone.ActualHeight - toolPanel.Height;
+            toolPanel.Left = location.X;
             RefreshToolPanel();
+            if (!WorkSpace.NotShow_ToolPanel && !MainWindow.QRCode_Used)
+            {
+                toolPanel.Show();
+            }
         }
 
         #region "WorkSpace_View: source, title, screen"
         public int Get_NumPlayer() { return num_player; }
 
+        /// <summary>Called with every frame; the tool panel takes the switches of a new source only when it changes, as in the 3D view.</summary>
         public void Change_NumPlayer(int new_num_player)
         {
+            int old_num_player = num_player;
             num_player = Math.Max(0, Math.Min(2, new_num_player));
             Dispatcher.Invoke(() =>
             {
                 btEdit.Visibility = num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
                 btClose.Visibility = num_player == 0 ? Visibility.Collapsed : Visibility.Visible;
-                RefreshToolPanel();
-                ApplyKagami();
+                if (num_player != old_num_player)
+                {
+                    RefreshToolPanel();
+                    ApplyKagami();
+                }
             });
         }
 
@@ -169,17 +180,41 @@ namespace DRABEVEL
             return Dispatcher.Invoke(() => imageZone.TranslatePoint(new Point(0, 0), this).Y);
         }
 
+        /// <summary>The folder of the played take, as its view menu opened it.</summary>
+        private string PlayedFolder => num_player == 1 ? WorkSpace.workSpace_View_Menu1.fileOpenName : WorkSpace.workSpace_View_Menu2.fileOpenName;
+
+        /// <summary>The comment editor of the played take (as the 3D view's edit button).</summary>
         private void BtEdit_Click(object sender, RoutedEventArgs e)
         {
-            Comment commentWindow = new Comment(FileComment, null, false);
+            CommentEdit commentWindow = new CommentEdit(FileComment, PlayedFolder, screen_number);
+            commentWindow.sendUpdateComment += newComment =>
+            {
+                Change_FileComment(newComment);
+                sendUpdateCommentFile?.Invoke(newComment, FileName);
+            };
             commentWindow.Owner = MainWindow.myMainWindows;
             commentWindow.ShowDialog();
-            string path = System.IO.Path.Combine(num_player == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2, "Comment.txt");
-            if (System.IO.File.Exists(path))
+        }
+
+        /// <summary>Plays the take's voice memo, or stops it (as the 3D view's bt_micPlay_Click).</summary>
+        private void BtMic_Click(object sender, RoutedEventArgs e)
+        {
+            if (audioComment == null)
             {
-                Change_FileComment(System.IO.File.ReadAllText(path));
-                sendUpdateCommentFile?.Invoke(FileComment, FileName);
+                audioComment = new Audio();
+                audioComment.Event_PlayFinished += StopMemo;
+                audioComment.Play_Start(PlayedFolder + "\\comment.wav", false);
             }
+            else
+            {
+                StopMemo();
+            }
+        }
+
+        private void StopMemo()
+        {
+            audioComment?.Play_Stop();
+            audioComment = null;
         }
 
         /// <summary>The close button ends the take of this screen (as the player's exit).</summary>
@@ -252,9 +287,9 @@ namespace DRABEVEL
                 {
                     paintBody = new PaintBody(width, height, false, depthView);
                 }
+                short active = listOfjoints == null ? (short)-1 : KinectDrive.CalculateBodyID(player, listOfjoints);
                 if (bone[player] && listOfjoints != null && coordinateMapper != null)
                 {
-                    short active = KinectDrive.CalculateBodyID(player, listOfjoints);
                     for (int i = 0; i < listOfjoints.Count && i < numBody; i++)
                     {
                         Dictionary<JointType, Point> jointPoints = new Dictionary<JointType, Point>();
@@ -287,6 +322,20 @@ namespace DRABEVEL
                 {
                     paintBody.DrawGuideLine(width, height, MainWindow.color_line, MainWindow.num_guide_lines, (int)MainWindow.width_guide_lines, MainWindow.alpha_guide_lines, dc);
                 }
+                // The measurement window open for this source draws its 2D part over the colour image,
+                // from the active body's joints (by JointType) in image coordinates: no crop, and no
+                // flip (kagami true), since the view mirrors the overlay with the image (ApplyKagami).
+                DRABEVEL.Measure.MeasureControl measure = player == 0 ? DRABEVEL.Measure.MeasureHelper.measureControlLive
+                    : player == 1 ? DRABEVEL.Measure.MeasureHelper.measureControlPlay1 : DRABEVEL.Measure.MeasureHelper.measureControlPlay2;
+                if (measure != null && !depthView && coordinateMapper != null && active >= 0 && active < listOfjoints.Count)
+                {
+                    List<Point> points = new List<Point>();
+                    foreach (JointType type in Enum.GetValues(typeof(JointType)))
+                    {
+                        points.Add(MapPoint(coordinateMapper, listOfjoints[active][type].Position));
+                    }
+                    measure._2D_Paint(dc, points, false, true);
+                }
             }
             RenderTargetBitmap bodies = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
             bodies.Render(visual);
@@ -295,6 +344,36 @@ namespace DRABEVEL
             image.Source = source;
             overlay.Source = bodies;
             OnPainted(source);
+            AnswerPrint(source, bodies, width, height, player);
+        }
+
+        /// <summary>
+        /// A print (PrintDialog, the course results) raises its flag for this screen and waits: the
+        /// frame as shown, picture and overlay, goes to it as a frozen DrawingImage, then both
+        /// flags are cleared (as the 3D view does for its images).
+        /// </summary>
+        private void AnswerPrint(ImageSource source, ImageSource bodies, int width, int height, int player)
+        {
+            bool first = screen_number == 1;
+            if (!(depthView ? (first ? PrintDialog.GetDepthColorImage_Flag1 : PrintDialog.GetDepthColorImage_Flag2)
+                            : (first ? PrintDialog.GetVideoImage_Flag1 : PrintDialog.GetVideoImage_Flag2)))
+            {
+                return;
+            }
+            DrawingGroup frame = new DrawingGroup();
+            frame.Children.Add(new ImageDrawing(source, new Rect(0, 0, width, height)));
+            frame.Children.Add(new ImageDrawing(bodies, new Rect(0, 0, width, height)));
+            if (kagami[player])
+            {
+                frame.Transform = new ScaleTransform(-1, 1, width / 2.0, 0);
+            }
+            DrawingImage shot = new DrawingImage(frame);
+            shot.Freeze();
+            if (depthView && first) { PrintDialog.DepthColorImage = shot; PrintDialog.GetDepthColorImage_Flag1 = false; }
+            else if (depthView) { PrintDialog.DepthColorImage2 = shot; PrintDialog.GetDepthColorImage_Flag2 = false; }
+            else if (first) { PrintDialog.VideoImage = shot; PrintDialog.GetVideoImage_Flag1 = false; }
+            else { PrintDialog.VideoImage2 = shot; PrintDialog.GetVideoImage_Flag2 = false; }
+            PrintDialog.GetImage_Flag = false;
         }
 
         /// <summary>Called on the UI thread after a frame is shown.</summary>
@@ -360,13 +439,13 @@ namespace DRABEVEL
             Dispatcher.Invoke(() => { RefreshToolPanel(); ApplyKagami(); });
         }
 
-        private void RefreshToolPanel()
+        protected virtual void RefreshToolPanel()
         {
-            tbBone.IsChecked = bone[num_player];
-            tbKagami.IsChecked = kagami[num_player];
-            tbGuide.IsChecked = guideLine[num_player];
-            tbMarker.IsChecked = marker[num_player];
-            tbProtractor.IsChecked = protractorOn[num_player];
+            toolPanel.Bone = bone[num_player];
+            toolPanel.Kagami = kagami[num_player];
+            toolPanel.Guide_Line = guideLine[num_player];
+            toolPanel.Marker = marker[num_player];
+            toolPanel.Protractor = protractorOn[num_player];
         }
 
         private void SetSwitch(bool[] values, bool value)
@@ -407,25 +486,8 @@ namespace DRABEVEL
         public void ToolPanel_GuideLineSelect(bool isSelected) { SetSwitch(guideLine, isSelected); }
         public void ToolPanel_MarkerSelect(bool isSelected) { SetSwitch(marker, isSelected); }
 
-        /// <summary>The protractor window over the main window, while switched on.</summary>
-        public void ToolPanel_ProtractorSelect(bool isSelected)
-        {
-            protractorOn[num_player] = isSelected;
-            Dispatcher.Invoke(() =>
-            {
-                if (isSelected && protractor == null)
-                {
-                    protractor = new Protractor(MainWindow.myMainWindows);
-                    protractor.Closed += (s, e) => { protractor = null; protractorOn[num_player] = false; RefreshToolPanel(); };
-                    protractor.Show();
-                }
-                else if (!isSelected && protractor != null)
-                {
-                    protractor.Close();
-                }
-                RefreshToolPanel();
-            });
-        }
+        /// <summary>The tool panel's protractor window over the main window, while switched on.</summary>
+        public void ToolPanel_ProtractorSelect(bool isSelected) { SetSwitch(protractorOn, isSelected); }
         #endregion
 
     }

@@ -24,11 +24,13 @@ namespace DRABEVEL
         public static bool saveImage_SnapShot = false;
 
         private readonly bool[] privacyModo = { false, false, false };
-        private bool privacyModeHidden = false;
+        private bool privacyModeHidden = MainWindow.PrivacyModeHide;
         private BitmapSource black = null;
 
         public WorkSpace_ColorView(byte screen_number) : base(screen_number, false)
         {
+            toolPanel.ChangeVisibility_PrivacyModo(Visibility.Visible);
+            toolPanel.sendPrivacyModoClick += value => privacyModo[num_player] = value;
         }
 
         public bool PrivacyModo_live => privacyModo[0];
@@ -38,9 +40,10 @@ namespace DRABEVEL
         public void ToolPanel_PrivacyModoSelect(bool isSelected)
         {
             privacyModo[num_player] = isSelected;
+            toolPanel.PrivacyModo = isSelected;
         }
 
-        /// <summary>The settings switch privacy mode off for every view (hide) or give it back.</summary>
+        /// <summary>Forced privacy of the settings: masks every source of the view (hide) or gives it back to the tool panel.</summary>
         public void ToolPanel_PrivacyModeHide(bool hide)
         {
             privacyModeHidden = hide;
@@ -48,13 +51,19 @@ namespace DRABEVEL
 
         public override void Reset_ToolPanel(int numPlayerVar, ToolBarStateXml tool_bar_stateXml = null)
         {
-            base.Reset_ToolPanel(numPlayerVar, tool_bar_stateXml);
             privacyModo[Math.Max(0, Math.Min(2, numPlayerVar))] = tool_bar_stateXml != null && tool_bar_stateXml.Color_PrivacyModo;
+            base.Reset_ToolPanel(numPlayerVar, tool_bar_stateXml);
+        }
+
+        protected override void RefreshToolPanel()
+        {
+            base.RefreshToolPanel();
+            toolPanel.PrivacyModo = privacyModo[num_player];
         }
 
         protected override ImageSource SelectImage(ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, KinectDrive.FrameDepth frameDepth)
         {
-            if (colorCameraImg == null || !privacyModo[num_player] || privacyModeHidden)
+            if (colorCameraImg == null || !(privacyModo[num_player] || privacyModeHidden))
             {
                 return colorCameraImg;
             }
