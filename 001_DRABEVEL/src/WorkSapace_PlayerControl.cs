@@ -64,6 +64,7 @@ namespace DRABEVEL
         private Thread playThread = null;
         private volatile bool playThreadRun = false;
         private readonly object playLock = new object();
+        private readonly Timer pausedFrameTimer;
         private DateTime recordStart = DateTime.Now;
 
         private readonly Button btPlay = new Button { Content = "▶", MinWidth = 48 };
@@ -104,6 +105,9 @@ namespace DRABEVEL
                 }
             };
             Unloaded += (s, e) => StopThread();
+            // A paused take hands its shown frame on again, so that the views repaint it after a
+            // switch of view or tool, and answer the print requests, as they do while it plays.
+            pausedFrameTimer = new Timer(_ => { if (pause && IsVideoCharged) ShowFrame(NumFrame); }, null, 200, 200);
         }
 
         #region "Opening and closing a take"
