@@ -267,7 +267,7 @@ namespace DRABEVEL.Measure
 				this.automaticStop_Timer = null;
 			}
 
-			if (WorkSpace.state_view2 == WorkSpace.State.LIVE)
+			if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
 			{
 				WorkSpace.StopRecord_CaseFlag = true;
 				WorkSpace.workSpace_RecordControl2.btRecPress();
@@ -508,7 +508,7 @@ namespace DRABEVEL.Measure
             {
                 if (CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.State.LIVE && isAutoStop)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                     {
                         if (autoStopVersion == 1)
                         {
@@ -3177,13 +3177,13 @@ namespace DRABEVEL.Measure
 
 		/// <summary>
 		/// Runs once: the timer is stopped and dropped before the record button is pressed, and the
-		/// button is only pressed while still live.
+		/// button is only pressed while still recording.
 		/// </summary>
 		private void AutomaticStop_Timer_Tick(object sender, EventArgs e)
 		{
 			this.automaticStop_Timer.Stop();
 			this.automaticStop_Timer = null;
-			if (WorkSpace.state_view2 == WorkSpace.State.LIVE)
+			if (WorkSpace.state_view2 == WorkSpace.State.RECORDING)
 			{
 				WorkSpace.StopRecord_CaseFlag = true;
 				WorkSpace.workSpace_RecordControl2.btRecPress();

@@ -240,9 +240,9 @@ namespace DRABEVEL.Measure
                 automaticStop_Timer.Stop();
                 automaticStop_Timer = null;
             }
-            // The record button toggles, so it is pressed only while view 2 is still live.
+            // The record button toggles, so it is pressed only while view 2 is still recording.
             // Pressing it after recording has ended would start a new recording.
-            if (WorkSpace.state_view2 == WorkSpace.State.LIVE) //Auto Stop STEP 1!!!!
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING) //Auto Stop STEP 1!!!!
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();
@@ -469,7 +469,7 @@ namespace DRABEVEL.Measure
             {
                 if (DRABEVEL.CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
                 {
-                    if (WorkSpace.state_view2 == WorkSpace.State.LIVE && isAutoStop)
+                    if (WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
                     {
                         // Version 1 stops when the spine base (index 0) is within 15 units (1.5 m)
                         // and neither ankle (indices 14 and 18) is tracked, which is how a body
@@ -3509,7 +3509,7 @@ namespace DRABEVEL.Measure
         {
             automaticStop_Timer.Stop();
             automaticStop_Timer = null;
-            if (WorkSpace.state_view2 == WorkSpace.State.LIVE) //Auto Stop STEP 1!!!!
+            if (WorkSpace.state_view2 == WorkSpace.State.RECORDING) //Auto Stop STEP 1!!!!
             {
                 WorkSpace.StopRecord_CaseFlag = true;
                 WorkSpace.workSpace_RecordControl2.btRecPress();
