@@ -16,7 +16,7 @@ namespace DRABEVEL.Measure
     /// Base of the measurement windows that are built in code: a small window listing the
     /// measured values. Calculate works the values out from one frame's spheres; OpenTK_Body feeds
     /// it through Paint (live and playback), and Analize runs it over every frame of a playback
-    /// file. RecordMaxScore writes the values to "title_score.csv", CreateCSV one row per frame.
+    /// file. RecordMaxScore writes the values to "title_score.csv".
     /// </summary>
     public abstract class MeasureWindow : Window, MeasureControlExtend
     {
@@ -151,24 +151,6 @@ namespace DRABEVEL.Measure
             {
                 LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
             }
-        }
-
-        /// <summary>Writes the values of every playback frame to the CSV file path_csv.</summary>
-        public virtual void CreateCSV(string path_csv)
-        {
-            List<string> lines = new List<string>();
-            ResetValues();
-            long startFrame, endFrame;
-            TimeSpan start, end;
-            MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) =>
-            {
-                Calculate(sphereList, numFrame, false);
-                List<KeyValuePair<string, double>> values = Values().ToList();
-                if (lines.Count == 0)
-                    lines.Add("Frame," + string.Join(",", values.Select(v => v.Key)));
-                lines.Add(numFrame.ToString(CultureInfo.InvariantCulture) + "," + string.Join(",", values.Select(v => v.Value.ToString("F3", CultureInfo.InvariantCulture))));
-            }, out startFrame, out endFrame, out start, out end);
-            File.WriteAllLines(path_csv, lines);
         }
 
         public virtual void Reset()

@@ -1,26 +1,181 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Microsoft.Kinect;
 using OpenTK;
 
 namespace DRABEVEL.Measure.TelmeVik
 {
     /// <summary>
+    /// Base of the shoulder windows, written in the CSV and score layout of AbduciónHombro so that
+    /// the course result pages read them alike: the shoulder frontal and horizontal angles, the
+    /// spine frontal and sagittal angles, the elbow angle and the forearm frontal and horizontal
+    /// angles, with the angular velocity and acceleration of MainAngle over the recorded frame
+    /// times.
+    /// </summary>
+    public abstract class ShoulderMeasure : MeasureWindow
+    {
+        static readonly string[] AngleNames = { "ShoulderAbduction", "ShoulderHorizontal", "SpineFront", "SpineSagittal", "ElbowAngle", "ForearmFront", "ForearmHorizontal" };
+        protected Side side;
+        readonly double[] angles = new double[7], angles_Max = new double[7], angles_Min = new double[7];
+        bool anglesMeasured = false;
+        // The movement that CreateCSV finds: from the first frame whose angular velocity reaches
+        // 1 rad/s to the last one (MainAngle in radians); moveEnd stays null without a second one.
+        TimeSpan? moveStart, moveEnd;
+        double moveStartAngle, moveEndAngle;
+
+        protected ShoulderMeasure(string title, Side side, byte typeScreen)
+            : base(title, typeScreen)
+        {
+            this.side = side;
+        }
+
+        /// <summary>The angle whose velocity and acceleration are written; AbduciónHombro's is the shoulder frontal angle.</summary>
+        protected virtual double MainAngle { get { return angles[0]; } }
+
+        /// <summary>Works out the angles of the frame as AbduciónHombro.CreateCSV does (spine 1-20, arm 8-9-10 right or 4-5-6 left).</summary>
+        protected void CalculateAngles(SpheresList sphereList)
+        {
+            bool right = side == Side.Right;
+            int shoulder = right ? 8 : 4, elbow = shoulder + 1, wrist = shoulder + 2;
+            angles[0] = sphereList.DrawCompareBonesOnPlane(1, 20, 1, shoulder, elbow, 0, 0, 0, 0, true, right, false, SpheresList.TypeOfAngleDivision._270);
+            angles[1] = sphereList.GetEulerAngle3(shoulder, elbow, 0, 0, 0, 0, false, true, true, true, false, false, false, false)[2];
+            double[] spine = sphereList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true, false, false, false, false);
+            angles[2] = spine[0];
+            angles[3] = spine[1];
+            angles[4] = sphereList.CheckAngle_Spheres(elbow, shoulder, wrist);
+            double[] forearm = sphereList.GetEulerAngle3(elbow, wrist, 0, 0, 0, 0, true, false, true, true, false, false, false, false, new Vector3(0, -1, 0), null, null, right);
+            angles[5] = forearm[0];
+            angles[6] = forearm[2];
+            for (int i = 0; i < angles.Length; i++)
+            {
+                if (!anglesMeasured || angles[i] > angles_Max[i]) angles_Max[i] = angles[i];
+                if (!anglesMeasured || angles[i] < angles_Min[i]) angles_Min[i] = angles[i];
+            }
+            anglesMeasured = true;
+        }
+
+        protected override void ResetValues()
+        {
+            anglesMeasured = false;
+            Array.Clear(angles, 0, angles.Length);
+            Array.Clear(angles_Max, 0, angles.Length);
+            Array.Clear(angles_Min, 0, angles.Length);
+            moveStart = moveEnd = null;
+        }
+
+        /// <summary>
+        /// Writes one row per playback frame to path_csv (frame, the seven angles, angular velocity
+        /// and acceleration), then the take's "title_score.csv" and "title_angular_score.csv".
+        /// Numbers are written in the current culture, as the readers parse them.
+        /// </summary>
+        public void CreateCSV(string path_csv)
+        {
+            ResetValues();
+            double pastAngle = 0, pastVelocity = 0;
+            TimeSpan? pastTime = null;
+            try
+            {
+                using (CsvFileWriter writer = new CsvFileWriter(path_csv))
+                {
+                    CsvRow row = new CsvRow { "Frame" };
+                    row.AddRange(AngleNames);
+                    row.Add("AngularVelocity(rad/s)");
+                    row.Add("AngularAcceleration(rad/s2)");
+                    writer.WriteRow(row);
+                    MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) => Calculate(sphereList, numFrame, false),
+                        out _, out _, out _, out _, false, (long numFrame, TimeSpan time) =>
+                    {
+                        double angle = MathHelper.DegreesToRadians(MainAngle), velocity = 0, acceleration = 0;
+                        if (pastTime != null)
+                        {
+                            double seconds = (time - pastTime.Value).TotalSeconds;
+                            velocity = (angle - pastAngle) / seconds;
+                            acceleration = (velocity - pastVelocity) / seconds;
+                        }
+                        if (velocity >= 1 && moveStart == null)
+                        {
+                            moveStart = time;
+                            moveStartAngle = angle;
+                        }
+                        else if (velocity >= 1)
+                        {
+                            moveEnd = time;
+                            moveEndAngle = angle;
+                        }
+                        pastAngle = angle;
+                        pastTime = time;
+                        pastVelocity = velocity;
+                        row = new CsvRow { numFrame.ToString() };
+                        row.AddRange(angles.Select(a => a.ToString("N2")));
+                        row.Add(velocity.ToString("N2"));
+                        row.Add(acceleration.ToString("N2"));
+                        writer.WriteRow(row);
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
+            string folder = typeScreen == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2;
+            RecordMaxScore(folder);
+            WriteScore(Path.Combine(folder, Title + "_angular_score.csv"));
+        }
+
+        /// <summary>Writes "title_score.csv" in the folder path.</summary>
+        public override void RecordMaxScore(string path)
+        {
+            WriteScore(Path.Combine(path, Title + "_score.csv"));
+        }
+
+        /// <summary>
+        /// AbduciónHombro's score layout for one part: the current, maximum and minimum of each
+        /// angle, then the mean angular velocity of the movement and that velocity over its time
+        /// ("-" until CreateCSV has found the movement).
+        /// </summary>
+        void WriteScore(string file)
+        {
+            try
+            {
+                using (CsvFileWriter writer = new CsvFileWriter(file))
+                {
+                    writer.WriteRow(new CsvRow { "Record", "Part 1" });
+                    for (int i = 0; i < angles.Length; i++)
+                    {
+                        writer.WriteRow(new CsvRow { AngleNames[i] + "_Current", angles[i].ToString("N2") });
+                        writer.WriteRow(new CsvRow { AngleNames[i] + "_Max", angles_Max[i].ToString("N2") });
+                        writer.WriteRow(new CsvRow { AngleNames[i] + "_Min", angles_Min[i].ToString("N2") });
+                    }
+                    double seconds = moveEnd == null ? 0 : (moveEnd.Value - moveStart.Value).TotalSeconds;
+                    double velocity = (moveEndAngle - moveStartAngle) / seconds;
+                    writer.WriteRow(new CsvRow { "Angular_Velocity(rad/s)", moveEnd == null ? "-" : velocity.ToString("N2") });
+                    writer.WriteRow(new CsvRow { "Angular_Acceleration(rad/s2)", moveEnd == null ? "-" : (velocity / seconds).ToString("N2") });
+                }
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
+        }
+    }
+
+    /// <summary>
     /// Shoulder flexion: the upper arm (shoulder to elbow) seen from the side against the
     /// downward vertical. target: 1 the plain test, 2 up to 90 degrees, 3 up to 180 degrees;
     /// TargetReached tells whether the maximum got there.
     /// </summary>
-    public class FlexionHombro : MeasureWindow
+    public class FlexionHombro : ShoulderMeasure
     {
-        protected Side side;
         protected byte target;
         public double FlexionAngle { get; protected set; }
         public double FlexionAngle_Max { get; protected set; }
         public bool TargetReached { get { return target == 2 ? FlexionAngle_Max >= 90 : target == 3 ? FlexionAngle_Max >= 180 : true; } }
 
         public FlexionHombro(string title, Side side, byte typeScreen, byte target, bool isAutoStop)
-            : base(title, typeScreen)
+            : base(title, side, typeScreen)
         {
-            this.side = side;
             this.target = target;
             if (typeScreen != 0)
                 Analize();
@@ -34,6 +189,7 @@ namespace DRABEVEL.Measure.TelmeVik
             IsBodyTracked = true;
             Vector3 arm = Position(sphereList, elbow) - Position(sphereList, shoulder);
             FlexionAngle = Angle(new Vector3(0, arm.Y, arm.Z), new Vector3(0, -1, 0));
+            CalculateAngles(sphereList);
             if (FlexionAngle > FlexionAngle_Max)
             {
                 FlexionAngle_Max = FlexionAngle;
@@ -49,8 +205,11 @@ namespace DRABEVEL.Measure.TelmeVik
                 yield return new KeyValuePair<string, double>("Objetivo " + (target == 2 ? "90" : "180") + " (1 = sí)", TargetReached ? 1 : 0);
         }
 
+        protected override double MainAngle { get { return FlexionAngle; } }
+
         protected override void ResetValues()
         {
+            base.ResetValues();
             FlexionAngle = FlexionAngle_Max = 0;
         }
     }
@@ -68,18 +227,16 @@ namespace DRABEVEL.Measure.TelmeVik
     /// Fugl-Meyer "telephone": the hand brought to the ear. Measures the hand to head distance
     /// (cm, smallest reached) and the elbow flexion.
     /// </summary>
-    public class FlugMeyer_Teléfono : MeasureWindow
+    public class FlugMeyer_Teléfono : ShoulderMeasure
     {
-        protected Side side;
         bool measured = false;
         public double HandToHead_cm { get; protected set; }
         public double HandToHead_cm_Min { get; protected set; }
         public double ElbowFlexion { get; protected set; }
 
         public FlugMeyer_Teléfono(string title, Side side, byte typeScreen)
-            : base(title, typeScreen)
+            : base(title, side, typeScreen)
         {
-            this.side = side;
             if (typeScreen != 0)
                 Analize();
         }
@@ -94,6 +251,7 @@ namespace DRABEVEL.Measure.TelmeVik
             HandToHead_cm = (Position(sphereList, hand) - Position(sphereList, JointType.Head)).Length * 100;
             Vector3 e = Position(sphereList, elbow);
             ElbowFlexion = 180 - Angle(Position(sphereList, shoulder) - e, Position(sphereList, hand) - e);
+            CalculateAngles(sphereList);
             if (!measured || HandToHead_cm < HandToHead_cm_Min)
             {
                 measured = true;
@@ -111,6 +269,7 @@ namespace DRABEVEL.Measure.TelmeVik
 
         protected override void ResetValues()
         {
+            base.ResetValues();
             measured = false;
             HandToHead_cm = HandToHead_cm_Min = ElbowFlexion = 0;
         }
