@@ -57,6 +57,7 @@ namespace DRABEVEL.Measure
         /// <summary>Clears the maxima and minima.</summary>
         protected abstract void ResetValues();
 
+        /// <summary>The joint's sphere position, in the 3D view's unit: metres times ten, so centimetres are * 10.</summary>
         protected static Vector3 Position(SpheresList sphereList, Microsoft.Kinect.JointType joint)
         {
             return sphereList.GetPositionSphere((int)joint);

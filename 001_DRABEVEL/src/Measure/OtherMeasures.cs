@@ -114,10 +114,10 @@ namespace DRABEVEL.Measure
                 startLeftZ = left.Z;
                 startRightZ = right.Z;
                 float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
-                Height_cm = (Position(sphereList, JointType.Head).Y - foot) * 100;
+                Height_cm = (Position(sphereList, JointType.Head).Y - foot) * 10;
             }
             // Forward is towards the camera (smaller Z); the foot left behind bounds the length.
-            TwoStepLength_cm = Math.Abs(Math.Min(startLeftZ - left.Z, startRightZ - right.Z)) * 100;
+            TwoStepLength_cm = Math.Abs(Math.Min(startLeftZ - left.Z, startRightZ - right.Z)) * 10;
             if (TwoStepLength_cm > TwoStepLength_cm_Max)
             {
                 TwoStepLength_cm_Max = TwoStepLength_cm;
@@ -163,7 +163,7 @@ namespace DRABEVEL.Measure
             IsBodyTracked = true;
             float tip = Math.Min(Position(sphereList, JointType.HandTipLeft).Y, Position(sphereList, JointType.HandTipRight).Y);
             float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
-            FingerToFloor_cm = (tip - foot) * 100;
+            FingerToFloor_cm = (tip - foot) * 10;
             if (!measured || FingerToFloor_cm < FingerToFloor_cm_Min)
             {
                 measured = true;
@@ -300,7 +300,7 @@ namespace DRABEVEL.Measure
             {
                 if (sphereList.Count < 1) return;
                 IsBodyTracked = true;
-                MarkerPosition_cm = sphereList.GetPositionSphere(0) * 100;
+                MarkerPosition_cm = sphereList.GetPositionSphere(0) * 10;
                 return;
             }
             if (!Tracked(sphereList, joint1, joint2)) return;

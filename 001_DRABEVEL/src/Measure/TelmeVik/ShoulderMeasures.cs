@@ -248,7 +248,7 @@ namespace DRABEVEL.Measure.TelmeVik
             JointType hand = side == Side.Right ? JointType.HandRight : JointType.HandLeft;
             if (!Tracked(sphereList, hand, JointType.Head)) return;
             IsBodyTracked = true;
-            HandToHead_cm = (Position(sphereList, hand) - Position(sphereList, JointType.Head)).Length * 100;
+            HandToHead_cm = (Position(sphereList, hand) - Position(sphereList, JointType.Head)).Length * 10;
             Vector3 e = Position(sphereList, elbow);
             ElbowFlexion = 180 - Angle(Position(sphereList, shoulder) - e, Position(sphereList, hand) - e);
             CalculateAngles(sphereList);

@@ -168,7 +168,7 @@ namespace DRABEVEL.Measure.運動機能計測
             JointType tip = side == Side.Right ? JointType.HandTipRight : JointType.HandTipLeft;
             if (!Tracked(sphereList, thumb, tip)) return;
             IsBodyTracked = true;
-            HandOpen_cm = (Position(sphereList, tip) - Position(sphereList, thumb)).Length * 100;
+            HandOpen_cm = (Position(sphereList, tip) - Position(sphereList, thumb)).Length * 10;
             if (HandOpen_cm > HandOpen_cm_Max)
             {
                 HandOpen_cm_Max = HandOpen_cm;
