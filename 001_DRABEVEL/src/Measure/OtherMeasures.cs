@@ -9,76 +9,41 @@ using DRABEVEL.Lib;
 namespace DRABEVEL.Measure
 {
     /// <summary>
-    /// Timed Up and Go: rising from the chair, walking, turning and sitting down again. The test
-    /// starts when the pelvis (spine base) first rises 10 cm above its seated height and ends when
-    /// it is back within 5 cm of it after walking away at least 1 m. StartTime/EndTime hold the
-    /// two moments (frames at 30 per second), so EndTime - StartTime is the test time.
+    /// Timed Up and Go: the walking window (its steps and the walking score file that the ADL TUG
+    /// page reads), as 歩行計測_総合 is, with the TUG time. The test starts when the pelvis (spine
+    /// base) first rises 10 cm above its seated height and ends when it is back within 5 cm of it
+    /// after walking away at least 1 m. StartTime/EndTime hold the recorded times of those two
+    /// frames (of the take's first and last frames when either is not found), so EndTime -
+    /// StartTime is the test time.
     /// </summary>
-    public class TUGテスト計測 : MeasureWindow
+    public class TUGテスト計測 : 歩行計測_2019
     {
-        const double FramesPerSecond = 30.0;
-        bool seated = false;
-        Vector3 seatedPelvis;
-        bool walkedAway = false;
-        long startFrame = -1, endFrame = -1;
-        public double PelvisRise_cm { get; protected set; }
-        public double Distance_m { get; protected set; }
-        public double Time_s { get; protected set; }
+        public new TimeSpan StartTime { get; private set; }
+        public new TimeSpan EndTime { get; private set; }
 
         public TUGテスト計測(string title, byte typeScreen, bool isAutoStop)
-            : base(title, typeScreen)
+            : base(title, typeScreen, isAutoStop, false, 2)
         {
-            if (typeScreen != 0)
-                Analize();
-        }
-
-        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
-        {
-            if (!Tracked(sphereList, JointType.SpineBase)) return;
-            IsBodyTracked = true;
-            Vector3 pelvis = Position(sphereList, JointType.SpineBase);
-            if (!seated)
+            if (typeScreen == 0) return;
+            // Sphere positions are metres times ten: 10 cm is 1, 5 cm is 0.5 and 1 m is 10.
+            Vector3? pelvis = null, seated = null;
+            TimeSpan? start = null, end = null;
+            bool walkedAway = false;
+            MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) =>
             {
-                seated = true;
-                seatedPelvis = pelvis;
-            }
-            PelvisRise_cm = (pelvis.Y - seatedPelvis.Y) * 100;
-            Distance_m = new Vector2(pelvis.X - seatedPelvis.X, pelvis.Z - seatedPelvis.Z).Length;
-            if (numFrame < 0) return;
-
-            if (startFrame < 0 && PelvisRise_cm > 10)
+                bool tracked = sphereList.GetJointTrakingState((int)JointType.SpineBase) == SpheresList.Sphere.JointTrackingState.Tracking;
+                pelvis = tracked ? sphereList.GetPositionSphere((int)JointType.SpineBase) : (Vector3?)null;
+            }, out _, out _, out TimeSpan takeStart, out TimeSpan takeEnd, false, (long numFrame, TimeSpan time) =>
             {
-                startFrame = numFrame;
-                KeyFrame = numFrame;
-            }
-            if (startFrame >= 0 && Distance_m > 1) walkedAway = true;
-            if (walkedAway && endFrame < 0 && Math.Abs(PelvisRise_cm) < 5)
-                endFrame = numFrame;
-            if (startFrame >= 0)
-                Time_s = ((endFrame >= 0 ? endFrame : numFrame) - startFrame) / FramesPerSecond;
-        }
-
-        protected override void AnalizeDone()
-        {
-            if (startFrame >= 0 && endFrame >= 0)
-            {
-                StartTime = TimeSpan.FromSeconds(startFrame / FramesPerSecond);
-                EndTime = TimeSpan.FromSeconds(endFrame / FramesPerSecond);
-            }
-        }
-
-        protected override IEnumerable<KeyValuePair<string, double>> Values()
-        {
-            yield return new KeyValuePair<string, double>("骨盤の上昇 (cm)", PelvisRise_cm);
-            yield return new KeyValuePair<string, double>("移動距離 (m)", Distance_m);
-            yield return new KeyValuePair<string, double>("TUG (s)", Time_s);
-        }
-
-        protected override void ResetValues()
-        {
-            seated = walkedAway = false;
-            startFrame = endFrame = -1;
-            PelvisRise_cm = Distance_m = Time_s = 0;
+                if (pelvis == null || end != null) return;
+                seated = seated ?? pelvis;
+                float rise = pelvis.Value.Y - seated.Value.Y;
+                if (start == null && rise > 1) start = time;
+                if (start != null && new Vector2(pelvis.Value.X - seated.Value.X, pelvis.Value.Z - seated.Value.Z).Length > 10) walkedAway = true;
+                if (walkedAway && Math.Abs(rise) < 0.5) end = time;
+            });
+            StartTime = end != null ? start.Value : takeStart;
+            EndTime = end != null ? end.Value : takeEnd;
         }
     }
 
