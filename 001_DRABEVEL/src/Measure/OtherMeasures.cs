@@ -168,6 +168,7 @@ namespace DRABEVEL.Measure
             if (typeScreen == 0)
             {
                 FingerPencil.Reset();
+                MainWindow.FingerPaint_IsEnable = true;
                 return;
             }
             try
@@ -185,6 +186,8 @@ namespace DRABEVEL.Measure
 
         protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
         {
+            if (typeScreen != 0)
+                FingerPencil.LoadFrame(typeScreen, typeScreen == 1 ? WorkSpace.workSpace_playerControl1.NumFrame : WorkSpace.workSpace_playerControl2.NumFrame);
             Vector3? finger = typeScreen == 0 ? FingerPencil.GetCameraSpace : typeScreen == 1 ? FingerPencil.GetCameraSpace_Play1 : FingerPencil.GetCameraSpace_Play2;
             if (finger == null) return;
             IsBodyTracked = true;
@@ -195,13 +198,19 @@ namespace DRABEVEL.Measure
 
         public override void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
         {
-            FingerPencil.Paint(typeScreen);
             base.Paint(sphereList, angleX, angleY, resolution_w, resolution_h, kagami);
+            FingerPencil.Paint(typeScreen);
         }
 
         public override void _2D_Paint(DrawingContext dc, List<Point> _2DPointsInfo, bool crop, bool kagami)
         {
             FingerPencil.Paint2D(typeScreen, dc, crop, kagami);
+        }
+
+        protected override void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            MainWindow.FingerPaint_IsEnable = false;
+            base.Window_Closing(sender, e);
         }
 
         /// <summary>Saves the fingertip trail in the recording folder path.</summary>
