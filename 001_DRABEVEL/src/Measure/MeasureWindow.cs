@@ -48,8 +48,15 @@ namespace DRABEVEL.Measure
             Closing += (s, e) => Window_Closing(s, e);
         }
 
-        /// <summary>Works out the values of one frame; paint also draws them in the 3D view.</summary>
+        /// <summary>
+        /// Works out the values of one frame; paint is set when Paint calls it, and a window may
+        /// then draw them in the 3D view that Paint was given (angleX, angleY, resolution_w/_h, kagami).
+        /// </summary>
         protected abstract void Calculate(SpheresList sphereList, long numFrame, bool paint);
+
+        protected float angleX, angleY;
+        protected int resolution_w, resolution_h;
+        protected bool kagami = true;
 
         /// <summary>The measured values, by name, as shown and written.</summary>
         protected abstract IEnumerable<KeyValuePair<string, double>> Values();
@@ -102,6 +109,11 @@ namespace DRABEVEL.Measure
 
         public virtual void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
         {
+            this.angleX = angleX;
+            this.angleY = angleY;
+            this.resolution_w = resolution_w;
+            this.resolution_h = resolution_h;
+            this.kagami = kagami;
             Calculate(sphereList, -1, true);
             WriteInfo_Thread();
             updateInfo = false;

@@ -241,9 +241,9 @@ namespace DRABEVEL.Measure
     }
 
     /// <summary>
-    /// Basic motion planes: the angles of one body segment (from joint1 to joint2) in the frontal
-    /// and sagittal planes (against the vertical) and in the horizontal plane (against the
-    /// left-right axis). Made without joints it follows the first marker and shows its position.
+    /// Basic motion planes: the frontal, sagittal and horizontal angles of one body segment (from
+    /// joint1 to joint2) as SpheresList.GetEulerAngle3 gives them, drawn with their arcs in the 3D
+    /// view when painted. Made without joints it follows the first marker and shows its position.
     /// </summary>
     public class 基本運動面 : MeasureWindow
     {
@@ -279,10 +279,10 @@ namespace DRABEVEL.Measure
             }
             if (!Tracked(sphereList, joint1, joint2)) return;
             IsBodyTracked = true;
-            Vector3 segment = Position(sphereList, joint2) - Position(sphereList, joint1);
-            FrontAngle = Angle(new Vector3(segment.X, segment.Y, 0), new Vector3(0, -1, 0));
-            SagittalAngle = Angle(new Vector3(0, segment.Y, segment.Z), new Vector3(0, -1, 0));
-            HorizontalAngle = Angle(new Vector3(segment.X, 0, segment.Z), Vector3.UnitX);
+            double[] angles = sphereList.GetEulerAngle3((int)joint1, (int)joint2, angleX, angleY, resolution_w, resolution_h, true, true, true, kagami, false, paint, paint, paint);
+            FrontAngle = angles[0];
+            SagittalAngle = angles[1];
+            HorizontalAngle = angles[2];
         }
 
         protected override IEnumerable<KeyValuePair<string, double>> Values()
