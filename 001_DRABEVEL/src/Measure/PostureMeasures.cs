@@ -21,7 +21,8 @@ namespace DRABEVEL.Measure.運動機能計測
 
         protected 立位姿勢(string title, byte typeScreen) : base(title, typeScreen)
         {
-            if (typeScreen != 0)
+            // ADL運動機能計測_立位 and _座位 derive from these windows and analyse the take with their own Analyze().
+            if (typeScreen != 0 && !(this is ADL運動機能計測_立位 || this is ADL運動機能計測_座位))
                 Analize();
         }
 
