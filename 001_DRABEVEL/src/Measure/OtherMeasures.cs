@@ -50,7 +50,8 @@ namespace DRABEVEL.Measure
     /// <summary>
     /// Two-step test: two strides as long as possible, feet together at the end. The length is
     /// how far both ankles have moved forward from where they stood; the score is the length
-    /// divided by the height (head to the lower foot).
+    /// divided by the subject's height, typed in the 2-step test's height dialog for the take's
+    /// folder ("Height.txt": live when the recording is saved, on playback when it is missing).
     /// </summary>
     public class _２ステップ計測 : MeasureWindow
     {
@@ -64,8 +65,27 @@ namespace DRABEVEL.Measure
         public _２ステップ計測(string title, byte typeScreen, bool isAutoStop)
             : base(title, typeScreen)
         {
-            if (typeScreen != 0)
-                Analize();
+            if (typeScreen == 0) return;
+            LoadHeight(typeScreen == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2);
+            Analize();
+        }
+
+        void LoadHeight(string folder)
+        {
+            string heightFilePath = System.IO.Path.Combine(folder, "Height.txt");
+            Dispatcher.Invoke(() =>
+            {
+                if (!System.IO.File.Exists(heightFilePath))
+                    new CourseResult.CourseResult_2ステップテスト_身長の入力ダイアログ(heightFilePath).ShowDialog();
+            });
+            double height;
+            Height_cm = System.IO.File.Exists(heightFilePath) && double.TryParse(System.IO.File.ReadAllText(heightFilePath), out height) ? height : 0;
+        }
+
+        public override void RecordMaxScore(string path)
+        {
+            LoadHeight(path);
+            base.RecordMaxScore(path);
         }
 
         protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
@@ -78,8 +98,6 @@ namespace DRABEVEL.Measure
                 started = true;
                 startLeftZ = left.Z;
                 startRightZ = right.Z;
-                float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
-                Height_cm = (Position(sphereList, JointType.Head).Y - foot) * 10;
             }
             // Forward is towards the camera (smaller Z); the foot left behind bounds the length.
             TwoStepLength_cm = Math.Abs(Math.Min(startLeftZ - left.Z, startRightZ - right.Z)) * 10;
@@ -101,7 +119,7 @@ namespace DRABEVEL.Measure
         protected override void ResetValues()
         {
             started = false;
-            TwoStepLength_cm = TwoStepLength_cm_Max = Height_cm = 0;
+            TwoStepLength_cm = TwoStepLength_cm_Max = 0;
         }
     }
 
