@@ -16,7 +16,7 @@ namespace DRABEVEL.Measure
     /// Base of the measurement windows that are built in code: a small window listing the
     /// measured values. Calculate works the values out from one frame's spheres; OpenTK_Body feeds
     /// it through Paint (live and playback), and Analize runs it over every frame of a playback
-    /// file. RecordMaxScore writes the values to "title_score.csv", CreateCSV one row per frame.
+    /// file. RecordMaxScore writes the values to "title_score.csv".
     /// </summary>
     public abstract class MeasureWindow : Window, MeasureControlExtend
     {
@@ -48,8 +48,15 @@ namespace DRABEVEL.Measure
             Closing += (s, e) => Window_Closing(s, e);
         }
 
-        /// <summary>Works out the values of one frame; paint also draws them in the 3D view.</summary>
+        /// <summary>
+        /// Works out the values of one frame; paint is set when Paint calls it, and a window may
+        /// then draw them in the 3D view that Paint was given (angleX, angleY, resolution_w/_h, kagami).
+        /// </summary>
         protected abstract void Calculate(SpheresList sphereList, long numFrame, bool paint);
+
+        protected float angleX, angleY;
+        protected int resolution_w, resolution_h;
+        protected bool kagami = true;
 
         /// <summary>The measured values, by name, as shown and written.</summary>
         protected abstract IEnumerable<KeyValuePair<string, double>> Values();
@@ -57,6 +64,7 @@ namespace DRABEVEL.Measure
         /// <summary>Clears the maxima and minima.</summary>
         protected abstract void ResetValues();
 
+        /// <summary>The joint's sphere position, in the 3D view's unit: metres times ten, so centimetres are * 10.</summary>
         protected static Vector3 Position(SpheresList sphereList, Microsoft.Kinect.JointType joint)
         {
             return sphereList.GetPositionSphere((int)joint);
@@ -101,6 +109,11 @@ namespace DRABEVEL.Measure
 
         public virtual void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
         {
+            this.angleX = angleX;
+            this.angleY = angleY;
+            this.resolution_w = resolution_w;
+            this.resolution_h = resolution_h;
+            this.kagami = kagami;
             Calculate(sphereList, -1, true);
             WriteInfo_Thread();
             updateInfo = false;
@@ -151,24 +164,6 @@ namespace DRABEVEL.Measure
             {
                 LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
             }
-        }
-
-        /// <summary>Writes the values of every playback frame to the CSV file path_csv.</summary>
-        public virtual void CreateCSV(string path_csv)
-        {
-            List<string> lines = new List<string>();
-            ResetValues();
-            long startFrame, endFrame;
-            TimeSpan start, end;
-            MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) =>
-            {
-                Calculate(sphereList, numFrame, false);
-                List<KeyValuePair<string, double>> values = Values().ToList();
-                if (lines.Count == 0)
-                    lines.Add("Frame," + string.Join(",", values.Select(v => v.Key)));
-                lines.Add(numFrame.ToString(CultureInfo.InvariantCulture) + "," + string.Join(",", values.Select(v => v.Value.ToString("F3", CultureInfo.InvariantCulture))));
-            }, out startFrame, out endFrame, out start, out end);
-            File.WriteAllLines(path_csv, lines);
         }
 
         public virtual void Reset()

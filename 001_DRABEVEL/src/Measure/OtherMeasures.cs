@@ -9,83 +9,49 @@ using DRABEVEL.Lib;
 namespace DRABEVEL.Measure
 {
     /// <summary>
-    /// Timed Up and Go: rising from the chair, walking, turning and sitting down again. The test
-    /// starts when the pelvis (spine base) first rises 10 cm above its seated height and ends when
-    /// it is back within 5 cm of it after walking away at least 1 m. StartTime/EndTime hold the
-    /// two moments (frames at 30 per second), so EndTime - StartTime is the test time.
+    /// Timed Up and Go: the walking window (its steps and the walking score file that the ADL TUG
+    /// page reads), as 歩行計測_総合 is, with the TUG time. The test starts when the pelvis (spine
+    /// base) first rises 10 cm above its seated height and ends when it is back within 5 cm of it
+    /// after walking away at least 1 m. StartTime/EndTime hold the recorded times of those two
+    /// frames (of the take's first and last frames when either is not found), so EndTime -
+    /// StartTime is the test time.
     /// </summary>
-    public class TUGテスト計測 : MeasureWindow
+    public class TUGテスト計測 : 歩行計測_2019
     {
-        const double FramesPerSecond = 30.0;
-        bool seated = false;
-        Vector3 seatedPelvis;
-        bool walkedAway = false;
-        long startFrame = -1, endFrame = -1;
-        public double PelvisRise_cm { get; protected set; }
-        public double Distance_m { get; protected set; }
-        public double Time_s { get; protected set; }
+        public new TimeSpan StartTime { get; private set; }
+        public new TimeSpan EndTime { get; private set; }
 
         public TUGテスト計測(string title, byte typeScreen, bool isAutoStop)
-            : base(title, typeScreen)
+            : base(title, typeScreen, isAutoStop, false, 2)
         {
-            if (typeScreen != 0)
-                Analize();
-        }
-
-        protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
-        {
-            if (!Tracked(sphereList, JointType.SpineBase)) return;
-            IsBodyTracked = true;
-            Vector3 pelvis = Position(sphereList, JointType.SpineBase);
-            if (!seated)
+            if (typeScreen == 0) return;
+            // Sphere positions are metres times ten: 10 cm is 1, 5 cm is 0.5 and 1 m is 10.
+            Vector3? pelvis = null, seated = null;
+            TimeSpan? start = null, end = null;
+            bool walkedAway = false;
+            MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) =>
             {
-                seated = true;
-                seatedPelvis = pelvis;
-            }
-            PelvisRise_cm = (pelvis.Y - seatedPelvis.Y) * 100;
-            Distance_m = new Vector2(pelvis.X - seatedPelvis.X, pelvis.Z - seatedPelvis.Z).Length;
-            if (numFrame < 0) return;
-
-            if (startFrame < 0 && PelvisRise_cm > 10)
+                bool tracked = sphereList.GetJointTrakingState((int)JointType.SpineBase) == SpheresList.Sphere.JointTrackingState.Tracking;
+                pelvis = tracked ? sphereList.GetPositionSphere((int)JointType.SpineBase) : (Vector3?)null;
+            }, out _, out _, out TimeSpan takeStart, out TimeSpan takeEnd, false, (long numFrame, TimeSpan time) =>
             {
-                startFrame = numFrame;
-                KeyFrame = numFrame;
-            }
-            if (startFrame >= 0 && Distance_m > 1) walkedAway = true;
-            if (walkedAway && endFrame < 0 && Math.Abs(PelvisRise_cm) < 5)
-                endFrame = numFrame;
-            if (startFrame >= 0)
-                Time_s = ((endFrame >= 0 ? endFrame : numFrame) - startFrame) / FramesPerSecond;
-        }
-
-        protected override void AnalizeDone()
-        {
-            if (startFrame >= 0 && endFrame >= 0)
-            {
-                StartTime = TimeSpan.FromSeconds(startFrame / FramesPerSecond);
-                EndTime = TimeSpan.FromSeconds(endFrame / FramesPerSecond);
-            }
-        }
-
-        protected override IEnumerable<KeyValuePair<string, double>> Values()
-        {
-            yield return new KeyValuePair<string, double>("骨盤の上昇 (cm)", PelvisRise_cm);
-            yield return new KeyValuePair<string, double>("移動距離 (m)", Distance_m);
-            yield return new KeyValuePair<string, double>("TUG (s)", Time_s);
-        }
-
-        protected override void ResetValues()
-        {
-            seated = walkedAway = false;
-            startFrame = endFrame = -1;
-            PelvisRise_cm = Distance_m = Time_s = 0;
+                if (pelvis == null || end != null) return;
+                seated = seated ?? pelvis;
+                float rise = pelvis.Value.Y - seated.Value.Y;
+                if (start == null && rise > 1) start = time;
+                if (start != null && new Vector2(pelvis.Value.X - seated.Value.X, pelvis.Value.Z - seated.Value.Z).Length > 10) walkedAway = true;
+                if (walkedAway && Math.Abs(rise) < 0.5) end = time;
+            });
+            StartTime = end != null ? start.Value : takeStart;
+            EndTime = end != null ? end.Value : takeEnd;
         }
     }
 
     /// <summary>
     /// Two-step test: two strides as long as possible, feet together at the end. The length is
     /// how far both ankles have moved forward from where they stood; the score is the length
-    /// divided by the height (head to the lower foot).
+    /// divided by the subject's height, typed in the 2-step test's height dialog for the take's
+    /// folder ("Height.txt": live when the recording is saved, on playback when it is missing).
     /// </summary>
     public class _２ステップ計測 : MeasureWindow
     {
@@ -99,8 +65,27 @@ namespace DRABEVEL.Measure
         public _２ステップ計測(string title, byte typeScreen, bool isAutoStop)
             : base(title, typeScreen)
         {
-            if (typeScreen != 0)
-                Analize();
+            if (typeScreen == 0) return;
+            LoadHeight(typeScreen == 1 ? WorkSapace_PlayerControl.FolderPath1 : WorkSapace_PlayerControl.FolderPath2);
+            Analize();
+        }
+
+        void LoadHeight(string folder)
+        {
+            string heightFilePath = System.IO.Path.Combine(folder, "Height.txt");
+            Dispatcher.Invoke(() =>
+            {
+                if (!System.IO.File.Exists(heightFilePath))
+                    new CourseResult.CourseResult_2ステップテスト_身長の入力ダイアログ(heightFilePath).ShowDialog();
+            });
+            double height;
+            Height_cm = System.IO.File.Exists(heightFilePath) && double.TryParse(System.IO.File.ReadAllText(heightFilePath), out height) ? height : 0;
+        }
+
+        public override void RecordMaxScore(string path)
+        {
+            LoadHeight(path);
+            base.RecordMaxScore(path);
         }
 
         protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
@@ -113,11 +98,9 @@ namespace DRABEVEL.Measure
                 started = true;
                 startLeftZ = left.Z;
                 startRightZ = right.Z;
-                float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
-                Height_cm = (Position(sphereList, JointType.Head).Y - foot) * 100;
             }
             // Forward is towards the camera (smaller Z); the foot left behind bounds the length.
-            TwoStepLength_cm = Math.Abs(Math.Min(startLeftZ - left.Z, startRightZ - right.Z)) * 100;
+            TwoStepLength_cm = Math.Abs(Math.Min(startLeftZ - left.Z, startRightZ - right.Z)) * 10;
             if (TwoStepLength_cm > TwoStepLength_cm_Max)
             {
                 TwoStepLength_cm_Max = TwoStepLength_cm;
@@ -136,7 +119,7 @@ namespace DRABEVEL.Measure
         protected override void ResetValues()
         {
             started = false;
-            TwoStepLength_cm = TwoStepLength_cm_Max = Height_cm = 0;
+            TwoStepLength_cm = TwoStepLength_cm_Max = 0;
         }
     }
 
@@ -163,7 +146,7 @@ namespace DRABEVEL.Measure
             IsBodyTracked = true;
             float tip = Math.Min(Position(sphereList, JointType.HandTipLeft).Y, Position(sphereList, JointType.HandTipRight).Y);
             float foot = Math.Min(Position(sphereList, JointType.FootLeft).Y, Position(sphereList, JointType.FootRight).Y);
-            FingerToFloor_cm = (tip - foot) * 100;
+            FingerToFloor_cm = (tip - foot) * 10;
             if (!measured || FingerToFloor_cm < FingerToFloor_cm_Min)
             {
                 measured = true;
@@ -203,6 +186,7 @@ namespace DRABEVEL.Measure
             if (typeScreen == 0)
             {
                 FingerPencil.Reset();
+                MainWindow.FingerPaint_IsEnable = true;
                 return;
             }
             try
@@ -220,6 +204,8 @@ namespace DRABEVEL.Measure
 
         protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
         {
+            if (typeScreen != 0)
+                FingerPencil.LoadFrame(typeScreen, typeScreen == 1 ? WorkSpace.workSpace_playerControl1.NumFrame : WorkSpace.workSpace_playerControl2.NumFrame);
             Vector3? finger = typeScreen == 0 ? FingerPencil.GetCameraSpace : typeScreen == 1 ? FingerPencil.GetCameraSpace_Play1 : FingerPencil.GetCameraSpace_Play2;
             if (finger == null) return;
             IsBodyTracked = true;
@@ -230,13 +216,19 @@ namespace DRABEVEL.Measure
 
         public override void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
         {
-            FingerPencil.Paint(typeScreen);
             base.Paint(sphereList, angleX, angleY, resolution_w, resolution_h, kagami);
+            FingerPencil.Paint(typeScreen);
         }
 
         public override void _2D_Paint(DrawingContext dc, List<Point> _2DPointsInfo, bool crop, bool kagami)
         {
             FingerPencil.Paint2D(typeScreen, dc, crop, kagami);
+        }
+
+        protected override void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            MainWindow.FingerPaint_IsEnable = false;
+            base.Window_Closing(sender, e);
         }
 
         /// <summary>Saves the fingertip trail in the recording folder path.</summary>
@@ -267,9 +259,9 @@ namespace DRABEVEL.Measure
     }
 
     /// <summary>
-    /// Basic motion planes: the angles of one body segment (from joint1 to joint2) in the frontal
-    /// and sagittal planes (against the vertical) and in the horizontal plane (against the
-    /// left-right axis). Made without joints it follows the first marker and shows its position.
+    /// Basic motion planes: the frontal, sagittal and horizontal angles of one body segment (from
+    /// joint1 to joint2) as SpheresList.GetEulerAngle3 gives them, drawn with their arcs in the 3D
+    /// view when painted. Made without joints it follows the first marker and shows its position.
     /// </summary>
     public class 基本運動面 : MeasureWindow
     {
@@ -300,15 +292,15 @@ namespace DRABEVEL.Measure
             {
                 if (sphereList.Count < 1) return;
                 IsBodyTracked = true;
-                MarkerPosition_cm = sphereList.GetPositionSphere(0) * 100;
+                MarkerPosition_cm = sphereList.GetPositionSphere(0) * 10;
                 return;
             }
             if (!Tracked(sphereList, joint1, joint2)) return;
             IsBodyTracked = true;
-            Vector3 segment = Position(sphereList, joint2) - Position(sphereList, joint1);
-            FrontAngle = Angle(new Vector3(segment.X, segment.Y, 0), new Vector3(0, -1, 0));
-            SagittalAngle = Angle(new Vector3(0, segment.Y, segment.Z), new Vector3(0, -1, 0));
-            HorizontalAngle = Angle(new Vector3(segment.X, 0, segment.Z), Vector3.UnitX);
+            double[] angles = sphereList.GetEulerAngle3((int)joint1, (int)joint2, angleX, angleY, resolution_w, resolution_h, true, true, true, kagami, false, paint, paint, paint);
+            FrontAngle = angles[0];
+            SagittalAngle = angles[1];
+            HorizontalAngle = angles[2];
         }
 
         protected override IEnumerable<KeyValuePair<string, double>> Values()
