@@ -371,6 +371,15 @@ namespace DRABEVEL
                 }
             }
 
+            // While a finger-drawing window is open, the fingertip by the active body's hand on
+            // FingerPencil's side is found in the depth frame (and kept per recorded frame: the
+            // frame count that Record_BodyFrame has just raised, and the time since the start).
+            if (MainWindow.FingerPaint_IsEnable && numBody > 0)
+            {
+                CameraSpacePoint hand = listOfjoints[Math.Max(0, (int)CalculateBodyID(0, listOfjoints))][Lib.FingerPencil.Side == Lib.FingerPencil.TypeSide.Right ? JointType.HandRight : JointType.HandLeft].Position;
+                Lib.FingerPencil.Calculate_FingerPencil(0, new OpenTK.Vector3(hand.X, hand.Y, hand.Z), frameDepth.data, floorClipPlane, BodyFile.Record_num_frame, BodyFile.RecordTime);
+            }
+
             ImageSource colorCameraImg = FrameColorToBitmap(frameColor, false);
             ImageSource depthImg = FrameDepthToColorBitmap(frameDepth);
             ImageSource irImg = FrameIrToBitmap(frameIr);
