@@ -130,10 +130,14 @@ namespace DRABEVEL.Measure.TelmeVik
             WriteScore(Path.Combine(path, Title + "_score.csv"));
         }
 
+        /// <summary>Score rows before the angles'; the flexion windows give their flexion maximum, which the flexion result page reads.</summary>
+        protected virtual IEnumerable<KeyValuePair<string, double>> MainScoreValues() { yield break; }
+
         /// <summary>
-        /// AbduciónHombro's score layout for one part: the current, maximum and minimum of each
-        /// angle, then the mean angular velocity of the movement and that velocity over its time
-        /// ("-" until CreateCSV has found the movement).
+        /// AbduciónHombro's score layout, the movement being the first of its four parts (the others
+        /// "-": the result pages read parts 1 and 2 of the first file named *score.csv): the current,
+        /// maximum and minimum of each angle, then the mean angular velocity of the movement and that
+        /// velocity over its time ("-" until CreateCSV has found the movement).
         /// </summary>
         void WriteScore(string file)
         {
@@ -141,17 +145,19 @@ namespace DRABEVEL.Measure.TelmeVik
             {
                 using (CsvFileWriter writer = new CsvFileWriter(file))
                 {
-                    writer.WriteRow(new CsvRow { "Record", "Part 1" });
+                    Action<string, string> write = (name, value) => writer.WriteRow(new CsvRow { name, value, "-", "-", "-" });
+                    writer.WriteRow(new CsvRow { "Record", "Part 1", "Part 2", "Part 3", "Part 4" });
+                    foreach (KeyValuePair<string, double> value in MainScoreValues()) write(value.Key, value.Value.ToString("N2"));
                     for (int i = 0; i < angles.Length; i++)
                     {
-                        writer.WriteRow(new CsvRow { AngleNames[i] + "_Current", angles[i].ToString("N2") });
-                        writer.WriteRow(new CsvRow { AngleNames[i] + "_Max", angles_Max[i].ToString("N2") });
-                        writer.WriteRow(new CsvRow { AngleNames[i] + "_Min", angles_Min[i].ToString("N2") });
+                        write(AngleNames[i] + "_Current", angles[i].ToString("N2"));
+                        write(AngleNames[i] + "_Max", angles_Max[i].ToString("N2"));
+                        write(AngleNames[i] + "_Min", angles_Min[i].ToString("N2"));
                     }
                     double seconds = moveEnd == null ? 0 : (moveEnd.Value - moveStart.Value).TotalSeconds;
                     double velocity = (moveEndAngle - moveStartAngle) / seconds;
-                    writer.WriteRow(new CsvRow { "Angular_Velocity(rad/s)", moveEnd == null ? "-" : velocity.ToString("N2") });
-                    writer.WriteRow(new CsvRow { "Angular_Acceleration(rad/s2)", moveEnd == null ? "-" : (velocity / seconds).ToString("N2") });
+                    write("Angular_Velocity(rad/s)", moveEnd == null ? "-" : velocity.ToString("N2"));
+                    write("Angular_Acceleration(rad/s2)", moveEnd == null ? "-" : (velocity / seconds).ToString("N2"));
                 }
             }
             catch (Exception ex)
@@ -206,6 +212,11 @@ namespace DRABEVEL.Measure.TelmeVik
         }
 
         protected override double MainAngle { get { return FlexionAngle; } }
+
+        protected override IEnumerable<KeyValuePair<string, double>> MainScoreValues()
+        {
+            yield return new KeyValuePair<string, double>("ShoulderFlexion_Max", FlexionAngle_Max);
+        }
 
         protected override void ResetValues()
         {
