@@ -11,10 +11,12 @@ namespace DRABEVEL
 {
     /// <summary>
     /// Player of a recorded take on screen 1 or 2 (the control under the view while a file
-    /// plays). Play_RecordFile opens the take's streams through BodyFile and File_Mapping; a
-    /// playing thread reads frame by frame at the recorded pace and hands each frame to the
-    /// work space (sendPlayFrameEvent). Stop pauses at the first frame of the range (Stop_Action),
-    /// Exit goes back to live (sendStopExitEvent). Two linked players (other_control) move together.
+    /// plays). Play_RecordFile opens the take's streams through BodyFile and File_Mapping and
+    /// starts the player thread, the only one that reads them and hands frames to the work space
+    /// (sendPlayFrameEvent): at the recorded pace while playing, the frame asked by GoToFrame, or
+    /// the shown frame again every 200 ms while paused; closing the take ends it. Stop pauses at
+    /// the first frame of the range (Stop_Action), Exit goes back to live (sendStopExitEvent).
+    /// Two linked players (other_control) move together.
     /// </summary>
     public class WorkSapace_PlayerControl : Page
     {
@@ -64,7 +66,7 @@ namespace DRABEVEL
         private Thread playThread = null;
         private volatile bool playThreadRun = false;
         private readonly object playLock = new object();
-        private readonly Timer pausedFrameTimer;
+        private long askedFrame = -1;
         private DateTime recordStart = DateTime.Now;
 
         private readonly Button btPlay = new Button { Content = "▶", MinWidth = 48 };
@@ -105,9 +107,7 @@ namespace DRABEVEL
                 }
             };
             Unloaded += (s, e) => StopThread();
-            // A paused take hands its shown frame on again, so that the views repaint it after a
-            // switch of view or tool, and answer the print requests, as they do while it plays.
-            pausedFrameTimer = new Timer(_ => { if (pause && IsVideoCharged) ShowFrame(NumFrame); }, null, 200, 200);
+            Loaded += (s, e) => StartThread();
         }
 
         #region "Opening and closing a take"
@@ -152,12 +152,15 @@ namespace DRABEVEL
             Max_NumFrame = Math.Max(0, numFrames);
             startFrame = 0;
             endFrame = Max_NumFrame;
+            // The first frame is asked before the take counts as open, so that a frame asked by
+            // a caller waiting for IsVideoCharged comes after it.
+            askedFrame = 0;
             IsVideoCharged = numFrames >= 0;
             sliderFromCode = true;
             slider.Maximum = Max_NumFrame;
             sliderFromCode = false;
             pause = true;
-            GoToFrame(0);
+            StartThread();
         }
 
         private void CloseFiles()
@@ -208,7 +211,7 @@ namespace DRABEVEL
         /// <summary>Stops the playing (pause at the first frame of the selected range).</summary>
         public void Stop_Action()
         {
-            StopThread();
+            Pause();
             GoToFrame(startFrame);
         }
         #endregion
@@ -219,95 +222,166 @@ namespace DRABEVEL
         {
             if (pause)
             {
-                StartThread();
+                Play();
             }
             else
             {
-                StopThread();
+                Pause();
             }
             if (linked && other_control != null && other_control.pause != pause)
             {
-                if (pause) other_control.StopThread(); else other_control.StartThread();
+                if (pause) other_control.Pause(); else other_control.Play();
             }
         }
 
-        private void StartThread()
+        private void Play()
         {
-            if (!IsVideoCharged || playThreadRun)
+            if (!IsVideoCharged)
             {
                 return;
             }
             if (NumFrame >= endFrame)
             {
-                NumFrame = startFrame;
+                AskFrame(startFrame);
             }
-            pause = false;
+            lock (playLock)
+            {
+                pause = false;
+                Monitor.Pulse(playLock);
+            }
+            ShowPlayState();
+        }
+
+        private void Pause()
+        {
+            pause = true;
+            ShowPlayState();
+        }
+
+        // Posted, never waited for: the player thread and callers on other threads must not wait
+        // on the UI thread here.
+        private void ShowPlayState()
+        {
+            Dispatcher.BeginInvoke(new Action(() => btPlay.Content = pause ? "▶" : "❚❚"));
+        }
+
+        /// <summary>Starts the player thread of the open take (when the take opens, or the control is loaded again).</summary>
+        private void StartThread()
+        {
+            if (!IsVideoCharged || playThread != null)
+            {
+                return;
+            }
             playThreadRun = true;
-            Dispatcher.Invoke(() => btPlay.Content = "❚❚");
             playThread = new Thread(PlayLoop) { IsBackground = true };
             playThread.Start();
         }
 
+        /// <summary>Ends the player thread and returns once it has ended, so the streams can be closed.</summary>
         private void StopThread()
         {
-            playThreadRun = false;
-            pause = true;
             Thread thread = playThread;
-            if (thread != null && thread != Thread.CurrentThread)
+            lock (playLock)
             {
-                thread.Join(2000);
+                playThreadRun = false;
+                Monitor.Pulse(playLock);
+            }
+            // The thread may be in a frame handler that waits on the UI thread (WorkSpace.playFrame
+            // invokes it): waiting on the UI thread, keep running those calls until it has ended.
+            // From inside a frame handler (on the thread itself) there is nothing to wait for: the
+            // thread reads no more once the handler returns.
+            while (thread != null && thread != Thread.CurrentThread && !thread.Join(10))
+            {
+                if (Dispatcher.CheckAccess())
+                {
+                    Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { }));
+                }
             }
             playThread = null;
-            Dispatcher.Invoke(() => btPlay.Content = "▶");
+            Pause();
         }
 
         private void PlayLoop()
         {
             System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
             long dueMs = 0;
-            while (playThreadRun)
+            long frame = NumFrame;
+            bool playing = false;
+            while (true)
             {
-                long frame = NumFrame + 1;
-                if (frame > endFrame)
+                lock (playLock)
+                {
+                    // Paused with no frame asked: the shown frame is handed on again after 200 ms,
+                    // so that the views repaint it after a switch of view or tool and answer the
+                    // print requests, as they do while it plays.
+                    if (playThreadRun && pause && askedFrame < 0)
+                    {
+                        Monitor.Wait(playLock, 200);
+                    }
+                    if (!playThreadRun)
+                    {
+                        break;
+                    }
+                    if (!playing)
+                    {
+                        dueMs = watch.ElapsedMilliseconds;
+                    }
+                    playing = !pause && askedFrame < 0;
+                    frame = askedFrame >= 0 ? askedFrame : playing ? frame + 1 : NumFrame;
+                    askedFrame = -1;
+                }
+                if (playing && frame > endFrame)
                 {
                     if (!Repeat)
                     {
-                        playThreadRun = false;
-                        pause = true;
-                        Dispatcher.BeginInvoke(new Action(() => btPlay.Content = "▶"));
-                        break;
+                        Pause();
+                        continue;
                     }
                     frame = startFrame;
                 }
                 long frameMs = ShowFrame(frame);
-                NumFrame = frame;
-                // Each recorded frame keeps the time since the one before it: wait that long,
-                // or, running late, skip frames unless every frame must be shown.
-                dueMs += Math.Max(1, frameMs);
-                long wait = dueMs - watch.ElapsedMilliseconds;
-                if (wait > 0)
+                if (playing)
                 {
-                    Thread.Sleep((int)Math.Min(wait, 1000));
-                }
-                else if (!FullFramePlay && wait < -100 && NumFrame + 1 < endFrame)
-                {
-                    NumFrame++;
-                    dueMs = watch.ElapsedMilliseconds;
+                    // Each recorded frame keeps the time since the one before it: wait that long,
+                    // or, running late, skip a frame unless every frame must be shown.
+                    dueMs += Math.Max(1, frameMs);
+                    long wait = dueMs - watch.ElapsedMilliseconds;
+                    if (wait > 0)
+                    {
+                        Thread.Sleep((int)Math.Min(wait, 1000));
+                    }
+                    else if (!FullFramePlay && wait < -100 && frame + 1 < endFrame)
+                    {
+                        frame++;
+                        dueMs = watch.ElapsedMilliseconds;
+                    }
                 }
             }
         }
 
-        /// <summary>Shows frame numFrame (paused or not).</summary>
+        /// <summary>
+        /// Asks the player thread for frame numFrame (paused or not) and returns at once; NumFrame
+        /// tells when the frame has been read and is handed on.
+        /// </summary>
         public void GoToFrame(long numFrame)
         {
             if (!IsVideoCharged)
             {
                 return;
             }
-            ShowFrame(Math.Max(0, Math.Min(Max_NumFrame, numFrame)));
-            if (linked && other_control != null && other_control.IsVideoCharged && other_control.NumFrame != NumFrame)
+            AskFrame(numFrame);
+            if (linked && other_control != null && other_control.IsVideoCharged)
             {
-                other_control.GoToFrame(numFrame);
+                other_control.AskFrame(numFrame);
+            }
+        }
+
+        private void AskFrame(long numFrame)
+        {
+            lock (playLock)
+            {
+                askedFrame = Math.Max(0, Math.Min(Max_NumFrame, numFrame));
+                Monitor.Pulse(playLock);
             }
         }
 
@@ -327,62 +401,62 @@ namespace DRABEVEL
             KinectDrive.FrameIr frameIr = new KinectDrive.FrameIr();
             HpgHough marker = null;
             bool ok;
-            lock (playLock)
+            if (screen_number == 1)
             {
-                if (screen_number == 1)
-                {
-                    ok = BodyFile.PlayFile_GetFrameIndex(numFrame, ref timeStamp, ref numRealFrame, ref frameTimeSpan, ref floorClipPlane, ref numBody,
-                                                          listOfjoints, listHandLeftState, listHandRightState, listJointOrientations);
-                    BodyFile.PlayFile_GetFrameColorIndex(numFrame, ref colorCamera);
-                    BodyFile.PlayFile_GetFrameDepthIndex(numFrame, ref frameDepth);
-                    BodyFile.PlayFile_GetFrameIrIndex(numFrame, ref frameIr, ref timeStampIr);
-                    BodyFile.PlayFile_GetFrameMarkerIndex(numFrame, ref marker);
-                    File_Mapping.Update_DepthToColorMappingArray_play1(numFrame);
-                }
-                else
-                {
-                    ok = BodyFile.PlayFile_GetFrameIndex2(numFrame, ref timeStamp, ref numRealFrame, ref frameTimeSpan, ref floorClipPlane, ref numBody,
-                                                           listOfjoints, listHandLeftState, listHandRightState, listJointOrientations);
-                    BodyFile.PlayFile_GetFrameColorIndex2(numFrame, ref colorCamera);
-                    BodyFile.PlayFile_GetFrameDepthIndex2(numFrame, ref frameDepth);
-                    BodyFile.PlayFile_GetFrameIrIndex2(numFrame, ref frameIr, ref timeStampIr);
-                    BodyFile.PlayFile_GetFrameMarkerIndex2(numFrame, ref marker);
-                    File_Mapping.Update_DepthToColorMappingArray_play2(numFrame);
-                }
-                Body2D_Helper.ReadFrameAtIndex(screen_number, numFrame);
-                BodyDepth_Helper.ReadFrameAtIndex(screen_number, numFrame);
-                if (!ok)
-                {
-                    return 33;
-                }
-
-                NumFrame = numFrame;
-                // Time of the frame in the take: the sum of the recorded steps up to it.
-                TimeSpan playTime = screen_number == 1 ? PlayTimeVideo1 : PlayTimeVideo2;
-                playTime = numFrame == 0 ? TimeSpan.Zero : playTime + TimeSpan.FromMilliseconds(timeStamp);
-                if (screen_number == 1)
-                {
-                    NumFrameVideo1 = numFrame;
-                    PlayTimeVideo1 = playTime;
-                    TimeFrameVideo1 = recordStart + playTime;
-                }
-                else
-                {
-                    NumFrameVideo2 = numFrame;
-                    PlayTimeVideo2 = playTime;
-                    TimeFrameVideo2 = recordStart + playTime;
-                }
-                Dispatcher.BeginInvoke(new Action(() =>
-                {
-                    lbFrame.Text = numFrame.ToString("N0") + " / " + Max_NumFrame.ToString("N0");
-                    sliderFromCode = true;
-                    slider.Value = numFrame;
-                    sliderFromCode = false;
-                }));
+                ok = BodyFile.PlayFile_GetFrameIndex(numFrame, ref timeStamp, ref numRealFrame, ref frameTimeSpan, ref floorClipPlane, ref numBody,
+                                                      listOfjoints, listHandLeftState, listHandRightState, listJointOrientations);
+                BodyFile.PlayFile_GetFrameColorIndex(numFrame, ref colorCamera);
+                BodyFile.PlayFile_GetFrameDepthIndex(numFrame, ref frameDepth);
+                BodyFile.PlayFile_GetFrameIrIndex(numFrame, ref frameIr, ref timeStampIr);
+                BodyFile.PlayFile_GetFrameMarkerIndex(numFrame, ref marker);
+                File_Mapping.Update_DepthToColorMappingArray_play1(numFrame);
+            }
+            else
+            {
+                ok = BodyFile.PlayFile_GetFrameIndex2(numFrame, ref timeStamp, ref numRealFrame, ref frameTimeSpan, ref floorClipPlane, ref numBody,
+                                                       listOfjoints, listHandLeftState, listHandRightState, listJointOrientations);
+                BodyFile.PlayFile_GetFrameColorIndex2(numFrame, ref colorCamera);
+                BodyFile.PlayFile_GetFrameDepthIndex2(numFrame, ref frameDepth);
+                BodyFile.PlayFile_GetFrameIrIndex2(numFrame, ref frameIr, ref timeStampIr);
+                BodyFile.PlayFile_GetFrameMarkerIndex2(numFrame, ref marker);
+                File_Mapping.Update_DepthToColorMappingArray_play2(numFrame);
+            }
+            Body2D_Helper.ReadFrameAtIndex(screen_number, numFrame);
+            BodyDepth_Helper.ReadFrameAtIndex(screen_number, numFrame);
+            if (!ok)
+            {
+                return 33;
             }
 
-            // Raised outside playLock: the handler waits on the UI thread, which may be waiting for
-            // playLock in GoToFrame.
+            // NumFrame is set before the frame is handed on: the frame handlers read it.
+            NumFrame = numFrame;
+            // Time of the frame in the take: the recorded steps summed frame by frame, from the
+            // frame the time was last set for. The same frame again keeps its time; a jump counts
+            // this frame's step for each frame jumped (the steps between are not read), so after
+            // a jump the time is an estimate, and it restarts from zero at frame 0.
+            long timedFrame = screen_number == 1 ? NumFrameVideo1 : NumFrameVideo2;
+            TimeSpan playTime = screen_number == 1 ? PlayTimeVideo1 : PlayTimeVideo2;
+            playTime = TimeSpan.FromMilliseconds(numFrame == 0 ? 0 : Math.Max(0, playTime.TotalMilliseconds + (numFrame - timedFrame) * timeStamp));
+            if (screen_number == 1)
+            {
+                NumFrameVideo1 = numFrame;
+                PlayTimeVideo1 = playTime;
+                TimeFrameVideo1 = recordStart + playTime;
+            }
+            else
+            {
+                NumFrameVideo2 = numFrame;
+                PlayTimeVideo2 = playTime;
+                TimeFrameVideo2 = recordStart + playTime;
+            }
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                lbFrame.Text = numFrame.ToString("N0") + " / " + Max_NumFrame.ToString("N0");
+                sliderFromCode = true;
+                slider.Value = numFrame;
+                sliderFromCode = false;
+            }));
+
             sendPlayFrameEvent?.Invoke(numBody, colorCamera, frameDepth, frameIr, floorClipPlane, listOfjoints,
                                        listHandLeftState, listHandRightState, listJointOrientations, marker);
             return timeStamp;
@@ -490,7 +564,7 @@ namespace DRABEVEL
         public void BeginPlayExercise()
         {
             Stop_Action();
-            StartThread();
+            Play();
             if (trainingVideo != null)
             {
                 trainingVideo.BeginPlayExercise();
