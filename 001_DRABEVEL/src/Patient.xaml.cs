@@ -157,12 +157,16 @@ namespace DRABEVEL
         private void BtnOpen_Click(object sender, RoutedEventArgs e)
         {
             if (SelectedPatient == null) return;
+            // A subject opened from the list is not a QR session (the WorkSpace exit comes back
+            // here after one).
+            MainWindow.QRCode_Used = false;
             OpenWorkSpace(SelectedPatient);
         }
 
         private void DgPatients_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (SelectedPatient == null) return;
+            MainWindow.QRCode_Used = false;
             OpenWorkSpace(SelectedPatient);
         }
     }
