@@ -90,13 +90,17 @@ namespace DRABEVEL
             btClose.Click += (s, e) => CloseFile();
         }
 
-        /// <summary>The tool panel sits on the bottom left of the image, shown unless the work space holds it back.</summary>
+        /// <summary>
+        /// The tool panel sits on the bottom left of the image, shown unless the work space holds it
+        /// back; the image takes the mirror switch of its source from the start.
+        /// </summary>
         private void Page_Loaded(object sender, RoutedEventArgs e)
         {
             Point location = imageZone.PointToScreen(new Point(0, 0));
             toolPanel.Top = location.Y + imageZone.ActualHeight - toolPanel.Height;
             toolPanel.Left = location.X;
             RefreshToolPanel();
+            ApplyKagami();
             if (!WorkSpace.NotShow_ToolPanel && !MainWindow.QRCode_Used)
             {
                 toolPanel.Show();
@@ -316,18 +320,33 @@ namespace DRABEVEL
                 }
                 if (marker[player] && myMarker != null && !depthView)
                 {
-                    myMarker.DrawHough(dc, 0, width, false, false);
+                    myMarker.DrawHough(dc, 0, width, false, true);
                 }
                 if (guideLine[player])
                 {
                     paintBody.DrawGuideLine(width, height, MainWindow.color_line, MainWindow.num_guide_lines, (int)MainWindow.width_guide_lines, MainWindow.alpha_guide_lines, dc);
                 }
                 // The measurement window open for this source draws its 2D part over the colour image,
-                // from the active body's joints (by JointType) in image coordinates: no crop, and no
-                // flip (kagami true), since the view mirrors the overlay with the image (ApplyKagami).
+                // in image coordinates: no crop, and no flip (kagami true), since the view mirrors the
+                // overlay with the image (ApplyKagami). A MARKER window gets the rod ends of the frame
+                // (each line's P1 and P2, as OpenTK_Body.Charge_NewMarkerValues takes them), with or
+                // without a body; any other window the active body's joints (by JointType).
                 DRABEVEL.Measure.MeasureControl measure = player == 0 ? DRABEVEL.Measure.MeasureHelper.measureControlLive
                     : player == 1 ? DRABEVEL.Measure.MeasureHelper.measureControlPlay1 : DRABEVEL.Measure.MeasureHelper.measureControlPlay2;
-                if (measure != null && !depthView && coordinateMapper != null && active >= 0 && active < listOfjoints.Count)
+                if (measure != null && !depthView && measure.MeasureType == DRABEVEL.Measure.MeasureControlType.MARKER)
+                {
+                    List<Point> points = new List<Point>();
+                    if (myMarker != null)
+                    {
+                        foreach (HpgLine line in myMarker.list_lineColor)
+                        {
+                            points.Add(new Point(line.P1.X, line.P1.Y));
+                            points.Add(new Point(line.P2.X, line.P2.Y));
+                        }
+                    }
+                    measure._2D_Paint(dc, points, false, true);
+                }
+                else if (measure != null && !depthView && coordinateMapper != null && active >= 0 && active < listOfjoints.Count)
                 {
                     List<Point> points = new List<Point>();
                     foreach (JointType type in Enum.GetValues(typeof(JointType)))
