@@ -31,29 +31,48 @@ namespace DRABEVEL.Measure.TelmeVik
             this.side = side;
         }
 
-        /// <summary>The angle whose velocity and acceleration are written; AbduciónHombro's is the shoulder frontal angle.</summary>
-        protected virtual double MainAngle { get { return angles[0]; } }
+        /// <summary>
+        /// The angle whose velocity and acceleration are written, of the frame whose angles (in
+        /// AngleNames' order) are frameAngles; AbduciónHombro's is the shoulder frontal angle.
+        /// </summary>
+        protected virtual double MainAngle(SpheresList sphereList, double[] frameAngles) { return frameAngles[0]; }
 
-        /// <summary>Works out the angles of the frame as AbduciónHombro.CreateCSV does (spine 1-20, arm 8-9-10 right or 4-5-6 left).</summary>
-        protected void CalculateAngles(SpheresList sphereList)
+        /// <summary>Whether the frame has the joints that Calculate measures.</summary>
+        protected abstract bool FrameTracked(SpheresList sphereList);
+
+        /// <summary>Whether the CSV has the frame's time in seconds after Frame.</summary>
+        protected virtual bool WritesTime { get { return false; } }
+
+        /// <summary>Works out the angles of the frame as AbduciónHombro.CreateCSV does (spine 1-20, arm 8-9-10 right or 4-5-6 left), in AngleNames' order.</summary>
+        double[] FrameAngles(SpheresList sphereList)
         {
             bool right = side == Side.Right;
             int shoulder = right ? 8 : 4, elbow = shoulder + 1, wrist = shoulder + 2;
-            angles[0] = sphereList.DrawCompareBonesOnPlane(1, 20, 1, shoulder, elbow, 0, 0, 0, 0, true, right, false, SpheresList.TypeOfAngleDivision._270);
-            angles[1] = sphereList.GetEulerAngle3(shoulder, elbow, 0, 0, 0, 0, false, true, true, true, false, false, false, false)[2];
+            double[] values = new double[AngleNames.Length];
+            values[0] = sphereList.DrawCompareBonesOnPlane(1, 20, 1, shoulder, elbow, 0, 0, 0, 0, true, right, false, SpheresList.TypeOfAngleDivision._270);
+            values[1] = sphereList.GetEulerAngle3(shoulder, elbow, 0, 0, 0, 0, false, true, true, true, false, false, false, false)[2];
             double[] spine = sphereList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true, false, false, false, false);
-            angles[2] = spine[0];
-            angles[3] = spine[1];
-            angles[4] = sphereList.CheckAngle_Spheres(elbow, shoulder, wrist);
+            values[2] = spine[0];
+            values[3] = spine[1];
+            values[4] = sphereList.CheckAngle_Spheres(elbow, shoulder, wrist);
             double[] forearm = sphereList.GetEulerAngle3(elbow, wrist, 0, 0, 0, 0, true, false, true, true, false, false, false, false, new Vector3(0, -1, 0), null, null, right);
-            angles[5] = forearm[0];
-            angles[6] = forearm[2];
+            values[5] = forearm[0];
+            values[6] = forearm[2];
+            return values;
+        }
+
+        /// <summary>Takes the frame's angles as the window's, with their maxima and minima, and returns them.</summary>
+        protected double[] CalculateAngles(SpheresList sphereList)
+        {
+            double[] values = FrameAngles(sphereList);
+            values.CopyTo(angles, 0);
             for (int i = 0; i < angles.Length; i++)
             {
                 if (!anglesMeasured || angles[i] > angles_Max[i]) angles_Max[i] = angles[i];
                 if (!anglesMeasured || angles[i] < angles_Min[i]) angles_Min[i] = angles[i];
             }
             anglesMeasured = true;
+            return values;
         }
 
         protected override void ResetValues()
@@ -66,28 +85,40 @@ namespace DRABEVEL.Measure.TelmeVik
         }
 
         /// <summary>
-        /// Writes one row per playback frame to path_csv (frame, the seven angles, angular velocity
-        /// and acceleration), then the take's "title_score.csv" and "title_angular_score.csv".
-        /// Numbers are written in the current culture, as the readers parse them.
+        /// Writes one row per playback frame to path_csv (frame, with WritesTime the seconds since
+        /// the first frame of the range, the seven angles, angular velocity and acceleration), then
+        /// the take's "title_score.csv" and "title_angular_score.csv". Numbers are written in the
+        /// current culture, as the readers parse them.
         /// </summary>
         public void CreateCSV(string path_csv)
         {
             ResetValues();
-            double pastAngle = 0, pastVelocity = 0;
+            double pastAngle = 0, pastVelocity = 0, mainAngle = 0;
+            double[] frameAngles = new double[AngleNames.Length];
             TimeSpan? pastTime = null;
+            // Generic_AnalyzeBody sets it from the first frame of the range before it hands on a frame.
+            TimeSpan startTime = TimeSpan.Zero;
             try
             {
                 using (CsvFileWriter writer = new CsvFileWriter(path_csv))
                 {
                     CsvRow row = new CsvRow { "Frame" };
+                    if (WritesTime) row.Add("Time(s)");
                     row.AddRange(AngleNames);
                     row.Add("AngularVelocity(rad/s)");
                     row.Add("AngularAcceleration(rad/s2)");
                     writer.WriteRow(row);
-                    MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) => Calculate(sphereList, numFrame, false),
-                        out _, out _, out _, out _, false, (long numFrame, TimeSpan time) =>
+                    // Calculate keeps the window's values for the score files; each row takes the
+                    // frame's own, since the player hands the shown frame to the same window.
+                    MeasureHelper.Generic_AnalyzeBody(typeScreen, (SpheresList sphereList, long numFrame) =>
                     {
-                        double angle = MathHelper.DegreesToRadians(MainAngle), velocity = 0, acceleration = 0;
+                        Calculate(sphereList, numFrame, false);
+                        if (!FrameTracked(sphereList)) return;
+                        frameAngles = FrameAngles(sphereList);
+                        mainAngle = MainAngle(sphereList, frameAngles);
+                    }, out _, out _, out startTime, out _, false, (long numFrame, TimeSpan time) =>
+                    {
+                        double angle = MathHelper.DegreesToRadians(mainAngle), velocity = 0, acceleration = 0;
                         if (pastTime != null)
                         {
                             double seconds = (time - pastTime.Value).TotalSeconds;
@@ -108,7 +139,9 @@ namespace DRABEVEL.Measure.TelmeVik
                         pastTime = time;
                         pastVelocity = velocity;
                         row = new CsvRow { numFrame.ToString() };
-                        row.AddRange(angles.Select(a => a.ToString("N2")));
+                        // Cut, not rounded, to three decimals, as the other Parkinson files write it.
+                        if (WritesTime) row.Add((Math.Truncate((time - startTime).TotalSeconds * 1000) / 1000).ToString("F3"));
+                        row.AddRange(frameAngles.Select(a => a.ToString("N2")));
                         row.Add(velocity.ToString("N2"));
                         row.Add(acceleration.ToString("N2"));
                         writer.WriteRow(row);
@@ -189,13 +222,9 @@ namespace DRABEVEL.Measure.TelmeVik
 
         protected override void Calculate(SpheresList sphereList, long numFrame, bool paint)
         {
-            JointType shoulder = side == Side.Right ? JointType.ShoulderRight : JointType.ShoulderLeft;
-            JointType elbow = side == Side.Right ? JointType.ElbowRight : JointType.ElbowLeft;
-            if (!Tracked(sphereList, elbow)) return;
+            if (!FrameTracked(sphereList)) return;
             IsBodyTracked = true;
-            Vector3 arm = Position(sphereList, elbow) - Position(sphereList, shoulder);
-            FlexionAngle = Angle(new Vector3(0, arm.Y, arm.Z), new Vector3(0, -1, 0));
-            CalculateAngles(sphereList);
+            FlexionAngle = MainAngle(sphereList, CalculateAngles(sphereList));
             if (FlexionAngle > FlexionAngle_Max)
             {
                 FlexionAngle_Max = FlexionAngle;
@@ -211,7 +240,22 @@ namespace DRABEVEL.Measure.TelmeVik
                 yield return new KeyValuePair<string, double>("Objetivo " + (target == 2 ? "90" : "180") + " (1 = sí)", TargetReached ? 1 : 0);
         }
 
-        protected override double MainAngle { get { return FlexionAngle; } }
+        protected override bool FrameTracked(SpheresList sphereList)
+        {
+            return Tracked(sphereList, side == Side.Right ? JointType.ElbowRight : JointType.ElbowLeft);
+        }
+
+        /// <summary>The flexion angle of the frame.</summary>
+        protected override double MainAngle(SpheresList sphereList, double[] frameAngles)
+        {
+            JointType shoulder = side == Side.Right ? JointType.ShoulderRight : JointType.ShoulderLeft;
+            JointType elbow = side == Side.Right ? JointType.ElbowRight : JointType.ElbowLeft;
+            Vector3 arm = Position(sphereList, elbow) - Position(sphereList, shoulder);
+            return Angle(new Vector3(0, arm.Y, arm.Z), new Vector3(0, -1, 0));
+        }
+
+        /// <summary>The Parkinson result page plots FlexionHombro's file against the time in column 1.</summary>
+        protected override bool WritesTime { get { return true; } }
 
         protected override IEnumerable<KeyValuePair<string, double>> MainScoreValues()
         {
@@ -232,6 +276,9 @@ namespace DRABEVEL.Measure.TelmeVik
             : base(title, side, typeScreen, target, false)
         {
         }
+
+        /// <summary>The Fugl-Meyer result pages read the angles from column 1, after Frame.</summary>
+        protected override bool WritesTime { get { return false; } }
     }
 
     /// <summary>
@@ -257,7 +304,7 @@ namespace DRABEVEL.Measure.TelmeVik
             JointType shoulder = side == Side.Right ? JointType.ShoulderRight : JointType.ShoulderLeft;
             JointType elbow = side == Side.Right ? JointType.ElbowRight : JointType.ElbowLeft;
             JointType hand = side == Side.Right ? JointType.HandRight : JointType.HandLeft;
-            if (!Tracked(sphereList, hand, JointType.Head)) return;
+            if (!FrameTracked(sphereList)) return;
             IsBodyTracked = true;
             HandToHead_cm = (Position(sphereList, hand) - Position(sphereList, JointType.Head)).Length * 10;
             Vector3 e = Position(sphereList, elbow);
@@ -269,6 +316,11 @@ namespace DRABEVEL.Measure.TelmeVik
                 HandToHead_cm_Min = HandToHead_cm;
                 KeyFrame = numFrame;
             }
+        }
+
+        protected override bool FrameTracked(SpheresList sphereList)
+        {
+            return Tracked(sphereList, side == Side.Right ? JointType.HandRight : JointType.HandLeft, JointType.Head);
         }
 
         protected override IEnumerable<KeyValuePair<string, double>> Values()
