@@ -371,12 +371,14 @@ namespace DRABEVEL
                 }
             }
 
-            // While a finger-drawing window is open, the fingertip by the active body's hand on
-            // FingerPencil's side is found in the depth frame (and kept per recorded frame: the
-            // frame count that Record_BodyFrame has just raised, and the time since the start).
+            // While a finger-drawing window is open, the fingertip by the active body's hand is
+            // found in the depth frame (and kept per recorded frame: the frame count that
+            // Record_BodyFrame has just raised, and the time since the start). The hand is that of
+            // the arm the finger windows measure on FingerPencil's side: joints 4-7 (ShoulderLeft
+            // to HandLeft) for TypeSide.Right, 8-11 (ShoulderRight to HandRight) otherwise.
             if (MainWindow.FingerPaint_IsEnable && numBody > 0)
             {
-                CameraSpacePoint hand = listOfjoints[Math.Max(0, (int)CalculateBodyID(0, listOfjoints))][Lib.FingerPencil.Side == Lib.FingerPencil.TypeSide.Right ? JointType.HandRight : JointType.HandLeft].Position;
+                CameraSpacePoint hand = listOfjoints[Math.Max(0, (int)CalculateBodyID(0, listOfjoints))][Lib.FingerPencil.Side == Lib.FingerPencil.TypeSide.Right ? JointType.HandLeft : JointType.HandRight].Position;
                 Lib.FingerPencil.Calculate_FingerPencil(0, new OpenTK.Vector3(hand.X, hand.Y, hand.Z), frameDepth.data, floorClipPlane, BodyFile.Record_num_frame, BodyFile.RecordTime);
             }
 
