@@ -399,7 +399,8 @@ namespace DRABEVEL
             ImageSource colorCamera = null;
             KinectDrive.FrameDepth frameDepth = new KinectDrive.FrameDepth();
             KinectDrive.FrameIr frameIr = new KinectDrive.FrameIr();
-            HpgHough marker = null;
+            // Filled by the marker file's reader, as CSV_Create does for each frame.
+            HpgHough marker = new HpgHough(MainWindow.MyKinectDrive);
             bool ok;
             if (screen_number == 1)
             {
