@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Threading;
 
 namespace DRABEVEL
@@ -35,15 +36,17 @@ namespace DRABEVEL
             {
                 // Paused first, as the print window pauses a running player, so that it stays on the
                 // mark; GoToFrame only asks the player thread, so wait (running the UI thread's work)
-                // until the player reports the mark, at most 2 s as a frame that cannot be read is
-                // never reported.
+                // until the player reports the mark or the take is closed, at most 30 s as the print
+                // window's own wait for its images (a Theora take decodes a block that is not
+                // buffered first; a frame that cannot be read is never reported).
                 WorkSapace_PlayerControl player = GetPlayer(numFileSide);
                 if (!player.pause)
                 {
                     player.Button_Click(null, null);
                 }
                 player.GoToFrame(frameMarks[markIndex]);
-                for (int wait = 0; wait < 200 && player.IsVideoCharged && player.NumFrame != frameMarks[markIndex]; wait++)
+                Stopwatch waited = Stopwatch.StartNew();
+                while (waited.Elapsed < TimeSpan.FromSeconds(30) && player.IsVideoCharged && player.NumFrame != frameMarks[markIndex])
                 {
                     Thread.Sleep(10);
                     player.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => { }));
