@@ -236,6 +236,18 @@ namespace DRABEVEL
         /// <summary>Where a camera point falls on the image.</summary>
         protected abstract Point MapPoint(CoordinateMapper coordinateMapper, CameraSpacePoint position);
 
+        /// <summary>The part of the camera image that the view shows: all of it, unless a view cuts it.</summary>
+        protected virtual Int32Rect DisplayArea(int imageWidth, int imageHeight)
+        {
+            return new Int32Rect(0, 0, imageWidth, imageHeight);
+        }
+
+        /// <summary>
+        /// The 2D measurement points last handed in with a frame (the colour view draws them and
+        /// places them with the mouse), in the display's coordinates as seen with the mirror on.
+        /// </summary>
+        protected _2D_CoordinatePoints points2D = null;
+
         public virtual void Paint(CoordinateMapper coordinateMapper, ushort numBody, FrameEdges clippedEdge,
                                   ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg,
                                   Microsoft.Kinect.Vector4 floorClipPlane, List<IReadOnlyDictionary<JointType, Joint>> listOfjoints,
@@ -254,7 +266,7 @@ namespace DRABEVEL
             {
                 try
                 {
-                    PaintFrame(coordinateMapper, numBody, clippedEdge, colorCameraImg, DepthImg, IrImg, listOfjoints, listHandLeftState, listHandRightState, myMarker, myFrameDepth);
+                    PaintFrame(coordinateMapper, numBody, clippedEdge, colorCameraImg, DepthImg, IrImg, floorClipPlane, listOfjoints, listHandLeftState, listHandRightState, myMarker, myFrameDepth, _2D_Points);
                 }
                 catch (Exception e)
                 {
@@ -270,18 +282,30 @@ namespace DRABEVEL
         private volatile bool paintPending = false;
 
         private void PaintFrame(CoordinateMapper coordinateMapper, ushort numBody, FrameEdges clippedEdge,
-                                ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg,
+                                ImageSource colorCameraImg, ImageSource DepthImg, ImageSource IrImg, Microsoft.Kinect.Vector4 floorClipPlane,
                                 List<IReadOnlyDictionary<JointType, Joint>> listOfjoints,
                                 List<HandState> listHandLeftState, List<HandState> listHandRightState,
-                                HpgHough myMarker, KinectDrive.FrameDepth myFrameDepth)
+                                HpgHough myMarker, KinectDrive.FrameDepth myFrameDepth, _2D_CoordinatePoints _2D_Points)
         {
-            ImageSource source = SelectImage(colorCameraImg, DepthImg, IrImg, myFrameDepth);
-            if (source == null)
+            ImageSource picture = SelectImage(colorCameraImg, DepthImg, IrImg, myFrameDepth);
+            if (picture == null)
             {
                 return;
             }
-            int width = (int)source.Width, height = (int)source.Height;
+            // The overlay is drawn in the display (the shown part of the picture) and is never
+            // flipped: with the mirror off a point at display X is drawn at width - X, as the
+            // first commit's 2D drawing routines do themselves when handed kagami false.
+            Int32Rect area = DisplayArea((int)picture.Width, (int)picture.Height);
+            ImageSource source = picture;
+            if (area.Width != (int)picture.Width)
+            {
+                source = new CroppedBitmap((BitmapSource)picture, area);
+                source.Freeze();
+            }
+            int width = area.Width, height = area.Height;
             int player = num_player;
+            bool mirror = kagami[player];
+            points2D = _2D_Points;
 
             DrawingVisual visual = new DrawingVisual();
             using (DrawingContext dc = visual.RenderOpen())
@@ -304,7 +328,9 @@ namespace DRABEVEL
                             {
                                 position.Z = 0.1f;
                             }
-                            jointPoints[joint.Key] = MapPoint(coordinateMapper, position);
+                            Point point = MapPoint(coordinateMapper, position);
+                            point.X -= area.X;
+                            jointPoints[joint.Key] = new Point(mirror ? point.X : width - point.X, point.Y);
                         }
                         paintBody.DrawBody(listOfjoints[i], jointPoints, dc, paintBody.bodyColors[i % paintBody.bodyColors.Count]);
                         if (i == active && listHandLeftState != null && listHandRightState != null && i < listHandLeftState.Count && i < listHandRightState.Count)
@@ -315,22 +341,28 @@ namespace DRABEVEL
                     }
                     if (player == 0)
                     {
-                        paintBody.DrawClippedEdges(clippedEdge, dc, width, height);
+                        // With the mirror off the camera's left edge is on the right of the picture.
+                        FrameEdges edges = clippedEdge;
+                        if (!mirror && edges.HasFlag(FrameEdges.Left) != edges.HasFlag(FrameEdges.Right))
+                        {
+                            edges ^= FrameEdges.Left | FrameEdges.Right;
+                        }
+                        paintBody.DrawClippedEdges(edges, dc, width, height);
                     }
                 }
                 if (marker[player] && myMarker != null && !depthView)
                 {
-                    myMarker.DrawHough(dc, 0, width, false, true);
+                    myMarker.DrawHough(dc, area.X, (int)picture.Width, false, mirror);
                 }
                 if (guideLine[player])
                 {
                     paintBody.DrawGuideLine(width, height, MainWindow.color_line, MainWindow.num_guide_lines, (int)MainWindow.width_guide_lines, MainWindow.alpha_guide_lines, dc);
                 }
-                // The measurement window open for this source draws its 2D part over the colour image,
-                // in image coordinates: no crop, and no flip (kagami true), since the view mirrors the
-                // overlay with the image (ApplyKagami). A MARKER window gets the rod ends of the frame
-                // (each line's P1 and P2, as OpenTK_Body.Charge_NewMarkerValues takes them), with or
-                // without a body; any other window the active body's joints (by JointType).
+                // The measurement window open for this source draws its 2D part over the colour image:
+                // handed camera colour points, it cuts them to the display (crop) and flips them with
+                // the mirror off (kagami), as its own code does. A MARKER window gets the rod ends of
+                // the frame (each line's P1 and P2, as OpenTK_Body.Charge_NewMarkerValues takes
+                // them), with or without a body; any other window the active body's joints (by JointType).
                 DRABEVEL.Measure.MeasureControl measure = player == 0 ? DRABEVEL.Measure.MeasureHelper.measureControlLive
                     : player == 1 ? DRABEVEL.Measure.MeasureHelper.measureControlPlay1 : DRABEVEL.Measure.MeasureHelper.measureControlPlay2;
                 if (measure != null && !depthView && measure.MeasureType == DRABEVEL.Measure.MeasureControlType.MARKER)
@@ -344,7 +376,7 @@ namespace DRABEVEL
                             points.Add(new Point(line.P2.X, line.P2.Y));
                         }
                     }
-                    measure._2D_Paint(dc, points, false, true);
+                    measure._2D_Paint(dc, points, true, mirror);
                 }
                 else if (measure != null && !depthView && coordinateMapper != null && active >= 0 && active < listOfjoints.Count)
                 {
@@ -353,7 +385,11 @@ namespace DRABEVEL
                     {
                         points.Add(MapPoint(coordinateMapper, listOfjoints[active][type].Position));
                     }
-                    measure._2D_Paint(dc, points, false, true);
+                    measure._2D_Paint(dc, points, true, mirror);
+                }
+                if (_2D_Points != null && !depthView)
+                {
+                    _2D_Points.Paint_2D(dc, floorClipPlane, mirror);
                 }
             }
             RenderTargetBitmap bodies = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
@@ -362,14 +398,14 @@ namespace DRABEVEL
 
             image.Source = source;
             overlay.Source = bodies;
-            OnPainted(source);
+            OnPainted(picture);
             AnswerPrint(source, bodies, width, height, player);
         }
 
         /// <summary>
         /// A print (PrintDialog, the course results) raises its flag for this screen and waits: the
-        /// frame as shown, picture and overlay, goes to it as a frozen DrawingImage, then both
-        /// flags are cleared (as the 3D view does for its images).
+        /// frame as shown, picture (flipped with the mirror off) and overlay, goes to it as a frozen
+        /// DrawingImage, then both flags are cleared (as the 3D view does for its images).
         /// </summary>
         private void AnswerPrint(ImageSource source, ImageSource bodies, int width, int height, int player)
         {
@@ -379,13 +415,15 @@ namespace DRABEVEL
             {
                 return;
             }
-            DrawingGroup frame = new DrawingGroup();
-            frame.Children.Add(new ImageDrawing(source, new Rect(0, 0, width, height)));
-            frame.Children.Add(new ImageDrawing(bodies, new Rect(0, 0, width, height)));
-            if (kagami[player])
+            DrawingGroup picture = new DrawingGroup();
+            picture.Children.Add(new ImageDrawing(source, new Rect(0, 0, width, height)));
+            if (!kagami[player])
             {
-                frame.Transform = new ScaleTransform(-1, 1, width / 2.0, 0);
+                picture.Transform = new ScaleTransform(-1, 1, width / 2.0, 0);
             }
+            DrawingGroup frame = new DrawingGroup();
+            frame.Children.Add(picture);
+            frame.Children.Add(new ImageDrawing(bodies, new Rect(0, 0, width, height)));
             DrawingImage shot = new DrawingImage(frame);
             shot.Freeze();
             if (depthView && first) { PrintDialog.DepthColorImage = shot; PrintDialog.GetDepthColorImage_Flag1 = false; }
@@ -395,16 +433,17 @@ namespace DRABEVEL
             PrintDialog.GetImage_Flag = false;
         }
 
-        /// <summary>Called on the UI thread after a frame is shown.</summary>
+        /// <summary>Called on the UI thread after a frame is shown, with the whole picture (not cut to the display).</summary>
         protected virtual void OnPainted(ImageSource shown) { }
 
+        /// <summary>
+        /// With the mirror on the picture is shown as the camera gives it (the mirror picture, as
+        /// the 3D view's); off, it is flipped. The overlay is drawn for the mirror sense (PaintFrame).
+        /// </summary>
         private void ApplyKagami()
         {
-            ScaleTransform mirror = new ScaleTransform(kagami[num_player] ? -1 : 1, 1);
-            image.RenderTransform = mirror;
-            overlay.RenderTransform = mirror;
+            image.RenderTransform = new ScaleTransform(kagami[num_player] ? 1 : -1, 1);
             image.RenderTransformOrigin = new Point(0.5, 0.5);
-            overlay.RenderTransformOrigin = new Point(0.5, 0.5);
         }
         #endregion
 
