@@ -49,6 +49,7 @@ namespace DRABEVEL
             overlay.MouseMove += Overlay_MouseMove;
             overlay.MouseLeftButtonUp += (s, e) => { draggedPoint = -1; overlay.ReleaseMouseCapture(); };
             overlay.MouseRightButtonUp += Overlay_MouseRightButtonUp;
+            overlay.LostMouseCapture += (s, e) => draggedPoint = -1;
         }
 
         public bool PrivacyModo_live => privacyModo[0];
@@ -111,12 +112,13 @@ namespace DRABEVEL
         /// <summary>
         /// The 2D point under the mouse, as the point set keeps it: the camera pixel less
         /// DISPLAY_CROP, so with the mirror off the display X is flipped back (1500 - X).
+        /// A position past an edge of the display (a captured drag) is taken at that edge.
         /// </summary>
         private Point PointUnderMouse(MouseEventArgs e)
         {
             Point position = e.GetPosition(overlay);
-            double x = position.X * overlay.Source.Width / overlay.ActualWidth;
-            double y = position.Y * overlay.Source.Height / overlay.ActualHeight;
+            double x = Math.Max(0, Math.Min(overlay.Source.Width - 1, position.X * overlay.Source.Width / overlay.ActualWidth));
+            double y = Math.Max(0, Math.Min(overlay.Source.Height - 1, position.Y * overlay.Source.Height / overlay.ActualHeight));
             return new Point(kagami[num_player] ? x : overlay.Source.Width - x, y);
         }
 
@@ -135,8 +137,9 @@ namespace DRABEVEL
             }
             else if (linePending)
             {
-                linePending = false;
-                points2D.AddLinePoint(point);
+                // A refused end point adds nothing and keeps the start pending: the next click tries again.
+                int count = points2D.getNumberOf2DPoint();
+                linePending = !points2D.AddLinePoint(point) && points2D.getNumberOf2DPoint() == count;
             }
             else
             {
@@ -146,7 +149,7 @@ namespace DRABEVEL
 
         private void Overlay_MouseMove(object sender, MouseEventArgs e)
         {
-            if (draggedPoint >= 0 && e.LeftButton == MouseButtonState.Pressed && points2D != null)
+            if (draggedPoint >= 0 && e.LeftButton == MouseButtonState.Pressed && points2D != null && overlay.Source != null)
             {
                 points2D.ChangePointPosition(PointUnderMouse(e), draggedPoint);
             }
