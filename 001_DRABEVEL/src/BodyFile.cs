@@ -352,6 +352,7 @@ namespace DRABEVEL
             {
                 return Close_RecordFile_Result.DOUBLE_CLOSE;
             }
+            bool releaseScheduled = false;
 
             try
             {
@@ -523,9 +524,9 @@ namespace DRABEVEL
                             convertingVideo = true;
                             Thread thread_end = new Thread(() =>
                             {
-                                num_thread_encoder++;
+                                lock (Lock_num_thread_encoder) { num_thread_encoder++; }
                                 EncodecThread(numBlock, numFramesInBuffer, converterBufferAux);
-                                num_thread_encoder--;
+                                lock (Lock_num_thread_encoder) { num_thread_encoder--; }
 
 
 
@@ -652,6 +653,7 @@ namespace DRABEVEL
                             });
                         });
                         a.Start();
+                        releaseScheduled = true;
                     }
                     else
                     {
@@ -715,6 +717,7 @@ namespace DRABEVEL
                                 }));
                             });
                             a.Start();
+                            releaseScheduled = true;
                         }
                         else
                         {
@@ -735,6 +738,7 @@ namespace DRABEVEL
                                 }));
                             });
                             a.Start();
+                            releaseScheduled = true;
                             // FECHAR FICHEIRO DO MAPPING
                             File_Mapping.CloseRecord_ColorToDepthTable();
                         }
@@ -759,6 +763,7 @@ namespace DRABEVEL
                         }));
                     });
                     a.Start();
+                    releaseScheduled = true;
                     // FECHAR FICHEIRO DO COLOR to DEPTH
                     File_Mapping.CloseRecord_ColorToDepthTable();
                 }
@@ -871,6 +876,11 @@ namespace DRABEVEL
             catch (Exception Ex)
             {
                 LogOut.WriteLine(Ex.Message + Environment.NewLine + Ex.StackTrace, LogOut.LogLevel.Debug);
+                closing_RecordFile = false;
+                if (!releaseScheduled)
+                {
+                    Monitor.Exit(LockForCloseRecordFile);
+                }
                 return Close_RecordFile_Result.ERROR;
             }
 
@@ -892,6 +902,8 @@ namespace DRABEVEL
             BinaryFormatter bFormatter = new BinaryFormatter();
             long numFrame_len;
             byte versionColor = 0;
+            List<long> listFilePosition_convert = new List<long>();
+            FileStream fs_convert_color = null;
             converterBlock = 0;
             converterCurrentBlock = 1;
             converterCurrentBlockWrite = 1;
@@ -899,7 +911,7 @@ namespace DRABEVEL
 
             try
             {
-                numFrame_len = PlayFileColorGeneric_Open(FilePathColor, ref fs_play_color, ref listFilePosition_play_color2, ref versionColor);
+                numFrame_len = PlayFileColorGeneric_Open(FilePathColor, ref fs_convert_color, ref listFilePosition_convert, ref versionColor);
             }
             catch (Exception e)
             {
@@ -936,12 +948,12 @@ namespace DRABEVEL
 
 
                 // OBTER RESOLUÇÃO DE COR
-                fs_play_color.Seek(listFilePosition_play_color2[0], SeekOrigin.Begin);
+                fs_convert_color.Seek(listFilePosition_convert[0], SeekOrigin.Begin);
 
-                bFormatter.Deserialize(fs_play_color);
+                bFormatter.Deserialize(fs_convert_color);
                 // ler a cor do primeiro frame para obter a altura e largura
-                int frameColorWidth = (int)bFormatter.Deserialize(fs_play_color); // Width
-                int frameColorHeight = (int)bFormatter.Deserialize(fs_play_color); // Height
+                int frameColorWidth = (int)bFormatter.Deserialize(fs_convert_color); // Width
+                int frameColorHeight = (int)bFormatter.Deserialize(fs_convert_color); // Height
 
               
             }
@@ -958,7 +970,7 @@ namespace DRABEVEL
 
                 // IR PARA O INICIO
                 int coutBufferframe = 0;
-                fs_play_color.Seek(listFilePosition_play_color2[0], SeekOrigin.Begin);
+                fs_convert_color.Seek(listFilePosition_convert[0], SeekOrigin.Begin);
                 videoTheoraFrame[] converterBuffer_Aux = new videoTheoraFrame[64];
 
 
@@ -970,10 +982,10 @@ namespace DRABEVEL
                     {
                         try
                         {
-                            converterBuffer_Aux[coutBufferframe].timeStamp = (long)myBf.Deserialize(fs_play_color); ;
-                            converterBuffer_Aux[coutBufferframe].frameColorWidth = (int)myBf.Deserialize(fs_play_color); // Width
-                            converterBuffer_Aux[coutBufferframe].frameColorHeight = (int)myBf.Deserialize(fs_play_color); // Height
-                            converterBuffer_Aux[coutBufferframe].frameColorArray = LZ4.LZ4Codec.Unwrap((byte[])myBf.Deserialize(fs_play_color), 0); // data
+                            converterBuffer_Aux[coutBufferframe].timeStamp = (long)myBf.Deserialize(fs_convert_color); ;
+                            converterBuffer_Aux[coutBufferframe].frameColorWidth = (int)myBf.Deserialize(fs_convert_color); // Width
+                            converterBuffer_Aux[coutBufferframe].frameColorHeight = (int)myBf.Deserialize(fs_convert_color); // Height
+                            converterBuffer_Aux[coutBufferframe].frameColorArray = LZ4.LZ4Codec.Unwrap((byte[])myBf.Deserialize(fs_convert_color), 0); // data
                         }
                         catch (Exception e)
                         {
@@ -999,9 +1011,9 @@ namespace DRABEVEL
 
                         Thread threadEncoder = new Thread(() =>
                         {
-                            num_thread_encoder++;
+                            lock (Lock_num_thread_encoder) { num_thread_encoder++; }
                             EncodecThread(numBlock, numFramesInBuffer, converterBufferAux);
-                            num_thread_encoder--;
+                            lock (Lock_num_thread_encoder) { num_thread_encoder--; }
                             converterCurrentFrame = numBlock * 64;
                         });
                         threadEncoder.Start();
@@ -1030,12 +1042,12 @@ namespace DRABEVEL
                 fs_record_color = null;
 
 
-                if (fs_play_color != null)
+                if (fs_convert_color != null)
                 {
-                    fs_play_color.Close();
-                    fs_play_color.Dispose();
-                    listFilePosition_play_color2.Clear();
-                    fs_play_color = null;
+                    fs_convert_color.Close();
+                    fs_convert_color.Dispose();
+                    listFilePosition_convert.Clear();
+                    fs_convert_color = null;
                 }
 
                 System.IO.File.Delete(FilePathColor);
@@ -1067,6 +1079,7 @@ namespace DRABEVEL
             }
 
             CSharp_Theora.Encoder encoder = new CSharp_Theora.Encoder(frameColorWidth, frameColorHeight);
+            CSharp_Theora.TheoraPacket[] encodedImage = new CSharp_Theora.TheoraPacket[10];
             BinaryFormatter bFormatter = new BinaryFormatter();
 
             for (int i = 0; i < numFramesInBuffer; i++)
@@ -1249,6 +1262,7 @@ namespace DRABEVEL
         static CSharp_Theora.TheoraPacket[] encodedImage = new CSharp_Theora.TheoraPacket[10];
         static CSharp_Theora.Encoder encoder;
         static byte num_thread_encoder = 0;
+        private static object Lock_num_thread_encoder = new object();
 
         private static List<FrameBuffer> list_frameBuffer = new List<FrameBuffer>();
         public static Semaphore Semaphore_frameBuffer = new Semaphore(1, 1);
@@ -1357,9 +1371,9 @@ namespace DRABEVEL
 
                             Thread threadEncoder = new Thread(() =>
                             {
-                                num_thread_encoder++;
+                                lock (Lock_num_thread_encoder) { num_thread_encoder++; }
                                 EncodecThread(numBlock, numFramesInBuffer, converterBufferAux);
-                                num_thread_encoder--;
+                                lock (Lock_num_thread_encoder) { num_thread_encoder--; }
                                 converterCurrentFrame = numBlock * 64;
                             });
                             threadEncoder.Priority = ThreadPriority.Lowest;
@@ -2248,8 +2262,7 @@ namespace DRABEVEL
                 if (numFrame_aux < listFilePosition_play_color.Count && numFrame_aux >= 0)
                 {
                     fs_play_color.Seek(listFilePosition_play_color[(int)numFrame_aux], SeekOrigin.Begin);
-                    PlayFileGeneric_GetFrameColor(version_Play, ref cameraColor, fs_play_color, ref ColorTimeStamp);
-                    return false;
+                    return PlayFileGeneric_GetFrameColor(version_Play, ref cameraColor, fs_play_color, ref ColorTimeStamp);
                 }
             }
             else if (fs_play_video != null)
@@ -2275,8 +2288,7 @@ namespace DRABEVEL
                 if (numFrame_aux < listFilePosition_play_color2.Count && numFrame_aux >= 0)
                 {
                     fs_play_color2.Seek(listFilePosition_play_color2[(int)numFrame_aux], SeekOrigin.Begin);
-                    PlayFileGeneric_GetFrameColor(version_Play, ref cameraColor, fs_play_color2, ref ColorTimeStamp);
-                    return false;
+                    return PlayFileGeneric_GetFrameColor(version_Play, ref cameraColor, fs_play_color2, ref ColorTimeStamp);
                 }
             }
             else if (fs_play_video2 != null)
