@@ -648,14 +648,17 @@ namespace DRABEVEL
                 long fp = 0;
                 // Uses the same frame number as the body stream. The depth stream therefore has to
                 // be indexed frame for frame with the body stream.
-                fs_depth.Seek(listFilePosition_depth[(int)numFrame], SeekOrigin.Begin);
+                if (fs_depth != null && listFilePosition_depth != null)
+                {
+                    fs_depth.Seek(listFilePosition_depth[(int)numFrame], SeekOrigin.Begin);
 
-                // Depthファイルから得られたDepthFrame
-                // 生成した、Depthからカラーへのマッピングテーブルを作る。
-                // 未代入のときはcolorToDepthMappingTable == null 
-                // 以後は存在するcolorToDepthMapping_NumDataは-1、
-                BodyFile.PlayFileGeneric_GetFrameDepth(version, ref frameDepth, 
-                    fs_depth, ref fp);
+                    // Depthファイルから得られたDepthFrame
+                    // 生成した、Depthからカラーへのマッピングテーブルを作る。
+                    // 未代入のときはcolorToDepthMappingTable == null 
+                    // 以後は存在するcolorToDepthMapping_NumDataは-1、
+                    BodyFile.PlayFileGeneric_GetFrameDepth(version, ref frameDepth, 
+                        fs_depth, ref fp);
+                }
                 var colorToDepthMappingTableTMP =
                     File_Mapping.Get_CSV_ColorToDepthMappingArray
                     (numFrame, ref colorToDepthMapping_NumData);
@@ -910,7 +913,8 @@ namespace DRABEVEL
 
                         // Points that have not been placed yet get "ーー". Example: with 5 placed
                         // points, rows 0..4 get coordinates.
-                        if (WorkSpace._2D_CoordinatePoints_Play1.getNumberOf2DPoint() >= numJoint + 1)
+                        if (WorkSpace._2D_CoordinatePoints_Play1.getNumberOf2DPoint() >= numJoint + 1
+                            + ((!WorkSpace_FeelField_8Point.IsKagami && numJoint % 2 == 1) ? 1 : 0))
                         {
                             Vector3 CoordinatesOf8Point;
 
