@@ -189,7 +189,7 @@ namespace DRABEVEL.Chart
                     if (ct == ChartElementType.DataPoint)
                     {
                         DataPoint dp = e.HitTestResult.Series.Points[e.HitTestResult.PointIndex];
-                        e.Text = "Distant :" + ((double)dp.XValue).ToString() + " Frame: " + dp.YValues?.ToString();
+                        e.Text = "Distant :" + ((double)dp.XValue).ToString() + " Frame: " + string.Join(", ", dp.YValues ?? new double[0]);
                     }
                     else this.n++;
                     break;
