@@ -8,13 +8,14 @@ namespace DRABEVEL
     public partial class CloseDialog : Window
     {
         /// <summary>
-        /// The main window stays disabled until a button is pressed; both handlers enable it again.
+        /// The main window stays disabled until this dialog closes, however it is closed.
         /// </summary>
         public CloseDialog()
         {
             InitializeComponent();
             MainWindow.ChargeDataBinding(this);
             MainWindow.myMainWindows.IsEnabled = false;
+            this.Closed += (s, e) => MainWindow.myMainWindows.IsEnabled = true;
             this.Topmost = true;
         }
 
