@@ -27,6 +27,7 @@ namespace DRABEVEL
             // Clearing the shared reference lets a new ColorSetting be created the next time one
             // is needed. This runs on every close, whatever the path.
             Setting.colorSetting = null;
+            Owner.IsEnabled = true;
         }
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
@@ -355,8 +356,7 @@ namespace DRABEVEL
                 // inside SaveSetting.
                 HpgColorSetting.SaveSetting("");
 
-                // The owner must be re-enabled before closing, or it stays disabled after this
-                // window is gone. Both exit paths (OK and ×) do this.
+                // Window_Closed also re-enables the owner, whatever way this window is closed.
                 Owner.IsEnabled = true;
                 this.Close();
             }
