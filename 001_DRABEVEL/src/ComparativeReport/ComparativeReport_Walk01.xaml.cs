@@ -280,7 +280,10 @@ namespace DRABEVEL.ComparativeReport
                 {
                     this.Dispatcher.Invoke(() =>
                     {
-                        imageControl.Source = (new BitMapTransform().ToWpfBitmap((Bitmap)System.Drawing.Image.FromFile(img_path))).Clone();
+                        using (Bitmap loadedBitmap = (Bitmap)System.Drawing.Image.FromFile(img_path))
+                        {
+                            imageControl.Source = (new BitMapTransform().ToWpfBitmap(loadedBitmap)).Clone();
+                        }
                     });
                 }
             }
@@ -514,6 +517,10 @@ namespace DRABEVEL.ComparativeReport
 
                 // The control state is saved only after every image was written. A failure before
                 // this point leaves the cache invalid, and the images are remade on the next open.
+                if (_controlTime_ForceFinish)
+                {
+                    return;
+                }
                 Save_ControlFileState(path);
             }
             catch (Exception e)
@@ -627,6 +634,10 @@ namespace DRABEVEL.ComparativeReport
                     OpenTK_Body.EndMultyPaintBody();
                 }
 
+                if (_controlTime_ForceFinish)
+                {
+                    return;
+                }
                 Save_ControlFileState(path);
             }
             catch (Exception e)
