@@ -714,11 +714,12 @@ namespace DRABEVEL.ComparativeReport
                 #region scoreExercisePath
 
                 // 前回の履歴も含めて指定しなおす。
+                scoreExercisePath_FrontSnap = null;
                 if (folderCoursePath_Content.Length > exerciseNumber_FrontSnap)
                 {
                     // The first file whose name contains "score.csv" and not ".Bak" is used.
-                    // scoreExercisePath_FrontSnap is a field, so if no file matches, the path
-                    // found on a previous call is reused.
+                    // scoreExercisePath_FrontSnap is cleared first, so if no file matches, no
+                    // file is read.
                     string[] files = Directory.GetFiles(folderCoursePath_Content[exerciseNumber_FrontSnap]);
                     foreach (string file in files)
                     {
@@ -838,6 +839,7 @@ namespace DRABEVEL.ComparativeReport
                 #region scoreExercisePath
 
                 // 前回の履歴も含めて指定しなおす。
+                scoreExercisePath_Banzai = null;
                 if (folderCoursePath_Content.Length > exerciseNumber_Banzai)
                 {
                     string[] files = Directory.GetFiles(folderCoursePath_Content[exerciseNumber_Banzai]);
