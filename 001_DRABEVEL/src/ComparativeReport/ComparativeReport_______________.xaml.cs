@@ -683,7 +683,8 @@ namespace DRABEVEL.ComparativeReport
             {
                 // The score file is looked for only when the listing has at least two folders. The
                 // first file whose path contains "score.csv" and does not contain ".Bak" is used.
-                // If none is found, the path from an earlier call is kept.
+                // If none is found, no score is read.
+                scoreExercisePath_FrontSnap = null;
                 if (folderCoursePath_Content.Length >= 2)
                 {
                     string[] fileExercisePathList_FrontSnap = System.IO.Directory.GetFiles(folderCoursePath_Content[exerciseNumber_FrontSnap]);
@@ -822,6 +823,7 @@ namespace DRABEVEL.ComparativeReport
                 // The arm-raise score is looked for only when the listing has at least three
                 // folders. A key that is missing leaves its slot null, and the label shows
                 // nothing.
+                scoreExercisePath_Banzai = null;
                 if (folderCoursePath_Content.Length >= 3)
                 {
                     string[] fileExercisePathList_Banzai = System.IO.Directory.GetFiles(folderCoursePath_Content[exerciseNumber_Banzai]);
@@ -1050,9 +1052,11 @@ namespace DRABEVEL.ComparativeReport
             {
                 // IsVideoCharged is cleared before the file is selected, so the wait below only
                 // ends once this recording has loaded and not on a flag left over from the
-                // previous one. This line dereferences workSpace_playerControl1 without a null
-                // check.
-                WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
+                // previous one. If player 1 does not exist yet, the flag is left alone.
+                if (WorkSpace.workSpace_playerControl1 != null)
+                {
+                    WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
+                }
                 DRABEVEL.CourseResult.CourseResultHelper.SelectedItem = exerciseNumber_FrontSnap;
                 WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FrontSnap], DRABEVEL.CourseResult.CourseResultHelper.CourseResult_title);
             }));
