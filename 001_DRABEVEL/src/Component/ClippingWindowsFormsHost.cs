@@ -54,21 +54,20 @@ namespace DRABEVEL.Component {
             Rect scrollRect;
 
             // 위젯 영역 강제수정
-            if (ClippingEnable == false) {
+            if (ClippingEnable == false || this._getTopScrollViewer() == null) {
                 Point pt = this.PointToScreen(new Point(0.0, 0.0));
-                int sx = (int) pt.X, sy = (int) pt.Y;
-                // Width and Height are layout units, added to the point from PointToScreen without
-                // any DPI scaling.
-                int ex = (int) (pt.X + Width), ey = (int) (pt.Y + Height);
+                Point end = this.PointToScreen(new Point(ActualWidth, ActualHeight));
+                int sx = 0, sy = 0;
+                // The region is relative to the hosted window; its size comes from PointToScreen
+                // in device pixels.
+                int ex = (int) (end.X - pt.X), ey = (int) (end.Y - pt.Y);
 
                 SetWindowRgn(Handle, CreateRectRgn(sx, sy, ex, ey), true);
                 return;
             }
 
             scrollRect = this._getScrollRect();
-            // Only width and height are scaled; X and Y come from PointToScreen and are kept as
-            // they are. At a 1.5 transform, a 200 by 100 viewport becomes 300 by 150.
-            scrollRect = this._scaleDpi(scrollRect);
+            // The rect comes from PointToScreen and is already in device pixels.
             if (scrollRect.Width > 0 && scrollRect.Height > 0) {
                 int sx, sy, ex, ey;
                 // Ceiling rounds each edge up, so 10.2 gives 11 and 110.7 gives 111.
@@ -139,8 +138,7 @@ namespace DRABEVEL.Component {
                 if (parent is ScrollViewer scrollViewer) lastScrollViewer = scrollViewer;
             }
 
-            // Null when no ScrollViewer is an ancestor; the caller uses the result without
-            // checking.
+            // Null when no ScrollViewer is an ancestor; the update then uses the host's own size.
             return lastScrollViewer;
         }
 
