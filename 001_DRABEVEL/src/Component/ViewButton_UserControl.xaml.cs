@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
@@ -18,13 +19,13 @@ namespace DRABEVEL.Component {
                 // whatever the active state.
                 if (value)
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        if(!enable) this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                        else this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        if(!enable) this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap());
+                        else this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap());
                     }));
                 else
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        if (!enable) this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                        else this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControler.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        if (!enable) this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap());
+                        else this.imgView.Source = FromHBitmap(Properties.Resources.viewControler.GetHbitmap());
                     }));
                 // The field is written after the image update, so the dispatched delegate sees the
                 // previous active value, which it does not read.
@@ -41,12 +42,12 @@ namespace DRABEVEL.Component {
                 // active and normal otherwise.
                 if (value)
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        if (!active) this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControler.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                        else this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        if (!active) this.imgView.Source = FromHBitmap(Properties.Resources.viewControler.GetHbitmap());
+                        else this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap());
                     }));
                 else
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap());
                     }));
                 // Disabling only swaps the image; the active state is kept and shows again once
                 // Enable is true.
@@ -58,6 +59,19 @@ namespace DRABEVEL.Component {
             InitializeComponent();
         }
 
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(System.IntPtr hObject);
+
+        private static BitmapSource FromHBitmap(System.IntPtr hBitmap) {
+            try {
+                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally {
+                DeleteObject(hBitmap);
+            }
+        }
+
         private void Image_MouseDown(object sender, MouseButtonEventArgs e) {
             // Clicks are ignored while disabled, so the active state cannot change then.
             if (!enable) return;
@@ -65,13 +79,13 @@ namespace DRABEVEL.Component {
             // images are used.
             if (this.active) {
                 this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                    this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControler.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imgView.Source = FromHBitmap(Properties.Resources.viewControler.GetHbitmap());
                 }));
                 this.active = false;
             }
             else {
                 this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                    this.imgView.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap(), System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap());
                 }));
                 this.active = true;
             }
