@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Interop;
+using System.Runtime.InteropServices;
 
 namespace DRABEVEL.Component
 {
@@ -36,10 +37,7 @@ namespace DRABEVEL.Component
                         imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                             delegate ()
                             {
-                                imgView.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrameMark.GetHbitmap(),
-                                    IntPtr.Zero,
-                                    System.Windows.Int32Rect.Empty,
-                                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                                imgView.Source = ToBitmapSource(Properties.Resources.FrameMark);
                             }
                         ));
                     }
@@ -48,10 +46,7 @@ namespace DRABEVEL.Component
                         imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                             delegate ()
                             {
-                                imgView.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrameMark_NotSelected.GetHbitmap(),
-                                    IntPtr.Zero,
-                                    System.Windows.Int32Rect.Empty,
-                                    System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                                imgView.Source = ToBitmapSource(Properties.Resources.FrameMark_NotSelected);
                             }
                         ));
                     }
@@ -71,6 +66,28 @@ namespace DRABEVEL.Component
             InitializeComponent();
         }
 
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        private static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
+        {
+            using (bitmap)
+            {
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                        IntPtr.Zero,
+                        System.Windows.Int32Rect.Empty,
+                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
+        }
+
         /// <summary>
         /// A click always flips the state and always raises the event. This keeps the same order as
         /// the setter: image, then field, then event.
@@ -84,10 +101,7 @@ namespace DRABEVEL.Component
                 imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                     delegate ()
                     {
-                        imgView.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrameMark_NotSelected.GetHbitmap(),
-                            IntPtr.Zero,
-                            System.Windows.Int32Rect.Empty,
-                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        imgView.Source = ToBitmapSource(Properties.Resources.FrameMark_NotSelected);
                     }
                 ));
                 active = false;
@@ -97,10 +111,7 @@ namespace DRABEVEL.Component
                 imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                     delegate ()
                     {
-                        imgView.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.FrameMark.GetHbitmap(),
-                            IntPtr.Zero,
-                            System.Windows.Int32Rect.Empty,
-                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                        imgView.Source = ToBitmapSource(Properties.Resources.FrameMark);
                     }
                 ));
                 active = true;
