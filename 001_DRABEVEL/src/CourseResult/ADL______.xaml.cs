@@ -424,15 +424,24 @@ namespace DRABEVEL.CourseResult
                                 {
                                     if (File.Exists(path_color))
                                     {
-                                        imageColor = new BitMapTransform().ToWpfBitmap(System.Drawing.Image.FromFile(path_color) as System.Drawing.Bitmap);
+                                        using (System.Drawing.Bitmap bmp = System.Drawing.Image.FromFile(path_color) as System.Drawing.Bitmap)
+                                        {
+                                            imageColor = new BitMapTransform().ToWpfBitmap(bmp);
+                                        }
                                     }
                                     if (File.Exists(path_3dFront))
                                     {
-                                        image3D_Front = new BitMapTransform().ToWpfBitmap(System.Drawing.Image.FromFile(path_3dFront) as System.Drawing.Bitmap);
+                                        using (System.Drawing.Bitmap bmp = System.Drawing.Image.FromFile(path_3dFront) as System.Drawing.Bitmap)
+                                        {
+                                            image3D_Front = new BitMapTransform().ToWpfBitmap(bmp);
+                                        }
                                     }
                                     if (File.Exists(path_3dSide))
                                     {
-                                        image3D_Side = new BitMapTransform().ToWpfBitmap(System.Drawing.Image.FromFile(path_3dSide) as System.Drawing.Bitmap);
+                                        using (System.Drawing.Bitmap bmp = System.Drawing.Image.FromFile(path_3dSide) as System.Drawing.Bitmap)
+                                        {
+                                            image3D_Side = new BitMapTransform().ToWpfBitmap(bmp);
+                                        }
                                     }
                                     return false;
                                 }
