@@ -140,6 +140,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                 }
             };
             timer.Start();
+            this.Closed += (object s2, EventArgs args2) => timer.Stop();
 
             // Focus is set after the queued layout pass, when the item containers and their text
             // boxes exist.
