@@ -412,7 +412,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                 InputEvaluationFIM.ReadData();
             try
             {
-                if (File.Exists(path))
+                if (File.Exists(path) && !File.Exists(path_output))
                 {
                     Hashtable readData = Common.ReadData("EvaluationINFO.csv", 1);
 
@@ -425,8 +425,8 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     // 出力ファイルが2つあるのは混乱のもと！
                     try
                     {
-                        // A failed delete is ignored, so the next read migrates again and
-                        // overwrites Evaluation_INFO.csv with the old file's values.
+                        // A failed delete is ignored; later reads do not migrate again,
+                        // because Evaluation_INFO.csv then already exists.
                         File.Delete(path); //旧ファイルは削除
                     }
                     catch { }
