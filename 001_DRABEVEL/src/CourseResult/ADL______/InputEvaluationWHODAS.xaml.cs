@@ -208,6 +208,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                 }
             };
             t.Start();
+            Closed += (s, args) => t.Stop();
 
 
             // 先頭の入力欄にフォーカスを当てる
