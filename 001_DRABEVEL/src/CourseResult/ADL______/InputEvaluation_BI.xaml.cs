@@ -41,7 +41,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
 
             iscList.ItemsSource = _inputData;
 
-            // This timer is never stopped. It keeps re-applying button highlights from each
+            // This timer runs until the window closes. It keeps re-applying button highlights from each
             // TextBox, which covers rows whose controls were generated after the first
             // TextChanged.
             var safetyTimer = new DispatcherTimer();
@@ -53,6 +53,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                 }
             };
             safetyTimer.Start();
+            this.Closed += (s, args) => safetyTimer.Stop();
             // Focus
             this.Dispatcher.InvokeAsync(() =>
             {
@@ -437,7 +438,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
         }
 
         /// <summary>
-        /// If the older EvaluationBI.csv exists, its values are mapped by Old_ID into a new
+        /// If the older EvaluationBI.csv exists and Evaluation_BI.csv does not, its values are mapped by Old_ID into a new
         /// Evaluation_BI.csv and the old file is deleted. Then the new file is read from column 2.
         /// Any failure is logged and gives an empty table.
         /// </summary>
@@ -446,7 +447,8 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
             try
             {
                 string oldPath = DRABEVEL.CourseResult.ADL運動機能計測.Common.Get_CsvFilePath("EvaluationBI.csv");
-                if (File.Exists(oldPath))
+                string newPath = DRABEVEL.CourseResult.ADL運動機能計測.Common.Get_CsvFilePath("Evaluation_BI.csv");
+                if (File.Exists(oldPath) && !File.Exists(newPath))
                 {
                     // 旧ファイルをval_pos:1で読んで全ID付与した新ファイルを書き、旧ファイルは消しましょう
 
@@ -459,8 +461,8 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     }
                     SaveData(inputData);
 
-                    // A failed delete is ignored. The old file would then be converted again on
-                    // the next load, which overwrites the new file.
+                    // A failed delete is ignored. The old file is not converted again while the
+                    // new file exists.
                     try
                     { File.Delete(oldPath); }
                     catch { }
