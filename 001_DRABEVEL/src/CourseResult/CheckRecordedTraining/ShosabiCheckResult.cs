@@ -92,8 +92,8 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
 
                 // Takes the 21 characters after the last backslash as the session part of the body
                 // file name. The folder name must have at least that many characters after the
-                // separator, or Substring throws. That exception is caught below, and the method
-                // goes on to the score sheet.
+                // separator, or Substring throws. That exception is caught below and fails the
+                // exercise.
                 string session_data = path_bodyfile.Substring(path_bodyfile.LastIndexOf('\\') + 1, 21);
                 string filepath = "";
                 filepath = Path.Combine(path_bodyfile, "Kinect-Body-" + session_data + ".kb");
@@ -174,6 +174,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
@@ -421,6 +422,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
@@ -677,6 +679,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
@@ -929,6 +932,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
@@ -1168,6 +1172,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
@@ -1540,6 +1545,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
@@ -1767,6 +1773,7 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
             }
             catch
             {
+                return false;
             }
             finally
             {
