@@ -375,6 +375,7 @@ namespace DRABEVEL.CourseResult
             if (courseExecuteFinalize || courseSteepCounter >= menuCourseXmlList.courseInfo.CourseItems.Count)
             {
                 Comment commentWindow = null;
+                bool restartedRepeat = false;
                 try
                 {
                     #region Finalize
@@ -660,6 +661,7 @@ namespace DRABEVEL.CourseResult
                             // new output folder.
                             CourseExecute(menuCourseNamePath);
                         }));
+                        restartedRepeat = true;
                     }
                     #endregion
 
@@ -667,8 +669,8 @@ namespace DRABEVEL.CourseResult
                 finally
                 {
                     // Live view and the exit block are released on every way out of finalizing
-                    // except stepping back, where the course continues.
-                    if (commentWindow == null || (!commentWindow.IsBack))
+                    // except stepping back or a repeat restart, where the course continues.
+                    if (!restartedRepeat && (commentWindow == null || (!commentWindow.IsBack)))
                     {
                         WorkSpace.BlockLive = false;
 
@@ -726,12 +728,13 @@ namespace DRABEVEL.CourseResult
                                 xmlPath = WorkSpace_View_Menu.GetEvaluationPath(menuCourseXmlList.courseInfo.CourseItems[courseSteepCounter].Name);
                                 // A missing evaluation is reported and skipped by running the next
                                 // item right away. The nested call increments the counter again,
-                                // and the outer increment below then runs as well.
+                                // so it is stepped back once here to offset the outer increment below.
                                 if (xmlPath == null)
                                 {
                                     System.Windows.MessageBox.Show(MainWindow.myMainWindows, "Evaluation.xml " + menuCourseXmlList.courseInfo.CourseItems[courseSteepCounter].Name + " not exist", "ERROR!");
                                     courseSteepCounter++;
                                     CourseExecute_Next();
+                                    courseSteepCounter--;
                                     return;
                                 }
                             }
@@ -740,6 +743,7 @@ namespace DRABEVEL.CourseResult
                                 System.Windows.MessageBox.Show(MainWindow.myMainWindows, "Evaluation.xml " + menuCourseXmlList.courseInfo.CourseItems[courseSteepCounter].Name + " not exist", "ERROR!");
                                 courseSteepCounter++;
                                 CourseExecute_Next();
+                                courseSteepCounter--;
                                 return;
                             }
 
@@ -786,6 +790,7 @@ namespace DRABEVEL.CourseResult
                                     System.Windows.MessageBox.Show(MainWindow.myMainWindows, "Training " + menuCourseXmlList.courseInfo.CourseItems[courseSteepCounter].Name + " not exist", "ERROR!");
                                     courseSteepCounter++;
                                     CourseExecute_Next();
+                                    courseSteepCounter--;
                                     return;
                                 }
                             }
@@ -794,6 +799,7 @@ namespace DRABEVEL.CourseResult
                                 System.Windows.MessageBox.Show(MainWindow.myMainWindows, "Training " + menuCourseXmlList.courseInfo.CourseItems[courseSteepCounter].Name + " not exist", "ERROR!");
                                 courseSteepCounter++;
                                 CourseExecute_Next();
+                                courseSteepCounter--;
                                 return;
                             }
 
