@@ -32,7 +32,10 @@ namespace DRABEVEL.CourseResult
             {
                 if (System.IO.File.Exists(_folderCoursePath_Content[fileIndex] + "\\ImageMultiFrame3D.png"))
                 {
-                    imageMulti3D = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(_folderCoursePath_Content[fileIndex] + "\\ImageMultiFrame3D.png"));
+                    using (var savedBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(_folderCoursePath_Content[fileIndex] + "\\ImageMultiFrame3D.png"))
+                    {
+                        imageMulti3D = new BitMapTransform().ToWpfBitmap(savedBitmap);
+                    }
                 }
 
                 return false;
