@@ -419,7 +419,8 @@ namespace DRABEVEL.CourseResult
                 // that, so nothing is read and every field keeps its previous text.
                 if (currentResult != null && File.Exists(currentResult))
                 {
-                    CsvFileReader reader = new CsvFileReader(currentResult);
+                    using (CsvFileReader reader = new CsvFileReader(currentResult))
+                    {
                     CsvRow row = new CsvRow();
 
                     // The first row is a header and is discarded. An empty file makes the while
@@ -554,6 +555,7 @@ namespace DRABEVEL.CourseResult
                                 break;
                         }
                         index++;
+                    }
                     }
                 }
             }
