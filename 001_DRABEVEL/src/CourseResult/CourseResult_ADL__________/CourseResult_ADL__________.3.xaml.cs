@@ -780,6 +780,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 					// contains "score.csv". The match is a substring test, so any name ending in
 					// that text also matches. Which file is "first" follows the order
 					// Directory.GetFiles returns.
+					this.scoreWalking_path = null;
 					string[] files = Directory.GetFiles(this.folderCoursePath_Content[numExercise]);
 					string[] array = files;
 					for (int i = 0; i < array.Length; i = i + 1)
