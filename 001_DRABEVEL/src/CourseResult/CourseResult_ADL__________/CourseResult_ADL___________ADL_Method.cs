@@ -56,19 +56,19 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 
                         if (File.Exists(folderCoursePath_Content[numExercise] + @"\ImageColor1.png"))
                         {
-                            imageSource_Color1 = new BitMapTransform().ToWpfBitmap(Image.FromFile(folderCoursePath_Content[numExercise] + @"\ImageColor1.png") as System.Drawing.Bitmap);
+                            imageSource_Color1 = new BitMapTransform().ToWpfBitmap(Image.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + @"\ImageColor1.png"))) as System.Drawing.Bitmap);
                         }
                         if (File.Exists(folderCoursePath_Content[numExercise] + @"\ImageColor2.png"))
                         {
-                            imageSource_Color2 = new BitMapTransform().ToWpfBitmap(Image.FromFile(folderCoursePath_Content[numExercise] + @"\ImageColor2.png") as System.Drawing.Bitmap);
+                            imageSource_Color2 = new BitMapTransform().ToWpfBitmap(Image.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + @"\ImageColor2.png"))) as System.Drawing.Bitmap);
                         }
                         if (File.Exists(folderCoursePath_Content[numExercise] + @"\Image3D1.png"))
                         {
-                            imageSource_3D1 = new BitMapTransform().ToWpfBitmap(Image.FromFile(folderCoursePath_Content[numExercise] + @"\Image3D1.png") as System.Drawing.Bitmap);
+                            imageSource_3D1 = new BitMapTransform().ToWpfBitmap(Image.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + @"\Image3D1.png"))) as System.Drawing.Bitmap);
                         }
                         if (File.Exists(folderCoursePath_Content[numExercise] + @"\Image3D2.png"))
                         {
-                            imageSource_3D2 = new BitMapTransform().ToWpfBitmap(Image.FromFile(folderCoursePath_Content[numExercise] + @"\Image3D2.png") as System.Drawing.Bitmap);
+                            imageSource_3D2 = new BitMapTransform().ToWpfBitmap(Image.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + @"\Image3D2.png"))) as System.Drawing.Bitmap);
                         }
 
                         // The cached path leaves time, speed and score at their placeholder
@@ -419,11 +419,11 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 
                         if (File.Exists(folderCoursePath_Content[numExercise] + @"\resultImage_Top.png"))
                         {
-                            imageSource_Top = new BitMapTransform().ToWpfBitmap(Image.FromFile(folderCoursePath_Content[numExercise] + @"\resultImage_Top.png") as System.Drawing.Bitmap);
+                            imageSource_Top = new BitMapTransform().ToWpfBitmap(Image.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + @"\resultImage_Top.png"))) as System.Drawing.Bitmap);
                         }
                         if (File.Exists(folderCoursePath_Content[numExercise] + @"\resultImage_Lateral.png"))
                         {
-                            imageSource_Lateral = new BitMapTransform().ToWpfBitmap(Image.FromFile(folderCoursePath_Content[numExercise] + @"\resultImage_Lateral.png") as System.Drawing.Bitmap);
+                            imageSource_Lateral = new BitMapTransform().ToWpfBitmap(Image.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + @"\resultImage_Lateral.png"))) as System.Drawing.Bitmap);
                         }
 
                         return false;
