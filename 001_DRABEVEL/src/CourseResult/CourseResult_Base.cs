@@ -299,7 +299,7 @@ namespace DRABEVEL.CourseResult
 
                     // A canceled report is still cleaned up above, but it is never auto-saved, so
                     // a partial result is not written out.
-                    if (!_wasReportCanceled) fn_PDF_AutoSave();
+                    if (!_wasReportCanceled && !_controlTime_ForceFinish) fn_PDF_AutoSave();
 
 
                     // ダイアログ上でメソッドが呼び出されているので、ダイアログのスレッド命令で解除する必要がある。
