@@ -585,6 +585,10 @@ namespace DRABEVEL.CourseResult
                                     }
                                 }
                             }
+                            catch (Exception ex)
+                            {
+                                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+                            }
                             finally
                             {
                                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
@@ -615,7 +619,7 @@ namespace DRABEVEL.CourseResult
             {
                 MainWindow.myMainWindows.IsEnabled = false;
                 // The bone colours are shared settings. They are saved here and restored at the
-                // end of this method, so an early return from a wait loop leaves them changed.
+                // end of this method, also when a wait loop returns early.
                 boneColor_Live_OriginalValue = MainWindow.boneColor_Live;
                 boneColor_Play1_OriginalValue = MainWindow.boneColor_Play1;
                 boneColor_Play2_OriginalValue = MainWindow.boneColor_Play2;
@@ -627,6 +631,8 @@ namespace DRABEVEL.CourseResult
                 OpenTK_Body.Background = System.Drawing.Color.WhiteSmoke;
             }));
 
+            try
+            {
             // This is the same entry wait as in GenerateCSV: it is skipped when both exercises are
             // missing or skipped, or once a video is loaded.
             while (!((folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Flexión_Hombro_Der || System.IO.File.Exists((folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der] + "\\SKIP"))) &&
@@ -976,6 +982,9 @@ namespace DRABEVEL.CourseResult
                     WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[0], CourseResultHelper.CourseResult_title);
                 }));
             }
+            }
+            finally
+            {
             // Bone colours, the black 3D background, mirroring and bone overlay are restored here.
             // The capture settings would otherwise remain on the main workspace.
             MainWindow.myMainWindows.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
@@ -988,6 +997,7 @@ namespace DRABEVEL.CourseResult
                 ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_KagamiSelect(true);
                 ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_BoneSelect(true);
             }));
+            }
             dispatcherTimer.Stop();
             // The screens are restored once here and again from Window_Closing, so the workspace
             // is back in its original state before the window is closed.
