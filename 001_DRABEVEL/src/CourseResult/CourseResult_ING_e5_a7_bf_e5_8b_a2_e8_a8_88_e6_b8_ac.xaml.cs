@@ -25,7 +25,7 @@ namespace DRABEVEL.CourseResult
         private string folderCoursePath;
 
         private string fileComment;
-        private string[] folderCoursePath_Content;
+        private string[] folderCoursePath_Content = new string[0];
         private DispatcherTimer dispatcherTimer = new DispatcherTimer();
         private WorkSpace.ScreenType originalScreenType;
         private ushort originalAngleX;
@@ -105,7 +105,7 @@ namespace DRABEVEL.CourseResult
         /// <summary>
         /// SaveOriginalValues must run before anything changes the screens.
         /// folderCoursePath_Content is filled only when Comment.txt exists and can be read;
-        /// otherwise it stays null and Window_Loaded's worker fails on it.
+        /// otherwise it stays empty and Window_Loaded's worker finds no takes.
         /// </summary>
         public CourseResult_ING姿勢計測(string folderCoursePath, byte version = 1)
         {
