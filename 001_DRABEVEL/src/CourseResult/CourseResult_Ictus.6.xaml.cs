@@ -50,8 +50,8 @@ namespace DRABEVEL.CourseResult
                         // window and the dialog would never render.
                         System.Threading.Thread formThread = new System.Threading.Thread((System.Threading.ThreadStart)delegate ()
                         {
-                            // The try has only a finally, so the wait dialog is closed whether the
-                            // export completes or throws part way.
+                            // A failure is logged by the catch, and the finally closes the wait
+                            // dialog whether the export completes or throws part way.
                             try
                             {
                                 // The course name is the last backslash-separated segment of
@@ -492,6 +492,10 @@ namespace DRABEVEL.CourseResult
                                             break;
                                     }
                                 }                                
+                            }
+                            catch (Exception ex)
+                            {
+                                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
                             }
                             finally
                             {
