@@ -304,6 +304,10 @@ namespace DRABEVEL.CourseResult
 
 
                                 }
+                                catch (Exception err)
+                                {
+                                    LogOut.WriteLine(err.Message + Environment.NewLine + err.StackTrace, LogOut.LogLevel.Normal);
+                                }
                                 finally
                                 {
                                     //*************************************
