@@ -44,7 +44,7 @@ namespace DRABEVEL.CourseResult
                         // the modal wait dialog and the alerts. WPF objects belong to the UI
                         // thread, so this thread reaches them only through Dispatcher.Invoke.
                         // Exceptions thrown on this thread do not reach the catch at the end of
-                        // btExport_Click; for them only the finally below runs.
+                        // btExport_Click; they are logged by the catch below, then the finally runs.
                         new System.Threading.Thread(() =>
                         {
                             try
@@ -138,8 +138,8 @@ namespace DRABEVEL.CourseResult
                                                         // and each failed file gets its own alert. The
                                                         // message names the output file and asks the user to
                                                         // check that it is not open. Other exception types
-                                                        // leave the whole loop, and only the finally below
-                                                        // still runs.
+                                                        // leave the whole loop; they are logged, and the
+                                                        // finally below still runs.
                                                         Dispatcher.Invoke(() => { new AlertDialog("ERROR", "01_Equilibrio_Bipedestación_Score.csv no se pudo copiar.\nCompruebe que el fichero no esta abierto", AlertDialog.typeButton.OK, true).ShowDialog(); });
                                                     }
                                                 }
@@ -743,6 +743,10 @@ namespace DRABEVEL.CourseResult
                                         }
                                     }
                                 }
+                            }
+                            catch (Exception ex)
+                            {
+                                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
                             }
                             finally
                             {
