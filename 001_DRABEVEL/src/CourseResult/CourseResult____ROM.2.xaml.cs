@@ -62,6 +62,8 @@ namespace DRABEVEL.CourseResult
 			MainWindow.cylinderBoneRadio = 0.12f;
 			// Gives the tool-panel and bone changes time to take effect before the first capture.
 			System.Threading.Thread.Sleep(500);
+			try
+			{
 
 
 			// GetImage_Flag is raised before the dispatcher call, so the wait loops see a pending
@@ -91,8 +93,8 @@ namespace DRABEVEL.CourseResult
 				// while this method polls.
 				System.Windows.Forms.Application.DoEvents();
 
-				// A forced finish returns at once, before the tool panels and bone settings below
-				// are put back.
+				// A forced finish returns at once; the tool panels and bone settings are still put
+				// back in the finally block below.
 				if (controlTime_ForceFinish)
 				{
 					return;
@@ -339,15 +341,19 @@ namespace DRABEVEL.CourseResult
 
 
 
+			}
+			finally
+			{
 			((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
 			((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
 
 
 			//cylinderBone
 			MainWindow.boneColor_Play1 = cylinderColorBackup;
-			// Bone settings are restored only when all three captures finish; the tool panels are
-			// restored first.
+			// Bone settings are restored whenever the method leaves, including a forced finish;
+			// the tool panels are restored first.
 			MainWindow.cylinderBoneRadio = cylinderRadioBackup;
+			}
 		}
 
 		/// <summary>
