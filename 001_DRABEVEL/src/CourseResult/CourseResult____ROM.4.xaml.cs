@@ -39,7 +39,7 @@ namespace DRABEVEL.CourseResult
         /// Captures the stride from six fixed 3D camera angles. For each angle it crops the middle
         /// half and saves a PNG into content folder 6, and also into Upload\Stride\RightSlide when
         /// SaveForUpload is set. If controlTime_ForceFinish is set while waiting, the method
-        /// returns at once and the steps after that point do not run.
+        /// returns at once; the remaining captures do not run, but the saved settings are restored.
         /// </summary>
         private void Get_StrideRightImage_ForWeb(bool SaveForUpload, string pathUploadData)
         {
@@ -90,6 +90,8 @@ namespace DRABEVEL.CourseResult
             // The previous bone colour and cylinder radius are saved here and written back at the
             // end of the method.
             var oldBoneRadio = MainWindow.cylinderBoneRadio;
+            try
+            {
             // The first player's skeleton is drawn white with a 0.12 cylinder radius, so it stands
             // out in the captured images.
             MainWindow.boneColor_Play1 = System.Drawing.Color.White;
@@ -461,15 +463,19 @@ namespace DRABEVEL.CourseResult
 
 
 
-            //骨の色を戻す
-            workSpace_view1_color_Pic.ToolPanel_RestoreValues();
-            workSpace_view2_3D_Pic.ToolPanel_RestoreValues();
+            }
+            finally
+            {
+                //骨の色を戻す
+                workSpace_view1_color_Pic.ToolPanel_RestoreValues();
+                workSpace_view2_3D_Pic.ToolPanel_RestoreValues();
 
-            // The bone colour and radius are restored last, after both views' tool panels have
-            // been restored.
-            MainWindow.boneColor_Play1 = current_16进数_boneColor_Play1;
+                // The bone colour and radius are restored last, after both views' tool panels have
+                // been restored.
+                MainWindow.boneColor_Play1 = current_16进数_boneColor_Play1;
 
-            MainWindow.cylinderBoneRadio = oldBoneRadio;
+                MainWindow.cylinderBoneRadio = oldBoneRadio;
+            }
 
         }
 
