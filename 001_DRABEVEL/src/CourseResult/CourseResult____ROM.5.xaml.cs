@@ -87,6 +87,8 @@ namespace DRABEVEL.CourseResult
 
             MainWindow.boneColor_Play1 = System.Drawing.Color.White;
             MainWindow.cylinderBoneRadio = 0.12f;
+            try
+            {
 
 
             #endregion
@@ -119,8 +121,8 @@ namespace DRABEVEL.CourseResult
                 // stays responsive between the 10 ms sleeps.
                 System.Windows.Forms.Application.DoEvents();
                 // When a forced finish is requested, the method returns at once from inside the
-                // capture sequence. The settings restore at the end of the method does not run in
-                // that case.
+                // capture sequence. The settings restore in the finally block still runs in that
+                // case.
                 if (controlTime_ForceFinish == true) return;
             }
             // This loop only ends once something outside this method clears both flags. Both were
@@ -487,6 +489,9 @@ namespace DRABEVEL.CourseResult
             }
             #endregion
 
+            }
+            finally
+            {
             #region 一開始的ToolPanel狀態還原
             ((WorkSpace_ColorView)WorkSpace.workSpace_view1_color).ToolPanel_RestoreValues();
             ((WorkSpace_3DView)WorkSpace.workSpace_view2_3D).ToolPanel_RestoreValues();
@@ -498,6 +503,7 @@ namespace DRABEVEL.CourseResult
             MainWindow.boneColor_Play1 = colorBefore;
             MainWindow.cylinderBoneRadio = cylinderBoneRadioBefore;
             #endregion
+            }
         }
 
         #endregion
