@@ -98,6 +98,7 @@ namespace DRABEVEL.CourseResult
                 // percentage after rounding to three decimals. For example, items scoring 60, 70
                 // and 80 give 210 / 300 = 0.7, which becomes 70.0. If an item is added to a
                 // programme, its divisor has to grow by 100.
+                list_SC.Clear();
                 list_SC.Add(new SC_Item(Math.Round((cervicalAnteversion + shoulderInternalRotation + shoulderFlexibility) / 300d, 3) * 100, "SC1"));      // 所作美1
                 list_SC.Add(new SC_Item(Math.Round((leftRightBalance + torsion + shoulderInternalRotation + shoulderFlexibility + sideFlexibility) / 500d, 3) * 100, "SC2"));       // 所作美2
                 list_SC.Add(new SC_Item(Math.Round((cervicalAnteversion + shoulderInternalRotation) / 200d, 3) * 100, "SC3"));       // 所作美3
@@ -109,8 +110,8 @@ namespace DRABEVEL.CourseResult
                 list_SC.Add(new SC_Item(Math.Round((lowerAbdominalPressure + pelvisAnteriorTilt + pelvisPosteriorPull + hipExtension + pivotFootStability + kneeJoinRisk) / 600d, 3) * 100, "SC9"));      // 所作美9
                 list_SC.Add(new SC_Item(Math.Round((dynamicoBalance + hipFlexion + hipExtension + kneeJoinRisk + ankleFlexibility) / 500d, 3) * 100, "SC10"));       // 所作美10
                 // Sort relies on SC_Item's ordering, and the code below reads the first three
-                // entries as the most needed programmes. list_SC is never cleared here, so a
-                // second call appends ten more items and the top three can come from either run.
+                // entries as the most needed programmes. list_SC is cleared before the Adds, so
+                // it holds only this run's ten items.
                 list_SC.Sort();
 
                 // Exactly three programmes are written, one per recommended-exercise text block.
