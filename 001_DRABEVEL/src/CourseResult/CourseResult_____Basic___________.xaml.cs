@@ -190,7 +190,7 @@ namespace DRABEVEL.CourseResult
         {
             // The course needs at least three exercise folders: index 0 lateral snap, 1 front
             // snap, 2 arm raise. The index follows the order Directory.GetDirectories returns.
-            if (folderCoursePath_Content.Length < 3)
+            if (folderCoursePath_Content == null || folderCoursePath_Content.Length < 3)
             {
                 return;
             }
