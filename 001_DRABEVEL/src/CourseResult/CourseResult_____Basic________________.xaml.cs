@@ -166,7 +166,7 @@ namespace DRABEVEL.CourseResult
 
             // Fewer than three exercise folders means no images are gathered. The wait dialog is
             // then never created or shown.
-            if (folderCoursePath_Content.Length < 3) return;
+            if (folderCoursePath_Content == null || folderCoursePath_Content.Length < 3) return;
             waitDialog = new WaitDialog(true);
             waitDialog.sendCancelPressed += new WaitDialog.cancelPressed(WaitDialog_sendCancelPressed);
 
