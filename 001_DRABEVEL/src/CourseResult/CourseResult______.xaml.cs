@@ -36,7 +36,7 @@ namespace DRABEVEL.CourseResult
         private Byte exerciseNumber_足首底屈背屈 = 0;
         private Byte exerciseNumber_足首クルクル内回り = 1;
         private Byte exerciseNumber_足首クルクル外回り = 2;
-        private String[] folderCoursePath_Content;
+        private String[] folderCoursePath_Content = new String[0];
         private WorkSpace.ScreenType originalScreenType;
         private UInt16 originalAngleX;
         private UInt16 originalAngleY;
@@ -352,10 +352,10 @@ namespace DRABEVEL.CourseResult
                     }));
                 }
 
-                // This step indexes folderCoursePath_Content[0] directly. With no subfolders, or a
-                // null array, it throws inside the thread, and the restore and re-enable steps
-                // below never run.
-                if (!File.Exists(folderCoursePath_Content[0] + "\\SKIP"))
+                // This step indexes folderCoursePath_Content[0] and runs only when at least one
+                // subfolder exists.
+                if (folderCoursePath_Content.Length > 0 &&
+                    !File.Exists(folderCoursePath_Content[0] + "\\SKIP"))
                 {
                     WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                        delegate
@@ -760,6 +760,9 @@ namespace DRABEVEL.CourseResult
             {
                 Thread.Sleep(10);
                 System.Windows.Forms.Application.DoEvents();
+
+                if (controlTime_ForceFinish)
+                    return;
             }
 
             startFrame = (long)WorkSpace.workSpace_playerControl1.startFrame;
@@ -995,6 +998,9 @@ namespace DRABEVEL.CourseResult
             {
                 Thread.Sleep(10);
                 System.Windows.Forms.Application.DoEvents();
+
+                if (controlTime_ForceFinish)
+                    return;
             }
 
             try
