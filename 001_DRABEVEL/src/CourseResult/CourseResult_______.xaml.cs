@@ -159,7 +159,7 @@ namespace DRABEVEL.CourseResult {
         private string comment_courseName = "";
         
         // 下層フォルダの名前
-        private string[] folderCoursePath_Content;
+        private string[] folderCoursePath_Content = new string[0];
         
         #endregion       //変数
 
@@ -548,7 +548,7 @@ namespace DRABEVEL.CourseResult {
 
 
                 // 前額面の再生に戻す
-                if (!System.IO.File.Exists(folderCoursePath_Content[exerciseNumber_前額面] + "\\SKIP")) {
+                if (folderCoursePath_Content.Length > exerciseNumber_前額面 && !System.IO.File.Exists(folderCoursePath_Content[exerciseNumber_前額面] + "\\SKIP")) {
                     WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => {
                         CourseResultHelper.SelectedItem = 0;
 
