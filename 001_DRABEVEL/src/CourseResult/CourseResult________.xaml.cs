@@ -462,7 +462,7 @@ namespace DRABEVEL.CourseResult
                 rowWrite.Add("左平均 - 歩行速度(m/秒)");
                 rowWrite.Add("右平均 - 歩幅(m)");
                 rowWrite.Add("右平均 - 足幅(m)");
-                rowWrite.Add("右平均 - 歩行速度(m/分)");
+                rowWrite.Add("右平均 - 歩行速度(m/秒)");
                 rowWrite.Add("歩幅 - 全体（平均）(m)");
                 rowWrite.Add("足幅 - 全体（平均）(m)");
                 rowWrite.Add("歩行速度 - 全体（平均）(m/秒)");
