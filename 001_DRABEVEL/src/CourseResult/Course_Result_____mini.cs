@@ -972,9 +972,10 @@ namespace DRABEVEL.CourseResult
                     #endregion
 
                 }
-                catch
+                catch (Exception ex)
                 {
-
+                    LogOut.Write(ex, LogOut.LogLevel.Normal);
+                    return true;
                 }
 
 
