@@ -185,7 +185,7 @@ namespace DRABEVEL.CourseResult.NEDO運動機能計測
             // Runs on a worker thread so the Finished polling below does not freeze the UI.
             // Anything that touches controls or the result screen is sent back through the main
             // window's Dispatcher. The window stays disabled from here on, so OK cannot be pressed
-            // twice, and it is closed at the end instead of being re-enabled.
+            // twice, and it is closed at the end. It is re-enabled only if saving fails.
             Thread thread = new Thread(() => {
                 if (CourseResultHelper.myCourseResult == null)
                 {
@@ -203,6 +203,8 @@ namespace DRABEVEL.CourseResult.NEDO運動機能計測
                     }
                 }
                 MainWindow.myMainWindows.Dispatcher.Invoke(() => {
+                    try
+                    {
                     Hashtable textBox_values = TextBoxList_To_HashTable(GetTextBoxes(this));
                     List<InputData> inputDatas_SIAS = AddValuesToInputListData_SIAS(textBox_values);
                     List<InputData> inputDatas_FIM = AddValuesToInputListData_FIM(textBox_values);
@@ -221,6 +223,12 @@ namespace DRABEVEL.CourseResult.NEDO運動機能計測
                         CourseResultHelper.AutoOutput_ReportCsv(filepath, "FIM", args.ExportTime);
                     }
                     Close();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogOut.Write(ex, LogOut.LogLevel.Normal);
+                        this.IsEnabled = true;
+                    }
                 });
             });
             thread.Start();
@@ -401,12 +409,15 @@ namespace DRABEVEL.CourseResult.NEDO運動機能計測
             {
                 string pastFileName="EvaluationFIM.csv";
                 string pastFilePath= DRABEVEL.CourseResult.ADL運動機能計測.Common.Get_CsvFilePath(pastFileName);
-                if (System.IO.File.Exists(pastFilePath))
+                string newFolderPath = CourseResultHelper.GetCourseFolderPath;
+                bool migrated = System.IO.File.Exists(System.IO.Path.Combine(newFolderPath, "Evaluation_SIAS.csv"))
+                    && System.IO.File.Exists(System.IO.Path.Combine(newFolderPath, "Evaluation_FIM.csv"));
+                if (System.IO.File.Exists(pastFilePath) && !migrated)
                 {
                     // The legacy single file is keyed by the old IDs, which are the text box tags.
                     // It is split into the two new files and then deleted. If the delete fails,
-                    // the error is ignored, the file stays, and the next load migrates it again,
-                    // overwriting the two new files.
+                    // the error is ignored and the file stays, but it is not migrated again once
+                    // both new files exist.
                     Hashtable hashtable = DRABEVEL.CourseResult.ADL運動機能計測.Common.ReadData(pastFileName, 1);
                     List<InputData> inputDatas_SIAS = AddValuesToInputListData_SIAS(hashtable);
                     List<InputData> inputDatas_FIM = AddValuesToInputListData_FIM(hashtable);
