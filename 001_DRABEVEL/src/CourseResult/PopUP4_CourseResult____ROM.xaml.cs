@@ -248,8 +248,11 @@ namespace DRABEVEL.CourseResult
                     {
                         // Index 0 has one saved image, loaded from resultImage_1.png and shown
                         // without replaying the recording.
-                        img_front_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[0] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[0] + @"\resultImage_1.png"))
+                        {
+                            img_front_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_front_2.ActualHeight != 0)
                         {
@@ -477,11 +480,17 @@ namespace DRABEVEL.CourseResult
                     {
                         // Both saved images for index 1 are loaded, colour into img_front_1 and 3D
                         // into img_front_3.
-                        img_front_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[1] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[1] + @"\resultImage_1.png"))
+                        {
+                            img_front_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_front_3.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[1] + @"\resultImage_2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[1] + @"\resultImage_2.png"))
+                        {
+                            img_front_3.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_front_1.ActualHeight != 0 || img_front_3.ActualHeight != 0)
                         {
@@ -780,11 +789,17 @@ namespace DRABEVEL.CourseResult
                     {
                         // Squat images use the _v2 file names, both for the existence check and
                         // for loading.
-                        img_squat_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[4] + @"\resultImage_1_v2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[4] + @"\resultImage_1_v2.png"))
+                        {
+                            img_squat_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_squat_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[4] + @"\resultImage_2_v2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[4] + @"\resultImage_2_v2.png"))
+                        {
+                            img_squat_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_squat_1.ActualHeight != 0 || img_squat_2.ActualHeight != 0)
                         {
@@ -992,11 +1007,17 @@ namespace DRABEVEL.CourseResult
                     System.Windows.Forms.Application.DoEvents();
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_walk_1_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[2] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[2] + @"\resultImage_1.png"))
+                        {
+                            img_walk_1_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_walk_1_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[2] + @"\resultImage_2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[2] + @"\resultImage_2.png"))
+                        {
+                            img_walk_1_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_walk_1_1.ActualHeight != 0 || img_walk_1_2.ActualHeight != 0)
                         {
@@ -1202,11 +1223,17 @@ namespace DRABEVEL.CourseResult
                     System.Windows.Forms.Application.DoEvents();
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_walk_2_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[3] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[3] + @"\resultImage_1.png"))
+                        {
+                            img_walk_2_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_walk_2_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[3] + @"\resultImage_2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[3] + @"\resultImage_2.png"))
+                        {
+                            img_walk_2_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_walk_2_1.ActualHeight != 0 || img_walk_2_2.ActualHeight != 0)
                         {
@@ -1445,11 +1472,17 @@ namespace DRABEVEL.CourseResult
                     System.Windows.Forms.Application.DoEvents();
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_walk_3_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[6] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[6] + @"\resultImage_1.png"))
+                        {
+                            img_walk_3_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_walk_3_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[6] + @"\resultImage_2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[6] + @"\resultImage_2.png"))
+                        {
+                            img_walk_3_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_walk_3_1.ActualHeight != 0 || img_walk_3_2.ActualHeight != 0)
                         {
@@ -1680,11 +1713,17 @@ namespace DRABEVEL.CourseResult
                     System.Threading.Thread.Sleep(10);
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_walk_4_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[7] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[7] + @"\resultImage_1.png"))
+                        {
+                            img_walk_4_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_walk_4_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[7] + @"\resultImage_2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[7] + @"\resultImage_2.png"))
+                        {
+                            img_walk_4_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_walk_4_1.ActualHeight != 0 || img_walk_4_2.ActualHeight != 0)
                         {
@@ -1946,11 +1985,17 @@ namespace DRABEVEL.CourseResult
 
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_banzai_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[5] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[5] + @"\resultImage_1.png"))
+                        {
+                            img_banzai_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
-                        img_banzai_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[5] + @"\resultImage_2.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[5] + @"\resultImage_2.png"))
+                        {
+                            img_banzai_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_banzai_1.ActualHeight != 0 || img_banzai_2.ActualHeight != 0)
                         {
@@ -2086,8 +2131,11 @@ namespace DRABEVEL.CourseResult
 
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_lookBack_1.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[8] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[8] + @"\resultImage_1.png"))
+                        {
+                            img_lookBack_1.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_lookBack_1.ActualHeight != 0)
                         {
@@ -2217,8 +2265,11 @@ namespace DRABEVEL.CourseResult
 
                     this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate ()
                     {
-                        img_lookBack_2.Source = new BitMapTransform().ToWpfBitmap((Bitmap)Image.FromFile(folderCoursePath_Content[9] + @"\resultImage_1.png"))
-                        .Clone();
+                        using (Bitmap savedImage = (Bitmap)Image.FromFile(folderCoursePath_Content[9] + @"\resultImage_1.png"))
+                        {
+                            img_lookBack_2.Source = new BitMapTransform().ToWpfBitmap(savedImage)
+                            .Clone();
+                        }
 
                         while (img_lookBack_2.ActualHeight != 0)
                         {
