@@ -1579,10 +1579,9 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                     writer.WriteRow(row);
                     //Serie
                     int i = 0;
-                    // Rows are driven by the point count of serieCoxisMove2. The same index i
-                    // reads each angle series, so every angle series needs at least that many
-                    // points. A shorter one throws, which is logged and returns false after the
-                    // rows already written.
+                    // Rows are driven by the point count of serieCoxisMove2. Each angle series
+                    // is read at its point nearest in distance to the row; a row outside the
+                    // series' distance range, or an empty series, leaves its cell blank.
                     foreach (System.Windows.Forms.DataVisualization.Charting.DataPoint item in serieCoxisMove2.Points)
                     {
                         //serienの書き込むCsvRowを用意
@@ -1591,12 +1590,12 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                         // 12.6 becomes "13".
                         row.Add(item.XValue.ToString("N3"));
                         row.Add(item.YValues[0].ToString("N3"));
-                        row.Add(this.serieSpineAngleFront.Points[i].YValues[0].ToString("N0"));
-                        row.Add(this.serieSpineAngleSide.Points[i].YValues[0].ToString("N0"));
-                        row.Add(this.serieHip_L.Points[i].YValues[0].ToString("N0"));
-                        row.Add(this.serieHip_R.Points[i].YValues[0].ToString("N0"));
-                        row.Add(this.serieKnee_L.Points[i].YValues[0].ToString("N0"));
-                        row.Add(this.serieKnee_R.Points[i].YValues[0].ToString("N0"));
+                        row.Add(NearestAngleText(this.serieSpineAngleFront, item.XValue));
+                        row.Add(NearestAngleText(this.serieSpineAngleSide, item.XValue));
+                        row.Add(NearestAngleText(this.serieHip_L, item.XValue));
+                        row.Add(NearestAngleText(this.serieHip_R, item.XValue));
+                        row.Add(NearestAngleText(this.serieKnee_L, item.XValue));
+                        row.Add(NearestAngleText(this.serieKnee_R, item.XValue));
                         writer.WriteRow(row);
                         i++;
                     }
@@ -1608,6 +1607,17 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                 return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// Obtém o ângulo do ponto da serie mais próximo da distância informada.
+        /// </summary>
+        private static string NearestAngleText(System.Windows.Forms.DataVisualization.Charting.Series angleSerie, double distance)
+        {
+            if (angleSerie.Points.Count == 0) return "";
+            if (distance < angleSerie.Points.Min(p => p.XValue) || distance > angleSerie.Points.Max(p => p.XValue)) return "";
+            var nearest = angleSerie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First();
+            return nearest.YValues[0].ToString("N0");
         }
 
         /// <summary>
