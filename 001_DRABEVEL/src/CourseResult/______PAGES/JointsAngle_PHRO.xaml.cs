@@ -384,6 +384,10 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
             {
 
             }
+            finally
+            {
+                if (playStreamBody != null) playStreamBody.Close();
+            }
 
             // Chart setup and the peak text run on the UI thread, since the charts and text blocks
             // belong to that thread.
