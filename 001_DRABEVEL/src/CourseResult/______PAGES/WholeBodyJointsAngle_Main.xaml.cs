@@ -339,6 +339,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
             }
 
             // 前額面における膝の回旋の平均を計算
+            if (new[] { _Serie_Knee_SagitalPlane_Left, _Serie_Knee_SagitalPlane_Right, _Serie_Knee_FrontPlane_Left, _Serie_Knee_FrontPlane_Right, _Serie_Leg_SagitalPlane_Left, _Serie_Leg_SagitalPlane_Right, _Serie_Arm_SagitalPlane_Left, _Serie_Arm_SagitalPlane_Right, _Serie_Spine_SagitalPlane, _Serie_Spine_FrontPlane }.Any(s => s.Points.Count == 0)) return;
             double average_Serie_Knee_FrontPlane_Left = _Serie_Knee_FrontPlane_Left.Points.Average(X => X.YValues[0]);
 
             // 前額面における膝の回旋の平均を計算
