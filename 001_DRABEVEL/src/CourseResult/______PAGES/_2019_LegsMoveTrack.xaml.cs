@@ -432,7 +432,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                             index = 0;
 
                             #region 床の描画
-                            if (pointCloud1.Get_PointCloud_Data != null)
+                            if (pointCloud1 != null && pointCloud1.Get_PointCloud_Data != null)
                             {
                                 foreach (var dots in pointCloud1.Get_PointCloud_Data)
                                 {
