@@ -390,6 +390,11 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 			catch
 			{
 			}
+			finally
+			{
+				if (kb_file != null)
+					kb_file.Close();
+			}
 
 			this.Dispatcher.Invoke(new Action(delegate
 			{
@@ -885,12 +890,13 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 						csvRow = new CsvRow();
 						csvRow.Add(item.XValue.ToString("N3"));
 						csvRow.Add(item.YValues[0].ToString("N3"));
-						csvRow.Add(serieSpineAngleFront.Points[i].YValues[0].ToString("N0"));
-						csvRow.Add(serieSpineAngleSide.Points[i].YValues[0].ToString("N0"));
-						csvRow.Add(serieHip_L.Points[i].YValues[0].ToString("N0"));
-						csvRow.Add(serieHip_R.Points[i].YValues[0].ToString("N0"));
-						csvRow.Add(serieKnee_L.Points[i].YValues[0].ToString("N0"));
-						csvRow.Add(serieKnee_R.Points[i].YValues[0].ToString("N0"));
+						// Each angle is taken from its series' point nearest in distance to this row.
+						csvRow.Add(NearestAngleText(serieSpineAngleFront, item.XValue));
+						csvRow.Add(NearestAngleText(serieSpineAngleSide, item.XValue));
+						csvRow.Add(NearestAngleText(serieHip_L, item.XValue));
+						csvRow.Add(NearestAngleText(serieHip_R, item.XValue));
+						csvRow.Add(NearestAngleText(serieKnee_L, item.XValue));
+						csvRow.Add(NearestAngleText(serieKnee_R, item.XValue));
 
 						writer.WriteRow(csvRow);
 
@@ -909,6 +915,12 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 			#endregion
 
 			return true;
+		}
+
+		private static string NearestAngleText(Series angleSerie, double distance)
+		{
+			if (angleSerie.Points.Count == 0) return "";
+			return angleSerie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First().YValues[0].ToString("N0");
 		}
 		#endregion
 	}
