@@ -266,7 +266,7 @@ namespace DRABEVEL.CourseResult
 		{
 			// With fewer than two exercise subfolders, no images are generated. The wait dialog
 			// and timer are never created and the window stays enabled.
-			if (folderCoursePath_Content.Length < 2)
+			if (folderCoursePath_Content == null || folderCoursePath_Content.Length < 2)
 			{
 				return;
 			}
@@ -603,7 +603,7 @@ namespace DRABEVEL.CourseResult
 									img_walk_1_2.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(folderCoursePath_Content[exerciseNumber_OneLegRight] + "\\resultImage_2.png")).Clone();
 									img_walk_1_3.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(folderCoursePath_Content[exerciseNumber_OneLegRight] + "\\resultImage_3.png")).Clone();
 
-									while (img_walk_1_1.ActualHeight != 0 || img_walk_1_2.ActualHeight != 0 || img_walk_1_3.ActualHeight != 0)
+									while (img_walk_1_1.ActualHeight == 0 || img_walk_1_2.ActualHeight == 0 || img_walk_1_3.ActualHeight == 0)
 									{
 										System.Windows.Forms.Application.DoEvents();    // 処理中もダイアログ操作可能とするため
 										Thread.Sleep(10);
@@ -874,7 +874,7 @@ namespace DRABEVEL.CourseResult
 									img_walk_2_2.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(folderCoursePath_Content[exerciseNumber_OneLegLeft] + "\\resultImage_2.png")).Clone();
 									img_walk_2_3.Source = new BitMapTransform().ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(folderCoursePath_Content[exerciseNumber_OneLegLeft] + "\\resultImage_3.png")).Clone();
 
-									while (img_walk_2_1.ActualHeight != 0 || img_walk_2_2.ActualHeight != 0)
+									while (img_walk_2_1.ActualHeight == 0 || img_walk_2_2.ActualHeight == 0 || img_walk_2_3.ActualHeight == 0)
 									{
 										System.Windows.Forms.Application.DoEvents();    // 処理中もダイアログ操作可能とするため
 										Thread.Sleep(10);
