@@ -37,8 +37,11 @@ namespace DRABEVEL
             try
             {
                 // Any access error in any subfolder makes the whole result -1, not a partial sum.
+                long[] subSizes = dir.GetDirectories().Select(di => DirSize(di)).ToArray();
+                if (subSizes.Contains(-1L))
+                    return -1;
                 return dir.GetFiles().Sum(fi => fi.Length) +
-                 dir.GetDirectories().Sum(di => DirSize(di));
+                 subSizes.Sum();
             }
             catch
             {
