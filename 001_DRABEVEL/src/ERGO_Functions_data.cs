@@ -47,6 +47,7 @@ namespace DRABEVEL
             if (startFrame > 0) startFrame--;
 
             writer.WriteLine("[");
+            bool entryWritten = false;
 
             for (Int64 i = startFrame; i <= endFrame; i++)
             {
@@ -113,11 +114,11 @@ namespace DRABEVEL
                         {
                             string json = JsonConvert.SerializeObject(deltaAngles, Formatting.Indented);
 
+                            // A comma is written before every entry except the first one written,
+                            // so skipped frames never leave a trailing comma.
+                            if (entryWritten) writer.WriteLine(",");
                             writer.WriteLine(json);
-                            // A comma is written after every entry except the one for endFrame. If
-                            // the endFrame entry is skipped, the output ends with a trailing
-                            // comma.
-                            if (i < endFrame) writer.WriteLine(",");
+                            entryWritten = true;
                         }
                         // The copy becomes the baseline for the next frame. currentFrame itself is
                         // cleared and reused at the top of the loop.
