@@ -466,7 +466,7 @@ namespace DRABEVEL
         {
           if( !(myPatient.FileName_Full.StartsWith("X")) )
           {
-            if(myPatient.FileName_Full.Contains(filter) || myPatient.Coment.Contains(filter))
+            if((myPatient.FileName_Full.Contains(filter) || myPatient.Coment.Contains(filter)) && (restriction == "" || myPatient.FileName_Full.Contains(restriction) || myPatient.Coment.Contains(restriction)))
             {
               this.fileListTable.Add(myPatient);
             }
