@@ -30,10 +30,11 @@ namespace DRABEVEL
 		public static FileMeasureControlXml Deserialize(string file)
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof (FileMeasureControlXml));
-			StreamReader reader = File.OpenText(file);
-			FileMeasureControlXml c = (FileMeasureControlXml) serializer.Deserialize(reader);
-			reader.Close();
-			return c;
+			using (StreamReader reader = File.OpenText(file))
+			{
+				FileMeasureControlXml c = (FileMeasureControlXml) serializer.Deserialize(reader);
+				return c;
+			}
 		}
 
 		//要序列化的Property
