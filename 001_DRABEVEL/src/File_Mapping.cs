@@ -653,6 +653,11 @@ namespace DRABEVEL
 					{
 						long this_currentFrame_play = currentFrame_play2;
 
+						if (this_currentFrame_play != (num_frame / num_frame_per_ColorToDepthTable_play2))
+						{
+							return;
+						}
+
 						//ループした時はバッファクリアー
 						if (colorToDepthMappingArray_play2_buffer.ContainsKey((num_frame + (num_frame_per_ColorToDepthTable_play2 * 2)) / num_frame_per_ColorToDepthTable_play2))
 						{
