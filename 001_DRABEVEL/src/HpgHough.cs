@@ -111,10 +111,16 @@ namespace DRABEVEL
                     // default settings.
                     _param = new HpgHoughParam();
                 }
-                // The 2D rectangles are rebuilt from scratch on each frame. The 3D, colour, depth
-                // and tip lists are not cleared anywhere in this class, so they keep growing
-                // across calls unless the caller empties them.
+                // The 2D rectangles and the 3D, colour, depth and tip lists are rebuilt from
+                // scratch on each frame.
                 list_points2D.Clear();
+                list_line3D.Clear();
+                list_lineColor.Clear();
+                list_lineDepth.Clear();
+                list_rodEndPoint3D.Clear();
+                list_rodEndPointColor.Clear();
+                list_rodEndPointDepth.Clear();
+                list_rodEndPointInitTape.Clear();
 
                 IsSuccess = false;
                 List<ArrayList> list_lines2;
@@ -152,8 +158,7 @@ namespace DRABEVEL
                 {
                     double length = (double)MainWindow.rodLength / 1000;
                     CalcRodEndPoint(length, lengthRelationList);
-                    // This stays true once set, because nothing in Calc resets it, so later failed
-                    // frames can still show old tip points.
+                    // This stays true once set, because nothing in Calc resets it.
                     IsRodEndPoint = true;
                 }
 
@@ -182,7 +187,7 @@ namespace DRABEVEL
                 HpgPoint P2 = line.P2; //電線側
                 // Camera-space Y points up, so the end with the larger Y is higher in the scene.
                 // The direction vector always runs from the lower end towards the upper end.
-                bool isDownP1 = P1.Y > P2.Y; //Y座標は上下逆
+                bool isDownP1 = P1.Y < P2.Y; //Y座標は上下逆
 
                 HpgPoint direction = isDownP1 ? P2 - P1 : P1 - P2;
 
@@ -356,6 +361,7 @@ namespace DRABEVEL
             // 輪郭
             m_gauH.Canny(m_cnyH, 50, 200);
             // 点の列の取得
+            m_storage.Clear();
             CvSeq seq = m_cnyH.HoughLines2(m_storage, _param.method, 1, Cv.PI / 180, _param.threshold, _param.length, _param.distance);
             // When no lines are found, the method returns null, and Calc then ends the frame with
             // false.

@@ -73,9 +73,11 @@ namespace OpenCvSharp
         public CvLineSegmentPoint(CvPoint p1, CvPoint p2) { P1 = p1; P2 = p2; }
     }
 
-    // The storage a sequence was made in; OpenCvSharp4 needs none, the sequence holds its own elements.
+    // The storage a sequence was made in; OpenCvSharp4 needs none, the sequence holds its own elements,
+    // so there is nothing to clear.
     public class CvMemStorage
     {
+        public void Clear() { }
     }
 
     public class CvSeq
