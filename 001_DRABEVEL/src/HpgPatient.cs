@@ -247,6 +247,8 @@ namespace DRABEVEL
                      emerge3 = _new.emerge3;
                      apz = _new.apz;
                      aqa = _new.aqa;
+                     telephone = _new.telephone;
+                     address = _new.address;
                      comment = _new.comment;
                      measure.Overwrite(_new.measure);
                      region = _new.region;
