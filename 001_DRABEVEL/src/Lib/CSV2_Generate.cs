@@ -103,6 +103,8 @@ namespace DRABEVEL.Lib
             HpgHough hpgHough = new HpgHough(DRABEVEL.MainWindow.MyKinectDrive);
 
 
+            try
+            {
             BodyFile.PlayFileGeneric_Open(FilesBody[0], ref bodyFileStream, ref FramePositionInFile, ref compressed);
             Int64 numFrameMarker = BodyFile.PlayFileMarkerGeneric_Open(FilesMarker[0], ref markerFileStream, ref FramePositionInFileMarker, ref compressed);
 
@@ -161,6 +163,12 @@ namespace DRABEVEL.Lib
                 // The widest frame sets the number of marker columns in the header. Narrower rows
                 // are simply shorter.
                 maxNumMarkers = Math.Max(maxNumMarkers, currentMarkers.Count);
+            }
+            }
+            finally
+            {
+                if (bodyFileStream != null) bodyFileStream.Close();
+                if (markerFileStream != null) markerFileStream.Close();
             }
         }
 
