@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Interop;
+using System.Runtime.InteropServices;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ZXing;
@@ -19,6 +20,10 @@ namespace DRABEVEL.Lib
 
         public delegate void Send_QRreadedText(string text);
         public static event Send_QRreadedText Send_QRreadedTextEvent;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public static bool IsEnable = true;
         private static string readedText = "";
@@ -96,8 +101,17 @@ namespace DRABEVEL.Lib
             
             if (cc != null)
             {
-                BitmapSource ccc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(cc.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                return ccc;
+                IntPtr hBitmap = cc.GetHbitmap();
+                try
+                {
+                    BitmapSource ccc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    return ccc;
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                    cc.Dispose();
+                }
             }
             return null; 
 
