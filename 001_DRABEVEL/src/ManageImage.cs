@@ -41,8 +41,8 @@ namespace DRABEVEL
                 //Set appropriate scale
                 double ScaleWidth = imageSource.Width * scale;
                 double ScaleHeight = imageSource.Height * scale;
-                // Arranging gives the control a layout size of the scaled source. The encoder
-                // below still encodes the unscaled source bitmap.
+                // Arranging gives the control a layout size of the scaled source. A source that is
+                // not a bitmap is rendered below at this size.
                 image.Arrange(new Rect(0, 0, ScaleWidth, ScaleHeight));
 
                 //**********************************
@@ -63,9 +63,18 @@ namespace DRABEVEL
                 //Define a png container
                 PngBitmapEncoder pngImage = new PngBitmapEncoder();
 
-                // The cast requires the source to be a BitmapSource. A DrawingImage throws here
-                // and ends up only in the log.
-                pngImage.Frames.Add(BitmapFrame.Create((BitmapSource)image.Source));
+                // A bitmap is encoded as is, scaled and mirrored by a transform when asked; any
+                // other source (a DrawingImage) is rendered at the scaled size, then mirrored.
+                BitmapSource bitmap = imageSource as BitmapSource;
+                if (bitmap == null)
+                {
+                    RenderTargetBitmap rtb = new RenderTargetBitmap((int)ScaleWidth, (int)ScaleHeight, 96d, 96d, PixelFormats.Pbgra32);
+                    rtb.Render(image);
+                    bitmap = flip ? (BitmapSource)new TransformedBitmap(rtb, new ScaleTransform(-1, 1)) : rtb;
+                }
+                else if (scale != 1 || flip)
+                    bitmap = new TransformedBitmap(bitmap, new ScaleTransform(flip ? -scale : scale, scale));
+                pngImage.Frames.Add(BitmapFrame.Create(bitmap));
 
                 //Delete file if exist and create class to saving
                 if (File.Exists(fileName))
@@ -99,7 +108,8 @@ namespace DRABEVEL
 
             using (Stream fileStream = assembly.GetManifestResourceStream(backgroundImage_Resource))
             {
-                BackgroundImage = new Bitmap(fileStream);
+                using (Bitmap streamImage = new Bitmap(fileStream))
+                    BackgroundImage = new Bitmap(streamImage);
             }
 
             double ScaleHeight = imageSource.Height;
@@ -173,7 +183,7 @@ namespace DRABEVEL
             //* PNG format.
             //************************************//
             PngBitmapEncoder pngImage2 = new PngBitmapEncoder();
-            pngImage2.Frames.Add(BitmapFrame.Create(rtb));
+            pngImage2.Frames.Add(BitmapFrame.Create(flip ? (BitmapSource)new TransformedBitmap(rtb, new ScaleTransform(-1, 1)) : rtb));
 
             //***********************************
             //* Adapt background image with back scene.
@@ -185,7 +195,8 @@ namespace DRABEVEL
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 pngImage2.Save(memoryStream);
-                my_bitmap = new Bitmap(memoryStream);
+                using (Bitmap streamBitmap = new Bitmap(memoryStream))
+                    my_bitmap = new Bitmap(streamBitmap);
             }
 
             //Draw the rendered image centered on the background
