@@ -2106,22 +2106,26 @@ namespace DRABEVEL.Measure
             serieRight.Name = "RIGHT STEP";
 
 
+            serieKneeLeft_Correction = new Series();
             serieKneeLeft_Correction.ChartType = SeriesChartType.Line;
             serieKneeLeft_Correction.MarkerStyle = MarkerStyle.Circle;
             serieKneeLeft_Correction.XValueType = ChartValueType.Double;
             serieKneeLeft_Correction.Color = System.Drawing.Color.Red;
 
             //右のへさ（脛？足首？不明）
+            serieKneeRight_Correction = new Series();
             serieKneeRight_Correction.ChartType = SeriesChartType.Line;
             serieKneeRight_Correction.MarkerStyle = MarkerStyle.Circle;
             serieKneeRight_Correction.XValueType = ChartValueType.Double;
             serieKneeRight_Correction.Color = System.Drawing.Color.Blue;
 
+            serieKneeLeftToSpineDistant = new Series();
             serieKneeLeftToSpineDistant.ChartType = SeriesChartType.Line;
             serieKneeLeftToSpineDistant.MarkerStyle = MarkerStyle.Circle;
             serieKneeLeftToSpineDistant.XValueType = ChartValueType.Double;
             serieKneeLeftToSpineDistant.Color = System.Drawing.Color.Red;
 
+            serieKneeRightToSpineDistant = new Series();
             serieKneeRightToSpineDistant.ChartType = SeriesChartType.Line;
             serieKneeRightToSpineDistant.MarkerStyle = MarkerStyle.Circle;
             serieKneeRightToSpineDistant.XValueType = ChartValueType.Double;
@@ -2144,23 +2148,27 @@ namespace DRABEVEL.Measure
             serieRight_Position.Name = "RIGHT STEP";
 
 
+            serieKneeLeft_HipFootLine_Distant = new Series();
             serieKneeLeft_HipFootLine_Distant.ChartType = SeriesChartType.Line;
             serieKneeLeft_HipFootLine_Distant.MarkerStyle = MarkerStyle.Circle;
             serieKneeLeft_HipFootLine_Distant.XValueType = ChartValueType.Double;
             serieKneeLeft_HipFootLine_Distant.Color = System.Drawing.Color.Red;
 
+            serieKneeRight_HipFootLine_Distant = new Series();
             serieKneeRight_HipFootLine_Distant.ChartType = SeriesChartType.Line;
             serieKneeRight_HipFootLine_Distant.MarkerStyle = MarkerStyle.Circle;
             serieKneeRight_HipFootLine_Distant.XValueType = ChartValueType.Double;
             serieKneeRight_HipFootLine_Distant.Color = System.Drawing.Color.Blue;
 
             //Row
+            serieSpineFrontView = new Series();
             serieSpineFrontView.ChartType = SeriesChartType.Line;
             serieSpineFrontView.MarkerStyle = MarkerStyle.Circle;
             serieSpineFrontView.XValueType = ChartValueType.Double;
             serieSpineFrontView.Color = System.Drawing.Color.Red;
 
             //Heeltoe
+            serieSpineSideView = new Series();
             serieSpineSideView.ChartType = SeriesChartType.Line;
             serieSpineSideView.MarkerStyle = MarkerStyle.Circle;
             serieSpineSideView.XValueType = ChartValueType.Double;
@@ -2374,6 +2382,11 @@ namespace DRABEVEL.Measure
 
             }
             catch {  }
+            finally
+            {
+                if (openedFileStream != null)
+                    openedFileStream.Close();
+            }
 
         }
 
@@ -2677,6 +2690,8 @@ namespace DRABEVEL.Measure
                     (WorkSpace.workSpace_view2_3D as WorkSpace_3DView).AddTraking("");
                     break;
             }
+
+            BodyFile.SendNoBodyDetected -= BodyFile_SendNoBodyDetected;
 
             WorkSpace.liveComment = "";  //再表示ボタンが減るのに、前回時見ていた内容を後ろで記録し続けていたので
         }
