@@ -159,7 +159,7 @@ namespace DRABEVEL.Measure.IRSS
                     {
                         WorkSpace.workSpace_view1_3D.Change3DPointView(HudDirectionControl.Camera.FRONT);
                     }
-                    Get_SpecialFloorPlane(WorkSpace.workSpace_playerControl1.FileName);
+                    Get_SpecialFloorPlane(WorkSpace.workSpace_playerControl2.FileName);
 
                     WorkSapace_PlayerControl.FullFramePlay = true;
 
