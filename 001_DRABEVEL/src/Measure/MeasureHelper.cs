@@ -34,8 +34,7 @@ namespace DRABEVEL.Measure
 
         /// <summary>
         /// These three fields are the only handles to the open measurement windows.
-        /// Close_MeasureControl sets them back to null, but only once its queued dispatcher call
-        /// has run.
+        /// Close_MeasureControl closes the window and sets its field back to null.
         /// </summary>
         public static MeasureControl measureControlLive;
         public static MeasureControl measureControlPlay1;
@@ -142,7 +141,7 @@ namespace DRABEVEL.Measure
                     break;
             }
 
-            // An empty name ends here, after the old window has been queued for closing, so this
+            // An empty name ends here, after the old window has been closed, so this
             // call works as "close only".
             if (name == "")
             {
@@ -2343,8 +2342,8 @@ namespace DRABEVEL.Measure
         }
 
         /// <summary>
-        /// Closing is queued, and the field is set to null only inside the queued call. Until that
-        /// call runs, the field still holds the window.
+        /// The window is closed at once, before the caller can store a new one, so its closing
+        /// handlers run first; the field is then set to null if it still holds that window.
         /// </summary>
         public static void Close_MeasureControl(byte typeScreen)
         {
@@ -2352,13 +2351,14 @@ namespace DRABEVEL.Measure
             {
                 if (measureControlLive != null)
                 {
-                    measureControlLive.Dispatcher.BeginInvoke(
-                     DispatcherPriority.Normal, (Action)(() =>
+                    MeasureControl oldLive = measureControlLive;
+                    measureControlLive.Dispatcher.Invoke(
+                     DispatcherPriority.Send, (Action)(() =>
                      {
                          try
                          {
-                             measureControlLive.Close();
-                             measureControlLive = null;
+                             oldLive.Close();
+                             if (measureControlLive == oldLive) measureControlLive = null;
                          }
                          catch (Exception ex)
                          {
@@ -2371,13 +2371,14 @@ namespace DRABEVEL.Measure
             {
                 if (measureControlPlay1 != null)
                 {
-                    measureControlPlay1.Dispatcher.BeginInvoke(
-                     DispatcherPriority.Normal, (Action)(() =>
+                    MeasureControl oldPlay1 = measureControlPlay1;
+                    measureControlPlay1.Dispatcher.Invoke(
+                     DispatcherPriority.Send, (Action)(() =>
                      {
                          try
                          {
-                             measureControlPlay1.Close();
-                             measureControlPlay1 = null;
+                             oldPlay1.Close();
+                             if (measureControlPlay1 == oldPlay1) measureControlPlay1 = null;
                          }
                          catch (Exception ex)
                          {
@@ -2390,13 +2391,14 @@ namespace DRABEVEL.Measure
             {
                 if (measureControlPlay2 != null)
                 {
-                    measureControlPlay2.Dispatcher.BeginInvoke(
-                     DispatcherPriority.Normal, (Action)(() =>
+                    MeasureControl oldPlay2 = measureControlPlay2;
+                    measureControlPlay2.Dispatcher.Invoke(
+                     DispatcherPriority.Send, (Action)(() =>
                      {
                          try
                          {
-                             measureControlPlay2.Close();
-                             measureControlPlay2 = null;
+                             oldPlay2.Close();
+                             if (measureControlPlay2 == oldPlay2) measureControlPlay2 = null;
                          }
                          catch (Exception ex)
                          {
