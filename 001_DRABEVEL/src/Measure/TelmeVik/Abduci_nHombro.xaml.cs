@@ -378,7 +378,7 @@ namespace DRABEVEL.Measure.TelmeVik
                     txtData7_Max.Text = forearmHorizontal_Max.ToString("N0") + "°";
 
                     txtData1_Initial.Text = shoulderFront_Min.ToString("N0") + "°";
-                    txtData2_Initial.Text = forearmHorizontal_Min.ToString("N0") + "°";
+                    txtData2_Initial.Text = forearmFront_Min.ToString("N0") + "°";
                     txtData3_Initial.Text = shoulderHorizontal_Min.ToString("N0") + "°";
                     txtData4_Initial.Text = spineFront_Min.ToString("N0") + "°";
                     txtData5_Initial.Text = spineSagittal_Min.ToString("N0") + "°";
@@ -641,6 +641,7 @@ namespace DRABEVEL.Measure.TelmeVik
             this.initial_angle_part1 = 0;
             this.max_angle_part1 = 0;
             this.state = 0;
+            this.framePart.Clear();
 
             byte kinectVer = 3;
             FileStream fileRead = null;
@@ -891,6 +892,8 @@ namespace DRABEVEL.Measure.TelmeVik
 
                     pastTime = TimeSpan.Zero;
                     pastAngle = 0;
+                    angular_velocity_list.Clear();
+                    angular_acceleration_list.Clear();
                     //2D/3D解析ファイルを作成
                     for (Int64 i = startContext; i <= endContext; i++)
                     {
@@ -957,7 +960,7 @@ namespace DRABEVEL.Measure.TelmeVik
                                         double angular_velocity;
                                         double angular_acceleration;
                                         // The velocity list is empty only before the first frame
-                                        // ever processed. That first frame seeds pastAngle and
+                                        // of each phase. That first frame seeds pastAngle and
                                         // pastTime, and zero is stored as both its velocity and
                                         // its acceleration.
                                         if (angular_velocity_list.Count == 0)
