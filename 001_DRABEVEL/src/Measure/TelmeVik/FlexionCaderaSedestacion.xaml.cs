@@ -1031,6 +1031,7 @@ namespace DRABEVEL.Measure.TelmeVik
                 {
                     bool skeepFrame = false;
                     Vector3? kneePosition = null;
+                    list_knee3DPosition.Add(null);
                     if (bool_ShearchKnee)
                     {
                         // Advances the search-box index to the last recorded entry whose frame is
@@ -1049,7 +1050,8 @@ namespace DRABEVEL.Measure.TelmeVik
                         depthSearchBox_FarLimit = depthSearchBox_FarLimit_list[shearchKnee_Repdepthsearchbox_index];
                     }
                     // Frames outside the offset table are skipped without adding rows, so list
-                    // indexes count only frames actually processed.
+                    // indexes count only frames actually processed; only the knee list keeps its
+                    // null entry for every frame.
                     if (i < offsetList_body.Count && i >= 0)
                     {
                         operation_body.Seek(offsetList_body[(int)i], SeekOrigin.Begin);
@@ -1068,7 +1070,7 @@ namespace DRABEVEL.Measure.TelmeVik
                             MeasureHelper.Charge_NewJointsValues(ref list, floorClipPlane, listBody, List_leftHandState, List_rightHandState, bodyId);
 
                             // Angles are computed only when LineInterval is positive; other frames
-                            // add no entries to any list.
+                            // add no entries to any list but the knee list's null.
                             if (LineInterval > 0)
                             {
                                 double[] dta = side == Side.Right ? list.GetEulerAngle3((int)SpheresList.JointType.HipRight, (int)SpheresList.JointType.KneeRight, 0, 0, 0, 0, false, true, false, true, false, false, false, false, null, new Vector3(0, 0, -1), null, false, true, false) : list.GetEulerAngle3((int)SpheresList.JointType.HipLeft, (int)SpheresList.JointType.KneeLeft, 0, 0, 0, 0, false, true, false, true, false, false, false, false, null, new Vector3(0, 0, -1), null, false, true, false);
@@ -1173,7 +1175,7 @@ namespace DRABEVEL.Measure.TelmeVik
                                         maxAngle = dta[1];
                                     }
                                     else if (dta[1] < maxAngle - 15 &&
-                                        (dta[1] < minAngle + 10 || hipFlexion_angle <= 0))
+                                        (dta[1] < minAngle + 10 || dta[1] <= 0))
                                     {
                                         maxAngle = -360;
                                         minAngle = 360;
@@ -1181,9 +1183,9 @@ namespace DRABEVEL.Measure.TelmeVik
                                     }
                                 }
 
-                                // One entry per processed frame, so Paint can index it by the
+                                // One entry per frame from playStart, so Paint can index it by the
                                 // frame offset from startFrame.
-                                list_knee3DPosition.Add(kneePosition);
+                                list_knee3DPosition[list_knee3DPosition.Count - 1] = kneePosition;
 
                                 //list-------
                                 list_frames.Add(i);
