@@ -363,6 +363,7 @@ namespace DRABEVEL.Measure.TelmeVik
         public void Reset()
         {
             this.initial = true;
+            this.AutoStop = false;
             this.numRep = 0;
             this.minAngle = 360;
             this.maxAngle = 0;
@@ -590,6 +591,7 @@ namespace DRABEVEL.Measure.TelmeVik
             list_seconds.Clear();
             list_elbowFlexion.Clear();
             list_soulderAbduction.Clear();
+            Array.Clear(EndTime, 0, EndTime.Length);
 
             long Start_Frame;
             long End_Frame;
