@@ -268,6 +268,7 @@ namespace DRABEVEL.Measure.TelmeVik
         public void Reset()
         {
             initial = true;
+            AutoStop = false;
 
             turning = false;
             end_turning = false;
