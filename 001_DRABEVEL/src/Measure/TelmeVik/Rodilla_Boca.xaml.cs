@@ -605,6 +605,7 @@ namespace DRABEVEL.Measure.TelmeVik
             list_seconds.Clear();
             list_elbowFlexion.Clear();
             list_soulderAbduction.Clear();
+            Array.Clear(EndTime, 0, EndTime.Length);
 
             long startFrame;
             long endframe;
@@ -735,9 +736,8 @@ namespace DRABEVEL.Measure.TelmeVik
                                     // time follows the highest peak.
                                     if (ssr < 5)
                                     {
-                                        // The slot arrays are not cleared before a re-run. On a
-                                        // second call, slots that already have an EndTime keep
-                                        // their earlier start and minimum values.
+                                        // EndTime is cleared at the start of each run, so every
+                                        // slot starts without a stored peak.
                                         if (angleR < curr_angle && EndTime[ssr] == TimeSpan.Zero)
                                         {
                                             StartTime[ssr] = colorTimeSpan;
