@@ -773,9 +773,9 @@ namespace DRABEVEL.Measure
 
                             double[] ret2 = sphereList.GetEulerAngle3(3, 2, 0, 0, 1280, 720,
                                 true, true, true, true, true, false, false, false);
-                            d_SecondSagittal = ret2[4];
-                            d_SecondFrontal = ret2[5];
-                            d_SecondCompare = ret2[6];
+                            d_SecondSagittal = ret2[0];
+                            d_SecondFrontal = ret2[1];
+                            d_SecondCompare = ret2[2];
                         }
 
                         // Columns are filled from the marker count of this frame: the main angle
