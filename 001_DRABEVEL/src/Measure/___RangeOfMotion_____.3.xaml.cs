@@ -1101,7 +1101,7 @@ namespace DRABEVEL.Measure
 					//前額面での左右肩間の角度
 					r.Clear();
 					r.Add("前額面での左右肩間の角度3");
-					val = _3D_geometric.Caluculate_FrontalPlaneAngle(new Vector3(0f, 0f, 0f), new Vector3(1, 0, 0), ret.jointsValuesAt45.GetPositionSphere((int)JointType.ShoulderLeft), ret.jointsValuesAt45.GetPositionSphere((int)JointType.ShoulderRight), Math.PI, _3D_geometric.AngleDirection.LeftHandThread);
+					val = _3D_geometric.Caluculate_FrontalPlaneAngle(new Vector3(0f, 0f, 0f), new Vector3(1, 0, 0), ret.jointsValuesAt45.GetPositionSphere((int)JointType.ShoulderLeft), ret.jointsValuesAt45.GetPositionSphere((int)JointType.ShoulderRight), Math.PI, _3D_geometric.AngleDirection.RightHandThread);
 					r.Add(val.ToString("N3"));
 					w.WriteRow(r);
 
