@@ -842,6 +842,13 @@ namespace DRABEVEL.Measure
                     BodyFile.PlayFileGeneric_GetFrame(version_of_bodygeneric, fs_bodyGeneric, ref elapsed_frame, ref elapsed_time, ref timeSpan,
                                                         ref floorClipPlane, ref kinect_tracking_state, bodyAllJoints, leftHandState, rightHandState, bodyAllOrients);
 
+                    // An untracked frame gives zero or stale joint heights, so it takes no part in
+                    // the depth search.
+                    if (kinect_tracking_state == 0)
+                    {
+                        continue;
+                    }
+
                     short body_index = 0;
                     body_index = KinectDrive.CalculateBodyID(typeScreen, bodyAllJoints);
                     // The sphere list is charged here only to keep it in step with the frame. The
