@@ -3075,8 +3075,8 @@ namespace DRABEVEL.Measure
                 FileStateSave fileStateSave = new FileStateSave(path + @"\FileState.info");
 
                 // A start and end stored in FileState.info are used only when both are zero or
-                // above. Otherwise the whole recording is scanned, and endFrame becomes the record
-                // count returned by the open call.
+                // above. Otherwise the whole recording is scanned, and endFrame becomes the last
+                // record index returned by the open call.
                 if (fileStateSave.fileStateInfo.Start_Frame >= 0 && fileStateSave.fileStateInfo.End_Frame >= 0)
                 {
                     startFrame = fileStateSave.fileStateInfo.Start_Frame;
@@ -3287,6 +3287,8 @@ namespace DRABEVEL.Measure
                     fs_body_data.Seek(listFilePosition_body_data[(int)frame], SeekOrigin.Begin);
                     BodyFile.PlayFileGeneric_GetFrame(Version, fs_body_data, ref timeStamp, ref numRealFrameRecived, ref frameTimeSpan, ref floorClipPlane, ref numBody3D, listOfjoints3D, listHandLeftState3D, listHandRightState3D, listJointOrientations3D);
                     activeBody = KinectDrive.CalculateBodyID(typeScreen, listOfjoints3D);
+                    if (activeBody < 0)
+                        continue;
                     MeasureHelper.Charge_NewJointsValues(ref jointsValues, floorClipPlane, listOfjoints3D
                            , listHandLeftState3D, listHandRightState3D, activeBody);
 
