@@ -181,12 +181,12 @@ namespace DRABEVEL.Measure
                 else if (mode == Mode.Angle)
                 {
                     List<Vector3> SpherePoints = sphericalTrackingInfo.GetSpherePoints();
-                     if (SpherePoints.Count >= 4)
+                     if (SpherePoints.Count >= 4 && sphereList.Count >= 2)
                     {
                         Vector3 center;
                         sphericalTrackingInfo.GetSphereCenter(out center, out radius);
-                        // This reads spheres 0 and 1 without checking sphereList.Count, unlike the
-                        // Tracking branch. Angle mode expects both markers to be present.
+                        // This reads spheres 0 and 1 only when sphereList.Count is at least two, like
+                        // the Tracking branch. Angle mode expects both markers to be present.
                         Vector3 angleV = GetAngle(sphereList.GetPositionSphere(0), sphereList.GetPositionSphere(1), center);
 
 
@@ -239,7 +239,7 @@ namespace DRABEVEL.Measure
         }
         public void Paint(SpheresList sphereList, float angleX, float angleY, int resolution_w, int resolution_h, bool kagami)
         {
-            if (mode == Mode.Angle && viewData_Angle.Active)
+            if (mode == Mode.Angle && viewData_Angle.Active && sphereList.Count >= 2)
             {
                 Vector3 center;
                 sphericalTrackingInfo.GetSphereCenter(out center, out radius);
