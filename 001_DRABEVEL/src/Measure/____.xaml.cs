@@ -55,6 +55,8 @@ namespace DRABEVEL.Measure
         double Right_ShoulderLineRotation_Min, Left_ShoulderLineRotation_Min, Right_PelvisLineRotation_Min, Left_PelvisLineRotation_Min, Right_FeetsLineRotation_Min, Left_FeetsLineRotation_Min;
         double Right_ShoulderLineRotation, Left_ShoulderLineRotation, Right_PelvisLineRotation, Left_PelvisLineRotation, Right_FeetsLineRotation, Left_FeetsLineRotation;
         bool initial = true, updateInfo = true;
+        readonly object infoLock = new object();
+        int resetGeneration = 0;
 
         /// <summary>
         /// typeScreen 0 is live, and 1 and 2 are the two replay players. The same value later
@@ -185,8 +187,13 @@ namespace DRABEVEL.Measure
         void WriteInfo_Thread()
         {
             //計測値の書き込みスレッド
+            int generation;
+            lock (infoLock) { generation = resetGeneration; }
             Thread writeInfo_Thread = new Thread(() =>
             {
+                lock (infoLock)
+                {
+                if (generation != resetGeneration) return;
                 // After construction or Reset, the first reading seeds both max and min. Without
                 // this step the min would stay at the 0 written by Reset and never rise.
                 if (initial)
@@ -265,6 +272,7 @@ namespace DRABEVEL.Measure
                 {
                     Left_FeetsLineRotation_Min = Left_FeetsLineRotation;
                 }
+                }
 
 
                 // Invoke blocks this worker thread until the UI thread has written all eighteen
@@ -272,6 +280,7 @@ namespace DRABEVEL.Measure
                 // free.
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
+                    if (generation != resetGeneration) return;
                     //現在値の表示
                     txtData1_Now.Text = Right_ShoulderLineRotation.ToString("N0") + "°";
                     txtData2_Now.Text = Left_ShoulderLineRotation.ToString("N0") + "°";
@@ -414,6 +423,8 @@ namespace DRABEVEL.Measure
         private void btnReset_Click(object sender, RoutedEventArgs e)
         {
             // The current values are zeroed too, so a copy made right after Reset shows all zeros.
+            lock (infoLock)
+            {
             Right_ShoulderLineRotation_Max = 0;
             Left_ShoulderLineRotation_Max = 0;
             Right_PelvisLineRotation_Max = 0;
@@ -436,6 +447,8 @@ namespace DRABEVEL.Measure
             // Re-arms seeding so the next reading becomes the new max and min rather than being
             // compared against the zeros written above.
             initial = true;
+            resetGeneration++;
+            }
 
             txtData1_Initial.Text = "ー";
             txtData1_Max.Text = "ー";
