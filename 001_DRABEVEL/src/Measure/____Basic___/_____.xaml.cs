@@ -1123,7 +1123,7 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
 
                                     try
                                     {
-                                        if (Double.Parse(row2[2]) <= 165 && Double.Parse(row2[3]) <= 165 &&
+                                        if (Double.Parse(row2[3]) <= 165 && Double.Parse(row2[4]) <= 165 &&
                                             joints.GetJointTrakingState(13) == SpheresList.Sphere.JointTrackingState.Tracking &&
                                             joints.GetJointTrakingState(16) == SpheresList.Sphere.JointTrackingState.Tracking &&
                                             joints.GetJointTrakingState(17) == SpheresList.Sphere.JointTrackingState.Tracking &&
@@ -1188,6 +1188,10 @@ namespace DRABEVEL.Measure.姿勢計測Basicコース
 
                 }
                 #endregion
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
             }
             finally
             {
