@@ -2065,6 +2065,7 @@ namespace DRABEVEL.Measure
 				item.Speed = 0;
 			}
 			initial = 0;
+			stepStright_List.Clear();
 			ankleBaseToHead_cm = 0;
 			if (typeScreen != 0)
 			{
@@ -2678,6 +2679,16 @@ namespace DRABEVEL.Measure
 			serieRight.MarkerSize = 10;
 			serieRight.Name = "RIGHT STEP";
 			//Chart 4L Correction
+			serieKneeLeft_Correction.Points.Clear();
+			serieKneeRight_Correction.Points.Clear();
+			serieKneeLeft_NotCorrection.Points.Clear();
+			serieKneeRight_NotCorrection.Points.Clear();
+			serieKneeLeftToSpineDistant.Points.Clear();
+			serieKneeRightToSpineDistant.Points.Clear();
+			serieKneeLeft_HipFootLine_Distant.Points.Clear();
+			serieKneeRight_HipFootLine_Distant.Points.Clear();
+			serieSpineFrontView.Points.Clear();
+			serieSpineSideView.Points.Clear();
 			serieKneeLeft_Correction.ChartType = SeriesChartType.Line;
 			serieKneeLeft_Correction.MarkerStyle = MarkerStyle.Circle;
 			serieKneeLeft_Correction.XValueType = ChartValueType.Double;
@@ -3247,6 +3258,7 @@ namespace DRABEVEL.Measure
 			{
 				case 0:
 					MeasureHelper.measureControlLive = null;
+					BodyFile.SendNoBodyDetected -= BodyFile_SendNoBodyDetected;
 					if (WorkSpace.workSpace_playerControl2 != null)
 					{
 						((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).AddTraking("");
