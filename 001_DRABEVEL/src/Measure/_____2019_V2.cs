@@ -2271,6 +2271,15 @@ namespace DRABEVEL.Measure
             picoMax_Registred = new PicoInfo();
             picoMin_Registred = new PicoInfo();
 
+            oPicoInfo_R_InitialContact = null;
+            oPicoInfo_R_OppositeToeOff = null;
+            oPicoInfo_R_HeelRise = null;
+            oPicoInfo_L_InitialContact = null;
+            oPicoInfo_L_OppositeToeOff = null;
+            oPicoInfo_L_HeelRise = null;
+            difFoot_CheckR = 0;
+            difFoot_CheckL = 0;
+
             if (typeScreen == 1)
             {
                 ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).AddTraking("");
@@ -3202,7 +3211,7 @@ namespace DRABEVEL.Measure
                 series.Add(serieRight);
                 DRABEVEL.Chart.Chart chart1 = new DRABEVEL.Chart.Chart(Application.Current.TryFindResource("MeasureControl_Walking_Chart_FootDiferences_Title").ToString(), series, Application.Current.TryFindResource("MeasureControl_Walking_Chart_FootDiferences_AxisXTitle").ToString(),
                     -1.5, 1.5, 0.5,
-                    Application.Current.TryFindResource("MeasureControl_Walking_Chart_FootDiferences_AxisYTitle").ToString(), (int)(serie.Points[0].YValues[0] / 30.0) * 30, null, 30);
+                    Application.Current.TryFindResource("MeasureControl_Walking_Chart_FootDiferences_AxisYTitle").ToString(), serie.Points.Count > 0 ? (int)(serie.Points[0].YValues[0] / 30.0) * 30 : (int)(init_frame / 30.0) * 30, null, 30);
                 chart1.Owner = this;
                 chart1.ShowDialog();
             }
