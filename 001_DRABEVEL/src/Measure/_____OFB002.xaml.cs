@@ -75,7 +75,7 @@ namespace DRABEVEL.Measure
                     // Only a playback on screen 1 is analysed and scored. Screen 2 gets a title
                     // but no analysis, so the frame properties below would fail on it.
                     RecordMaxScore(WorkSpace.workSpace_playerControl1.FileName);
-                    isAnalized = true;
+                    isAnalized = returnValues != null;
                     break;
                 case 2:
                     windowsTitle = WorkSpace.playFileName2 + " " + title;
@@ -308,7 +308,7 @@ namespace DRABEVEL.Measure
                 CsvRow row = new CsvRow();
                 row.Add("TotalTime");
                 // TotalTime depends on Analize having set startTime and endTime. If analysis
-                // failed early it can come out as 0 or negative.
+                // fails, no score is written.
                 row.Add((this.EndTime - this.StartTime).TotalSeconds.ToString("N3"));
                 writer.WriteRow(row);
                 row.Clear();
@@ -416,9 +416,10 @@ namespace DRABEVEL.Measure
                 byte ver = 3;
                 // The body file name is taken from the last folder name, 21 characters after the
                 // last backslash. A path whose last segment is shorter than that throws here, and
-                // the method then returns all-zero results.
+                // the analysis then fails.
                 var path_body_data = System.IO.Path.Combine(path, "Kinect-Body-" + path.Substring(path.LastIndexOf('\\') + 1, 21) + ".kb");
                 long body_max_frame = BodyFile.PlayFileGeneric_Open(path_body_data, ref fs_body_data, ref listFilePosition_body_data, ref ver);
+                if (body_max_frame < 0) throw new FileNotFoundException(path_body_data);
                 //解析開始・終了フレーム数をファイルから読み込む
                 var fileState = new FileStateSave(path + "\\FileState.info");
                 // The saved range is used only when both ends are non-negative. Otherwise the
@@ -530,6 +531,8 @@ namespace DRABEVEL.Measure
             catch (Exception ex)
             {
                 LogOut.Write(ex, LogOut.LogLevel.Normal);
+                returnValues = null;
+                throw;
             }
             finally
             {
@@ -543,8 +546,7 @@ namespace DRABEVEL.Measure
                     listFilePosition_body_data.Clear();
                 }
             }
-            // If an exception is thrown partway, this still returns the maxima gathered so far,
-            // and endTime may be left unset.
+            // If an exception is thrown partway, it is passed on and no maxima are returned.
             return returnValues;
         }
 
