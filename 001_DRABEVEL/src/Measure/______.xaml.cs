@@ -748,6 +748,7 @@ namespace DRABEVEL.Measure
 
                 double newData1, newData2, newData3, newData4, newData5;
                 newData1 = newData2 = newData3 = newData4 = newData5 = 0;
+                List<double> height_AverageFilter_list = new List<double>();
 
                 // Only the last five frames are visited, and each pass overwrites the previous
                 // one. The score therefore comes from the final frame. frameNum must be at least 4
@@ -769,17 +770,19 @@ namespace DRABEVEL.Measure
                     if (_work < 0)
                     {
                         newData5 = -1;
-                        // This uses the window's shared height list, so live frames and this
-                        // analysis add samples to the same buffer.
+                        // This uses a height list local to this analysis, so live frames do not
+                        // add samples to it.
                         height_AverageFilter_list.Clear();
                     }
                     else
                     {
                         height_AverageFilter_list.Add((int)(_work * 100.0f));
-                        // The height written here is the timer-averaged field, not a value
-                        // computed from these frames. It is -1 if no tick has averaged samples
-                        // yet.
-                        newData5 = height_AverageFilter;
+                        // The height written here is the average of the valid samples from these
+                        // frames, plus one, as in the live and CSV averages.
+                        double heightSum = 0;
+                        foreach (double item in height_AverageFilter_list)
+                            heightSum += item;
+                        newData5 = heightSum / height_AverageFilter_list.Count + 1;
                     }
                     newData1 = bone_sphereList.CheckAngle_Spheres(8, 9, 20);
                     newData2 = bone_sphereList.CheckAngle_Spheres(4, 5, 20);
