@@ -962,6 +962,13 @@ namespace DRABEVEL.Measure.フィットネス
             {
 
             }
+            finally
+            {
+                if (bodyStream != null)
+                {
+                    bodyStream.Close();
+                }
+            }
         }
 
         public void RecordMaxScore(string path)
