@@ -259,9 +259,9 @@ namespace DRABEVEL.Measure
 
                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                 {
-                    // A zero flexion reading leaves the previous flexion text on screen, while the
-                    // extension and trunk texts are always rewritten.
-                    if (armToSpineFlexion_angle > 0)
+                    // The flexion, extension and trunk texts are rewritten on every update,
+                    // including a zero flexion reading.
+                    if (armToSpineFlexion_angle >= 0)
                     {
                         txtData1_Now.Text = armToSpineFlexion_angle.ToString("N0") + "°";
                     }
