@@ -650,6 +650,10 @@ namespace DRABEVEL.Measure
                 }
 
             }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
             finally
             {
                 if (writer != null)
