@@ -304,9 +304,8 @@ namespace DRABEVEL.Measure
                 }
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
-                    // The current external value is only written when it is positive. On a frame
-                    // where it is 0, the text stays as it was.
-                    if (externalRotation > 0.0)
+                    // The current external value is written on every frame, including 0.
+                    if (externalRotation >= 0.0)
                     {
                         txtData1_Now.Text = externalRotation.ToString("N0") + "°";
                     }
@@ -652,6 +651,10 @@ namespace DRABEVEL.Measure
                         }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
             }
             finally
             {
