@@ -103,8 +103,8 @@ namespace DRABEVEL.Measure
                             //④現在のフレームの動画の指のリーチを解析 
                             AnalizeVideo();
 
-                            // Full-frame playback is switched on only after the analysis succeeds,
-                            // and is switched off again on close.
+                            // Full-frame playback is switched on after the analysis, whatever its
+                            // result, and is switched off again on close.
                             WorkSapace_PlayerControl.FullFramePlay = true;
                         }
                         catch (Exception ex)
@@ -546,8 +546,17 @@ namespace DRABEVEL.Measure
 
                 isAnalized = true;
             }
-            catch
+            catch (Exception ex)
             {
+                LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
+            }
+            finally
+            {
+                if (fs != null)
+                {
+                    fs.Close();
+                    fs = null;
+                }
             }
         } 
         public void RecordMaxScore(string path, double cm, double elbowAngle, double frame)
