@@ -78,7 +78,7 @@ namespace DRABEVEL
                 DepthSpacePoint head2DPoint_Depth = new DepthSpacePoint();
 
                 // Recorded screens prefer depth-space joints and fall back to colour-space joints
-                // mapped to depth. Both mappings use the play1 table, even for screen 2.
+                // mapped to depth. The colour mapping uses the table of the selected recording.
                 if (typeScreen != 0)
                 {
                     List<Dictionary<JointType, DepthSpacePoint>> joint2D_Depth = BodyDepth_Helper.Get2D_Points(typeScreen);
@@ -104,12 +104,13 @@ namespace DRABEVEL
                         {
                             try
                             {
-                                if (File_Mapping.colorToDepthMappingArray_play1 != null)
+                                var colorToDepthMapping = typeScreen == 2 ? File_Mapping.colorToDepthMappingArray_play2 : File_Mapping.colorToDepthMappingArray_play1;
+                                if (colorToDepthMapping != null)
                                 {
                                     ColorSpacePoint colorPoint = joint2D_Color[bodyIndex][JointType.Head];
                                     // This indexes the mapping table by the rounded colour pixel:
                                     // x + y*1920.
-                                    head2DPoint_Depth = File_Mapping.colorToDepthMappingArray_play1[(int)(colorPoint.X + 0.5f) + ((int)(colorPoint.Y + 0.5f) * colorWidth)];
+                                    head2DPoint_Depth = colorToDepthMapping[(int)(colorPoint.X + 0.5f) + ((int)(colorPoint.Y + 0.5f) * colorWidth)];
                                 }
                             }
                             catch
@@ -218,8 +219,12 @@ namespace DRABEVEL
                         }
                     }
 
-                    // If the loop ends without a jump, head_3D_point keeps Y = -10000 and the
-                    // height comes out far off.
+                    // If the loop ends without a jump, head_3D_point keeps Y = -10000 and no top
+                    // point exists.
+                    if (head_3D_point.Y == -10000)
+                    {
+                        return -1; //Point not found
+                    }
                     OpenTK.Vector3 realPointHead = new OpenTK.Vector3(head_3D_point.X, head_3D_point.Y, head_3D_point.Z);
                     float realTall = _3D_geometric.Distant_Floor(realPointHead, kinectFloor);
                     return realTall;
@@ -273,10 +278,11 @@ namespace DRABEVEL
                         {
                             try
                             {
-                                if (File_Mapping.colorToDepthMappingArray_play1 != null)
+                                var colorToDepthMapping = typeScreen == 2 ? File_Mapping.colorToDepthMappingArray_play2 : File_Mapping.colorToDepthMappingArray_play1;
+                                if (colorToDepthMapping != null)
                                 {
                                     ColorSpacePoint colorPoint = joint2D_Color[bodyIndex][JointType.Head];
-                                    head2DPoint_Depth = File_Mapping.colorToDepthMappingArray_play1[(int)(colorPoint.X + 0.5f) + ((int)(colorPoint.Y + 0.5f) * colorWidth)];
+                                    head2DPoint_Depth = colorToDepthMapping[(int)(colorPoint.X + 0.5f) + ((int)(colorPoint.Y + 0.5f) * colorWidth)];
                                 }
                             }
                             catch
