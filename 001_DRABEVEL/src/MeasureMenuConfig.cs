@@ -33,14 +33,11 @@ namespace DRABEVEL
                 string defaultFilePath = System.IO.Path.Combine(folderPath, "MeasureMenuConfig.xml");
                 GeneralMeasureMenuConfig(defaultFilePath);
 
-                // folderPath must contain a backslash. For "C:\cfg\A\Menus", siblings of
+                // folderPath must contain a backslash. For "C:\cfg\A\Menus", the subfolders of
                 // "C:\cfg\A" are searched for "\Menus\MeasureMenuConfig.xml".
                 string EmpresasPath = folderPath.Substring(0, folderPath.LastIndexOf("\\"));
                 string suffix = folderPath.Substring(folderPath.LastIndexOf("\\"));
 
-                // The folder's own parent is listed too, so the main menu's items are merged a
-                // second time. buildHashtable then throws on duplicate keys and the fallback menu
-                // replaces everything.
                 string[] empresas = System.IO.Directory.GetDirectories(EmpresasPath);
                 foreach (string empresa in empresas)
                 {
@@ -80,14 +77,17 @@ namespace DRABEVEL
                 //measure parameters default Value
                 try
                 {
+                    tablaAccess.Clear();
                     if (DefaultFile != null)
                         mainMeasureMenu = Menu.Deserialize(DefaultFile);
                     else
                         mainMeasureMenu = new Menu();
+                    buildHashtable();
                 }
                 catch (Exception ex2)
                 {
                     LogOut.WriteLine(ex2.Message + Environment.NewLine + ex2.StackTrace, LogOut.LogLevel.Debug);
+                    tablaAccess.Clear();
                     mainMeasureMenu = new Menu();
                 }
             }
@@ -152,11 +152,11 @@ namespace DRABEVEL
             {
                 if (MainMeasureMenu.MeasureItemList[i].MeasureItemIdentify != "")
                 {
-                    tablaAccess.Add(MainMeasureMenu.MeasureItemList[i].MeasureItemIdentify, MainMeasureMenu.MeasureItemList[i]);
+                    tablaAccess[MainMeasureMenu.MeasureItemList[i].MeasureItemIdentify] = MainMeasureMenu.MeasureItemList[i];
                 }
                 else
                 {
-                    tablaAccess.Add(MainMeasureMenu.MeasureItemList[i].MeasureItemName, MainMeasureMenu.MeasureItemList[i]);
+                    tablaAccess[MainMeasureMenu.MeasureItemList[i].MeasureItemName] = MainMeasureMenu.MeasureItemList[i];
                 }
             }
         }
@@ -172,11 +172,11 @@ namespace DRABEVEL
             {
                 if (subMenu.MeasureItemList[i].MeasureItemIdentify != "")
                 {
-                    tablaAccess.Add(subMenu.MeasureItemList[i].MeasureItemIdentify, subMenu.MeasureItemList[i]);
+                    tablaAccess[subMenu.MeasureItemList[i].MeasureItemIdentify] = subMenu.MeasureItemList[i];
                 }
                 else
                 {
-                    tablaAccess.Add(subMenu.MeasureItemList[i].MeasureItemName, subMenu.MeasureItemList[i]);
+                    tablaAccess[subMenu.MeasureItemList[i].MeasureItemName] = subMenu.MeasureItemList[i];
                 }
             }
         }
