@@ -167,6 +167,9 @@ namespace DRABEVEL {
         //閉じる
         private void btnClose_Click(object sender, RoutedEventArgs e) {
             try {
+                if (this.dispatcherTimer != null) {
+                    this.dispatcherTimer.Stop();
+                }
                 this.audioPlay.Play_Stop();
             } catch (Exception message) {
                 LogOut.WriteLine(message.Message + Environment.NewLine + message.StackTrace, LogOut.LogLevel.Debug);
@@ -178,7 +181,9 @@ namespace DRABEVEL {
             // When paused, this resumes the timer and playback and shows the pause icon. Otherwise
             // it does the reverse.
             if (this.flag_pause) {
-                this.dispatcherTimer.Start();
+                if (this.dispatcherTimer != null) {
+                    this.dispatcherTimer.Start();
+                }
                 this.audioPlay.Play_Pause(false);
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
 
@@ -190,7 +195,9 @@ namespace DRABEVEL {
                 this.flag_pause = false;
                 return;
             } else {
-                this.dispatcherTimer.Stop();
+                if (this.dispatcherTimer != null) {
+                    this.dispatcherTimer.Stop();
+                }
                 this.audioPlay.Play_Pause(true);
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
 
