@@ -92,7 +92,8 @@ namespace DRABEVEL {
 
         //記録STOP
         private void btStop_Click(object sender, RoutedEventArgs e) {
-            // The recording is stopped before the window closes.
+            // The timer and the recording are stopped before the window closes.
+            dispatcherGraficRefress.Stop();
             this.memoRecordig.Record_Stop();
             this.Close();
         }
