@@ -227,6 +227,9 @@ namespace DRABEVEL
             // New Traking objects start with empty history, which discards any trace drawn so far.
             myTraking_private = new Traking(25);
             myTrakingMarker_private = new Traking(25);
+
+            flagSelectCompare_marker = false;
+            flagSelectComparePoint_marker = false;
         }
 
 
