@@ -381,6 +381,9 @@ namespace DRABEVEL
                     // frame late. The ×10 scale matches the ×10 used on the cloud centre.
                     if (numBody3D != 0 && activeBody >= 0 && bone != SpheresList.Bone.BODY_DESENABLE)
                     {
+                        if (listOfjoints3D.Count <= activeBody)
+                            activeBody = 0;
+
                         Vector3 ave = new Vector3(listOfjoints3D[activeBody][JointType.SpineBase].Position.X, listOfjoints3D[activeBody][JointType.SpineBase].Position.Y, listOfjoints3D[activeBody][JointType.SpineBase].Position.Z);
 
                         if (MainWindow.Special_CameraAngle_Correct == true)
@@ -624,7 +627,7 @@ namespace DRABEVEL
 
                                     floorClipPlane = floorClipPlane_play1;
 
-                                    if (listOfjoints_play1.Count > 0)
+                                    if (listOfjoints_play1 != null && listOfjoints_play1.Count > 0)
                                     {
                                         if (listOfjoints_play1.Count <= activeBody_play1)
                                             activeBody_play1 = 0;
@@ -649,7 +652,7 @@ namespace DRABEVEL
 
                                     floorClipPlane = floorClipPlane_play2;
 
-                                    if (listOfjoints_play2.Count > 0)
+                                    if (listOfjoints_play2 != null && listOfjoints_play2.Count > 0)
                                     {
                                         if (listOfjoints_play2.Count <= activeBody_play2)
                                             activeBody_play2 = 0;
