@@ -327,7 +327,7 @@ namespace DRABEVEL
             //realizamos el calculo correspondiente para obtener las nuevas cordenadas, como se ha hecho mediante una rotación
             //tenemos un juego de coordenadas nuevo basado en el beta actual (el angulo del plano de suelo).
             _3dCoord.Z = (float)(PosZ * cos - PosY * sin);
-            _3dCoord.Y = (float)(PosY * cos - PosZ * sin);
+            _3dCoord.Y = (float)(PosY * cos + PosZ * sin);
 
             return _3dCoord;
         }
@@ -714,6 +714,9 @@ namespace DRABEVEL
 
                 // Turning speed tracking on first enables tracking of the joint if it is off.
                 // Turning it off leaves tracking as it is.
+                if (sphereList == null)
+                    return;
+
                 if (state && !sphereList.GetSphereAt(selected_sphere).traking)
                 {
                     sphereList.changeTraking(selected_sphere);
@@ -812,6 +815,9 @@ namespace DRABEVEL
 
                 // As with speed tracking, enabling the area centre also enables tracking of the
                 // joint first.
+                if (sphereList == null)
+                    return;
+
                 if(state && !sphereList.GetSphereAt(selected_sphere).traking)
                 {
                     sphereList.changeTraking(selected_sphere);
