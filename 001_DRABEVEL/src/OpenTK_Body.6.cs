@@ -552,7 +552,7 @@ namespace DRABEVEL
                 if (glc.Width > glc.Height)
                 {
                     resolution_h = glc.Height;
-                    resolution_w = (int)(resolution_w * ((float)glc.Width / (float)glc.Height));
+                    resolution_w = (int)(resolution_h * ((float)glc.Width / (float)glc.Height));
                 }
                 else
                 {
