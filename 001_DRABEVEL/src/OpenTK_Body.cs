@@ -614,7 +614,7 @@ namespace DRABEVEL
 
                    glc.MakeCurrent();
 
-                   Hud.LoadTextures();
+                   if (Hud != null) Hud.LoadTextures();
                    // The index buffer sizes are reset to zero, since buffers from the old context
                    // are gone; the shader helper then starts from empty sizes.
                    this.shaderHelper.IndexBufferHeight = 0;
@@ -740,19 +740,22 @@ namespace DRABEVEL
                 for (int i = 0; i < measureItem.FrontPlaneAngle.Count; i++)
                 {
                     int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.FrontPlaneAngle[i]);
-                    // Unlike the blocks above, these calls are not null-guarded, so the live list
-                    // has to exist whenever the item names plane angles.
-                    bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                    // As in the blocks above, these calls are skipped while the live list does
+                    // not exist.
+                    if (bodyJoint_sphereList_Live != null)
+                        bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
                 }
                 for (int i = 0; i < measureItem.HorizontalPlaneAngle.Count; i++)
                 {
                     int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.HorizontalPlaneAngle[i]);
-                    bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                    if (bodyJoint_sphereList_Live != null)
+                        bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
                 }
                 for (int i = 0; i < measureItem.SagittalPlaneAngle.Count; i++)
                 {
                     int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.SagittalPlaneAngle[i]);
-                    bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                    if (bodyJoint_sphereList_Live != null)
+                        bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
                 }
             }
 
