@@ -578,12 +578,13 @@ namespace DRABEVEL
 
 
         /// <summary>
-        /// The joint name must be a JointsNumber member. Note that MenuAngle_Click works from
-        /// menu_selected_bone, not from the parsed selected_sphere.
+        /// The joint name must be a JointsNumber member. MenuAngle_Click works from
+        /// menu_selected_bone, so the parsed index is stored there as well.
         /// </summary>
         public void MenuAngle(string joint)
         {
             selected_sphere = (int)Enum.Parse(typeof(JointsNumber), joint);
+            menu_selected_bone = selected_sphere;
             MenuAngle_Click(null, null);
 
         }
