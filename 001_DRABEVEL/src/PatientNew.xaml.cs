@@ -361,7 +361,7 @@ namespace DRABEVEL
             float dump;
             // Input that does not parse is cleared. Parsed input keeps at most three integer
             // digits and one decimal digit, e.g. "1234,56" becomes "123.5".
-            if (float.TryParse(((TextBox)sender).Text, out dump))
+            if (float.TryParse(((TextBox)sender).Text, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dump))
             {
                 if (((TextBox)sender).Text.Contains(".") || ((TextBox)sender).Text.Contains(","))
                 {
