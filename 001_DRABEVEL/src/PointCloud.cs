@@ -971,7 +971,7 @@ namespace DRABEVEL
                                 // Each grid cell makes two triangles: (p, p+1, p+W) and (p+1,
                                 // p+W+1, p+W), where p = x + y·W. For example, with W = 300, cell
                                 // 0 uses 0,1,300 and 1,301,300.
-                                uint[] indexArray = new uint[(realDataWidth - 1) * realDataHeight * 6];
+                                uint[] indexArray = new uint[realDataWidth * realDataHeight * 6];
                                 //面  float[0],[1],[2]:1つ目の三角ポリゴンの頂点のIndex、[3],[4],[5]:2つ目の三角ポリゴン
                                 try
                                 {
@@ -1284,18 +1284,19 @@ namespace DRABEVEL
             }
 
 
-            // The grid is sized from realDataHeight and realDataWidth before the lock, so a
-            // refresh finishing in between can leave it sized for another frame.
-            plyVertex[][] plyVertexList = new plyVertex[realDataHeight][];
-            for (int i = 0; i < realDataHeight; i++)
-            {
-                plyVertexList[i] = new plyVertex[realDataWidth];
-            }
+            // The grid is sized from realDataHeight and realDataWidth inside the lock, so it
+            // matches the frame being read.
+            plyVertex[][] plyVertexList;
             List<int[]> faceList;
 
 
             lock (lockPointCloud)
             {
+                plyVertexList = new plyVertex[realDataHeight][];
+                for (int i = 0; i < realDataHeight; i++)
+                {
+                    plyVertexList[i] = new plyVertex[realDataWidth];
+                }
                 try
                 {
                     for (int i = 0; i < realDataHeight; i++)
@@ -1378,9 +1379,9 @@ namespace DRABEVEL
                 // background.
                 double checkDisThreshold = 0.1;
                 // 面データの作成
-                for (int y = 0; y < realDataHeight - 2; y++)
+                for (int y = 0; y < plyVertexList.Length - 2; y++)
                 {
-                    for (int x = 0; x < realDataWidth - 1; x++)
+                    for (int x = 0; x < plyVertexList[y].Length - 1; x++)
                     {
                         //１つ目の三角ポリゴン
                         if (plyVertexList[y][x] != null && plyVertexList[y][x + 1] != null && plyVertexList[y + 1][x] != null)
@@ -1738,7 +1739,7 @@ namespace DRABEVEL
                         // Points and column indices are copied row by row, so later refreshes do
                         // not change the snapshot.
                         Data[i] = new List<CameraSpacePoint>();
-                        foreach (var item2 in pointCloud.Get_PointCloud_Data[i])
+                        foreach (var item2 in pointCloud.Get_PointCloud_Data[i] ?? new List<CameraSpacePoint>())
                         {
                             Data[i].Add(item2);
                         }
@@ -1757,9 +1758,11 @@ namespace DRABEVEL
                     if (pointCloud.Get_PointCloud_Color != null)
                     {
                         List<Drawing.Color>[] Color = new List<Drawing.Color>[pointCloud.Get_PointCloud_Color.Length];
-                        // Copies only the array of row lists. The row lists themselves stay shared
-                        // with the source cloud.
-                        pointCloud.Get_PointCloud_Color.CopyTo(Color, 0);
+                        // Copies each row list, so later refreshes do not change the snapshot.
+                        for (int c = 0; c < Color.Length; c++)
+                        {
+                            Color[c] = pointCloud.Get_PointCloud_Color[c] == null ? null : new List<Drawing.Color>(pointCloud.Get_PointCloud_Color[c]);
+                        }
                         if (IndexMulty == -1)
                         {
                             MultyPaintBody_CloudColor.Add(Color);
@@ -1784,7 +1787,7 @@ namespace DRABEVEL
                     foreach (var item in pointCloud.Get_PointCloud_DepthLineIndex)
                     {
                         LineIndex[i] = new List<int>();
-                        foreach (var item2 in pointCloud.Get_PointCloud_DepthLineIndex[i])
+                        foreach (var item2 in pointCloud.Get_PointCloud_DepthLineIndex[i] ?? new List<int>())
                         {
                             LineIndex[i].Add(item2);
                         }
@@ -1903,7 +1906,7 @@ namespace DRABEVEL
                             if ((shader2 == true && (realDataHeight != shaderHelper.IndexBufferHeight2 || realDataWidth != shaderHelper.IndexBufferWidth2))
                                 || (shader2 == false && (realDataHeight != shaderHelper.IndexBufferHeight || realDataWidth != shaderHelper.IndexBufferWidth)))
                             {
-                                uint[] indexArray = new uint[(realDataWidth - 1) * realDataHeight * 6];
+                                uint[] indexArray = new uint[realDataWidth * realDataHeight * 6];
                                 //面  float[0],[1],[2]:1つ目の三角ポリゴンの頂点のIndex、[3],[4],[5]:2つ目の三角ポリゴン
                                 try
                                 {
