@@ -232,8 +232,8 @@ namespace DRABEVEL {
                 if (matrix.M31 < 1) {
                     if (matrix.M31 > -1) {
                         yaw5 = Math.Asin(-matrix.M31);
-                        pitch5 = Math.Atan2(-matrix.M21, matrix.M11);
-                        roll5 = Math.Atan2(-matrix.M32, matrix.M33);
+                        pitch5 = Math.Atan2(matrix.M21, matrix.M11);
+                        roll5 = Math.Atan2(matrix.M32, matrix.M33);
                     } else {
                         yaw5 = Math.PI / 2;
                         pitch5 = -Math.Atan2(-matrix.M23, matrix.M22);
