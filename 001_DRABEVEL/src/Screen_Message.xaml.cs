@@ -33,6 +33,7 @@ namespace DRABEVEL
                 dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
                 dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 200);
                 dispatcherTimer.Start();
+                this.Closed += (s, e) => dispatcherTimer.Stop();
                 displayedMenssage = text.Substring(0, 25);
             }
             else
