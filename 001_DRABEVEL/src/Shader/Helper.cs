@@ -22,10 +22,11 @@ namespace DRABEVEL.Shader
         int shaderProgram, shaderProgramPoint;
 
         /// <summary>
-        /// This count is shared by both buffer sets, so Render and Render2 draw whichever count the
-        /// most recent update call stored.
+        /// nIndices is the count for the first buffer set, drawn by Render, and nIndices2 the count
+        /// for the second buffer set, drawn by Render2.
         /// </summary>
         int nIndices;
+        int nIndices2;
 
         public void InitShader()
         {
@@ -290,8 +291,8 @@ namespace DRABEVEL.Shader
                 GL.UseProgram(shaderProgramPoint);
             }
 
-            // This overwrites the same shared count that the first buffer set uses.
-            nIndices = indices.Length;
+            // This stores the count of the second buffer set only.
+            nIndices2 = indices.Length;
             // vao2 has to be bound first so that vbo2[2] is recorded as its element buffer.
             GL.BindVertexArray(vao2);
 
@@ -338,8 +339,8 @@ namespace DRABEVEL.Shader
             else
             {
                 GL.UseProgram(shaderProgramPoint);
-                // This overwrites the shared count with the vertex count of the second set.
-                nIndices = points.Length / 3;
+                // This stores the vertex count of the second set.
+                nIndices2 = points.Length / 3;
             }
 
             GL.BindVertexArray(vao2);
@@ -394,9 +395,9 @@ namespace DRABEVEL.Shader
                 GL.UseProgram(shaderProgram);
                 GL.BindVertexArray(vao2);
                 GL.PolygonMode(MaterialFace.FrontAndBack, PolygonMode.Fill);
-                // The count comes from whichever index or vertex update ran last, which may be for
-                // the first buffer set.
-                GL.DrawElements(PrimitiveType.Triangles, nIndices,
+                // The count comes from the index or vertex update of the second buffer set that ran
+                // last.
+                GL.DrawElements(PrimitiveType.Triangles, nIndices2,
                        DrawElementsType.UnsignedInt, IntPtr.Zero);
                 GL.UseProgram(0);
 
@@ -406,7 +407,7 @@ namespace DRABEVEL.Shader
                 GL.UseProgram(shaderProgramPoint);
                 GL.BindVertexArray(vao2);
                 GL.Enable(EnableCap.ProgramPointSize);
-                GL.DrawArrays(PrimitiveType.Points, 0, nIndices);
+                GL.DrawArrays(PrimitiveType.Points, 0, nIndices2);
                 GL.UseProgram(0);
             }
         }
