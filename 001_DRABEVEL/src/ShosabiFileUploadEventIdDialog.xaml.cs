@@ -129,7 +129,14 @@ namespace DRABEVEL
             }
 
             // 変更
-            Directory.Move(fullPath, newFullPath);
+            try {
+                Directory.Move(fullPath, newFullPath);
+            } catch (Exception ex) {
+                LogOut.Write(ex, LogOut.LogLevel.Normal);
+                var dialog = new AlertDialog((string)Application.Current.FindResource("ShosabiFileUploadEventIdDialog_Message_ChangeConfirm_Title"), ex.Message, AlertDialog.typeButton.OK, true);
+                dialog.ShowDialog();
+                return;
+            }
 
             // Updates the grid row in place and marks the name as loaded so the background name
             // lookup does not overwrite it.
