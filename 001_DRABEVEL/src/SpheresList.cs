@@ -419,6 +419,7 @@ namespace DRABEVEL
                 selected = copySphere.selected;
                 traking = copySphere.traking;
                 coordinate = copySphere.coordinate;
+                showDeltaAngle = copySphere.showDeltaAngle;
                 mouse_over = copySphere.mouse_over;
                 color = copySphere.color;
                 showingAxis = copySphere.showingAxis;
@@ -513,7 +514,7 @@ namespace DRABEVEL
                 {
                     NewPosition temp = newPositonList[i];
 
-                    while (i >= spheresList.Count - 1)
+                    while (i >= spheresList.Count)
                     {
                         //取得してきたMarkerが今までにないものだったら新しく球を作る
                         AddSphere(color, 0, 0, 0, radio, 10);
@@ -795,10 +796,12 @@ namespace DRABEVEL
                 // nothing.
                 newPositonList.Clear();
             }
-            catch
+            catch (Exception e)
             {
                 // Any failure during matching leaves the selection reset to select0, because the
                 // stored select indices may no longer point at valid spheres.
+                LogOut.WriteLine(e.Message + System.Environment.NewLine + e.StackTrace, LogOut.LogLevel.Debug);
+                newPositonList.Clear();
                 MenuClear_Click();//何かバグが発生したら選択をクリア
                 //選択オブジェクトのIndexを全てリセットして状態ステートを初期化している
             }
@@ -1246,8 +1249,9 @@ namespace DRABEVEL
         /// </summary>
         public void CheckRayPick_mouseOver(int x, int y, int _width, int _height, Matrix4 _modelView, Matrix4 _projection)
         {
-            // Throws when the list is empty, because index 0 is read even with no spheres.
-            spheresList[sphereMouseOver_index].mouse_over = false;
+            // The stored hover is cleared only while its index still points inside the list.
+            if (sphereMouseOver_index < spheresList.Count)
+                spheresList[sphereMouseOver_index].mouse_over = false;
             rayPick.SetMouse(x, y, _width, _height, _modelView, _projection);
 
             for (int i = 0; i < spheresList.Count; i++)
@@ -3441,7 +3445,8 @@ namespace DRABEVEL
                         index_2 = i;
                     }
 
-                    GetEulerAngle2(index_1, index_2, _3DScene_angleX, _3DScene_angleY, _3DScene_width, _3DScene_Height, sphere.frontPlaneAngle, sphere.sagittalPlaneAngle, sphere.horizontalPlaneAngle, kagami,false);
+                    if (index_1 >= 0 && index_2 >= 0)
+                        GetEulerAngle2(index_1, index_2, _3DScene_angleX, _3DScene_angleY, _3DScene_width, _3DScene_Height, sphere.frontPlaneAngle, sphere.sagittalPlaneAngle, sphere.horizontalPlaneAngle, kagami,false);
                 }
                 i++;
             }
