@@ -156,6 +156,8 @@ namespace DRABEVEL
 							}
 							// Until the limit is reached, blocks are only added. After that, one
 							// entry is replaced per block read.
+							lock (AccessLock)
+							{
 							if (FrameBlocks.Count < MAX_BLOCK_NUM)
 							{
 								try
@@ -188,6 +190,7 @@ namespace DRABEVEL
 									currentBlockFrameWriting++;
 								}
 								currentBlockFrameWriting++;
+							}
 							}
 							if (jump)
 							{
@@ -222,7 +225,7 @@ namespace DRABEVEL
 			int relativeIndex = (int)(index - blockIndex);
 
 			//ブロックが無かった場合
-			if (!FrameBlocks.ContainsKey(blockIndex))
+			if (!HasBlock(blockIndex))
 			{
 				//待機回数カウント用
 				byte sleep_count = 0;
@@ -242,7 +245,7 @@ namespace DRABEVEL
 				}));
 
 				// ブロックを取得したかどうか
-				while ((!(FrameBlocks.ContainsKey(blockIndex))
+				while ((!(HasBlock(blockIndex))
 									// ジャンプ先->ジャンプ先にいる
 					|| (((currentFrame - currentGetFrame) / BLOCK_SIZE) < 2)// <=だと全部一度に登録する
 					//残りのフレーム数
@@ -287,7 +290,7 @@ namespace DRABEVEL
 				try
 				{
 					// 指定したブロックから指定したフレームを出力
-					cameraColor = FrameBlocks[blockIndex][relativeIndex].frameColor;
+					lock (AccessLock) { cameraColor = FrameBlocks[blockIndex][relativeIndex].frameColor; }
 					return result;
 				}
 				catch
@@ -302,7 +305,7 @@ namespace DRABEVEL
 				try
 				{
 					// 指定したブロックから指定したフレームを出力
-					cameraColor = FrameBlocks[blockIndex][relativeIndex].frameColor;
+					lock (AccessLock) { cameraColor = FrameBlocks[blockIndex][relativeIndex].frameColor; }
 				}
 				catch
 				{
@@ -313,6 +316,11 @@ namespace DRABEVEL
 				currentGetFrame = blockIndex;
 				return result;
 			}
+		}
+
+		private bool HasBlock(long blockIndex)
+		{
+			lock (AccessLock) { return FrameBlocks.ContainsKey(blockIndex); }
 		}
 
 		public void Dispose()
