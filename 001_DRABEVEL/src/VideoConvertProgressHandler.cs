@@ -59,9 +59,10 @@ namespace DRABEVEL
             {
                 // BeginInvoke queues the close without waiting, so the main window can be
                 // activated before the popup has gone.
-                Popup.Dispatcher.BeginInvoke(new Action(() =>
+                VideoConvertProgress popup = Popup;
+                popup.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    Popup.Close();
+                    popup.Close();
                 }));
 
                 if (!Comment.IsOpen)
