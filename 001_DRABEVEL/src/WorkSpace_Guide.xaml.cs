@@ -156,8 +156,10 @@ namespace DRABEVEL
 
         private void lstGuide_SelectionChanged(object sender, SelectionChangedEventArgs e)//フレームの読み込み
         {
-            // Throws if the selection is cleared (SelectedItem null, e.g. when ItemsSource is
+            // Does nothing if the selection is cleared (SelectedItem null, e.g. when ItemsSource is
             // replaced); the text read here is not used.
+            if (lstGuide.SelectedItem == null)
+                return;
             string temp = ((TextBlock)((Viewbox)lstGuide.SelectedItem).Child).Text;
             MainWindow.myMainWindows.NavigationService.Navigate(page_list[lstGuide.SelectedIndex]);
         }
@@ -229,19 +231,11 @@ namespace DRABEVEL
                 if (blickControl)
                 {
                     // A new bitmap is built from the resource on every tick.
-                    img_kinect.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                        DRABEVEL.Properties.Resources.KINECT.GetHbitmap(),
-                        IntPtr.Zero,
-                        System.Windows.Int32Rect.Empty,
-                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                    img_kinect.Source = CreateSourceFromBitmap(DRABEVEL.Properties.Resources.KINECT);
                 }
                 else
                 {
-                    img_kinect.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                        DRABEVEL.Properties.Resources.KINECT_NOT_ADVICE.GetHbitmap(),
-                        IntPtr.Zero,
-                        System.Windows.Int32Rect.Empty,
-                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                    img_kinect.Source = CreateSourceFromBitmap(DRABEVEL.Properties.Resources.KINECT_NOT_ADVICE);
                 }
                 
             }
@@ -251,6 +245,29 @@ namespace DRABEVEL
             }
             // Flipped even when the image update fails, so blinking carries on.
             blickControl = !blickControl;
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        private static System.Windows.Media.Imaging.BitmapSource CreateSourceFromBitmap(System.Drawing.Bitmap bitmap)
+        {
+            using (bitmap)
+            {
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                        hBitmap,
+                        IntPtr.Zero,
+                        System.Windows.Int32Rect.Empty,
+                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
         }
 
         /// <summary>
