@@ -225,7 +225,7 @@ namespace DRABEVEL
                 btRecImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new Action(() =>
                     {
-                        btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.playcontrol_stop.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                     }));
 
                 // 録画ボタンのtoolstip文字列を変える
@@ -265,7 +265,7 @@ namespace DRABEVEL
                 btRecImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new Action(() =>
                     {
-                        btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.rec.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                     }));
 
                 // 録画ボタンのtoolstip文字列を変える
@@ -324,6 +324,22 @@ namespace DRABEVEL
 
         }
 
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
+        private static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
+        {
+            IntPtr hBitmap = bitmap.GetHbitmap();
+            try
+            {
+                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(hBitmap);
+            }
+        }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
@@ -495,7 +511,7 @@ namespace DRABEVEL
                 btRec.Visibility = Visibility.Visible;
 
                 flag_MultiPhoto = true;
-                btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.playcontrol_stop.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                 // 録画ボタンのtoolstip文字列を変える
                 btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btStop").ToString();
                 btRec.Visibility = Visibility.Hidden;
@@ -516,7 +532,7 @@ namespace DRABEVEL
                 }
 
                 flag_MultiPhoto = true;
-                btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.playcontrol_stop.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                 // 録画ボタンのtoolstip文字列を変える
                 btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btStop").ToString();
                 btRec.Visibility = Visibility.Hidden;
@@ -676,7 +692,7 @@ namespace DRABEVEL
                     {
                         if (btRec.Visibility == Visibility.Visible) {
                             LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                            btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.rec.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                             // 録画ボタンのtoolstip文字列を変える
                             btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                         }
@@ -713,7 +729,7 @@ namespace DRABEVEL
                         if (btRec.Visibility == Visibility.Visible)
                         {
                             LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                            btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.rec.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                             // 録画ボタンのtoolstip文字列を変える
                             btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                         }
@@ -775,7 +791,7 @@ namespace DRABEVEL
                         if (btRec.Visibility == Visibility.Visible)
                         {
                             LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                            btRecImage.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(DRABEVEL.Properties.Resources.rec.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                             // 録画ボタンのtoolstip文字列を変える
                             btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                         }
