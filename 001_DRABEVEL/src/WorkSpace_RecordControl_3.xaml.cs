@@ -228,6 +228,7 @@ namespace DRABEVEL
                         btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                     }));
                     flag_record = false;
+                    number_of_photos = 0;
                     bool all_stop = false;
                     // The snapshot controls come back only when one of the two views shows Color.
                     // If neither does, they stay hidden after the stop.
