@@ -16,6 +16,8 @@ namespace DRABEVEL
         public static Dictionary<int, int> RecordedTimesInfo_Record { get; private set; } = new Dictionary<int, int>();
         public static Dictionary<int, int> RecordedTimesInfo_Play { get; private set; } = new Dictionary<int, int>();
 
+        static string recordedTimesFolder;
+
         int input_timeSec;
 
         DispatcherTimer dispatcherTimer = new System.Windows.Threading.DispatcherTimer(System.Windows.Threading.DispatcherPriority.Send);
@@ -37,9 +39,13 @@ namespace DRABEVEL
             MainWindow.ChargeDataBinding(this);
             InitializeComponent();
 
-            // Each new countdown page starts the per-step record table empty. The table is static,
-            // so it is shared by every instance.
-            RecordedTimesInfo_Record.Clear();
+            // The per-step record table is static and kept for one course output folder: the
+            // countdown page of a new course run starts it empty.
+            if (recordedTimesFolder != CourseExecuteHelper.course_out_folder)
+            {
+                RecordedTimesInfo_Record.Clear();
+                recordedTimesFolder = CourseExecuteHelper.course_out_folder;
+            }
 
             input_timeSec = timeSec;
 
@@ -123,7 +129,7 @@ namespace DRABEVEL
             // so the step gets no entry.
             if (valueToRecord > 0)
             {
-                RecordedTimesInfo_Record.Add(CourseExecuteHelper.CourseSteepCounter - 1, valueToRecord);
+                RecordedTimesInfo_Record[CourseExecuteHelper.CourseSteepCounter - 1] = valueToRecord;
             }
 
             dispatcherTimer.Stop();
