@@ -988,11 +988,11 @@ namespace DRABEVEL
                             tWriterComment.WriteLine(liveComentAux);
                             tWriterComment.Close();
 
-                            File.Create(Path.Combine(newFolderName, "SKIP"));
+                            File.Create(Path.Combine(newFolderName, "SKIP")).Close();
 
                             if (CourseExecuteHelper.IsEvaluationTraining)
                             {
-                                File.Create(Path.Combine(newFolderName, "EVALUATION-TRAINING"));
+                                File.Create(Path.Combine(newFolderName, "EVALUATION-TRAINING")).Close();
                             }
                             CourseExecuteHelper.RegisterSkipFolder(newFolderName);
                         }
@@ -1737,11 +1737,10 @@ namespace DRABEVEL
                             tWriterComment.Close();
 
                             // The EVALUATION-TRAINING file is an empty marker whose presence tags
-                            // the folder. File.Create returns an open stream that is not closed
-                            // here.
+                            // the folder. The stream File.Create returns is closed at once.
                             if (CourseExecuteHelper.IsEvaluationTraining)
                             {
-                                File.Create(Path.Combine(BodyFile.Record_PathFolder, "EVALUATION-TRAINING"));
+                                File.Create(Path.Combine(BodyFile.Record_PathFolder, "EVALUATION-TRAINING")).Close();
                             }
                             ToolBarStateSave.SaveLive(BodyFile.Record_PathFolder);
                         }
@@ -1894,11 +1893,11 @@ namespace DRABEVEL
                                     tWriterComment.WriteLine(liveComment);
                                     tWriterComment.Close();
 
-                                    File.Create(Path.Combine(recordedPath, "SKIP"));
+                                    File.Create(Path.Combine(recordedPath, "SKIP")).Close();
 
                                     if (CourseExecuteHelper.IsEvaluationTraining)
                                     {
-                                        File.Create(Path.Combine(recordedPath, "EVALUATION-TRAINING"));
+                                        File.Create(Path.Combine(recordedPath, "EVALUATION-TRAINING")).Close();
                                     }
                                 }
                                 catch(Exception  dd)
@@ -2459,10 +2458,9 @@ namespace DRABEVEL
                 {
                     if (playFileComment2.Length > 0)
                     {
-                        if (playFileComment2[0] == '[')
+                        if (playFileComment2[0] == '[' && playFileComment2.IndexOf(']') > 0)
                         {
-                            // IndexOf(']') returning -1 gives a negative length, and the exception
-                            // ends this method.
+                            // A comment without a closing bracket is not used for the lookup.
                             string trainingName = playFileComment2.Substring(1, playFileComment2.IndexOf(']') - 1);
 
                             if (CourseResultHelper.MODO_COURSE_RESULT)
@@ -4856,8 +4854,8 @@ namespace DRABEVEL
             try
             {
                 // A recording still running when the page unloads is closed, and the live comment
-                // is written without a prompt. A NO_BODY result returns before playback stops and
-                // events are unhooked.
+                // is written without a prompt. A NO_BODY result unhooks the events and stops the
+                // timer, then returns before playback stops.
                 if (state_view1 == State.RECORDING || state_view2 == State.RECORDING)
                 {
                     MainWindow.MyKinectDrive.RecordState = false;
@@ -4869,6 +4867,14 @@ namespace DRABEVEL
 
                     if (result == BodyFile.Close_RecordFile_Result.NO_BODY)
                     {
+                        DRABEVEL.Lib.QR_Reader_Helper.Send_QRreadedTextEvent -= QR_Reader_Helper_Send_QRreadedTextEvent;
+                        KinectDrive.SendKinectFrameEvent -= kinectDrive_SendKinectFrameEvent;
+                        MainWindow.MyKinectDrive.Send_SnapshootEnd_Event -= MyKinectDrive_Send_SnapshootEnd_Event;
+                        if (subDisplay_Timer != null)
+                        {
+                            subDisplay_Timer.Tick -= new EventHandler(SubDisplay_Timer_Tick);
+                            subDisplay_Timer.Stop();
+                        }
                         return;
                     }
 
