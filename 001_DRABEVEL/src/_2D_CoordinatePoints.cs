@@ -204,10 +204,10 @@ namespace DRABEVEL
                                     }
                                     else
                                     {
-                                        // Depth-space x and y are floats here, and the index is
-                                        // taken from the float sum before the cast. The per-pixel
-                                        // table lookup below casts each axis first.
-                                        ushort depth = depthFrameData[(int)((depthWidth * depthPoint.Y) + depthPoint.X)];
+                                        // Depth-space x and y are floats here. Each axis is cast
+                                        // before the index is built, as in the per-pixel table
+                                        // lookup below.
+                                        ushort depth = depthFrameData[(int)depthPoint.Y * depthWidth + (int)depthPoint.X];
 
                                         CameraSpacePoint pointFromDepth;
 
@@ -1176,7 +1176,7 @@ namespace DRABEVEL
 
                                 if (depthPoint.X >= 0 && depthPoint.Y >= 0)
                                 {
-                                    ushort depth = depthFrameData[(int)((depthWidth * depthPoint.Y) + depthPoint.X)];
+                                    ushort depth = depthFrameData[(int)depthPoint.Y * depthWidth + (int)depthPoint.X];
 
                                     CameraSpacePoint pointFromDepth;
 
@@ -1318,10 +1318,8 @@ namespace DRABEVEL
             public void CalculateAngle(_3DSphere prevPoint, _3DSphere nextPoint, Microsoft.Kinect.Vector4 floorClipPlane)
             {
 
-                // A cached Z of exactly 0 stands for "not yet computed". Only then is this point
-                // or the next point corrected again, while the previous point is corrected on
+                // This point, the next point and the previous point are all corrected again on
                 // every call.
-                if (correctAngleFloor_newPoint.Z == 0)
                 {
                     correctAngleFloor_newPoint = new Vector3(X, Y, Z);
 
@@ -1335,7 +1333,6 @@ namespace DRABEVEL
                     }
                 }
 
-                if (correctAngleFloor_newNextPoint.Z == 0)
                 {
                     correctAngleFloor_newNextPoint = new Vector3(nextPoint.X, nextPoint.Y, nextPoint.Z);
 
