@@ -280,6 +280,7 @@ namespace DRABEVEL
             {
                 GL.Vertex3(pts[i].X, pts[i].Y, pts[i].Z);
             }
+            GL.Vertex3(pts[0].X, pts[0].Y, pts[0].Z);
             GL.End();
             // The base fan walks the points in reverse so it faces the opposite way from the side
             // fan. The repeated last point adds a zero-area triangle, which means the closing
