@@ -36,9 +36,9 @@ namespace DRABEVEL
             set
             {
                 maxValue = value;
-                if (value > maxValue)
+                if (this.value > maxValue)
                 {
-                    value = maxValue;
+                    Value = maxValue;
                 }
             }
         }
@@ -54,9 +54,9 @@ namespace DRABEVEL
             set
             {
                 minValue = value;
-                if (value<minValue)
+                if (this.value<minValue)
                 {
-                    value = minValue;
+                    Value = minValue;
                 }
             }
         }
