@@ -60,16 +60,32 @@ namespace CSharp_Theora
 
         private void _CppDestructor()
         {
-            Module1.th_encode_free(encoder);
+            if (encoder != null)
+            {
+                Module1.th_encode_free(encoder);
+                encoder = null;
+            }
            // The info and comment contents are cleared before their structs are deleted, because
            // the structs must still be valid at that point.
-           Module1.th_info_clear(format);
+           if (format != null)
+           {
+               Module1.th_info_clear(format);
           
-            Module1.delete(format);
+               Module1.delete(format);
+               format = null;
+           }
            
-           Module1.th_comment_clear(comment);
-            Module1.delete(comment);
-            Module1.gm(inData);
+           if (comment != null)
+           {
+               Module1.th_comment_clear(comment);
+               Module1.delete(comment);
+               comment = null;
+           }
+            if (inData != null)
+            {
+                Module1.gm(inData);
+                inData = null;
+            }
         }
     }
 }
