@@ -296,15 +296,15 @@ namespace DRABEVEL.CourseResult
                                     // can still come back non-null.
                                     if (System.IO.File.Exists(path_color))
                                     {
-                                        imageColor = (new BitMapTransform()).ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(path_color));
+                                        using (System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(path_color)) imageColor = (new BitMapTransform()).ToWpfBitmap(bmp);
                                     }
                                     if (System.IO.File.Exists(path_3dFront))
                                     {
-                                        image3D_Front = (new BitMapTransform()).ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(path_3dFront));
+                                        using (System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(path_3dFront)) image3D_Front = (new BitMapTransform()).ToWpfBitmap(bmp);
                                     }
                                     if (System.IO.File.Exists(path_3dSide))
                                     {
-                                        image3D_Side = (new BitMapTransform()).ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(path_3dSide));
+                                        using (System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(path_3dSide)) image3D_Side = (new BitMapTransform()).ToWpfBitmap(bmp);
                                     }
                                     // The cache-hit path returns false, meaning nothing was
                                     // captured now. Every path that went through the player
@@ -622,7 +622,7 @@ namespace DRABEVEL.CourseResult
             {
                 if (System.IO.File.Exists(_folderCoursePath_Content[fileIndex] + "\\ImageMultiFrame3D.png"))
                 {
-                    imageMulti3D = (new BitMapTransform()).ToWpfBitmap((System.Drawing.Bitmap)System.Drawing.Image.FromFile(_folderCoursePath_Content[fileIndex] + "\\ImageMultiFrame3D.png"));
+                    using (System.Drawing.Bitmap bmp = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(_folderCoursePath_Content[fileIndex] + "\\ImageMultiFrame3D.png")) imageMulti3D = (new BitMapTransform()).ToWpfBitmap(bmp);
                 }
                 return false;
             }
