@@ -609,7 +609,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
             try
             {
                 string filePath = Common.Get_CsvFilePath("EvaluationFIM.csv");
-                if (File.Exists(filePath))
+                if (File.Exists(filePath) && !File.Exists(Common.Get_CsvFilePath("Evaluation_FIM.csv")))
                 {
                     // Migration from the old file. Each question's value is looked up by its
                     // Old_ID, and missing keys become "". The result is written to the new file
@@ -630,8 +630,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     try
                     {
                         // If this delete fails, the exception is swallowed. The old file then
-                        // stays, and the migration runs again on every read, overwriting the new
-                        // file with the old values.
+                        // stays, but is not migrated again while the new file exists.
                         File.Delete(filePath);
                     }
                     catch
