@@ -589,7 +589,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
             {
                 string file_path = Common.Get_CsvFilePath("EvaluationWHODAS.csv");
 
-                if (File.Exists(file_path))
+                if (File.Exists(file_path) && !File.Exists(Common.Get_CsvFilePath("Evaluation_WHODAS.csv")))
                 {
                     Hashtable ht = Common.ReadData("EvaluationWHODAS.csv", 1);
                     List<InputListData> data = Generate_InputListData();
@@ -611,8 +611,8 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     // 旧データ削除
                     try
                     {
-                        // A failed delete is ignored, so the conversion still counts as done and
-                        // the new file is read below.
+                        // A failed delete is ignored; the old file is not converted again while
+                        // the new file exists, and the new file is read below.
                         File.Delete(file_path);
                     }
                     catch { }
