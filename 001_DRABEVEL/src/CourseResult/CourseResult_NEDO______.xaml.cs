@@ -2001,9 +2001,10 @@ namespace DRABEVEL.CourseResult
             {
                 if (File.Exists(_folderCoursePath_Content[numExercise] + "\\ImageMultiFrame3D.png"))
                 {
-                    imageMulti3D = new BitMapTransform().ToWpfBitmap(
-                        (System.Drawing.Bitmap)System.Drawing.Image.FromFile(_folderCoursePath_Content[numExercise] + "\\ImageMultiFrame3D.png")
-                        );
+                    using (var savedBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromFile(_folderCoursePath_Content[numExercise] + "\\ImageMultiFrame3D.png"))
+                    {
+                        imageMulti3D = new BitMapTransform().ToWpfBitmap(savedBitmap);
+                    }
                 }
                 return false;
             }
