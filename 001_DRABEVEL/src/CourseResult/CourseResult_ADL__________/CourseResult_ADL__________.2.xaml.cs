@@ -371,7 +371,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                                 //結果画像の読み込み
                                 if (File.Exists(folderCoursePath_Content[numExercise] + "\\resultImage.png"))
                                 {
-                                    var BitmapSource = new BitMapTransform().ToWpfBitmap(System.Drawing.Bitmap.FromFile(folderCoursePath_Content[numExercise] + "\\resultImage.png") as System.Drawing.Bitmap);
+                                    var BitmapSource = new BitMapTransform().ToWpfBitmap(System.Drawing.Bitmap.FromStream(new MemoryStream(File.ReadAllBytes(folderCoursePath_Content[numExercise] + "\\resultImage.png"))) as System.Drawing.Bitmap);
                                     imageAux = BitmapSource;
                                 }
                                 return false;
