@@ -556,7 +556,8 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 
                     if (csvPath != null && File.Exists(csvPath))
                     {
-                        CsvFileReader reader = new CsvFileReader(csvPath);
+                        using (CsvFileReader reader = new CsvFileReader(csvPath))
+                        {
                         CsvRow record = new CsvRow();
 
                         // The first row is a header and is read and discarded. The rows after it
@@ -574,6 +575,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                                     spineMaxL = record[1] + "°";
                                     break;
                             }
+                        }
                         }
                     }
 
