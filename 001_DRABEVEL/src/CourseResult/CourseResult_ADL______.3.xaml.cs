@@ -563,7 +563,8 @@ namespace DRABEVEL.CourseResult
                 if (filePath != null && File.Exists(filePath))
                 {
 
-                    CsvFileReader reader = new CsvFileReader(filePath);
+                    using (CsvFileReader reader = new CsvFileReader(filePath))
+                    {
                     CsvRow row = new CsvRow();
 
                     // The first row is read and discarded as the header, so count 0 refers to the
@@ -716,6 +717,7 @@ namespace DRABEVEL.CourseResult
 
                         count += 1;
 
+                    }
                     }
 
                 }
