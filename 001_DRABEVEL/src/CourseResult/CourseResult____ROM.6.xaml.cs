@@ -54,6 +54,8 @@ namespace DRABEVEL.CourseResult
             // Red is used so the stick figure stands out in the explanation images.
             MainWindow.boneColor_Play1 = System.Drawing.Color.Red; // 補正目的を分かり易く
             MainWindow.cylinderBoneRadio = 0.05f;  // 少し抑えめくらいが見やすい
+            try
+            {
 
 
 
@@ -82,8 +84,8 @@ namespace DRABEVEL.CourseResult
                 // this method polls.
                 System.Threading.Thread.Sleep(10);
                 System.Windows.Forms.Application.DoEvents();
-                // A forced finish returns at once, and the settings and bone values changed above
-                // stay as they are at that point.
+                // A forced finish returns at once; the settings and bone values changed above are
+                // put back in the finally block.
                 if (controlTime_ForceFinish)
                 {
                     return;
@@ -533,6 +535,9 @@ namespace DRABEVEL.CourseResult
                 }));
             }
 
+            }
+            finally
+            {
             // 後始末
             // 3Dのセッティングを戻す
             ((WorkSpace_ColorView)(WorkSpace.workSpace_view1_color)).ToolPanel_RestoreValues();
@@ -540,8 +545,9 @@ namespace DRABEVEL.CourseResult
 
             // 棒人間の処理で変更したものを戻す
             MainWindow.boneColor_Play1 = boneColor_Play1da;
-            // This restore runs only when every capture has finished. An early return skips it.
+            // This restore also runs when a forced finish returns early.
             MainWindow.cylinderBoneRadio = cylinderBoneRadiodo;
+            }
         }
 
 
