@@ -50,7 +50,7 @@ namespace DRABEVEL.CourseResult {
         private byte exerciseNumber_LateralSnap; // index numéro d'exercice Lateral Snap (Mesure dans la rame)
         private byte exerciseNumber_Squat = 3;     // index numéro d'exercice squad (mesure riche)
 
-        private string[] folderCoursePath_Content;
+        private string[] folderCoursePath_Content = new string[0];
 
         private WorkSpace.ScreenType originalScreenType;
         private ushort originalAngleX;
@@ -192,7 +192,7 @@ namespace DRABEVEL.CourseResult {
                     txtReader.Close();
 
                     // The subfolder list is read only when Comment.txt exists and is read without
-                    // error. Otherwise it stays null.
+                    // error. Otherwise it stays empty.
                     this.folderCoursePath_Content = Directory.GetDirectories(folderCoursePath);
 
                 }
@@ -1013,7 +1013,7 @@ namespace DRABEVEL.CourseResult {
                 #endregion
 
                 // Ramenez l'exercice du premier orateur
-                if (!File.Exists(folderCoursePath_Content[0] + "\\SKIP"))
+                if (folderCoursePath_Content.Length > 0 && !File.Exists(folderCoursePath_Content[0] + "\\SKIP"))
                 {
                     // CLarifier le parrain par sous-correspondance et lire la vidéo
                     WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate
