@@ -894,13 +894,15 @@ namespace DRABEVEL.CourseResult
 					}
 					#endregion
 				}
-				catch
+				catch (Exception exc)
 				{
+					LogOut.Write(exc, LogOut.LogLevel.Normal);
+					return true;
 				}
 
 				#region 時間結果作成
-				// Runs even when the inner block failed, so the time and completion mark are still
-				// written.
+				// Runs only when the inner block succeeded, so a failed capture or score read is
+				// not marked complete and is retried on the next open.
 				TimeSpan timeSpan = ((片足立ち)(MeasureHelper.measureControlPlay1)).EndTime - ((片足立ち)(MeasureHelper.measureControlPlay1)).StartTime;
 				time = timeSpan.TotalSeconds.ToString("N1") + System.Windows.Application.Current.TryFindResource("CourseResult_ADLアウトカム評価コース_Second")?.ToString();
 				#endregion
