@@ -181,7 +181,14 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                 // UIスレッドに移動して開く
                 MainWindow.myMainWindows.Dispatcher.Invoke(new Action(() =>
                 {
-                    actionAfterOpen();
+                    try
+                    {
+                        actionAfterOpen();
+                    }
+                    catch (Exception ex)
+                    {
+                        LogOut.Write(ex, LogOut.LogLevel.Normal);
+                    }
                 }));
             }).Start();
         }
