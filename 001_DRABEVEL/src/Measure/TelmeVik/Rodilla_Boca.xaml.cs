@@ -167,8 +167,8 @@ namespace DRABEVEL.Measure.TelmeVik
             }
 
 
-            // Auto-stop is only for the live window, only once (AutoStop latches), and only while
-            // a course or training session is recording.
+            // Auto-stop is only for the live window, only once per recording (AutoStop latches
+            // until Reset), and only while a course or training session is recording.
             if (!AutoStop && typeScreen == 0)
             {
                 if (CourseResult.CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode)
@@ -359,6 +359,7 @@ namespace DRABEVEL.Measure.TelmeVik
         public void Reset()
         {
             initial = true;
+            AutoStop = false;
             numRep = 0;
             minAngle = 360f;
             maxAngle = 0f;
