@@ -311,8 +311,8 @@ namespace DRABEVEL.Measure.TelmeVik
             }
 
 
-            // Auto stop fires once, when five repetitions are reached during a course or training
-            // in the normal view.
+            // Auto stop fires once per recording, when five repetitions are reached during a
+            // course or training in the normal view.
             if (!AutoStop && typeScreen == 0)
             {
                 if ((CourseExecuteHelper.courseExecuteActive || WorkSpace.trainingMode) && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
@@ -649,6 +649,7 @@ namespace DRABEVEL.Measure.TelmeVik
         /// </summary>
         public void Reset()
         {
+            AutoStop = false;
             ave_lenght_list.Clear();
             #region Resetコード
             numRep = 0;
@@ -911,8 +912,8 @@ namespace DRABEVEL.Measure.TelmeVik
         }
 
         /// <summary>
-        /// Cancels a pending automatic stop; AutoStop stays set, so it does not fire again in this
-        /// session.
+        /// Cancels a pending automatic stop; AutoStop stays set, so it does not fire again until
+        /// Reset.
         /// </summary>
         public void CancelAutoStopTime()
         {
