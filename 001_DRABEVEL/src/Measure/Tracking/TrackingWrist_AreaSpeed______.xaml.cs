@@ -46,8 +46,8 @@ namespace DRABEVEL.Measure.Tracking
 
         /// <summary>
         /// AutoStopActive records that the joint has risen, and AutoStop that it has come back
-        /// down. Both only ever go from false to true. Reset leaves them as they are, so auto-stop
-        /// fires at most once per window.
+        /// down. Both only go from false to true until Reset clears them, so auto-stop fires at
+        /// most once per recording.
         /// </summary>
         private bool AutoStop = false;
         private bool AutoStopActive = false;
@@ -321,6 +321,8 @@ namespace DRABEVEL.Measure.Tracking
         public void Reset()
         {
             this.frameCount = -1;
+            this.AutoStop = false;
+            this.AutoStopActive = false;
 
             this.area = "";
             this.speedMax = "";
