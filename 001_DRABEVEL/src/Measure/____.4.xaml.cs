@@ -920,6 +920,7 @@ namespace DRABEVEL.Measure
         public void Reset()
         {
             this.initial = true;
+            this.AutoStop = false;
             // firstTime is set false here, so Paint after a Reset only adds tracking without
             // turning it off first.
             this.firstTime = false;
