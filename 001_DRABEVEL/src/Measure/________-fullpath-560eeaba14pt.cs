@@ -266,10 +266,9 @@ namespace DRABEVEL.Measure
 
                 this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                 {
-                    // The flexion "Now" cell is left unchanged when flexion is 0, so during
-                    // extension it keeps showing the last flexion value. The other two cells are
-                    // always rewritten.
-                    if (hipFlexion_angle > 0)
+                    // All three "Now" cells are rewritten on every update, including a zero
+                    // flexion reading during extension.
+                    if (hipFlexion_angle >= 0)
                     {
                         this.txtData1_Now.Text = hipFlexion_angle.ToString("N0") + "°";
                     }
