@@ -342,10 +342,9 @@ namespace DRABEVEL.Measure
                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                   delegate ()
                   {
-                      // Current external is written only when it is positive, so it keeps its last
-                      // positive value while the arm is in internal rotation. The internal and
-                      // elbow values are always written.
-                      if (externalRotation > 0)
+                      // Current external, internal and elbow values are written on every update,
+                      // including a zero external value during internal rotation.
+                      if (externalRotation >= 0)
                               {
                                   txtData1_Now.Text = externalRotation.ToString("N0") + "°";
                               }
