@@ -277,6 +277,7 @@ namespace DRABEVEL
 
                 // 録画フラグを下げる
                 flag_record = false;
+                number_of_photos = 0;
 
                 bool flag_change_snapshoot = false;
 
