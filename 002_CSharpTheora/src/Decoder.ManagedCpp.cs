@@ -44,11 +44,13 @@ namespace CSharp_Theora
 
         private void _CppDestructor()
         {
+            if (format == null) return;
             Module1.th_decode_free(decoder);
             Module1.th_info_clear(format);
             Module1.delete(format);
             Module1.th_comment_clear(comment);
             Module1.delete(comment);
+            decoder = null; format = null; comment = null;
         }
     }
 }
