@@ -42,8 +42,10 @@ namespace CSharp_Theora
         {
            // The packet's data pointer is read before the struct is deleted, since reading it
            // afterwards would touch freed memory.
+           if (packet == null) return;
            Module1.gm(packet->packet);
             Module1.delete(packet);
+            packet = null;
          
         }
     }
