@@ -66,12 +66,14 @@ namespace CSharp_Theora
 
         private void _CppDestructor()
         {
+            if (Y == null) return;
             Module1.gm(Y->data);
             Module1.delete(Y);
             Module1.gm(Cb->data);
             Module1.delete(Cb);
             Module1.gm(Cr->data);
             Module1.delete(Cr);
+            Y = null; Cb = null; Cr = null;
         }
        
        
