@@ -46,9 +46,11 @@ namespace CSharp_Theora
         /// </summary>
         private void _CppDestructor()
         {
+            if (Y == null) return;
             Module1.delete(Y);
             Module1.delete(Cb);
             Module1.delete(Cr);
+            Y = null; Cb = null; Cr = null;
         }
 
     }
