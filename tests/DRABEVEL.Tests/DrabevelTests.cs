@@ -12,9 +12,6 @@ namespace DRABEVEL.Tests
 
         public void Dispose()
         {
-            // A failed XML load leaves its reader to the finalizer; let it close the file first.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             Directory.Delete(_dir, true);
         }
 
@@ -70,6 +67,11 @@ namespace DRABEVEL.Tests
             var info = new FileMeasureControl(path).FileMeasureControInfo;
             Assert.Null(info.MeasureControl);
             Assert.Equal("", info.Special_name);
+            // A failed load leaves the file closed, so it can be opened alone at once.
+            if (content != null)
+            {
+                File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            }
         }
 
         [Fact]
