@@ -96,7 +96,8 @@ public class TheoraTests
         var decoded = new YCbCrImageDecoder(W, H);
         var packet = new TheoraPacket(packets[0].ToArray());
         decoder.Decode(packet, decoded);
-        if (dispose)
+        // Disposed twice: the second Dispose frees nothing again.
+        for (int i = 0; dispose && i < 2; i++)
         {
             decoded.Dispose();
             decoder.Dispose();
