@@ -1394,6 +1394,8 @@ namespace DRABEVEL.CourseResult {
 
                                     // 結果を書き込む
                                     Save_TabletInformation(resultPath);
+                                } catch (Exception ex) {
+                                    LogOut.WriteLine(ex.Message + Environment.NewLine + ex.StackTrace, LogOut.LogLevel.Debug);
                                 } finally {
                                     this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => {
                                         waitDialog.Close();
