@@ -149,9 +149,9 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
         /// <summary>
         /// Runs on a new background thread. If no result screen exists yet, it opens one on the UI
         /// thread and waits for it to finish loading, then marshals actionAfterOpen back to the UI
-        /// thread.
+        /// thread. If actionAfterOpen throws, the error is logged and the window is enabled again.
         /// </summary>
-        public static void OpenResultThread(Action actionAfterOpen)
+        public static void OpenResultThread(Action actionAfterOpen, Window window)
         {
             // 結果画面未表示の場合は表示してから以下処理を行う
             new System.Threading.Thread(delegate ()
@@ -188,6 +188,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     catch (Exception ex)
                     {
                         LogOut.Write(ex, LogOut.LogLevel.Normal);
+                        window.IsEnabled = true;
                     }
                 }));
             }).Start();
