@@ -268,7 +268,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     File.Delete(filePath2);
                 }
                 Close();
-            });
+            }, this);
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
