@@ -179,7 +179,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     CourseResultHelper.AutoOutput_ReportCsv(reportCsvPath, "INFO", args.ExportTime);
                 }
                 this.Close();
-            });
+            }, this);
         }
 
         /// <summary>Cancelボタンがクリックされた時(画面を閉じる)</summary>
