@@ -350,7 +350,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                 // Close runs after the save and the export, and the backup already matches, so no
                 // discard prompt appears.
                 Close();
-            });
+            }, this);
         }
         /// <summary>キャンセルボタン</summary>
         private void btnCancel_Click(object sender, RoutedEventArgs e)
