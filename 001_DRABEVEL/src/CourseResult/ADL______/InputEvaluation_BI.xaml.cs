@@ -171,7 +171,7 @@ namespace DRABEVEL.CourseResult.ADL運動機能計測
                     System.IO.File.Delete(output);
                 }
                 this.Close();
-            }));
+            }), this);
         }
 
         private void btnCancel_Click(object sender, RoutedEventArgs e)
