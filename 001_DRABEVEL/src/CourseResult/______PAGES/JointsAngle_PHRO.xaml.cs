@@ -746,9 +746,9 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         }
 
         /// <summary>
-        /// Writes one CSV row per point of _serieCoxisMove2, using the same index into the angle
-        /// series. If those series have fewer points, the indexer throws and the method logs the
-        /// error and returns false. The file written before that point keeps its partial rows.
+        /// Writes one CSV row per point of _serieCoxisMove2. The frame and each angle are read at
+        /// the angle point nearest in distance to the row; a row outside the angle series'
+        /// distance range, or an empty series, leaves the cell blank.
         /// </summary>
         private bool Save_chartInfo(string saveDirectoryPath)
         {
@@ -772,18 +772,17 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                     foreach (DataPoint dP in _serieCoxisMove2.Points)
                     {
                         row = new CsvRow();
-                        // The frame column is left blank once SeriesFrames runs out.
-                        row.Add((SeriesFrames.Count > i) ? SeriesFrames[i].ToString() : "");
+                        row.Add(NearestFrameText(dP.XValue));
                         // Distance and vertical position are written with three decimals; the
                         // angles below are rounded to whole degrees by "N0".
                         row.Add(dP.XValue.ToString("N3"));
                         row.Add(dP.YValues[0].ToString("N3"));
-                        row.Add(_serieSpineAngleFront.Points[i].YValues[0].ToString("N0"));
-                        row.Add(SerieSpineAngleSide.Points[i].YValues[0].ToString("N0"));
-                        row.Add(SerieHip_L.Points[i].YValues[0].ToString("N0"));
-                        row.Add(SerieHip_R.Points[i].YValues[0].ToString("N0"));
-                        row.Add(SerieKnee_L.Points[i].YValues[0].ToString("N0"));
-                        row.Add(SerieKnee_R.Points[i].YValues[0].ToString("N0"));
+                        row.Add(NearestAngleText(_serieSpineAngleFront, dP.XValue));
+                        row.Add(NearestAngleText(SerieSpineAngleSide, dP.XValue));
+                        row.Add(NearestAngleText(SerieHip_L, dP.XValue));
+                        row.Add(NearestAngleText(SerieHip_R, dP.XValue));
+                        row.Add(NearestAngleText(SerieKnee_L, dP.XValue));
+                        row.Add(NearestAngleText(SerieKnee_R, dP.XValue));
                         writer.WriteRow(row);
 
                         ++i;
@@ -798,6 +797,26 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                 return false;
             }
+        }
+
+        private static string NearestAngleText(Series angleSerie, double distance)
+        {
+            if (angleSerie.Points.Count == 0) return "";
+            if (distance < angleSerie.Points.Min(p => p.XValue) || distance > angleSerie.Points.Max(p => p.XValue)) return "";
+            var nearest = angleSerie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First();
+            return nearest.YValues[0].ToString("N0");
+        }
+
+        /// <summary>
+        /// SeriesFrames is filled in step with the angle series, so the frame of the nearest angle
+        /// point has the same index.
+        /// </summary>
+        private string NearestFrameText(double distance)
+        {
+            if (_serieSpineAngleFront.Points.Count == 0) return "";
+            if (distance < _serieSpineAngleFront.Points.Min(p => p.XValue) || distance > _serieSpineAngleFront.Points.Max(p => p.XValue)) return "";
+            int n = _serieSpineAngleFront.Points.IndexOf(_serieSpineAngleFront.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First());
+            return (SeriesFrames.Count > n) ? SeriesFrames[n].ToString() : "";
         }
 
         internal sealed class ChartInfoBinder : SerializationBinder
