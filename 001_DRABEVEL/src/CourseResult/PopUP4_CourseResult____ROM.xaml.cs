@@ -233,6 +233,12 @@ namespace DRABEVEL.CourseResult
                     // when an upload is pending. Bone colour and background are switched for it
                     // and switched back afterwards.
                     Get_LateralImage_ForWeb(wasUploadBefore, saveFolderPath);
+                    // On a forced finish the timer has already put the colours back; stop before
+                    // the sheet colour and background are reapplied.
+                    if (controlTime_ForceFinish)
+                    {
+                        return;
+                    }
 
                     if (boneColor_Play1_OriginalValue == Color.White)
                     {
@@ -464,6 +470,10 @@ namespace DRABEVEL.CourseResult
                         MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                         OpenTK_Body.Background = Color.Black;
                         Get_FrontImage_ForWeb(wasUploadBefore, saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -772,6 +782,11 @@ namespace DRABEVEL.CourseResult
                         MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                         OpenTK_Body.Background = Color.Black;
                         Get_SquatImage_ForWeb(wasUploadBefore, saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            HudDirectionControl.IsHide = false;
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -992,6 +1007,10 @@ namespace DRABEVEL.CourseResult
                         MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                         OpenTK_Body.Background = Color.Black;
                         Get_OneLegRightImage_ForWeb(wasUploadBefore, saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -1210,6 +1229,10 @@ namespace DRABEVEL.CourseResult
 
                         OpenTK_Body.Background = Color.Black;
                         Get_OneLegLeftImage_ForWeb(wasUploadBefore, saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -1458,6 +1481,10 @@ namespace DRABEVEL.CourseResult
                         MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                         OpenTK_Body.Background = Color.Black;
                         Get_StrideRightImage_ForWeb(wasUploadBefore, saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -1698,6 +1725,10 @@ namespace DRABEVEL.CourseResult
                         MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                         OpenTK_Body.Background = Color.Black;
                         Get_StrideLeftImage_ForWeb(wasUploadBefore, saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -1968,6 +1999,10 @@ namespace DRABEVEL.CourseResult
                         MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                         OpenTK_Body.Background = Color.Black;
                         Get_BanzaiImage_ForWeb(wasUploadBefore,  saveFolderPath);
+                        if (controlTime_ForceFinish)
+                        {
+                            return;
+                        }
 
                         if (boneColor_Play1_OriginalValue == Color.White)
                         {
@@ -2117,6 +2152,10 @@ namespace DRABEVEL.CourseResult
                     MainWindow.boneColor_Play1 = boneColor_Play1_OriginalValue;
                     OpenTK_Body.Background = Color.Black;
                     Get_LookBackRightImage_ForWeb(wasUploadBefore, saveFolderPath);
+                    if (controlTime_ForceFinish)
+                    {
+                        return;
+                    }
 
                     if (boneColor_Play1_OriginalValue == Color.White)
                     {
