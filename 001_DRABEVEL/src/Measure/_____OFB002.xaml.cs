@@ -119,7 +119,7 @@ namespace DRABEVEL.Measure
 
             // The automatic stop is armed only for the live screen, during an active course, while
             // window 2 is in GammenDisp and auto-stop was requested. AutoStop makes it fire once
-            // per window.
+            // per recording (Reset clears it).
             if (!AutoStop && typeScreen == 0 && CourseExecuteHelper.courseExecuteActive && WorkSpace.state_view2 == WorkSpace.State.RECORDING && isAutoStop)
             {
                 //体幹の傾きが45度以上あれば終了
@@ -555,6 +555,7 @@ namespace DRABEVEL.Measure
         /// </summary>
         public void Reset()
         {
+            AutoStop = false;
         }
 
         private static FileStream fs_body_data = null;
