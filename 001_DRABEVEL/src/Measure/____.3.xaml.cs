@@ -166,9 +166,9 @@ namespace DRABEVEL.Measure
                 updateInfo = true;
             }
 
-            // AutoStop latches on the first frame at 45 degrees or more. The check then never runs
-            // again for this window, so a leg that drops below 45 and rises again cannot restart
-            // the three-second countdown.
+            // AutoStop latches on the first frame at 45 degrees or more. The check then does not
+            // run again until Reset (at the next record start), so a leg that drops below 45 and
+            // rises again cannot restart the three-second countdown.
             if (!AutoStop)
             {
                 // Auto stop applies only to live view, only while a course is running, only while
@@ -1042,7 +1042,7 @@ namespace DRABEVEL.Measure
 
         public void Reset()
         {
-
+            AutoStop = false;
         }
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
