@@ -88,8 +88,8 @@ namespace DRABEVEL.Measure
 					b = sphereList.GetPositionSphere((int)JointType.KneeRight);
 				}
 				// Stop trigger: the raised hip is less than 0.5 skeleton units (5 cm, given the
-				// ×10 scale used elsewhere) above its knee, meaning the leg has come down.
-				// AutoStop latches so this fires only once per window.
+				// ×10 scale used elsewhere) above its knee, meaning the thigh is raised to about
+				// level. AutoStop latches so this fires only once per recording (Reset clears it).
 				if (a.Y - b.Y < 0.5)
 				{
 					AutoStop = true;
@@ -2387,6 +2387,7 @@ namespace DRABEVEL.Measure
 
 		public void Reset()
 		{
+			AutoStop = false;
 		}
 
 		private void Window_Loaded(object sender, RoutedEventArgs e)
