@@ -3454,6 +3454,7 @@ namespace DRABEVEL.Measure
             {
                 case 0:
                     MeasureHelper.measureControlLive = null;
+                    BodyFile.SendNoBodyDetected -= BodyFile_SendNoBodyDetected;
                     if (WorkSpace.workSpace_playerControl2 != null )
                     {
                         ((WorkSpace_3DView)WorkSpace.workSpace_view1_3D).AddTraking("");
