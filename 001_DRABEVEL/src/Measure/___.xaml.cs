@@ -247,9 +247,9 @@ namespace DRABEVEL.Measure
                 else
                 {
                     init_frame = 0;
-                    // end_Frame equals the frame count. The loop runs up to and including it, so
-                    // the last index is skipped by the bounds check below, and endTime is not set
-                    // in that case.
+                    // totalFrameCount is, despite its name, the last frame index: the open call
+                    // returns the position list's Count - 1, one entry per frame. The loop runs up
+                    // to and including it, so it reaches the last frame and endTime is set there.
                     end_Frame = totalFrameCount;
                 }
 

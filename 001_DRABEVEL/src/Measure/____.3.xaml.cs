@@ -696,8 +696,9 @@ namespace DRABEVEL.Measure
                 FileStateSave fileState = new FileStateSave(path + "\\FileState.info");
 
 				// A negative start or end in FileState.info means no range was set, so the whole
-				// file is used. The loop is inclusive, so the range start through end is end -
-				// start + 1 frames.
+				// file is used: frameCount_body is, despite its name, the last frame index (the
+				// open call returns the position list's Count - 1, one entry per frame). The loop
+				// is inclusive, so the range start through end is end - start + 1 frames.
 				if (fileState.fileStateInfo.Start_Frame >= 0 && fileState.fileStateInfo.End_Frame >= 0)
 				{
                     startFrame = fileState.fileStateInfo.Start_Frame;

@@ -32,8 +32,8 @@ namespace DRABEVEL.Measure
         /// <returns>角度 (deg)</returns>
         public static double CheckAngle_Knee(SpheresList spheresList, Side side, bool paint, float angleX = 0, float angleY = 0, int resolution_w = 0, int resolution_h = 0, bool kagami = false)
         {
-            // In the side view the figure is mirrored, so Side.Right selects the left-named
-            // joints.
+            // Side.Right selects the right-named joints, as 歩行計測_関節角度.CheckAngle_Knee does.
+            // Despite its name, leftside is true for Side.Right and is passed as the right flag.
             bool leftside = side == Side.Right;//側面図だから反転
             JointType jHip = (leftside) ? JointType.HipRight : JointType.HipLeft,
                 jKnee = (leftside) ? JointType.KneeRight : JointType.KneeLeft,
@@ -77,9 +77,10 @@ namespace DRABEVEL.Measure
                 //作画用位置調整
                 Vector3 posAngleDefault = pointKnee + normalKneeToHip * 1f;
 
-                // This is the unsigned angle between the thigh and shin directions, from 0 to 180
-                // degrees. For a straight leg the two directions point opposite ways, the dot
-                // product is -1, and the result is 180.
+                // This is the unsigned angle between the hip→knee direction (normalKneeToHip is
+                // knee minus hip, despite its name) and the knee→ankle direction, from 0 to 180
+                // degrees. For a straight leg both point the same way, the dot product is 1, and
+                // the result is about 0; it grows as the knee bends.
                 double kneeAngleDegree = (float)(Math.Acos(Vector3.Dot(normalKneeToHip, normalKneeToAnkle)) * 180 / (Math.PI));
 
                 double rad = 0;
@@ -162,7 +163,7 @@ namespace DRABEVEL.Measure
                 // The arc angle is converted from radians to degrees and negated.
                 f2 = -(float)(f2 * 180 / (Math.PI));
 
-                // The signed side-view angle replaces the 3D angle when the leg is nearly folded
+                // The signed side-view angle replaces the 3D angle when the leg is nearly straight
                 // (below 10 degrees) or the side view gives a negative value, such as a knee bent
                 // backward. In that case the result can fall outside 0 to 180.
                 if(kneeAngleDegree<10 || f2<0)
@@ -173,7 +174,7 @@ namespace DRABEVEL.Measure
                 if (paint)
                 {
                     // The arc is drawn at the original, unrotated joint positions, starting from a
-                    // point 1 unit along knee→hip.
+                    // point 1 unit past the knee along hip→knee (the thigh's line extended).
                     _3D_geometric.Arc_line(pointKnee, posAngleDefault, pointAnkle, kneeAngleDegree, 1f, 50);
                 }
 
