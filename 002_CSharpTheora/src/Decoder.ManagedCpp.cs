@@ -16,15 +16,15 @@ namespace CSharp_Theora
         /// </summary>
         public Decoder(int width, int height, TheoraHeader header)
         {
-            format = Module1.New<th_info>();
-            Module1.th_info_init(format);
-            comment = Module1.New<th_comment>();
-            Module1.th_comment_init(comment);
+            format = Native.New<th_info>();
+            Native.th_info_init(format);
+            comment = Native.New<th_comment>();
+            Native.th_comment_init(comment);
             th_setup_info* setup = null;
             for (int i = 0; i < header.Count; i++)
-                Module1.Check(Module1.th_decode_headerin(format, comment, &setup, header.Headers[i].To_Ogg_Packet()), "th_decode_headerin");
-            decoder = Module1.th_decode_alloc(format, setup);
-            Module1.th_setup_free(setup);
+                Native.Check(Native.th_decode_headerin(format, comment, &setup, header.Headers[i].To_Ogg_Packet()), "th_decode_headerin");
+            decoder = Native.th_decode_alloc(format, setup);
+            Native.th_setup_free(setup);
             if (decoder == null) throw new System.ArgumentException("incomplete Theora header");
         }
 
@@ -34,9 +34,9 @@ namespace CSharp_Theora
         /// </summary>
         public void Decode(TheoraPacket packet, YCbCrImageDecoder image)
         {
-            Module1.Check(Module1.th_decode_packetin(decoder, packet.To_Ogg_Packet(), null), "th_decode_packetin");
-            a.c buffer;
-            Module1.Check(Module1.th_decode_ycbcr_out(decoder, &buffer), "th_decode_ycbcr_out");
+            Native.Check(Native.th_decode_packetin(decoder, packet.To_Ogg_Packet(), null), "th_decode_packetin");
+            th_ycbcr_buffer buffer;
+            Native.Check(Native.th_decode_ycbcr_out(decoder, &buffer), "th_decode_ycbcr_out");
             *image.Y = buffer.Y;
             *image.Cb = buffer.Cb;
             *image.Cr = buffer.Cr;
@@ -45,11 +45,11 @@ namespace CSharp_Theora
         private void _CppDestructor()
         {
             if (format == null) return;
-            Module1.th_decode_free(decoder);
-            Module1.th_info_clear(format);
-            Module1.delete(format);
-            Module1.th_comment_clear(comment);
-            Module1.delete(comment);
+            Native.th_decode_free(decoder);
+            Native.th_info_clear(format);
+            Native.delete(format);
+            Native.th_comment_clear(comment);
+            Native.delete(comment);
             decoder = null; format = null; comment = null;
         }
     }

@@ -11,8 +11,7 @@ namespace CSharp_Theora
         /// </summary>
         public TheoraHeader GetHeader()
         {
-            TheoraHeader t = header;
-            return t;
+            return header;
         }
         private void NativeDestructor()
         {

@@ -26,9 +26,9 @@ namespace CSharp_Theora
 
         private void Init(ogg_packet* source)
         {
-            packet = Module1.New<ogg_packet>();
+            packet = Native.New<ogg_packet>();
             *packet = *source;
-            packet->packet = Module1.Copy(source->packet, source->bytes);
+            packet->packet = Native.Copy(source->packet, source->bytes);
         }
 
         public byte[] ToArray()
@@ -43,8 +43,8 @@ namespace CSharp_Theora
            // The packet's data pointer is read before the struct is deleted, since reading it
            // afterwards would touch freed memory.
            if (packet == null) return;
-           Module1.gm(packet->packet);
-            Module1.delete(packet);
+           Native.free(packet->packet);
+            Native.delete(packet);
             packet = null;
          
         }

@@ -17,8 +17,7 @@ namespace CSharp_Theora
         /// </summary>
         public ogg_packet* To_Ogg_Packet()
         {
-            ogg_packet* t = packet;
-            return t;
+            return packet;
         }
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions()]
         protected virtual void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] System.Boolean disposing)

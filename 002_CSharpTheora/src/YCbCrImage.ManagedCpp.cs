@@ -28,7 +28,7 @@ namespace CSharp_Theora
 
         private static th_img_plane* Plane(int width, int height)
         {
-            th_img_plane* p = Module1.New<th_img_plane>();
+            th_img_plane* p = Native.New<th_img_plane>();
             p->width = p->stride = width;
             p->height = height;
             p->data = (byte*)System.Runtime.InteropServices.Marshal.AllocHGlobal(width * height);
@@ -67,12 +67,12 @@ namespace CSharp_Theora
         private void _CppDestructor()
         {
             if (Y == null) return;
-            Module1.gm(Y->data);
-            Module1.delete(Y);
-            Module1.gm(Cb->data);
-            Module1.delete(Cb);
-            Module1.gm(Cr->data);
-            Module1.delete(Cr);
+            Native.free(Y->data);
+            Native.delete(Y);
+            Native.free(Cb->data);
+            Native.delete(Cb);
+            Native.free(Cr->data);
+            Native.delete(Cr);
             Y = null; Cb = null; Cr = null;
         }
        

@@ -15,9 +15,9 @@ namespace CSharp_Theora
         {
             Width = width;
             Height = height;
-            Y = Module1.New<th_img_plane>();
-            Cb = Module1.New<th_img_plane>();
-            Cr = Module1.New<th_img_plane>();
+            Y = Native.New<th_img_plane>();
+            Cb = Native.New<th_img_plane>();
+            Cr = Native.New<th_img_plane>();
         }
 
         /// <summary>Writes the decoded picture as top-down BGR32 (4 x Width x Height bytes).</summary>
@@ -47,9 +47,9 @@ namespace CSharp_Theora
         private void _CppDestructor()
         {
             if (Y == null) return;
-            Module1.delete(Y);
-            Module1.delete(Cb);
-            Module1.delete(Cr);
+            Native.delete(Y);
+            Native.delete(Cb);
+            Native.delete(Cr);
             Y = null; Cb = null; Cr = null;
         }
 

@@ -41,23 +41,20 @@ namespace CSharp_Theora
         public byte* data;
     }
 
-    public static class a
+    /// <summary>The three planes of a picture, luma first.</summary>
+    [StructLayout(LayoutKind.Sequential)]
+    public struct th_ycbcr_buffer
     {
-        /// <summary>th_ycbcr_buffer: the three planes, luma first.</summary>
-        [StructLayout(LayoutKind.Sequential)]
-        public struct c
-        {
-            public th_img_plane Y, Cb, Cr;
-        }
+        public th_img_plane Y, Cb, Cr;
     }
 
-    internal static unsafe class Module1
+    internal static unsafe class Native
     {
         const string Enc = "libtheoraenc.so.1", Dec = "libtheoradec.so.1";
 
         // libtheoraenc takes th_info/th_comment helpers from libtheoradec without linking it, so
         // libtheoradec's symbols are made global before libtheoraenc loads.
-        static Module1()
+        static Native()
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux)) dlopen(Dec, 0x102); // RTLD_NOW | RTLD_GLOBAL
         }
@@ -72,14 +69,14 @@ namespace CSharp_Theora
         [DllImport(Enc)] internal static extern th_enc_ctx* th_encode_alloc(th_info* info);
         [DllImport(Enc)] internal static extern void th_encode_free(th_enc_ctx* enc);
         [DllImport(Enc)] internal static extern int th_encode_flushheader(th_enc_ctx* enc, th_comment* tc, ogg_packet* op);
-        [DllImport(Enc)] internal static extern int th_encode_ycbcr_in(th_enc_ctx* enc, a.c* ycbcr);
+        [DllImport(Enc)] internal static extern int th_encode_ycbcr_in(th_enc_ctx* enc, th_ycbcr_buffer* ycbcr);
         [DllImport(Enc)] internal static extern int th_encode_packetout(th_enc_ctx* enc, int last, ogg_packet* op);
 
         [DllImport(Dec)] internal static extern int th_decode_headerin(th_info* info, th_comment* tc, th_setup_info** setup, ogg_packet* op);
         [DllImport(Dec)] internal static extern th_dec_ctx* th_decode_alloc(th_info* info, th_setup_info* setup);
         [DllImport(Dec)] internal static extern void th_setup_free(th_setup_info* setup);
         [DllImport(Dec)] internal static extern int th_decode_packetin(th_dec_ctx* dec, ogg_packet* op, long* granpos);
-        [DllImport(Dec)] internal static extern int th_decode_ycbcr_out(th_dec_ctx* dec, a.c* ycbcr);
+        [DllImport(Dec)] internal static extern int th_decode_ycbcr_out(th_dec_ctx* dec, th_ycbcr_buffer* ycbcr);
         [DllImport(Dec)] internal static extern void th_decode_free(th_dec_ctx* dec);
 
         /// <summary>A zeroed native struct; freed with delete.</summary>
@@ -90,7 +87,7 @@ namespace CSharp_Theora
             return p;
         }
 
-        /// <summary>A native copy of count bytes; freed with gm.</summary>
+        /// <summary>A native copy of count bytes; freed with free.</summary>
         internal static byte* Copy(byte* source, long count)
         {
             byte* p = (byte*)Marshal.AllocHGlobal((IntPtr)Math.Max(count, 1));
@@ -99,7 +96,7 @@ namespace CSharp_Theora
         }
 
         internal static void delete(void* p) => Marshal.FreeHGlobal((IntPtr)p);
-        internal static void gm(void* p) => Marshal.FreeHGlobal((IntPtr)p);
+        internal static void free(void* p) => Marshal.FreeHGlobal((IntPtr)p);
 
         internal static void Check(int result, string call)
         {
