@@ -81,7 +81,7 @@ namespace DRABEVEL.CourseResult
 									// Otherwise the wait loop below would see the flag left over
 									// from the previous video and create the CSV from the wrong
 									// recording.
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								// SelectedItem is set before the load request, so the check at the
 								// start of the next pass sees this exercise as the current one.
@@ -133,7 +133,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_Marcha_Bipedestación;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_Marcha_Bipedestación], CourseResultHelper.CourseResult_title);
@@ -174,7 +174,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_Equilibrio_Sedentación_1;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_Equilibrio_Sedentación_1], CourseResultHelper.CourseResult_title);
@@ -215,7 +215,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_Equilibrio_Sedentación_2;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_Equilibrio_Sedentación_2], CourseResultHelper.CourseResult_title);
@@ -270,7 +270,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_Abdución_Hombro_Der;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_Abdución_Hombro_Der], CourseResultHelper.CourseResult_title);
@@ -319,7 +319,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_Abdución_Hombro_Izq;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_Abdución_Hombro_Izq], CourseResultHelper.CourseResult_title);
@@ -361,7 +361,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_FlugMeyer_Flexión_Hombro_Der_90;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der_90], CourseResultHelper.CourseResult_title);
@@ -400,7 +400,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_FlugMeyer_Flexión_Hombro_Der_180;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der_180], CourseResultHelper.CourseResult_title);
@@ -438,7 +438,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_90;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_90], CourseResultHelper.CourseResult_title);
@@ -476,7 +476,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_180;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_180], CourseResultHelper.CourseResult_title);
@@ -514,7 +514,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_FlugMeyer_Teléfono_Der;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FlugMeyer_Teléfono_Der], CourseResultHelper.CourseResult_title);
@@ -552,7 +552,7 @@ namespace DRABEVEL.CourseResult
 							{
 								if(WorkSpace.workSpace_playerControl1 != null)
 								{
-									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;//ISSUE192
+									WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
 								}
 								CourseResultHelper.SelectedItem = exerciseNumber_FlugMeyer_Teléfono_Izq;
 								WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[exerciseNumber_FlugMeyer_Teléfono_Izq], CourseResultHelper.CourseResult_title);
