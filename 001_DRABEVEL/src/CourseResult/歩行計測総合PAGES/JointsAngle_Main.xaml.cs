@@ -1612,7 +1612,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         /// <summary>
         /// Obtém o ângulo do ponto da serie mais próximo da distância informada.
         /// </summary>
-        private static string NearestAngleText(System.Windows.Forms.DataVisualization.Charting.Series angleSerie, double distance)
+        internal static string NearestAngleText(System.Windows.Forms.DataVisualization.Charting.Series angleSerie, double distance)
         {
             if (angleSerie.Points.Count == 0) return "";
             if (distance < angleSerie.Points.Min(p => p.XValue) || distance > angleSerie.Points.Max(p => p.XValue)) return "";

@@ -777,12 +777,12 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
                         // angles below are rounded to whole degrees by "N0".
                         row.Add(dP.XValue.ToString("N3"));
                         row.Add(dP.YValues[0].ToString("N3"));
-                        row.Add(NearestAngleText(_serieSpineAngleFront, dP.XValue));
-                        row.Add(NearestAngleText(SerieSpineAngleSide, dP.XValue));
-                        row.Add(NearestAngleText(SerieHip_L, dP.XValue));
-                        row.Add(NearestAngleText(SerieHip_R, dP.XValue));
-                        row.Add(NearestAngleText(SerieKnee_L, dP.XValue));
-                        row.Add(NearestAngleText(SerieKnee_R, dP.XValue));
+                        row.Add(JointsAngle_Main.NearestAngleText(_serieSpineAngleFront, dP.XValue));
+                        row.Add(JointsAngle_Main.NearestAngleText(SerieSpineAngleSide, dP.XValue));
+                        row.Add(JointsAngle_Main.NearestAngleText(SerieHip_L, dP.XValue));
+                        row.Add(JointsAngle_Main.NearestAngleText(SerieHip_R, dP.XValue));
+                        row.Add(JointsAngle_Main.NearestAngleText(SerieKnee_L, dP.XValue));
+                        row.Add(JointsAngle_Main.NearestAngleText(SerieKnee_R, dP.XValue));
                         writer.WriteRow(row);
 
                         ++i;
@@ -797,14 +797,6 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 
                 return false;
             }
-        }
-
-        private static string NearestAngleText(Series angleSerie, double distance)
-        {
-            if (angleSerie.Points.Count == 0) return "";
-            if (distance < angleSerie.Points.Min(p => p.XValue) || distance > angleSerie.Points.Max(p => p.XValue)) return "";
-            var nearest = angleSerie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First();
-            return nearest.YValues[0].ToString("N0");
         }
 
         /// <summary>

@@ -890,13 +890,14 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 						csvRow = new CsvRow();
 						csvRow.Add(item.XValue.ToString("N3"));
 						csvRow.Add(item.YValues[0].ToString("N3"));
-						// Each angle is taken from its series' point nearest in distance to this row.
-						csvRow.Add(NearestAngleText(serieSpineAngleFront, item.XValue));
-						csvRow.Add(NearestAngleText(serieSpineAngleSide, item.XValue));
-						csvRow.Add(NearestAngleText(serieHip_L, item.XValue));
-						csvRow.Add(NearestAngleText(serieHip_R, item.XValue));
-						csvRow.Add(NearestAngleText(serieKnee_L, item.XValue));
-						csvRow.Add(NearestAngleText(serieKnee_R, item.XValue));
+						// Each angle is taken from its series' point nearest in distance to this row; a row outside
+						// the series' distance range, or an empty series, leaves its cell blank.
+						csvRow.Add(JointsAngle_Main.NearestAngleText(serieSpineAngleFront, item.XValue));
+						csvRow.Add(JointsAngle_Main.NearestAngleText(serieSpineAngleSide, item.XValue));
+						csvRow.Add(JointsAngle_Main.NearestAngleText(serieHip_L, item.XValue));
+						csvRow.Add(JointsAngle_Main.NearestAngleText(serieHip_R, item.XValue));
+						csvRow.Add(JointsAngle_Main.NearestAngleText(serieKnee_L, item.XValue));
+						csvRow.Add(JointsAngle_Main.NearestAngleText(serieKnee_R, item.XValue));
 
 						writer.WriteRow(csvRow);
 
@@ -917,11 +918,6 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 			return true;
 		}
 
-		private static string NearestAngleText(Series angleSerie, double distance)
-		{
-			if (angleSerie.Points.Count == 0) return "";
-			return angleSerie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First().YValues[0].ToString("N0");
-		}
 		#endregion
 	}
 }
