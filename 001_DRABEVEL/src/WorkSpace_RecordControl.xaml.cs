@@ -329,7 +329,7 @@ namespace DRABEVEL
         [System.Runtime.InteropServices.DllImport("gdi32.dll")]
         private static extern bool DeleteObject(IntPtr hObject);
 
-        private static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
+        internal static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
         {
             IntPtr hBitmap = bitmap.GetHbitmap();
             try
