@@ -231,11 +231,11 @@ namespace DRABEVEL
                 if (blickControl)
                 {
                     // A new bitmap is built from the resource on every tick.
-                    img_kinect.Source = CreateSourceFromBitmap(DRABEVEL.Properties.Resources.KINECT);
+                    img_kinect.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.KINECT);
                 }
                 else
                 {
-                    img_kinect.Source = CreateSourceFromBitmap(DRABEVEL.Properties.Resources.KINECT_NOT_ADVICE);
+                    img_kinect.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.KINECT_NOT_ADVICE);
                 }
                 
             }
@@ -245,29 +245,6 @@ namespace DRABEVEL
             }
             // Flipped even when the image update fails, so blinking carries on.
             blickControl = !blickControl;
-        }
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
-        private static System.Windows.Media.Imaging.BitmapSource CreateSourceFromBitmap(System.Drawing.Bitmap bitmap)
-        {
-            using (bitmap)
-            {
-                IntPtr hBitmap = bitmap.GetHbitmap();
-                try
-                {
-                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                        hBitmap,
-                        IntPtr.Zero,
-                        System.Windows.Int32Rect.Empty,
-                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                }
-                finally
-                {
-                    DeleteObject(hBitmap);
-                }
-            }
         }
 
         /// <summary>

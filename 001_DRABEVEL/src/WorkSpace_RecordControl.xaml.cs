@@ -225,7 +225,7 @@ namespace DRABEVEL
                 btRecImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new Action(() =>
                     {
-                        btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
+                        btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                     }));
 
                 // 録画ボタンのtoolstip文字列を変える
@@ -265,7 +265,7 @@ namespace DRABEVEL
                 btRecImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                     new Action(() =>
                     {
-                        btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                        btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                     }));
 
                 // 録画ボタンのtoolstip文字列を変える
@@ -325,22 +325,6 @@ namespace DRABEVEL
 
         }
 
-
-        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
-        internal static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
-        {
-            IntPtr hBitmap = bitmap.GetHbitmap();
-            try
-            {
-                return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            }
-            finally
-            {
-                DeleteObject(hBitmap);
-            }
-        }
 
         private void dispatcherTimer_Tick(object sender, EventArgs e)
         {
@@ -512,7 +496,7 @@ namespace DRABEVEL
                 btRec.Visibility = Visibility.Visible;
 
                 flag_MultiPhoto = true;
-                btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
+                btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                 // 録画ボタンのtoolstip文字列を変える
                 btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btStop").ToString();
                 btRec.Visibility = Visibility.Hidden;
@@ -533,7 +517,7 @@ namespace DRABEVEL
                 }
 
                 flag_MultiPhoto = true;
-                btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
+                btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                 // 録画ボタンのtoolstip文字列を変える
                 btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btStop").ToString();
                 btRec.Visibility = Visibility.Hidden;
@@ -693,7 +677,7 @@ namespace DRABEVEL
                     {
                         if (btRec.Visibility == Visibility.Visible) {
                             LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                            btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                            btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                             // 録画ボタンのtoolstip文字列を変える
                             btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                         }
@@ -730,7 +714,7 @@ namespace DRABEVEL
                         if (btRec.Visibility == Visibility.Visible)
                         {
                             LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                            btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                            btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                             // 録画ボタンのtoolstip文字列を変える
                             btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                         }
@@ -792,7 +776,7 @@ namespace DRABEVEL
                         if (btRec.Visibility == Visibility.Visible)
                         {
                             LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                            btRecImage.Source = ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                            btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                             // 録画ボタンのtoolstip文字列を変える
                             btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                         }

@@ -191,7 +191,7 @@ namespace DRABEVEL
                         }));
                         btRecImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                         {
-                            btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
+                            btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                         }));
                         btRec.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                         {
@@ -221,7 +221,7 @@ namespace DRABEVEL
                     })); 
                     btRecImage.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
-                        btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                        btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                     }));
                     btRec.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
                     {
@@ -426,7 +426,7 @@ namespace DRABEVEL
                 // photo is taken.
                 this.btRec.Visibility = System.Windows.Visibility.Visible;
                 flag_MultiPhoto = true;
-                this.btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
+                this.btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                 this.btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btStop").ToString();
                 this.btRec.Visibility = System.Windows.Visibility.Hidden;
                 this.flag_record = true;
@@ -443,7 +443,7 @@ namespace DRABEVEL
                     flag_MultiPhoto = false;
                 }
                 flag_MultiPhoto = true;
-                this.btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
+                this.btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.playcontrol_stop);
                 this.btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btStop").ToString();
                 this.btRec.Visibility = System.Windows.Visibility.Hidden;
                 this.flag_record = true;
@@ -611,7 +611,7 @@ namespace DRABEVEL
                     if (this.btRec.Visibility == System.Windows.Visibility.Visible || StopDisable == true)
                     {
                         LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                        btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                        btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                         btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                     }
                 }));
@@ -647,7 +647,7 @@ namespace DRABEVEL
                     if (this.btRec.Visibility == System.Windows.Visibility.Visible || StopDisable == true)
                     {
                         LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                        btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                        btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                         btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                     }
                 }));
@@ -695,7 +695,7 @@ namespace DRABEVEL
                     if (this.btRec.Visibility == System.Windows.Visibility.Visible || StopDisable == true)
                     {
                         LogOut.WriteLine("録画ボタン-停止　－　WorkSpace_RecordControl.btRec_Click()", LogOut.LogLevel.Normal);
-                        btRecImage.Source = WorkSpace_RecordControl.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
+                        btRecImage.Source = BitMapTransform.ToBitmapSource(DRABEVEL.Properties.Resources.rec);
                         btRec.ToolTip = System.Windows.Application.Current.TryFindResource("btRec").ToString();
                     }
                 }));

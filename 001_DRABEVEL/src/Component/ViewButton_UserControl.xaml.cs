@@ -19,13 +19,13 @@ namespace DRABEVEL.Component {
                 // whatever the active state.
                 if (value)
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        if(!enable) this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap());
-                        else this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap());
+                        if(!enable) this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControlerDisable);
+                        else this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControlerSelect);
                     }));
                 else
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        if (!enable) this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap());
-                        else this.imgView.Source = FromHBitmap(Properties.Resources.viewControler.GetHbitmap());
+                        if (!enable) this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControlerDisable);
+                        else this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControler);
                     }));
                 // The field is written after the image update, so the dispatched delegate sees the
                 // previous active value, which it does not read.
@@ -42,12 +42,12 @@ namespace DRABEVEL.Component {
                 // active and normal otherwise.
                 if (value)
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        if (!active) this.imgView.Source = FromHBitmap(Properties.Resources.viewControler.GetHbitmap());
-                        else this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap());
+                        if (!active) this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControler);
+                        else this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControlerSelect);
                     }));
                 else
                     this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                        this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerDisable.GetHbitmap());
+                        this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControlerDisable);
                     }));
                 // Disabling only swaps the image; the active state is kept and shows again once
                 // Enable is true.
@@ -59,19 +59,6 @@ namespace DRABEVEL.Component {
             InitializeComponent();
         }
 
-        [DllImport("gdi32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool DeleteObject(System.IntPtr hObject);
-
-        private static BitmapSource FromHBitmap(System.IntPtr hBitmap) {
-            try {
-                return Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            }
-            finally {
-                DeleteObject(hBitmap);
-            }
-        }
-
         private void Image_MouseDown(object sender, MouseButtonEventArgs e) {
             // Clicks are ignored while disabled, so the active state cannot change then.
             if (!enable) return;
@@ -79,13 +66,13 @@ namespace DRABEVEL.Component {
             // images are used.
             if (this.active) {
                 this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                    this.imgView.Source = FromHBitmap(Properties.Resources.viewControler.GetHbitmap());
+                    this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControler);
                 }));
                 this.active = false;
             }
             else {
                 this.imgView.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() => {
-                    this.imgView.Source = FromHBitmap(Properties.Resources.viewControlerSelect.GetHbitmap());
+                    this.imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.viewControlerSelect);
                 }));
                 this.active = true;
             }

@@ -37,7 +37,7 @@ namespace DRABEVEL.Component
                         imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                             delegate ()
                             {
-                                imgView.Source = ToBitmapSource(Properties.Resources.FrameMark);
+                                imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.FrameMark);
                             }
                         ));
                     }
@@ -46,7 +46,7 @@ namespace DRABEVEL.Component
                         imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                             delegate ()
                             {
-                                imgView.Source = ToBitmapSource(Properties.Resources.FrameMark_NotSelected);
+                                imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.FrameMark_NotSelected);
                             }
                         ));
                     }
@@ -66,28 +66,6 @@ namespace DRABEVEL.Component
             InitializeComponent();
         }
 
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
-
-        private static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
-        {
-            using (bitmap)
-            {
-                IntPtr hBitmap = bitmap.GetHbitmap();
-                try
-                {
-                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
-                        IntPtr.Zero,
-                        System.Windows.Int32Rect.Empty,
-                        System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                }
-                finally
-                {
-                    DeleteObject(hBitmap);
-                }
-            }
-        }
-
         /// <summary>
         /// A click always flips the state and always raises the event. This keeps the same order as
         /// the setter: image, then field, then event.
@@ -101,7 +79,7 @@ namespace DRABEVEL.Component
                 imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                     delegate ()
                     {
-                        imgView.Source = ToBitmapSource(Properties.Resources.FrameMark_NotSelected);
+                        imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.FrameMark_NotSelected);
                     }
                 ));
                 active = false;
@@ -111,7 +89,7 @@ namespace DRABEVEL.Component
                 imgView.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(
                     delegate ()
                     {
-                        imgView.Source = ToBitmapSource(Properties.Resources.FrameMark);
+                        imgView.Source = BitMapTransform.ToBitmapSource(Properties.Resources.FrameMark);
                     }
                 ));
                 active = true;

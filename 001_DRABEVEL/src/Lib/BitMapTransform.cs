@@ -1,5 +1,6 @@
 using System.Drawing.Imaging;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows.Media.Imaging;
 
 namespace DRABEVEL
@@ -26,6 +27,29 @@ namespace DRABEVEL
                 result.EndInit();
                 result.Freeze();
                 return result;
+            }
+        }
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(System.IntPtr hObject);
+
+        /// <summary>
+        /// Copies the bitmap through a GDI handle, which is freed at once, and disposes the bitmap:
+        /// callers hand over one of their own, such as a new Properties.Resources image.
+        /// </summary>
+        public static BitmapSource ToBitmapSource(System.Drawing.Bitmap bitmap)
+        {
+            using (bitmap)
+            {
+                System.IntPtr hBitmap = bitmap.GetHbitmap();
+                try
+                {
+                    return System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
             }
         }
     }

@@ -21,10 +21,6 @@ namespace DRABEVEL.Lib
         public delegate void Send_QRreadedText(string text);
         public static event Send_QRreadedText Send_QRreadedTextEvent;
 
-        [DllImport("gdi32.dll")]
-        [return: MarshalAs(UnmanagedType.Bool)]
-        private static extern bool DeleteObject(IntPtr hObject);
-
         public static bool IsEnable = true;
         private static string readedText = "";
         public static string ReadedText { get { return readedText; } }
@@ -101,17 +97,7 @@ namespace DRABEVEL.Lib
             
             if (cc != null)
             {
-                IntPtr hBitmap = cc.GetHbitmap();
-                try
-                {
-                    BitmapSource ccc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-                    return ccc;
-                }
-                finally
-                {
-                    DeleteObject(hBitmap);
-                    cc.Dispose();
-                }
+                return BitMapTransform.ToBitmapSource(cc);
             }
             return null; 
 
