@@ -1614,10 +1614,19 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         /// </summary>
         internal static string NearestAngleText(System.Windows.Forms.DataVisualization.Charting.Series angleSerie, double distance)
         {
-            if (angleSerie.Points.Count == 0) return "";
-            if (distance < angleSerie.Points.Min(p => p.XValue) || distance > angleSerie.Points.Max(p => p.XValue)) return "";
-            var nearest = angleSerie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First();
-            return nearest.YValues[0].ToString("N0");
+            int n = NearestPointIndex(angleSerie, distance);
+            return n < 0 ? "" : angleSerie.Points[n].YValues[0].ToString("N0");
+        }
+
+        /// <summary>
+        /// Index of the point nearest in distance, or -1 for an empty series or a distance outside
+        /// the series' range.
+        /// </summary>
+        internal static int NearestPointIndex(System.Windows.Forms.DataVisualization.Charting.Series serie, double distance)
+        {
+            if (serie.Points.Count == 0) return -1;
+            if (distance < serie.Points.Min(p => p.XValue) || distance > serie.Points.Max(p => p.XValue)) return -1;
+            return serie.Points.IndexOf(serie.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First());
         }
 
         /// <summary>

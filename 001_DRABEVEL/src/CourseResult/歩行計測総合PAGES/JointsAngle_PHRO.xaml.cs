@@ -805,10 +805,8 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
         /// </summary>
         private string NearestFrameText(double distance)
         {
-            if (_serieSpineAngleFront.Points.Count == 0) return "";
-            if (distance < _serieSpineAngleFront.Points.Min(p => p.XValue) || distance > _serieSpineAngleFront.Points.Max(p => p.XValue)) return "";
-            int n = _serieSpineAngleFront.Points.IndexOf(_serieSpineAngleFront.Points.OrderBy(p => Math.Abs(p.XValue - distance)).First());
-            return (SeriesFrames.Count > n) ? SeriesFrames[n].ToString() : "";
+            int n = JointsAngle_Main.NearestPointIndex(_serieSpineAngleFront, distance);
+            return (n >= 0 && SeriesFrames.Count > n) ? SeriesFrames[n].ToString() : "";
         }
 
         internal sealed class ChartInfoBinder : SerializationBinder
