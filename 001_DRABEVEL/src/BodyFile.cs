@@ -1259,7 +1259,6 @@ namespace DRABEVEL
         static long converterBlock = 0;
         static long converterCurrentBlock = 0;
         static long converterCurrentBlockWrite = 0;
-        static CSharp_Theora.TheoraPacket[] encodedImage = new CSharp_Theora.TheoraPacket[10];
         static CSharp_Theora.Encoder encoder;
         static byte num_thread_encoder = 0;
         private static object Lock_num_thread_encoder = new object();
