@@ -85,18 +85,6 @@ namespace DRABEVEL.Component {
             }
         }
 
-        private Rect _scaleDpi(Rect rect) {
-            if (this._source.CompositionTarget != null) {
-                Matrix transformToDevice = this._source.CompositionTarget.TransformToDevice;
-                if (!transformToDevice.IsIdentity) {
-                    Point point = transformToDevice.Transform(new Point(rect.Width, rect.Height));
-                    rect = new Rect(rect.X, rect.Y, point.X, point.Y);
-                }
-            }
-
-            return rect;
-        }
-
         protected override void OnWindowPositionChanged(Rect rcBoundingBox) {
             base.OnWindowPositionChanged(rcBoundingBox);
             this._updateClipping(rcBoundingBox);
