@@ -900,6 +900,7 @@ namespace DRABEVEL
         public static int kcTokv_Theora_Converter(string FilePathColor, string FilePathVideoTheora = null)
         {
             BinaryFormatter bFormatter = new BinaryFormatter();
+            bFormatter.Binder = new RecordingFileBinder();
             long numFrame_len;
             byte versionColor = 0;
             List<long> listFilePosition_convert = new List<long>();
@@ -978,6 +979,7 @@ namespace DRABEVEL
                 {
 
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     lock (FileLockColor)
                     {
                         try
@@ -1665,6 +1667,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter bFormatter = new BinaryFormatter();
+                    bFormatter.Binder = new RecordingFileBinder();
                     fs_play_video.Seek(listFilePosition_play_color[0], SeekOrigin.Begin);
                     bFormatter.Deserialize(fs_play_video);
                     int frameColorWidth = (int)bFormatter.Deserialize(fs_play_video); // Width
@@ -1703,6 +1706,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter bFormatter = new BinaryFormatter();
+                    bFormatter.Binder = new RecordingFileBinder();
                     fs_play_video2.Seek(listFilePosition_play_color2[0], SeekOrigin.Begin);
                     bFormatter.Deserialize(fs_play_video2);
                     int frameColorWidth = (int)bFormatter.Deserialize(fs_play_video2); // Width
@@ -1766,6 +1770,7 @@ namespace DRABEVEL
         {
             MemoryStream memoryStream = new MemoryStream();
             BinaryFormatter bFormatter = new BinaryFormatter();
+            bFormatter.Binder = new RecordingFileBinder();
             memoryStream.Write(arrBytes, 0, arrBytes.Length);
             memoryStream.Seek(0, SeekOrigin.Begin);
             object obj = bFormatter.Deserialize(memoryStream);
@@ -1799,6 +1804,7 @@ namespace DRABEVEL
                 }
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
 
                 byte versionMapping = (byte)bFormatter.Deserialize(fs_play_depthToColorMapping);//version
                 if (versionMapping != version)
@@ -1855,6 +1861,7 @@ namespace DRABEVEL
                 }
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
 
                 byte versionMapping = (byte)bFormatter.Deserialize(fs_play2_depthToColorMapping);//version
                 if (versionMapping != version)
@@ -1901,6 +1908,7 @@ namespace DRABEVEL
                 }
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
                 // Get Version
                 version = (byte)bFormatter.Deserialize(fs);
                 if (version != BodyFile.version)
@@ -1948,6 +1956,7 @@ namespace DRABEVEL
             }
 
             BinaryFormatter bFormatter = new BinaryFormatter();
+            bFormatter.Binder = new RecordingFileBinder();
             // Get Version
             try
             {
@@ -2025,6 +2034,7 @@ namespace DRABEVEL
                 }
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
                 // Get Version
                 version = (byte)bFormatter.Deserialize(fs);
                 if (version != BodyFile.version)
@@ -2064,6 +2074,7 @@ namespace DRABEVEL
 
             }
             BinaryFormatter bFormatter = new BinaryFormatter();
+            bFormatter.Binder = new RecordingFileBinder();
             // Get Version
             version = (byte)bFormatter.Deserialize(fs);
             if (version != BodyFile.version)
@@ -2101,6 +2112,7 @@ namespace DRABEVEL
 
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
                 // Get Version
                 version = (byte)bFormatter.Deserialize(fs);
                 // LER A POSICÃO DA LISTA
@@ -2141,6 +2153,7 @@ namespace DRABEVEL
                 }
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
                 // Get Version
                 version = (byte)bFormatter.Deserialize(fs);
                 if (version != BodyFile.version)
@@ -2184,6 +2197,7 @@ namespace DRABEVEL
                 }
 
                 BinaryFormatter bFormatter = new BinaryFormatter();
+                bFormatter.Binder = new RecordingFileBinder();
                 // Get Version
                 version = (byte)bFormatter.Deserialize(fs);
                 if (version != BodyFile.version)
@@ -2354,6 +2368,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
                     numRealFrameRecived = (long)myBf.Deserialize(fs);
                     frameTimeSpan = (TimeSpan)myBf.Deserialize(fs);
@@ -2398,6 +2413,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
                     numRealFrameRecived = (long)myBf.Deserialize(fs);
                     frameTimeSpan = (TimeSpan)myBf.Deserialize(fs);
@@ -2431,6 +2447,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
 
                     KinectDrive.FrameColor frameColor = new KinectDrive.FrameColor();
@@ -2465,6 +2482,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
 
                     KinectDrive.FrameColor frameColor = new KinectDrive.FrameColor();
@@ -2501,6 +2519,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
 
                     KinectDrive.FrameColor frameColor = new KinectDrive.FrameColor();
@@ -2673,6 +2692,7 @@ namespace DRABEVEL
                 try
                 {
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
 
                     frameDepth.width = (int)myBf.Deserialize(fs);
@@ -2838,6 +2858,7 @@ namespace DRABEVEL
                 {
 
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     timeStamp = (long)myBf.Deserialize(fs);
 
                     frameIr.width = (int)myBf.Deserialize(fs);
@@ -2934,6 +2955,7 @@ namespace DRABEVEL
                 {
 
                     BinaryFormatter bFormatter = new BinaryFormatter();
+                    bFormatter.Binder = new RecordingFileBinder();
 
                     timeStamp = (long)bFormatter.Deserialize(fs);
                     marker_detected.list_line3D = (List<HpgLine>)bFormatter.Deserialize(fs);
@@ -2965,6 +2987,7 @@ namespace DRABEVEL
                 {
 
                     BinaryFormatter bFormatter = new BinaryFormatter();
+                    bFormatter.Binder = new RecordingFileBinder();
                     marker_detected.list_rodEndPoint3D = (List<HpgPoint>)bFormatter.Deserialize(fs);
                     marker_detected.list_rodEndPointColor = (List<HpgPoint>)bFormatter.Deserialize(fs);
                     marker_detected.list_rodEndPointDepth = (List<HpgPoint>)bFormatter.Deserialize(fs);
@@ -3024,6 +3047,7 @@ namespace DRABEVEL
                 {
 
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     numBody = (ushort)myBf.Deserialize(fs);
 
                     for (ushort i = 0; i < numBody; i++)
@@ -3078,6 +3102,7 @@ namespace DRABEVEL
                 {
 
                     BinaryFormatter myBf = new BinaryFormatter();
+                    myBf.Binder = new RecordingFileBinder();
                     numBody = (ushort)myBf.Deserialize(fs);
 
                     for (ushort i = 0; i < numBody; i++)

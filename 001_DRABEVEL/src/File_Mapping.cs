@@ -100,6 +100,7 @@ namespace DRABEVEL
 			}
 
 			BinaryFormatter fm = new BinaryFormatter();
+			fm.Binder = new Lib.RecordingFileBinder();
 			byte version = (byte)fm.Deserialize(fs_play_DepthToSpaceTable);
 			if(version != BodyFile.Version)
 			{
@@ -139,6 +140,7 @@ namespace DRABEVEL
 			}
 
 			BinaryFormatter fm = new BinaryFormatter();
+			fm.Binder = new Lib.RecordingFileBinder();
 			byte version = (byte)fm.Deserialize(fs_play2_DepthToSpaceTable);
 			if(version != BodyFile.Version)
 			{
@@ -292,6 +294,7 @@ namespace DRABEVEL
 			}
 
 			BinaryFormatter fm = new BinaryFormatter();
+			fm.Binder = new Lib.RecordingFileBinder();
 			version_ColorToDepth_Play1 = (byte)fm.Deserialize(fs_play_ColorToDepthTable);
 
 			try
@@ -346,6 +349,7 @@ namespace DRABEVEL
 			}
 
 			BinaryFormatter fm = new BinaryFormatter();
+			fm.Binder = new Lib.RecordingFileBinder();
 			version_ColorToDepth_Play2 = (byte)fm.Deserialize(fs_play2_ColorToDepthTable);
 
 			try
@@ -444,6 +448,7 @@ namespace DRABEVEL
 
 							//変更点情報データの読み出し
 							BinaryFormatter fm = new BinaryFormatter();
+							fm.Binder = new Lib.RecordingFileBinder();
 							Dictionary<int, PointF> dic;
 							if (version_ColorToDepth_Play1 < 4)//以前の形式
 							{
@@ -510,6 +515,7 @@ namespace DRABEVEL
 
 								//変更点情報データの読み出し
 								BinaryFormatter fm = new BinaryFormatter();
+								fm.Binder = new Lib.RecordingFileBinder();
 								Dictionary<int, PointF> dic;
 								if (version_ColorToDepth_Play1 < 4)//以前の形式
 								{
@@ -675,6 +681,7 @@ namespace DRABEVEL
 
 							//変更点情報データの読み出し
 							BinaryFormatter fm = new BinaryFormatter();
+							fm.Binder = new Lib.RecordingFileBinder();
 							Dictionary<int, PointF> dic;
 							if (version_ColorToDepth_Play2 < 4)//以前の形式
 							{
@@ -742,6 +749,7 @@ namespace DRABEVEL
 
 								//変更点情報データの読み出し
 								BinaryFormatter fm = new BinaryFormatter();
+								fm.Binder = new Lib.RecordingFileBinder();
 								Dictionary<int, PointF> dic;
 								if (version_ColorToDepth_Play2 < 4)//以前の形式
 								{
@@ -880,6 +888,7 @@ namespace DRABEVEL
 			}
 
 			BinaryFormatter fm = new BinaryFormatter();
+			fm.Binder = new Lib.RecordingFileBinder();
 			version_ColorToDepth_CSV = (byte)fm.Deserialize(fs_CSV_ColorToDepthTable);
 
 			try
@@ -931,6 +940,7 @@ namespace DRABEVEL
 				long readPosition = listFilePosition_CSV_ColorToDepthTable[read_number_frame];
 				fs_CSV_ColorToDepthTable.Seek(readPosition, System.IO.SeekOrigin.Begin);
 				BinaryFormatter fm = new BinaryFormatter();
+				fm.Binder = new Lib.RecordingFileBinder();
 				byte[] bytes = LZ4Codec.Unwrap((byte[])fm.Deserialize(fs_CSV_ColorToDepthTable));
 
 				Dictionary<int, PointF> dic;

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using DRABEVEL;
 using Xunit;
 
@@ -108,6 +111,30 @@ namespace DRABEVEL.Tests
         public void Normalize_BringsAngleIntoTurnStartingAtMin(double angle, double min, double expected)
         {
             Assert.Equal(expected, HpgAngle.Normalize(angle, min));
+        }
+
+        // A take from another machine is read through the binder: what the take writers store
+        // reads back, and any other type is refused before it is built.
+        [Fact]
+        public void RecordingFile_ReadsWhatTakesStore_RefusesOtherTypes()
+        {
+#pragma warning disable SYSLIB0011
+            var stream = new MemoryStream();
+            var writer = new BinaryFormatter();
+            writer.Serialize(stream, (byte)3);
+            writer.Serialize(stream, 0L);
+            writer.Serialize(stream, new byte[] { 1, 2 });
+            writer.Serialize(stream, new List<long> { 10, 20 });
+            writer.Serialize(stream, new List<string> { "x" });
+            stream.Position = 0;
+
+            var reader = new BinaryFormatter { Binder = new DRABEVEL.Lib.RecordingFileBinder() };
+            Assert.Equal((byte)3, reader.Deserialize(stream));
+            Assert.Equal(0L, reader.Deserialize(stream));
+            Assert.Equal(new byte[] { 1, 2 }, reader.Deserialize(stream));
+            Assert.Equal(new List<long> { 10, 20 }, reader.Deserialize(stream));
+            Assert.Throws<SerializationException>(() => reader.Deserialize(stream));
+#pragma warning restore SYSLIB0011
         }
     }
 }

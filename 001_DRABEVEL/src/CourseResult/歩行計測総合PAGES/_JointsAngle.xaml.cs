@@ -798,6 +798,7 @@ namespace DRABEVEL.CourseResult.歩行計測総合PAGES
 				//frame 1
 				{
 					System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+					bf.Binder = new JointsAngle_PHRO.ChartInfoBinder();
 
 					ChargeListPointInSerie(bf.Deserialize(fileStream) as List<Point>, serie);
 
