@@ -134,12 +134,12 @@ namespace DRABEVEL
                     for (int i = 0; i < measureItem.HorizontalPlaneAngle.Count; i++)
                     {
                         int joint = (int)Enum.Parse(typeof(OpenTK_Body.JointsNumber), measureItem.HorizontalPlaneAngle[i]);
-                        bodyJoint_sphereList_Play2.Set_IsFrontBasicPlane(joint, true);
+                        bodyJoint_sphereList_Play2.Set_IsHorizontalBasicPlane(joint, true);
                     }
                     for (int i = 0; i < measureItem.SagittalPlaneAngle.Count; i++)
                     {
                         int joint = (int)Enum.Parse(typeof(OpenTK_Body.JointsNumber), measureItem.SagittalPlaneAngle[i]);
-                        bodyJoint_sphereList_Play2.Set_IsFrontBasicPlane(joint, true);
+                        bodyJoint_sphereList_Play2.Set_IsSagittalBasicPlane(joint, true);
                     }
                 }
             });

@@ -749,13 +749,13 @@ namespace DRABEVEL
                 {
                     int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.HorizontalPlaneAngle[i]);
                     if (bodyJoint_sphereList_Live != null)
-                        bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                        bodyJoint_sphereList_Live.Set_IsHorizontalBasicPlane(temp_JointsNumber, true);
                 }
                 for (int i = 0; i < measureItem.SagittalPlaneAngle.Count; i++)
                 {
                     int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.SagittalPlaneAngle[i]);
                     if (bodyJoint_sphereList_Live != null)
-                        bodyJoint_sphereList_Live.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                        bodyJoint_sphereList_Live.Set_IsSagittalBasicPlane(temp_JointsNumber, true);
                 }
             }
 
@@ -889,12 +889,12 @@ namespace DRABEVEL
                      for (int i = 0; i < measureItem.HorizontalPlaneAngle.Count; i++)
                      {
                          int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.HorizontalPlaneAngle[i]);
-                         bodyJoint_sphereList_Play1.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                         bodyJoint_sphereList_Play1.Set_IsHorizontalBasicPlane(temp_JointsNumber, true);
                      }
                      for (int i = 0; i < measureItem.SagittalPlaneAngle.Count; i++)
                      {
                          int temp_JointsNumber = (int)System.Enum.Parse(typeof(JointsNumber), measureItem.SagittalPlaneAngle[i]);
-                         bodyJoint_sphereList_Play1.Set_IsFrontBasicPlane(temp_JointsNumber, true);
+                         bodyJoint_sphereList_Play1.Set_IsSagittalBasicPlane(temp_JointsNumber, true);
                      }
                  }
              });
