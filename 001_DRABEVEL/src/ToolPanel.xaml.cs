@@ -157,14 +157,14 @@ namespace DRABEVEL
             {
                 this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                 {
-                    this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Blue.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Blue);
                 }));
             }
             else
             {
                 this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                 {
-                    this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV2_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV2_Selected);
                 }));
             }
         }
@@ -187,14 +187,14 @@ namespace DRABEVEL
                     {
                         this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV2_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV2_Selected);
                         }));
                     }
                     else
                     {
                         this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV2.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV2);
                         }));
                     }
 
@@ -220,21 +220,21 @@ namespace DRABEVEL
                     {
                         this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Blue.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Blue);
                         }));
                     }
                     else if (value == 2)
                     {
                         this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Blue_2.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Blue_2);
                         }));
                     }
                     else
                     {
                         this.imgBone.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Black.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Black);
                         }));
                     }
 
@@ -261,14 +261,14 @@ namespace DRABEVEL
                     {
                         this.imgKagami.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgKagami.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.KagamiV2_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgKagami.Source = BitMapTransform.ToBitmapSource(Properties.Resources.KagamiV2_Selected);
                         }));
                     }
                     else
                     {
                         this.imgKagami.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgKagami.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.KagamiV2.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgKagami.Source = BitMapTransform.ToBitmapSource(Properties.Resources.KagamiV2);
                         }));
                     }
 
@@ -294,14 +294,14 @@ namespace DRABEVEL
                     {
                         this.imgProtractor.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgProtractor.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Protractor_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgProtractor.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Protractor_Selected);
                         }));
                     }
                     else
                     {
                         this.imgProtractor.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgProtractor.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Protractor.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgProtractor.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Protractor);
                         }));
                     }
 
@@ -411,14 +411,14 @@ namespace DRABEVEL
                     {
                         this.imgGuideLine.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgGuideLine.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.GuideLineB_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgGuideLine.Source = BitMapTransform.ToBitmapSource(Properties.Resources.GuideLineB_Selected);
                         }));
                     }
                     else
                     {
                         this.imgGuideLine.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgGuideLine.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.GuideLineB.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgGuideLine.Source = BitMapTransform.ToBitmapSource(Properties.Resources.GuideLineB);
                         }));
                     }
 
@@ -444,14 +444,14 @@ namespace DRABEVEL
                     {
                         this.imgMark.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgMark.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Mark_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgMark.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Mark_Selected);
                         }));
                     }
                     else
                     {
                         this.imgMark.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgMark.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Mark.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgMark.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Mark);
                         }));
                     }
 
@@ -478,21 +478,21 @@ namespace DRABEVEL
                     {
                         this.imgDepth.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D_Selected);
                         }));
                     }
                     else if (value == 2)
                     {
                         this.imgDepth.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D_BodySelected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D_BodySelected);
                         }));
                     }
                     else
                     {
                         this.imgDepth.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D);
                         }));
                     }
 
@@ -518,14 +518,14 @@ namespace DRABEVEL
                     {
                         this.imgFusion.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgFusion.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Fusion_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgFusion.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Fusion_Selected);
                         }));
                     }
                     else
                     {
                         this.imgFusion.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgFusion.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Fusion.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgFusion.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Fusion);
                         }));
                     }
                     this.fusion = value;
@@ -551,14 +551,14 @@ namespace DRABEVEL
                     {
                         this.imgPrivacy.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgPrivacy.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.privacyModo_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgPrivacy.Source = BitMapTransform.ToBitmapSource(Properties.Resources.privacyModo_Selected);
                         }));
                     }
                     else
                     {
                         this.imgPrivacy.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                         {
-                            this.imgPrivacy.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.privacyModo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgPrivacy.Source = BitMapTransform.ToBitmapSource(Properties.Resources.privacyModo);
                         }));
                     }
                     this.privacyModo = value;
@@ -799,15 +799,15 @@ namespace DRABEVEL
                         {
                             if (bone_3D == 1)
                             {
-                                this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Blue.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Blue);
                             }
                             else if (bone_3D == 2)
                             {
-                                this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Blue_2.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Blue_2);
                             }
                             else
                             {
-                                this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Black.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Black);
                             }
 
                         }
@@ -815,17 +815,17 @@ namespace DRABEVEL
                         {
                             if (this.bone)
                             {
-                                this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV2_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV2_Selected);
                             }
                             else
                             {
-                                this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV2.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV2);
                             }
                         }
                     }
                     else
                     {
-                        this.imgBone.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.BoneV3_Gray.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        this.imgBone.Source = BitMapTransform.ToBitmapSource(Properties.Resources.BoneV3_Gray);
                     }
                 }
                 // This is assigned even when unchanged, which is harmless; a disabled Image
@@ -848,20 +848,20 @@ namespace DRABEVEL
                     {
                         if (this.depth3D == 1)
                         {
-                            this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D_Selected);
                         }
                         else if (this.depth3D == 2)
                         {
-                            this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D_BodySelected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D_BodySelected);
                         }
                         else
                         {
-                            this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D);
                         }
                     }
                     else
                     {
-                        this.imgDepth.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.Depth3D_NoEnable.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        this.imgDepth.Source = BitMapTransform.ToBitmapSource(Properties.Resources.Depth3D_NoEnable);
                     }
                 }
                 this.imgDepth.IsEnabled = value;
@@ -881,16 +881,16 @@ namespace DRABEVEL
                     {
                         if (this.privacyModo)
                         {
-                            this.imgPrivacy.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.privacyModo_Selected.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgPrivacy.Source = BitMapTransform.ToBitmapSource(Properties.Resources.privacyModo_Selected);
                         }
                         else
                         {
-                            this.imgPrivacy.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.privacyModo.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            this.imgPrivacy.Source = BitMapTransform.ToBitmapSource(Properties.Resources.privacyModo);
                         }
                     }
                     else
                     {
-                        this.imgPrivacy.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.privacyModo_NoEnable.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        this.imgPrivacy.Source = BitMapTransform.ToBitmapSource(Properties.Resources.privacyModo_NoEnable);
                     }
                 }
                 this.imgPrivacy.IsEnabled = value;
@@ -1027,7 +1027,7 @@ namespace DRABEVEL
                 this.Width = MinimizeSize;
                 this.imgArrow.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                 {
-                    this.imgArrow.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.arrowRight.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imgArrow.Source = BitMapTransform.ToBitmapSource(Properties.Resources.arrowRight);
                 }));
             }
             else
@@ -1052,7 +1052,7 @@ namespace DRABEVEL
                 this.MainGrid.Visibility = Visibility.Visible;
                 this.imgArrow.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
                 {
-                    this.imgArrow.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.arrowLeft.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                    this.imgArrow.Source = BitMapTransform.ToBitmapSource(Properties.Resources.arrowLeft);
                 }));
             }
             MainWindow.myMainWindows.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)(() =>
@@ -1081,7 +1081,7 @@ namespace DRABEVEL
                         this.maximize = false;
                         this.MainGrid.Visibility = Visibility.Collapsed;
                         this.Width = MinimizeSize;
-                        this.imgArrow.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.arrowRight.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                        this.imgArrow.Source = BitMapTransform.ToBitmapSource(Properties.Resources.arrowRight);
                     }));
                 }
             }
