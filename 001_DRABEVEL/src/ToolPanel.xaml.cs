@@ -1035,7 +1035,7 @@ namespace DRABEVEL
                 this.maximize = true;
                 // On restore the width is recomputed from the current button visibility, because
                 // ChangeVisibility_* calls made while collapsed did not resize the window.
-                if (this.imgDepth.Visibility == Visibility.Collapsed && this.imgPrivacy.Visibility == Visibility.Collapsed)
+                if (this.imgDepth.Visibility == Visibility.Collapsed && this.imgPrivacy.Visibility == Visibility.Collapsed && this.imgFusion.Visibility == Visibility.Collapsed)
                 {
                     this.Width = this.MaximizeSize2D;
                 }
