@@ -997,7 +997,7 @@ namespace DRABEVEL
                     this.imgFusion.Visibility = value;
                     if (maximize)
                     {
-                        if (this.imgDepth.Visibility == Visibility.Collapsed && this.imgFusion.Visibility == Visibility.Collapsed)
+                        if (this.imgDepth.Visibility == Visibility.Collapsed && this.imgPrivacy.Visibility == Visibility.Collapsed && this.imgFusion.Visibility == Visibility.Collapsed)
                         {
                             this.Width = this.MaximizeSize2D;
                         }
