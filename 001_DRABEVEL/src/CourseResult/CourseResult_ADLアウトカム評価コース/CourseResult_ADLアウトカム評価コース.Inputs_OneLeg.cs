@@ -398,11 +398,6 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                     }
                     WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
-                        // This flag is cleared before any reload, so the wait loop after this
-                        // block can only pass once the player has loaded the file and set the flag
-                        // again.
-                        WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
-
                         int correctItem_num = numExercise;
                         // The course XML version and this window's version can differ, and the two
                         // numberings are four items apart. A version-1 course shown by a
@@ -423,10 +418,12 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                         }    
 
                         // The recording is reloaded only when the selected item or the loaded
-                        // measurement type differs. Reloading sends a new play request, and the
-                        // wait loop that follows then blocks until the video is charged again.
+                        // measurement type differs. The flag is cleared before the reload, so the
+                        // wait loop that follows blocks until the new video is charged; without a
+                        // reload it stays set and the loop passes.
                         if (CourseResultHelper.SelectedItem != correctItem_num || MeasureHelper.measureControlPlay1 == null || MeasureHelper.measureControlPlay1.GetType() != typeof(片足立ち))
                         {
+                            WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
                             CourseResultHelper.SelectedItem = correctItem_num;
                             WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[numExercise], CourseResultHelper.CourseResult_title);
                         }

@@ -97,10 +97,6 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
 
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate ()
             {
-                // IsVideoCharged is reset before a possible reload, so the next wait blocks until
-                // the newly selected video reports that it is loaded.
-                WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
-
                 int numDataFile = numExercise;
                 MenuCourseXml course_XmlInfo = Get_CourseXmlInfo(folderCoursePath);
                 // The data file index is shifted by 6 when the course file's version and the
@@ -109,10 +105,11 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                 if (course_XmlInfo.courseInfo.Version == 1) {if (version != 1) {numDataFile = numExercise + 6;} } else {if (version == 1) { numDataFile = numExercise - 6;} }
                  
                 // The play file is reloaded only when a different item is selected or a
-                // non-walking measurement is loaded. Reloading clears IsVideoCharged, which the
-                // following wait depends on.
+                // non-walking measurement is loaded. IsVideoCharged is cleared before the reload,
+                // so the following wait blocks until the newly selected video is loaded.
                 if(CourseResultHelper.SelectedItem != numDataFile || MeasureHelper.measureControlPlay1 == null ||MeasureHelper.measureControlPlay1.GetType() !=typeof(歩行計測))
                 {
+                    WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
                     CourseResultHelper.SelectedItem = numDataFile;
                     WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[numExercise], CourseResultHelper.CourseResult_title);
                 }
@@ -447,7 +444,6 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
             WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate ()
             {
 
-                WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
                 int numDataFile = numExercise;
                 MenuCourseXml course_XmlInfo = Get_CourseXmlInfo(folderCoursePath);
                 // For the TUG test, the index shift between course file versions is 2 rather than
@@ -458,6 +454,7 @@ namespace DRABEVEL.CourseResult.CourseResult_ADLアウトカム評価コース
                 // selected item already matches.
                 if (CourseResultHelper.SelectedItem != numDataFile || MeasureHelper.measureControlPlay1 == null || MeasureHelper.measureControlPlay1.GetType() != typeof(TUGテスト計測))
                 {
+                    WorkSpace.workSpace_playerControl1.IsVideoCharged = false;
                     CourseResultHelper.SelectedItem = numDataFile;
                     WorkSpace.workSpace_View_Menu1.Force_SendPlayFileSlected(folderCoursePath_Content[numExercise], CourseResultHelper.CourseResult_title);
                 }
