@@ -23,7 +23,7 @@ namespace DRABEVEL.ComparativeReport
         string current_CoursePath;
         string before_CoursePath;
 
-        string[] folderCoursePath_Content;
+        string[] folderCoursePath_Content = new string[0];
         string[] folderCoursePath_Content_Before;
 
         string scoreExercisePath_FrontSnap = null;
