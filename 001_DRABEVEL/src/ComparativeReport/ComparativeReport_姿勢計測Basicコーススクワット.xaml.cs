@@ -1033,9 +1033,9 @@ namespace DRABEVEL.ComparativeReport
         void Get_ComparativeImage_StandUp()
         {
             #region 起立動画　正面
-            // Each capture runs only when the exercise folder exists and has no SKIP marker file.
-            // Otherwise its image slots stay empty.
-            if ((folderCoursePath_Content.Length > exerciseNumber_FrontSnap) && (!File.Exists(folderCoursePath_Content[exerciseNumber_FrontSnap] + @"\SKIP")))
+            // Each capture runs only when the exercise folder exists in both sessions and has no
+            // SKIP marker file. Otherwise its image slots stay empty.
+            if ((folderCoursePath_Content.Length > exerciseNumber_FrontSnap) && (folderCoursePath_Content_Before.Length > exerciseNumber_FrontSnap) && (!File.Exists(folderCoursePath_Content[exerciseNumber_FrontSnap] + @"\SKIP")))
             {
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                        delegate
@@ -1233,7 +1233,7 @@ namespace DRABEVEL.ComparativeReport
 
         void Get_ComparativeImage_Banzai()
         {
-            if ((folderCoursePath_Content.Length > exerciseNumber_Banzai) && (!File.Exists(folderCoursePath_Content[exerciseNumber_Banzai] + @"\SKIP")))
+            if ((folderCoursePath_Content.Length > exerciseNumber_Banzai) && (folderCoursePath_Content_Before.Length > exerciseNumber_Banzai) && (!File.Exists(folderCoursePath_Content[exerciseNumber_Banzai] + @"\SKIP")))
             {
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                     delegate
@@ -1462,7 +1462,7 @@ namespace DRABEVEL.ComparativeReport
 
         void Get_ComparativeImage_Squat()
         {
-            if ((folderCoursePath_Content.Length > exerciseNumber_Squat) && (!File.Exists(folderCoursePath_Content[exerciseNumber_Squat] + @"\SKIP")))
+            if ((folderCoursePath_Content.Length > exerciseNumber_Squat) && (folderCoursePath_Content_Before.Length > exerciseNumber_Squat) && (!File.Exists(folderCoursePath_Content[exerciseNumber_Squat] + @"\SKIP")))
             {
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
                     delegate
