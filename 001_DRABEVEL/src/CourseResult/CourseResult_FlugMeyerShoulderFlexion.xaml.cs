@@ -24,7 +24,7 @@ namespace DRABEVEL.CourseResult
         byte exerciseNumber_FlugMeyer_Flexión_Hombro_Izq = 1;
         String scoreExercisePath_Right;
         String scoreExercisePath_Left;
-        String[] folderCoursePath_Content;
+        String[] folderCoursePath_Content = new String[0];
         WorkSpace.ScreenType originalScreenType;
         ushort originalAngleX;
         ushort originalAngleY;
@@ -124,8 +124,8 @@ namespace DRABEVEL.CourseResult
                     fileComment = tr.ReadToEnd();
                     tr.Close();
                     // The subfolder list is filled only when Comment.txt exists and reads without
-                    // error. Otherwise folderCoursePath_Content stays null, and every later step
-                    // that indexes it throws; those exceptions are caught and logged or swallowed.
+                    // error. Otherwise folderCoursePath_Content stays empty, and every later step
+                    // finds no exercise to show.
                     folderCoursePath_Content = System.IO.Directory.GetDirectories(folderCoursePath);
                 }
                 catch (Exception ex)
@@ -970,7 +970,7 @@ namespace DRABEVEL.CourseResult
 
             // After both arms are processed, exercise 0 is reloaded in the player unless it is
             // skipped. The workspace is left on the first exercise.
-            if (!System.IO.File.Exists(folderCoursePath_Content[0] + "\\SKIP"))
+            if (folderCoursePath_Content.Length > 0 && !System.IO.File.Exists(folderCoursePath_Content[0] + "\\SKIP"))
             {
                 WorkSpace.myWorkSpace.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (System.Action)(() =>
                 {
@@ -1179,7 +1179,7 @@ namespace DRABEVEL.CourseResult
         {
             try
             {
-                if (folderCoursePath_Content.Length >= exerciseNumber_FlugMeyer_Flexión_Hombro_Der)
+                if (folderCoursePath_Content.Length > exerciseNumber_FlugMeyer_Flexión_Hombro_Der)
                 {
                     var scorefilesFolder = System.IO.Directory.GetFiles(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der]);
                     // The first file whose path contains "score.csv" and not ".Bak" is used. Which
@@ -1327,7 +1327,7 @@ namespace DRABEVEL.CourseResult
         {
             try
             {
-                if (folderCoursePath_Content.Length >= exerciseNumber_FlugMeyer_Flexión_Hombro_Izq)
+                if (folderCoursePath_Content.Length > exerciseNumber_FlugMeyer_Flexión_Hombro_Izq)
                 {
                     var scorefilesFolder = System.IO.Directory.GetFiles(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq]);
                     foreach (String path in scorefilesFolder) { if (path.Contains("score.csv") && !path.Contains((".Bak"))) { scoreExercisePath_Left = path; break; } }
