@@ -20,21 +20,22 @@ namespace DRABEVEL.CourseResult
 		{
 			try
 			{
-					// The first video is waited for only when at least one exercise lacks a SKIP
-					// marker. When every exercise is skipped, there is no recording to load, and
-					// waiting would never end unless the force-finish flag were set.
-					if(File.Exists(folderCoursePath_Content[exerciseNumber_Equilibrio_Bipedestación] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_Marcha_Bipedestación] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_Equilibrio_Sedentación_1] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_Equilibrio_Sedentación_2] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_Abdución_Hombro_Der] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_Abdución_Hombro_Izq] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der_90] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der_180] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_90] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_180] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Teléfono_Der] + "\\SKIP") &&
-						File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Teléfono_Izq] + "\\SKIP"))
+					// The first video is waited for only when at least one present exercise lacks
+					// a SKIP marker. When every exercise is skipped or has no folder, there is no
+					// recording to load, and waiting would never end unless the force-finish flag
+					// were set.
+					if((folderCoursePath_Content.Length <= exerciseNumber_Equilibrio_Bipedestación || File.Exists(folderCoursePath_Content[exerciseNumber_Equilibrio_Bipedestación] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_Marcha_Bipedestación || File.Exists(folderCoursePath_Content[exerciseNumber_Marcha_Bipedestación] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_Equilibrio_Sedentación_1 || File.Exists(folderCoursePath_Content[exerciseNumber_Equilibrio_Sedentación_1] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_Equilibrio_Sedentación_2 || File.Exists(folderCoursePath_Content[exerciseNumber_Equilibrio_Sedentación_2] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_Abdución_Hombro_Der || File.Exists(folderCoursePath_Content[exerciseNumber_Abdución_Hombro_Der] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_Abdución_Hombro_Izq || File.Exists(folderCoursePath_Content[exerciseNumber_Abdución_Hombro_Izq] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Flexión_Hombro_Der_90 || File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der_90] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Flexión_Hombro_Der_180 || File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Der_180] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_90 || File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_90] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_180 || File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Flexión_Hombro_Izq_180] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Teléfono_Der || File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Teléfono_Der] + "\\SKIP")) &&
+						(folderCoursePath_Content.Length <= exerciseNumber_FlugMeyer_Teléfono_Izq || File.Exists(folderCoursePath_Content[exerciseNumber_FlugMeyer_Teléfono_Izq] + "\\SKIP")))
 					{
 					} else
 					{

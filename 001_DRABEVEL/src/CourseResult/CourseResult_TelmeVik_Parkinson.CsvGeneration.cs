@@ -23,27 +23,25 @@ namespace DRABEVEL.CourseResult
             try
             {
                 // The wait for a loaded recording is skipped only when every one of the fourteen
-                // exercise folders holds a SKIP marker. If even one exercise is still to be
-                // processed, the method first blocks until the player reports a recording as
-                // loaded. Unlike the per-exercise blocks below, this check indexes
-                // folderCoursePath_Content without a length guard, so it assumes the array has an
-                // entry for every exercise number.
-                if (!((File.Exists(folderCoursePath_Content[(int)exerciseNumber_Equilibrio_Bipedestación] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_Functional_Reach] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_Marcha_Bipedestación] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_Giro180_Marcha] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_90_Der] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_90_Izq] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_180_Der] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_180_Izq] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónCodo_HombroEnAbdución_Der] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónCodo_HombroEnAbdución_Izq] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_Test_RodillaBoca_Der] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_Test_RodillaBoca_Izq] + @"\SKIP")
-                     && File.Exists(folderCoursePath_Content[(int)exerciseNumber_Flexión_Cadera_Sedentación_Der] + @"\SKIP"))
+                // exercises holds a SKIP marker or, as in the per-exercise blocks below, has no
+                // folder. If even one exercise is still to be processed, the method first blocks
+                // until the player reports a recording as loaded.
+                if (!(((folderCoursePath_Content.Length <= exerciseNumber_Equilibrio_Bipedestación || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Equilibrio_Bipedestación] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_Functional_Reach || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Functional_Reach] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_Marcha_Bipedestación || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Marcha_Bipedestación] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_Giro180_Marcha || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Giro180_Marcha] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_FlexiónHombro_90_Der || File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_90_Der] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_FlexiónHombro_90_Izq || File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_90_Izq] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_FlexiónHombro_180_Der || File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_180_Der] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_FlexiónHombro_180_Izq || File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónHombro_180_Izq] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_FlexiónCodo_HombroEnAbdución_Der || File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónCodo_HombroEnAbdución_Der] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_FlexiónCodo_HombroEnAbdución_Izq || File.Exists(folderCoursePath_Content[(int)exerciseNumber_FlexiónCodo_HombroEnAbdución_Izq] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_Test_RodillaBoca_Der || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Test_RodillaBoca_Der] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_Test_RodillaBoca_Izq || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Test_RodillaBoca_Izq] + @"\SKIP"))
+                     && (folderCoursePath_Content.Length <= exerciseNumber_Flexión_Cadera_Sedentación_Der || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Flexión_Cadera_Sedentación_Der] + @"\SKIP")))
                     &&
 
-                    (File.Exists(folderCoursePath_Content[(int)exerciseNumber_Flexión_Cadera_Sedentación_Izq] + @"\SKIP"))
+                    ((folderCoursePath_Content.Length <= exerciseNumber_Flexión_Cadera_Sedentación_Izq || File.Exists(folderCoursePath_Content[(int)exerciseNumber_Flexión_Cadera_Sedentación_Izq] + @"\SKIP")))
                     ))
                 {
                     for (; ; )
