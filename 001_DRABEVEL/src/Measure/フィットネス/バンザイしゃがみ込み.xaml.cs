@@ -639,52 +639,15 @@ namespace DRABEVEL.Measure.フィットネス
                                     nowID = KinectDrive.CalculateBodyID(typeScreen, now_jointsData);
                                     MeasureHelper.Charge_NewJointsValues(ref boneList, nowFloor, now_jointsData, nowLeftHandState, nowRightHandState, nowID);
 
-                                    // The first two components of this result fill the second and
-                                    // third columns.
-                                    double[] wkBonesRotate = boneList.GetEulerAngle3(1, 20, 0, 0, 0, 0, true, true, false, true);
-
-                                    row.Add(wkBonesRotate[0].ToString("N2"));
-                                    row.Add(wkBonesRotate[1].ToString("N2"));
-                                    row.Add(boneList.CheckAngle_Spheres(13, 12, 14).ToString("N2"));
-                                    row.Add(boneList.CheckAngle_Spheres(17, 16, 18).ToString("N2"));
-                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 14, 13, 0, 0, 0, 0, false, false, false, SpheresList.TypeOfAngleDivision._180).ToString("N2"));
-                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 18, 17, 0, 0, 0, 0, false, true, false, SpheresList.TypeOfAngleDivision._180).ToString("N2"));
-
-                                    try
-                                    {
-                                        // The extra column is filled only when the values at row
-                                        // indexes 2 and 3 are at most 165 and joints 12, 13, 16
-                                        // and 17 are all tracked. Any other case writes a dash.
-                                        if ((double.Parse(row[2]) <= 165 && double.Parse(row[3]) <= 165) &&
-                                            (boneList.GetJointTrakingState(13) == SpheresList.Sphere.JointTrackingState.Tracking && boneList.GetJointTrakingState(16) == SpheresList.Sphere.JointTrackingState.Tracking &&
-                                            boneList.GetJointTrakingState(17) == SpheresList.Sphere.JointTrackingState.Tracking && boneList.GetJointTrakingState(12) == SpheresList.Sphere.JointTrackingState.Tracking))
-
-                                        {
-                                            Vector3 side1 = boneList.GetPositionSphere(13);
-                                            Vector3 side2 = boneList.GetPositionSphere(17);
-                                            Vector3 centerpoint = boneList.GetPositionSphere(12);
-                                            Vector3 side3 = boneList.GetPositionSphere(16);
-
-                                            // The lines 13→12 and 17→16 are projected onto the
-                                            // floor (X, Z) and intersected. The angle at that
-                                            // point between 13 and 17 is then measured with
-                                            // everything at joint 12's height.
-                                            Vector2 intersectionPoint = _2D_geometric.LineIntersectionPoint(new Vector2(side1.X, side1.Z), new Vector2(centerpoint.X, centerpoint.Z), new Vector2(side2.X, side2.Z), new Vector2(side3.X, side3.Z));
-                                            Vector3 intersectionPoint3 = new Vector3(intersectionPoint.X, centerpoint.Y, intersectionPoint.Y);
-
-                                            side1.Y = centerpoint.Y;
-                                            side2.Y = centerpoint.Y;
-                                            row.Add(_3D_geometric.CalculateAngle(intersectionPoint3, side1, side2).ToString("N2"));
-                                        }
-                                        else
-                                        {
-                                            row.Add("ー");
-                                        }
-                                    }
-                                    catch
-                                    {
-                                        row.Add("ー");
-                                    }
+                                    // The seven columns follow the header: the same calls as the live view, with
+                                    // zero view angles and resolution and drawing switched off.
+                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 0, 20, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._180).ToString("N2"));
+                                    row.Add(boneList.CheckAngle_Spheres(8, 9, 20).ToString("N2"));
+                                    row.Add(boneList.CheckAngle_Spheres(4, 5, 20).ToString("N2"));
+                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 8, 9, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._270, true).ToString("N2"));
+                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 4, 5, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._270, true).ToString("N2"));
+                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 18, 17, 0, 0, 0, 0, true, true, false, SpheresList.TypeOfAngleDivision._180).ToString("N2"));
+                                    row.Add(boneList.DrawCompareBonesOnPlane(2, -2, -2, 14, 13, 0, 0, 0, 0, true, false, false, SpheresList.TypeOfAngleDivision._180).ToString("N2"));
                                 }
                                 catch
                                 {
