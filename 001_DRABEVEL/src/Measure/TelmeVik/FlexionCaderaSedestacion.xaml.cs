@@ -1213,11 +1213,11 @@ namespace DRABEVEL.Measure.TelmeVik
                                     var s = list_seconds.Last() - list_seconds[second_index];
                                     var av = MathHelper.DegreesToRadians((list_hipFlexion.Last() - list_hipFlexion[second_index]));
                                     list_angularVelocity.Add(av / s);
-                                    // Acceleration here is the current velocity divided by the
-                                    // same interval, not the change in velocity; two equal
+                                    // Acceleration is the change in velocity from the previous
+                                    // sample, divided by the same interval; two equal
                                     // timestamps give a zero interval and an infinite or NaN
                                     // value.
-                                    list_angularAceleration.Add(list_angularVelocity.Last() / s);
+                                    list_angularAceleration.Add((list_angularVelocity.Last() - list_angularVelocity[second_index]) / s);
                                 }
                             }
 

@@ -793,13 +793,13 @@ namespace DRABEVEL.Measure.TelmeVik
                     {
                         // The finite difference uses the previous kept frame. Skipped frames widen
                         // d_time. For example, 30° to 40° over 0.033 s ≈ 5.29 rad/s. The
-                        // acceleration is that value divided by d_time again, not a difference of
-                        // velocities.
+                        // acceleration is the change of that velocity from the previous kept
+                        // frame, divided by d_time.
                         int idx = list_seconds.Count - 2;
                         double d_time = list_seconds.Last() - list_seconds[idx];
                         double d_angle = MathHelper.DegreesToRadians(list_elbowFlexion.Last() - list_elbowFlexion[idx]);
                         list_angularVelocity.Add(d_angle / d_time);
-                        list_angularAceleration.Add(list_angularVelocity.Last() / d_time);
+                        list_angularAceleration.Add((list_angularVelocity.Last() - list_angularVelocity[idx]) / d_time);
                     }
                     #endregion
 

@@ -783,9 +783,9 @@ namespace DRABEVEL.Measure.TelmeVik
                                         double time = list_seconds.Last() - list_seconds[num_2];
                                         double angle = OpenTK.MathHelper.DegreesToRadians(list_elbowFlexion.Last() - list_elbowFlexion[num_2]);
                                         list_angularVelocity.Add(angle / time);
-                                        // Acceleration here is the current speed divided by the
-                                        // frame interval, not the change in speed.
-                                        list_angularAceleration.Add(list_angularVelocity.Last() / time);
+                                        // Acceleration is the change in speed from the previous
+                                        // tracked frame, divided by the frame interval.
+                                        list_angularAceleration.Add((list_angularVelocity.Last() - list_angularVelocity[num_2]) / time);
                                     }
 
                                 }
