@@ -275,10 +275,10 @@ namespace DRABEVEL.CourseResult
                         // than once would stack several values on one label.
                         txt_MaxXDistant_1_Up.Text += (up_MaxX - up_MinX).ToString("N0") + "mm";
                         txt_MaxZDistant_1_Up.Text += (up_MaxZ - up_MinZ).ToString("N0") + "mm";
-                        // The range is |max|+|min|. For max 25 and min -15 it shows 40°. This
-                        // equals max-min only when the range crosses 0.
-                        txt_angleZ_1.Text += (Math.Abs(max_angle_Z) + Math.Abs(min_angle_Z)).ToString("N0") + "°";
-                        txt_angleX_1.Text += (Math.Abs(max_angle_X) + Math.Abs(min_angle_X)).ToString("N0") + "°";
+                        // The range is max-min. For max 25 and min -15 it shows 40°; for max
+                        // 40 and min 10 it shows 30°.
+                        txt_angleZ_1.Text += (max_angle_Z - min_angle_Z).ToString("N0") + "°";
+                        txt_angleX_1.Text += (max_angle_X - min_angle_X).ToString("N0") + "°";
                     }));
                     Analize_足首クルクル(exerciseNumber_足首クルクル内回り,
                             TrakingView.Down);
@@ -303,8 +303,8 @@ namespace DRABEVEL.CourseResult
                         img_3D_2_UP.Source = _3DImage_3_Top_Punta;
                         txt_MaxXDistant_2_Up.Text += (up_MaxX - up_MinX).ToString("N0") + "mm";
                         txt_MaxZDistant_2_Up.Text += (up_MaxZ - up_MinZ).ToString("N0") + "mm";
-                        txt_angleZ_2.Text += (Math.Abs(max_angle_Z) + Math.Abs(min_angle_Z)).ToString("N0") + "°";
-                        txt_angleX_2.Text += (Math.Abs(max_angle_X) + Math.Abs(min_angle_X)).ToString("N0") + "°";
+                        txt_angleZ_2.Text += (max_angle_Z - min_angle_Z).ToString("N0") + "°";
+                        txt_angleX_2.Text += (max_angle_X - min_angle_X).ToString("N0") + "°";
                     }));
                     Analize_足首クルクル(exerciseNumber_足首クルクル外回り,
                             TrakingView.Down);
@@ -333,7 +333,7 @@ namespace DRABEVEL.CourseResult
                         txt_MaxZDistant_0_Lateral_Down.Text += (down_MaxZ - down_MinZ).ToString("N0") + "mm";
                         txt_MaxXZAngle_0.Text = max_angle_Z.ToString("N0") + "°";
                         txt_MinXZAngle_0.Text = Math.Abs(min_angle_Z).ToString("N0") + "°";
-                        txt_BackForwardAngle.Text = (Math.Abs(max_angle_Z) + Math.Abs(min_angle_Z)).ToString("N0") + "°";
+                        txt_BackForwardAngle.Text = (max_angle_Z - min_angle_Z).ToString("N0") + "°";
                         chart1.ChartAreas.Add("ChartArea1");
                         chart1.ChartAreas[0].AxisY.Title = "背屈　<——— 角度 ———>　底屈";
                         chart1.ChartAreas[0].AxisY.Interval = 10;
