@@ -414,10 +414,11 @@ namespace DRABEVEL
                     
                 }
             }
-
-            // Runs after the loop on every call, including recursive ones, so it acts on whatever
-            // MenuParent holds at that point.
-            MenuParent.Items.Clear();
+            else
+            {
+                // A missing content folder leaves this menu empty.
+                MenuParent.Items.Clear();
+            }
         }
 
         private void newMenuItem_SettingCourse_Click(object sender, RoutedEventArgs e)
