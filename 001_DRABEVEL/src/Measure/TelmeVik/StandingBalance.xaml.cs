@@ -633,14 +633,11 @@ namespace DRABEVEL.Measure.TelmeVik
                         }
                         if (skeletons_array.Count >= 1)
                         {
-                            // Frame and time are added before the angles. CreateCSV indexes all
-                            // six lists up to list_seconds.Count, so it expects them to have equal
-                            // length.
+                            // All six lists are added to only after every angle is worked out,
+                            // so a frame that throws adds to none. CreateCSV indexes all six lists
+                            // up to list_seconds.Count, so it expects them to have equal length.
                             try
                             {
-                                list_frames.Add(i);
-                                list_seconds.Add((now_rel - st).TotalSeconds);
-
                                 BodyID = KinectDrive.CalculateBodyID(typeScreen, skeletons_array);
 
                                 MeasureHelper.Charge_NewJointsValues(ref sphereList, floorClipPlane, skeletons_array, leftHandState, rightHandState, BodyID);
@@ -657,13 +654,14 @@ namespace DRABEVEL.Measure.TelmeVik
                                 angleX = aa[0];
                                 angleY = aa[1];
 
+                                float angle_Knee_R = CheckAngle_Knee_3(sphereList.GetPositionSphere(17), sphereList.GetPositionSphere(16), sphereList.GetPositionSphere(18), sphereList.GetPositionSphere(12), Side.Right, false);
+                                float angle_Knee_L = CheckAngle_Knee_3(sphereList.GetPositionSphere(13), sphereList.GetPositionSphere(12), sphereList.GetPositionSphere(14), sphereList.GetPositionSphere(16), Side.Left, false);
+
+                                list_frames.Add(i);
+                                list_seconds.Add((now_rel - st).TotalSeconds);
                                 list_TrunkCoronal.Add(angleX);
                                 list_TrunkSagittal.Add(angleY);
-
-                                float angle_Knee_R = CheckAngle_Knee_3(sphereList.GetPositionSphere(17), sphereList.GetPositionSphere(16), sphereList.GetPositionSphere(18), sphereList.GetPositionSphere(12), Side.Right, false);
                                 list_KneeFlexion_Der.Add(angle_Knee_R);
-
-                                float angle_Knee_L = CheckAngle_Knee_3(sphereList.GetPositionSphere(13), sphereList.GetPositionSphere(12), sphereList.GetPositionSphere(14), sphereList.GetPositionSphere(16), Side.Left, false);
                                 list_KneeFlexion_Izq.Add(angle_Knee_L);
 
 
