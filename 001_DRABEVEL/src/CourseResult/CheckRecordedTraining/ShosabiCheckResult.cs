@@ -101,6 +101,8 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
                 // used for decoding. The returned length is used as the end frame only when the
                 // state file gives no range.
                 long fileLength_Current = BodyFile.PlayFileGeneric_Open(filepath, ref streamBodyFile, ref framesBodyFile, ref KindOfSelectBody);
+                // A missing or unreadable recording leaves no frame to check: the exercise fails.
+                if (fileLength_Current < 0) { return false; }
                 FileStateSave fileStateSave = new FileStateSave(path_bodyfile + "\\FileState.info");
                 // Either saved bound being negative means no trimmed range was stored, so the
                 // whole recording is replayed from frame 0.
@@ -1084,6 +1086,8 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
                 string filepath = "";
                 filepath = Path.Combine(path_bodyfile, "Kinect-Body-" + session_data + ".kb");
                 long fileLength_Current = BodyFile.PlayFileGeneric_Open(filepath, ref streamBodyFile, ref framesBodyFile, ref KindOfSelectBody);
+                // A missing or unreadable recording leaves no frame to check: the exercise fails.
+                if (fileLength_Current < 0) { return false; }
                 FileStateSave fileStateSave = new FileStateSave(path_bodyfile + "\\FileState.info");
                 if (fileStateSave.fileStateInfo.Start_Frame >= 0 && fileStateSave.fileStateInfo.End_Frame >= 0)
                 {
@@ -1465,6 +1469,8 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
                 string filepath = "";
                 filepath = Path.Combine(path_bodyfile, "Kinect-Body-" + session_data + ".kb");
                 long fileLength_Current = BodyFile.PlayFileGeneric_Open(filepath, ref streamBodyFile, ref framesBodyFile, ref KindOfSelectBody);
+                // A missing or unreadable recording leaves no frame to check: the exercise fails.
+                if (fileLength_Current < 0) { return false; }
                 FileStateSave fileStateSave = new FileStateSave(path_bodyfile + "\\FileState.info");
                 if (fileStateSave.fileStateInfo.Start_Frame >= 0 && fileStateSave.fileStateInfo.End_Frame >= 0)
                 {
@@ -1695,6 +1701,8 @@ namespace DRABEVEL.CourseResult.CheckRecordedTraining
                 string filepath = "";
                 filepath = Path.Combine(path_bodyfile, "Kinect-Body-" + session_data + ".kb");
                 long fileLength_Current = BodyFile.PlayFileGeneric_Open(filepath, ref streamBodyFile, ref framesBodyFile, ref KindOfSelectBody);
+                // A missing or unreadable recording leaves no frame to check: the exercise fails.
+                if (fileLength_Current < 0) { return false; }
                 FileStateSave fileStateSave = new FileStateSave(path_bodyfile + "\\FileState.info");
                 if (fileStateSave.fileStateInfo.Start_Frame >= 0 && fileStateSave.fileStateInfo.End_Frame >= 0)
                 {
