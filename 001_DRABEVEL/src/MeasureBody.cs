@@ -20,9 +20,10 @@ namespace DRABEVEL
         const int colorWidth = 1920;
 
         /// <summary>
-        /// Coarse height: the head sphere's distance to the floor plus 60% of the head-to-neck
-        /// distance, with the sphere distance times 10 divided by 100 again. For example, a
-        /// distance of 0.25 gives 0.25*10*0.6/100 = 0.015 added.
+        /// Coarse height in metres: the head's distance to the floor plus 60% of the head-to-neck
+        /// distance. Sphere distances are in scene units (10 per metre), so times 10 gives
+        /// centimetres and the last divide by 100 gives metres. For example, a head-to-neck
+        /// distance of 2.5 units (0.25 m) gives 2.5*10*0.6/100 = 0.15 m added.
         /// </summary>
         public static float BodyHeight(SpheresList sphereList, byte typeScreen)
         {
